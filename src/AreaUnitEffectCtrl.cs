@@ -1,0 +1,14 @@
+using Dradavio;
+using UnityEngine;
+using UnityEngine.Serialization;
+
+namespace Dradavio
+{
+    /// <summary>
+    /// An empty behaviour with no state or logic.
+    /// </summary>
+    public class AreaUnitEffectCtrl : MonoBehaviour
+    {
+
+    }
+}
