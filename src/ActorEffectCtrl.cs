@@ -1,4 +1,3 @@
-using DG.Tweening.Plugins.Core.PathCore;
 using Swift;
 using System.Collections;
 using System.Collections.Generic;

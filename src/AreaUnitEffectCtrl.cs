@@ -1,6 +1,5 @@
 using Dradavio;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace Dradavio
 {

@@ -196,7 +196,7 @@ namespace Dradavio
             GD.Resolution = resolution;
             switch (resolution)
             {
-                case GameResolution.RawSize:
+                case GameResolution.FullScreen:
                     foreach (var d in Display.displays)
                     {
                         if (d.active)
@@ -241,7 +241,7 @@ namespace Dradavio
                 return;
             switch (fps)
             {
-                case GameFps.VSync:
+                case GameFps.VSyncON:
                     QualitySettings.vSyncCount = 1;
                     break;
                 case GameFps.FPS30:

@@ -1,6 +1,5 @@
 using Dradavio;
 using System;
-using TacticsToolkit;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
-using UI;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using static GameConst;
 
 namespace Dradavio
 {

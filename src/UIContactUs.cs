@@ -148,7 +148,7 @@ namespace Dradavio
             GameLanguage lan =   GameData.GetData().GameLanguage;
             switch (lan)
             {
-                case GameLanguage.SimpChinese:
+                case GameLanguage.Chinese_Simplified:
                     Application.OpenURL("https://qq-group.example/join");
                     break;
                 case GameLanguage.English:

@@ -683,7 +683,7 @@ namespace Dradavio
                     WorkshopOpTip.OpDefine ops3 = 0;
                     ops3 |= WorkshopOpTip.OpDefine.KB_Recycle;
                     ops3 |= SkillNodeInfoUnit.gameObject.activeSelf ? WorkshopOpTip.OpDefine.KB_HideDetail : WorkshopOpTip.OpDefine.KB_ShowDetail;
-                    ops3 |= CurrentSelectMapSkillNode.SkillNode.CurChildCount > 0 ? WorkshopOpTip.OpDefine.KB_StrongRecycle : 0;
+                    ops3 |= CurrentSelectMapSkillNode.SkillNode.CurChildCount > 0 ? WorkshopOpTip.OpDefine.KB_GroupOp : 0;
                     ops3 |= WorkshopOpTip.OpDefine.KB_Return;
                     WorkshopOpTipPanel.Show(ops3);
                     int recycleNumSkillnode = SkillNodeEx.RecycleCellNum(CurrentSelectMapSkillNode.SkillNode, Player, false);

@@ -47,7 +47,7 @@ namespace Dradavio
 
             // Only the main map draws nodes in the generic style; every other mode uses the
             // component style.
-            SkillNodeIcon.Mode mode = map.DrawMapMode == DrawMapMode.MainMap ? SkillNodeIcon.Mode.Generic : SkillNodeIcon.Mode.Component;
+            SkillNodeIcon.Mode mode = map.DrawMapMode == DrawMapMode.MainMap ? SkillNodeIcon.Mode.Default : SkillNodeIcon.Mode.Component;
 
             List<(SkillNode node, float x, float y)>[] skillArr;
 

@@ -277,7 +277,7 @@ namespace Dradavio
             }
             else
             {
-                ELevelDifficulty diff = player.PlayerGameData.Difficulty;
+                Difficulty diff = player.PlayerGameData.Difficulty;
                 int levelID = player.CurLevelID;
                 var curLevelCount = player.CurLevelCount;
 
