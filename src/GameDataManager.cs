@@ -83,9 +83,7 @@ namespace Dradavio
         {
             if (data == null) return;
 
-            // OpenOrCreate does not truncate. If the new data is shorter than the file, old bytes
-            // stay after it.
-            using (var saveBinaryWriter = new BinaryWriter(new FileStream(path, FileMode.OpenOrCreate)))
+            using (var saveBinaryWriter = new BinaryWriter(new FileStream(path, FileMode.Create)))
             {
                 var buffer = new WriteBuffer();
                 buffer.Write(data);

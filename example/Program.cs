@@ -1,0 +1,119 @@
+// Example host: plays Unity's part for the game. It starts the game, runs frames and feeds input typed on stdin.
+// Usage: dotnet run --project example -- [--data DIR] [--daily URL] [game arguments, e.g. "-fps 30"] < commands
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Dradavio;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+
+namespace Example
+{
+    public static class Program
+    {
+        private const float Frame = 1 / 60f;
+        private const string Usage = "commands: frames N | key NAME | hold NAME | release NAME | pad BUTTON | stick X Y"
+            + " | click PATH | hover PATH | drag PATH PATH | screen | quit";
+
+        public static int Main(string[] args)
+        {
+            var gameArgs = new List<string>();
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--data" && i + 1 < args.Length)
+                {
+                    EngineHost.PersistentDataPath = args[++i];
+                }
+                else if (args[i] == "--daily" && i + 1 < args.Length)
+                {
+                    // Kept among the game's arguments too, for ClientCfg to read.
+                    gameArgs.Add(args[i]);
+                    gameArgs.Add(args[++i]);
+                    ClientCfg.DailyChallengeUrl = args[i];
+                }
+                else
+                {
+                    gameArgs.Add(args[i]);
+                }
+            }
+            ClientCfg.CommandLineArgs = gameArgs.ToArray();
+
+            new GameObject("GameDriver").AddComponent<GameDriver>();
+            EngineHost.Step(Frame);
+
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith('#')) continue;
+                Console.WriteLine("> " + line);
+                if (!Run(line)) break;
+            }
+            EngineHost.Quit();
+            return 0;
+        }
+
+        // Runs one command; false on quit.
+        private static bool Run(string line)
+        {
+            var parts = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            string arg = parts.Length > 1 ? line.Substring(parts[0].Length).Trim() : null;
+            switch (parts[0])
+            {
+                case "quit":
+                    return false;
+                case "screen":
+                    Console.WriteLine(EngineHost.Dump());
+                    return true;
+                case "frames" when parts.Length == 2 && int.TryParse(parts[1], out int n):
+                    for (int i = 0; i < n; i++) EngineHost.Step(Frame);
+                    return true;
+                case "key" when arg != null:
+                    InputHost.Press(arg);
+                    EngineHost.Step(Frame);
+                    return true;
+                case "hold" when arg != null:
+                    InputHost.Hold(arg);
+                    return true;
+                case "release" when arg != null:
+                    InputHost.Release(arg);
+                    return true;
+                case "pad" when arg != null:
+                    InputHost.Press("pad." + arg);
+                    EngineHost.Step(Frame);
+                    return true;
+                case "stick" when parts.Length == 3 && TryFloat(parts[1], out float x) && TryFloat(parts[2], out float y):
+                    InputHost.Stick(x, y);
+                    return true;
+                case "click" when arg != null:
+                case "hover" when arg != null:
+                    var go = Find(arg);
+                    if (go == null) return true;
+                    if (parts[0] == "click") PointerHost.Click(go);
+                    else PointerHost.Hover(go);
+                    EngineHost.Step(Frame);
+                    return true;
+                case "drag" when parts.Length == 3:
+                    var from = Find(parts[1]);
+                    var to = Find(parts[2]);
+                    if (from == null || to == null) return true;
+                    PointerHost.Drag(from, to);
+                    EngineHost.Step(Frame);
+                    return true;
+                default:
+                    Console.WriteLine(Usage);
+                    return true;
+            }
+        }
+
+        private static GameObject Find(string path)
+        {
+            var go = EngineHost.Find(path);
+            if (go == null) Console.WriteLine("no object " + path);
+            return go;
+        }
+
+        private static bool TryFloat(string s, out float v) => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v);
+    }
+}

@@ -1,0 +1,168 @@
+// Stand-in for DOTween (DG.Tweening): the tweens the game starts run on the stand-in's frame loop (EngineHost).
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DG.Tweening
+{
+    public delegate void TweenCallback();
+
+    public enum Ease
+    {
+        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic
+    }
+
+    public abstract class Tween
+    {
+        public TweenCallback onComplete, onUpdate, onKill;
+        public object target;
+        internal Ease ease = Ease.OutQuad;
+        internal float duration, elapsed;
+        internal bool active = true, begun;
+
+        // Sets the value for the eased progress 0..1; Begin reads the start value.
+        internal abstract void Apply(float eased);
+
+        internal abstract void Begin();
+
+        internal void BeginOnce()
+        {
+            if (!begun)
+                Begin();
+            begun = true;
+        }
+
+        internal void Advance(float dt)
+        {
+            BeginOnce();
+            elapsed += dt;
+            float t = duration <= 0 ? 1 : Mathf.Min(elapsed / duration, 1);
+            Apply(Evaluate(ease, t));
+            onUpdate?.Invoke();
+            if (t >= 1)
+                Finish(true);
+        }
+
+        internal void Finish(bool complete)
+        {
+            if (!active)
+                return;
+            active = false;
+            TweenRunner.Tweens.Remove(this);
+            if (complete)
+                onComplete?.Invoke();
+            onKill?.Invoke();
+        }
+
+        static float Evaluate(Ease e, float t)
+        {
+            switch (e)
+            {
+                case Ease.Linear: return t;
+                case Ease.InSine: return 1 - Mathf.Cos(t * Mathf.PI / 2);
+                case Ease.OutSine: return Mathf.Sin(t * Mathf.PI / 2);
+                case Ease.InOutSine: return -(Mathf.Cos(Mathf.PI * t) - 1) / 2;
+                case Ease.InQuad: return t * t;
+                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - (-2 * t + 2) * (-2 * t + 2) / 2;
+                case Ease.InCubic: return t * t * t;
+                case Ease.OutCubic: return 1 - (1 - t) * (1 - t) * (1 - t);
+                case Ease.InOutCubic: return t < 0.5f ? 4 * t * t * t : 1 - (-2 * t + 2) * (-2 * t + 2) * (-2 * t + 2) / 2;
+                default: return 1 - (1 - t) * (1 - t); // OutQuad, DOTween's default ease
+            }
+        }
+    }
+
+    public abstract class Tweener : Tween
+    {
+    }
+
+    // A float tween between the value read at its first update and an end value.
+    internal sealed class FloatTweener : Tweener
+    {
+        private readonly Func<float> getter;
+        private readonly Action<float> setter;
+        private readonly float end;
+        private float start;
+
+        public FloatTweener(Func<float> getter, Action<float> setter, float end, float duration)
+        {
+            this.getter = getter;
+            this.setter = setter;
+            this.end = end;
+            this.duration = duration;
+            TweenRunner.Add(this);
+        }
+
+        internal override void Begin() => start = getter();
+
+        internal override void Apply(float eased) => setter(start + (end - start) * eased);
+    }
+
+    // Runs the live tweens after LateUpdate of every frame (DOTween's own update).
+    internal static class TweenRunner
+    {
+        internal static readonly List<Tween> Tweens = new List<Tween>();
+
+        static TweenRunner()
+        {
+            EngineHost.AfterLateUpdate += Update;
+        }
+
+        internal static void Add(Tween t) => Tweens.Add(t);
+
+        private static void Update(float dt)
+        {
+            foreach (Tween t in Tweens.ToArray())
+            {
+                if (!t.active)
+                    continue;
+                // Safe mode: a tween whose target was destroyed is killed silently.
+                if (t.target is UnityEngine.Object o && o == null)
+                    t.Finish(false);
+                else
+                    t.Advance(dt);
+            }
+        }
+    }
+
+    public static class TweenSettingsExtensions
+    {
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween
+        {
+            t.ease = ease == Ease.Unset ? Ease.OutQuad : ease;
+            return t;
+        }
+
+        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onComplete = action;
+            return t;
+        }
+    }
+
+    public static class TweenExtensions
+    {
+        // Kill(true) first completes the tween: end value set and onComplete called.
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t == null || !t.active)
+                return;
+            if (complete)
+            {
+                t.BeginOnce();
+                t.Apply(1);
+            }
+            t.Finish(complete);
+        }
+    }
+
+    public static class DOTweenModuleUI
+    {
+        public static Tweener DOFillAmount(this Image target, float endValue, float duration)
+        {
+            endValue = Mathf.Clamp01(endValue);
+            return new FloatTweener(() => target.fillAmount, v => target.fillAmount = v, endValue, duration) { target = target };
+        }
+    }
+}

@@ -1,0 +1,344 @@
+// Stand-in for UnityEngine.EventSystems (EventSystem, pointer events, handler interfaces): the Unity engine is not
+// on these machines. PointerHost is stand-in-only: the host's mouse, dispatching as Unity's input module does.
+using System;
+using System.Collections.Generic;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler { }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+    public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
+    public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
+    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake()
+        {
+        }
+
+        protected virtual void OnEnable()
+        {
+        }
+
+        protected virtual void Start()
+        {
+        }
+
+        protected virtual void OnDisable()
+        {
+        }
+
+        protected virtual void OnDestroy()
+        {
+        }
+
+        public virtual bool IsActive() => isActiveAndEnabled;
+    }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem)
+        {
+            eventSystemRef = eventSystem;
+        }
+
+        private readonly EventSystem eventSystemRef;
+
+        public bool used { get; private set; }
+
+        public void Use() => used = true;
+
+        public GameObject selectedObject
+        {
+            get => eventSystemRef.currentSelectedGameObject;
+            set => eventSystemRef.SetSelectedGameObject(value, this);
+        }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left, Right, Middle }
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+
+        public int pointerId { get; set; } = -1;
+        public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public Vector2 scrollDelta { get; set; }
+        public InputButton button { get; set; }
+        public int clickCount { get; set; }
+        public bool dragging { get; set; }
+        public RaycastResult pointerCurrentRaycast { get; set; }
+        public RaycastResult pointerPressRaycast { get; set; }
+        public GameObject pointerEnter { get; set; }
+        public GameObject pointerPress { get; set; }
+        public GameObject pointerDrag { get; set; }
+        public List<GameObject> hovered = new List<GameObject>();
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject { get; set; }
+        public float distance;
+        public int index;
+        public int depth;
+        public Vector2 screenPosition;
+
+        public bool isValid => gameObject != null;
+
+        public void Clear() => this = default;
+
+        public override string ToString() => "Name: " + gameObject + "\nscreenPosition: " + screenPosition;
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        private static EventSystem s_Current;
+        private GameObject m_Selected;
+
+        // Made on first use as a root GameObject "EventSystem" when the scene has none.
+        public static EventSystem current
+        {
+            get
+            {
+                if (s_Current == null)
+                    s_Current = FindObjectOfType<EventSystem>() ?? new GameObject("EventSystem").AddComponent<EventSystem>();
+                return s_Current;
+            }
+            set => s_Current = value;
+        }
+
+        public GameObject currentSelectedGameObject => m_Selected;
+
+        public bool alreadySelecting { get; private set; }
+
+        internal static bool IsSelected(GameObject go) => s_Current != null && s_Current.m_Selected != null && s_Current.m_Selected == go;
+
+        public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
+
+        // Deselect goes to the old object, select to the new one (their own components only).
+        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        {
+            if (alreadySelecting)
+            {
+                Debug.LogError("Attempting to select " + selected + " while already selecting an object.");
+                return;
+            }
+            alreadySelecting = true;
+            try
+            {
+                if (selected == m_Selected)
+                    return;
+                Events.Execute<IDeselectHandler>(m_Selected, h => h.OnDeselect(pointer));
+                m_Selected = selected;
+                Events.Execute<ISelectHandler>(m_Selected, h => h.OnSelect(pointer));
+            }
+            finally
+            {
+                alreadySelecting = false;
+            }
+        }
+
+        // Every active raycast-target Graphic whose rect holds the position, topmost (drawn last) first.
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            List<Graphic> hits = new List<Graphic>();
+            foreach (GameObject root in EngineHost.roots.ToArray())
+                if (root.activeInHierarchy)
+                    Collect(root.transform, eventData.position, hits);
+            for (int i = hits.Count - 1; i >= 0; i--)
+                raycastResults.Add(new RaycastResult
+                {
+                    gameObject = hits[i].gameObject, depth = i, index = raycastResults.Count, screenPosition = eventData.position
+                });
+        }
+
+        private static void Collect(Transform t, Vector2 pos, List<Graphic> hits)
+        {
+            foreach (Graphic g in t.GetComponents<Graphic>())
+                if (g.isActiveAndEnabled && g.raycastTarget && g.Contains(pos))
+                    hits.Add(g);
+            for (int i = 0; i < t.childCount; i++)
+                if (t.GetChild(i).gameObject.activeSelf)
+                    Collect(t.GetChild(i), pos, hits);
+        }
+
+        protected internal override string DumpState() => m_Selected != null ? "selected=" + m_Selected.name : null;
+    }
+
+    // Sends events to handler components the way Unity's ExecuteEvents does.
+    internal static class Events
+    {
+        private static bool Live(object h) => !(h is Behaviour b) || b.isActiveAndEnabled;
+
+        // Every enabled handler on the object itself.
+        internal static bool Execute<T>(GameObject go, Action<T> f) where T : class
+        {
+            if (go == null)
+                return false;
+            bool any = false;
+            foreach (T h in go.GetComponents<T>())
+            {
+                if (Live(h))
+                {
+                    f(h);
+                    any = true;
+                }
+            }
+            return any;
+        }
+
+        // The object itself or its nearest parent with an enabled T handler.
+        internal static GameObject Handler<T>(GameObject go) where T : class
+        {
+            for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
+                if (Array.Exists(t.gameObject.GetComponents<T>(), Live))
+                    return t.gameObject;
+            return null;
+        }
+
+        internal static GameObject ExecuteHierarchy<T>(GameObject go, Action<T> f) where T : class
+        {
+            GameObject h = Handler<T>(go);
+            Execute(h, f);
+            return h;
+        }
+    }
+
+    // Stand-in-only: the host's mouse. Moves Mouse.current (InputHost.Pointer) and dispatches pointer events.
+    public static class PointerHost
+    {
+        private static GameObject entered;
+        private const int DragFrames = 4;
+
+        private static Vector2 Centre(GameObject go)
+        {
+            if (go.transform is RectTransform rt)
+                return rt.TransformPoint(rt.rect.center);
+            return go.transform.position;
+        }
+
+        private static PointerEventData Data(GameObject go, Vector2 pos) => new PointerEventData(EventSystem.current)
+        {
+            position = pos, pressPosition = pos, clickCount = 1,
+            pointerCurrentRaycast = new RaycastResult { gameObject = go, screenPosition = pos },
+            pointerPressRaycast = new RaycastResult { gameObject = go, screenPosition = pos }
+        };
+
+        public static void Hover(GameObject go)
+        {
+            Vector2 pos = Centre(go);
+            InputHost.Pointer(pos);
+            Enter(go, Data(go, pos));
+        }
+
+        // Enter, down, up and click on the object (or the nearest handler above it); Button.onClick fires on click.
+        public static void Click(GameObject go)
+        {
+            PointerEventData e = Press(go);
+            InputHost.Press("mouse.leftButton");
+            Events.Execute<IPointerUpHandler>(e.pointerPress, h => h.OnPointerUp(e));
+            Events.ExecuteHierarchy<IPointerClickHandler>(go, h => h.OnPointerClick(e));
+        }
+
+        // Down and begin drag at from, a few frames of drag (EngineHost.Step between) to to, then drop and end drag.
+        public static void Drag(GameObject from, GameObject to)
+        {
+            PointerEventData e = Press(from);
+            InputHost.Hold("mouse.leftButton");
+            e.pointerDrag = Events.Handler<IDragHandler>(from);
+            Vector2 a = e.position, b = Centre(to);
+            List<RaycastResult> hits = new List<RaycastResult>();
+            for (int i = 1; i <= DragFrames; i++)
+            {
+                EngineHost.Step(1f / 60);
+                Vector2 pos = Vector2.Lerp(a, b, (float)i / DragFrames);
+                InputHost.Pointer(pos);
+                e.delta = pos - e.position;
+                e.position = pos;
+                EventSystem.current.RaycastAll(e, hits);
+                e.pointerCurrentRaycast = hits.Count > 0 ? hits[0] : default;
+                Enter(i == DragFrames ? to : e.pointerCurrentRaycast.gameObject, e);
+                if (e.pointerDrag == null)
+                    continue;
+                if (!e.dragging)
+                {
+                    Events.Execute<IBeginDragHandler>(e.pointerDrag, h => h.OnBeginDrag(e));
+                    e.dragging = true;
+                }
+                // A press on something other than the dragged object is let go when the drag starts.
+                if (e.pointerPress != e.pointerDrag && e.pointerPress != null)
+                {
+                    Events.Execute<IPointerUpHandler>(e.pointerPress, h => h.OnPointerUp(e));
+                    e.pointerPress = null;
+                }
+                Events.Execute<IDragHandler>(e.pointerDrag, h => h.OnDrag(e));
+            }
+            EngineHost.Step(1f / 60);
+            InputHost.Release("mouse.leftButton");
+            Events.Execute<IPointerUpHandler>(e.pointerPress, h => h.OnPointerUp(e));
+            if (e.dragging)
+            {
+                Events.ExecuteHierarchy<IDropHandler>(to, h => h.OnDrop(e));
+                Events.Execute<IEndDragHandler>(e.pointerDrag, h => h.OnEndDrag(e));
+                e.dragging = false;
+            }
+        }
+
+        // Pointer at the object's centre, entered, pressed: selection cleared unless the press lands on it, then down.
+        private static PointerEventData Press(GameObject go)
+        {
+            Vector2 pos = Centre(go);
+            InputHost.Pointer(pos);
+            PointerEventData e = Data(go, pos);
+            Enter(go, e);
+            EventSystem es = EventSystem.current;
+            if (Events.Handler<ISelectHandler>(go) != es.currentSelectedGameObject)
+                es.SetSelectedGameObject(null, e);
+            e.pointerPress = Events.ExecuteHierarchy<IPointerDownHandler>(go, h => h.OnPointerDown(e))
+                ?? Events.Handler<IPointerClickHandler>(go);
+            return e;
+        }
+
+        // Exit up the old object's parents and enter up the new one's, stopping at their common parent.
+        private static void Enter(GameObject target, PointerEventData e)
+        {
+            GameObject old = entered;
+            e.pointerEnter = target;
+            if (old == target)
+                return;
+            HashSet<Transform> newChain = new HashSet<Transform>();
+            for (Transform t = target != null ? target.transform : null; t != null; t = t.parent)
+                newChain.Add(t);
+            Transform common = null;
+            for (Transform t = old != null ? old.transform : null; t != null && common == null; t = t.parent)
+            {
+                if (newChain.Contains(t))
+                    common = t;
+                else
+                    Events.Execute<IPointerExitHandler>(t.gameObject, h => h.OnPointerExit(e));
+            }
+            entered = target;
+            for (Transform t = target != null ? target.transform : null; t != null && t != common; t = t.parent)
+            {
+                Events.Execute<IPointerEnterHandler>(t.gameObject, h => h.OnPointerEnter(e));
+                e.hovered.Add(t.gameObject);
+            }
+        }
+    }
+}
