@@ -1,0 +1,7 @@
+namespace Dradavio
+{
+    // A harmful buff (goes on enemies).
+    public class AbnormalBuff : ActorBuff
+    {
+    }
+}

@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Dradavio
+{
+    // A unit in the game world (the player, monsters, supplies), built by ActorFactory from the
+    // actor table.
+    public class Actor
+    {
+        public int ID { get; set; }
+        public CsvActor Csv { get; private set; }
+        // The map scene the actor is on (null when off the map).
+        public object Map { get; set; }
+        public ActorState State { get; set; } = ActorState.Alive;
+        public Vector2 Pos { get; set; }
+        public Team Team { get; set; } = Team.Enemy;
+        public int HP { get; set; }
+        public int MaxHP { get; set; }
+        public float MoveSpeed { get; set; }
+        public float GetHPScale => MaxHP <= 0 ? 0 : (float)HP / MaxHP;
+        public List<ActorBuff> BuffList { get; } = new List<ActorBuff>();
+        public IEnumerable<ActorBuff> Buffs => BuffList;
+        public SkillNode SummonEffectNode { get; set; }
+        public SkillNode SuppliesEffectNode { get; set; }
+        public bool IsChillState { get; set; }
+        public List<object> MapFuncs { get; } = new List<object>();
+
+        public virtual void Init(CsvActor csv, int x, int y)
+        {
+            Csv = csv;
+            ID = csv.id;
+            MaxHP = HP = csv.hp;
+            MoveSpeed = csv.move_speed;
+            Pos = new Vector2(x, y);
+        }
+
+        public bool IsDead() => State == ActorState.Dead;
+
+        public bool IsEnemy(Actor other) => other != null && Team.IsEnemyEach(other.Team);
+
+        // A gain buff goes on allies (self included), an abnormal one on enemies.
+        public bool CheckBuffCanAdd(Actor target, int buffId)
+        {
+            var csv = CsvManager.Instance.GetCsvActorBuff(buffId);
+            if (csv == null || target == null || target.IsDead()) return false;
+            return csv.buff_type == EnumBuffType.Gain ? !IsEnemy(target) : IsEnemy(target);
+        }
+
+        public void LoseHP(int damage, Actor attacker, SkillNode node)
+        {
+            if (IsDead() || damage <= 0) return;
+            HP = Mathf.Max(0, HP - damage);
+            SingletonObj<EventHub>.I.NotifyActorLoseHP(this, damage);
+            if (HP > 0) return;
+            State = ActorState.Dead;
+            SingletonObj<EventHub>.I.NotifyActorDied(this, attacker, node);
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace AnimationDradavio
+{
+    // Sits beside an Animator and turns its clips' animation events into actions. A clip event
+    // calls the method named after the AnimationMotionEvent member (e.g. "NotifySkillCal").
+    public class ActorAnimationStateEventBroadcast : MonoBehaviour
+    {
+        private readonly Dictionary<AnimationMotionEvent, Action> actions = new Dictionary<AnimationMotionEvent, Action>();
+
+        public void AddAction(AnimationMotionEvent e, Action a)
+        {
+            actions.TryGetValue(e, out var cur);
+            actions[e] = cur + a;
+        }
+
+        public void Broadcast(AnimationMotionEvent e)
+        {
+            if (actions.TryGetValue(e, out var a))
+            {
+                a?.Invoke();
+            }
+        }
+
+        // Animation event
+        public void NotifySkillCal()
+        {
+            Broadcast(AnimationMotionEvent.NotifySkillCal);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace AnimationDradavio
+{
+    // Moments in a clip that animation events announce (see ActorAnimationStateEventBroadcast).
+    public enum AnimationMotionEvent
+    {
+        NotifySkillCal,
+    }
+}

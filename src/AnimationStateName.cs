@@ -1,0 +1,7 @@
+namespace AnimationDradavio
+{
+    public static class AnimationStateName
+    {
+        public const string Die = "die";
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using UnityEngine;
+
+namespace Dradavio
+{
+    // Extension form of AnimatorStateBehaviour.Regist: animator.Regist(type, cb).
+    public static class AnimatorStateBehaviourExt
+    {
+        public static void Regist(this Animator animator, AnimatorStateBehaviour.StateType type, Action<AnimatorStateInfo, int> cb)
+        {
+            AnimatorStateBehaviour.Regist(animator, type, cb);
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using UnityEngine;
+
+namespace Dradavio
+{
+    // An area (or, with FollowTrans, an aura) made by a buff node: hits the actors inside every
+    // Interval for DurationTime. Its AreaEffect shows it.
+    public class AreaSkill
+    {
+        public SkillNode ReleaseNode { get; set; }
+        public Actor Releaser { get; set; }
+        public int BuffId { get; set; }
+        public int AreaEffectId { get; set; }
+        public Vector3 Pos { get; set; }
+        public Transform FollowTrans { get; set; }
+        public float Interval { get; set; } = 0.25f;
+        public float DurationTime { get; set; }
+        public AreaShape AreaShape { get; set; } = AreaShape.Circle;
+        public Vector3 Dir { get; set; } = Vector3.right;
+        // Set when the area has started to end (no more hits).
+        public bool PreUnEffect { get; set; }
+        public float BaseRange { get; set; }
+        public float GetRange { get; private set; }
+
+        public void SetRange(float range)
+        {
+            BaseRange = GetRange = range;
+        }
+
+        // Back to the range the area was made with (after a growing effect changed it).
+        public void ResetRange()
+        {
+            GetRange = BaseRange;
+        }
+
+        public void ScaleRange(float scale)
+        {
+            GetRange = BaseRange * scale;
+        }
+    }
+}

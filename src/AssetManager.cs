@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Dradavio
+{
+    // Loads prefabs and icons through Resources. Folders: UI/<name> (panels, items), Effect/ActorEffectCtrl,
+    // Effect/Actor/<name>, Effect/Ray/<name>, Effect/Area/<name>, Effect/AreaUnit/<name>, Icon/Potion/<icon>,
+    // Icon/Skill/<icon>. Loaded templates are cached until UnloadManually.
+    public static class AssetManager
+    {
+        private static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+
+        // A template (instantiate false) or a copy of it under parent.
+        public static T LoadPrefab<T>(string path, bool instantiate, Transform parent) where T : Object
+        {
+            if (!cache.TryGetValue(path, out var o) || o == null || !(o is T))
+            {
+                o = Resources.Load<T>(path);
+                if (o == null) return null;
+                cache[path] = o;
+            }
+            var prefab = (T)o;
+            if (!instantiate) return prefab;
+            return parent == null ? Object.Instantiate(prefab) : Object.Instantiate(prefab, parent);
+        }
+
+        private static GameObject LoadObj<T>(string path, bool instantiate, Transform parent) where T : Component
+        {
+            var c = LoadPrefab<T>(path, instantiate, parent);
+            return c == null ? null : c.gameObject;
+        }
+
+        public static T LoadUIPrefabs<T>(string name, bool instantiate, Transform parent) where T : Object => LoadPrefab<T>("UI/" + name, instantiate, parent);
+
+        public static GameObject LoadActorEffectCtrl(bool instantiate, Transform parent) => LoadObj<ActorEffectCtrl>("Effect/ActorEffectCtrl", instantiate, parent);
+        public static GameObject LoadActorEffect(string name, bool instantiate, Transform parent) => LoadObj<ActorEffectUnit>("Effect/Actor/" + name, instantiate, parent);
+        public static GameObject LoadRayEffect(string name, bool instantiate, Transform parent) => LoadObj<ActorRayEffect>("Effect/Ray/" + name, instantiate, parent);
+        public static GameObject LoadAreaEffect(string name, bool instantiate, Transform parent) => LoadObj<AreaEffect>("Effect/Area/" + name, instantiate, parent);
+        public static GameObject LoadAreaEffectUnit(string name, bool instantiate, Transform parent) => LoadObj<AreaUnitEffect>("Effect/AreaUnit/" + name, instantiate, parent);
+
+        // owner is the object the sprite is shown on (Unity releases the handle with it); art is a blank placeholder here.
+        public static Sprite LoadPotionIcon(string icon, GameObject owner) => LoadPrefab<Sprite>("Icon/Potion/" + icon, false, null);
+        public static void LoadPotionIconAsync(string icon, GameObject owner, Action<Sprite> cb) => cb?.Invoke(LoadPotionIcon(icon, owner));
+        public static Sprite LoadSkillIcon(string icon, GameObject owner) => LoadPrefab<Sprite>("Icon/Skill/" + icon, false, null);
+        public static void LoadSkillIconAsync(MapActorSkill skill, GameObject owner, Action<Sprite> cb)
+        {
+            if (skill == null) return;
+            cb?.Invoke(LoadSkillIcon(skill.Icon, owner));
+        }
+
+        public static void UnloadManually()
+        {
+            cache.Clear();
+        }
+    }
+}

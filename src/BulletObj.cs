@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Dradavio
+{
+    // The scene object of a bullet.
+    public class BulletObj : MonoBehaviour
+    {
+        public SkillNode ReleaseNode;
+        public Actor Sender;
+    }
+}

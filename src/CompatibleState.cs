@@ -1,0 +1,12 @@
+namespace Dradavio
+{
+    // How well a node fits the current selection; None marks the dragged node itself (same look as Default).
+    public enum CompatibleState
+    {
+        Default,
+        None = Default,
+        Compatible,
+        PartlyCompatible,
+        NotCompatible,
+    }
+}

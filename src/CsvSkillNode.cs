@@ -1,0 +1,35 @@
+namespace Dradavio
+{
+    // Row of Csv/SkillNode. id = basic_id * 10 + quality; node_type is (int)EnumNodeType.
+    public class CsvSkillNode
+    {
+        public int id;
+        public int basic_id;
+        public int quality; // 0..3
+        public int node_type;
+        public string icon;
+        public int organ; // CsvSkillNodeEffect id, 0 for none
+        public int entry; // (int)EnumSkillType
+        public int attacklogic;
+        public EnumBeamLinkType link_type;
+        public int beam_id;
+        public int buff_id;
+        public EnumBuffType buff_type;
+        public int areaeffect_id;
+        public int aura_id;
+        public float interval; // seconds, 0 for no timer
+        public float range;
+        public float duration; // seconds
+        public int damage;
+        public int max_layer;
+        public float fan_angle;
+        public float link_range;
+        public int child_count;
+        public int recycle_cell;
+        public float roll; // random spread of the rolled stats, 0.1 = +-10%
+        private string nameKey;
+        private string descKey;
+        public string name { get => nameKey.Localize(); set => nameKey = value; }
+        public string desc { get => descKey.Localize(); set => descKey = value; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dradavio
+{
+    // Values are the ids of the difficulty table (also save keys and map scene ids).
+    public enum Difficulty
+    {
+        Easy = 1,
+        Normal = 2,
+        Daily = 4
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dradavio
+{
+    public enum DraggingReplaceState
+    {
+        Default,
+        Compatible,
+        NotCompatible,
+    }
+}

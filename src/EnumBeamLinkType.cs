@@ -1,0 +1,14 @@
+namespace Dradavio
+{
+    public enum EnumBeamLinkType
+    {
+        None,
+        Summon,
+        DamageMove,
+        Buff,
+        DeBuff,
+        BossOrEditorElite,
+        Supplies,
+        HealthEnemy
+    }
+}

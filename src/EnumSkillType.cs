@@ -1,0 +1,10 @@
+namespace Dradavio
+{
+    // The skill-node table's entry column (effect placement).
+    public enum EnumSkillType
+    {
+        FXTabel_Target = 0,
+        FXTabel_SelfCenter = 1,
+        FXTabel_BetweenTwoPointsFan = 2
+    }
+}

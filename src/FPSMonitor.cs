@@ -1,0 +1,26 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Dradavio
+{
+    // Shows the frame rate, averaged over half a second.
+    public class FPSMonitor : MonoBehaviour
+    {
+        [SerializeField] private Text FpsText;
+
+        private float time;
+        private int frames;
+
+        private void Update()
+        {
+            time += Time.unscaledDeltaTime;
+            frames++;
+            if (time >= 0.5f)
+            {
+                FpsText.text = "FPS " + Mathf.RoundToInt(frames / time);
+                time = 0;
+                frames = 0;
+            }
+        }
+    }
+}

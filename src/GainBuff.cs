@@ -1,0 +1,7 @@
+namespace Dradavio
+{
+    // A helpful buff (goes on allies).
+    public class GainBuff : ActorBuff
+    {
+    }
+}

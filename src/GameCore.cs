@@ -1,0 +1,13 @@
+namespace Dradavio
+{
+    // The game's Swift core: holds the Swift components (managers); GameCore.I.Get<T>() finds one.
+    public class GameCore : Swift.Core
+    {
+        public static GameCore I { get; private set; }
+
+        public GameCore()
+        {
+            I = this;
+        }
+    }
+}

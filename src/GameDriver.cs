@@ -1,0 +1,141 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Dradavio
+{
+    // The game's start: the first MonoBehaviour the engine runs. Awake builds the core and its
+    // managers, the UI and the input, then shows the logo. Update drives the registered IUpdate
+    // objects and IUpdateNode brains (both paused while TimeFreeze). Quitting saves the game data.
+    public class GameDriver : MonoBehaviour
+    {
+        public static GameDriver I { get; private set; }
+
+        private bool timeFreeze;
+        // Setting it raises OnGameFreeze when the value changes.
+        public bool TimeFreeze
+        {
+            get => timeFreeze;
+            set
+            {
+                if (timeFreeze == value)
+                {
+                    return;
+                }
+                timeFreeze = value;
+                SingletonObj<EventHub>.I.NotifyGameFreeze(value);
+            }
+        }
+
+        private readonly List<IUpdate> updates = new List<IUpdate>();
+        private readonly HashSet<IUpdate> updateSet = new HashSet<IUpdate>();
+        private readonly List<IUpdateNode> nodes = new List<IUpdateNode>();
+        private readonly HashSet<IUpdateNode> nodeSet = new HashSet<IUpdateNode>();
+        private readonly List<IUpdate> updateBuf = new List<IUpdate>();
+        private readonly List<IUpdateNode> nodeBuf = new List<IUpdateNode>();
+
+        void Awake()
+        {
+            I = this;
+            DontDestroyOnLoad(gameObject);
+
+            // Init order is the order added: the tables first, then the save (GameDataManager.Load reads them).
+            var core = new GameCore();
+            core.Add(new CsvManager());
+            core.Add(new GameDataManager());
+            core.Add(new LevelManager());
+            core.Add(new DailyChallengeManager());
+            core.Init();
+
+            // Both make their object on first use.
+            _ = UIManager.Instance;
+            _ = CustomInputManager.Instance;
+
+            UIManager.Instance.ShowUIContent<UIStartAni>(nameof(UIStartAni), UILayerType.General).ShowUI();
+        }
+
+        // Registering twice keeps one entry.
+        public void RegUpdate(IUpdate u, bool reg = true)
+        {
+            if (reg)
+            {
+                if (updateSet.Add(u))
+                {
+                    updates.Add(u);
+                }
+            }
+            else if (updateSet.Remove(u))
+            {
+                updates.Remove(u);
+            }
+        }
+
+        public void RegUpdateNode(IUpdateNode n, bool reg = true)
+        {
+            if (reg)
+            {
+                if (nodeSet.Add(n))
+                {
+                    nodes.Add(n);
+                }
+            }
+            else if (nodeSet.Remove(n))
+            {
+                nodes.Remove(n);
+            }
+        }
+
+        void Update()
+        {
+            if (TimeFreeze)
+            {
+                return;
+            }
+            float dt = Time.deltaTime;
+            // Iterates a copy: objects may register or leave during the calls. One that left
+            // earlier in this frame, or was destroyed, is skipped.
+            updateBuf.Clear();
+            updateBuf.AddRange(updates);
+            foreach (var u in updateBuf)
+            {
+                if (!updateSet.Contains(u))
+                {
+                    continue;
+                }
+                if (u is Object o && o == null)
+                {
+                    RegUpdate(u, false);
+                    continue;
+                }
+                u.OnUpdate(dt);
+            }
+            nodeBuf.Clear();
+            nodeBuf.AddRange(nodes);
+            foreach (var n in nodeBuf)
+            {
+                if (nodeSet.Contains(n))
+                {
+                    n.UpDate(dt);
+                }
+            }
+        }
+
+        void LateUpdate()
+        {
+            BugReporter.Instance.FlushReports();
+        }
+
+        // The one place the game data is written (settings, unlocks, clears).
+        void OnApplicationQuit()
+        {
+            GameDataManager.Instance?.Save(GameData.GetData());
+        }
+
+        void OnDestroy()
+        {
+            if (I == this)
+            {
+                I = null;
+            }
+        }
+    }
+}

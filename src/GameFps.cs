@@ -1,0 +1,11 @@
+namespace Dradavio
+{
+    // The first member is the first-launch default (GameData.Init leaves the field unset).
+    public enum GameFps
+    {
+        VSyncON,
+        FPS30,
+        FPS60,
+        FPS100,
+    }
+}

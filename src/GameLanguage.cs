@@ -1,0 +1,15 @@
+namespace Dradavio
+{
+    // Order is the settings selector's order and the saved value (SyncEnum).
+    public enum GameLanguage
+    {
+        Chinese_Simplified,
+        Chinese_Traditional,
+        English,
+        Germany,
+        Japanese,
+        Russian,
+        Spanish,
+        Portuguese,
+    }
+}

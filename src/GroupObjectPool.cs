@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+
+namespace Dradavio
+{
+    // Pool keyed by group (prefab) name. Callers write GroupObjectPool<T>.I, which is the concrete
+    // pool class declared for T. Each item goes back to the group it was taken from.
+    public abstract class GroupObjectPool<T> where T : class
+    {
+        private static GroupObjectPool<T> instance;
+        public static GroupObjectPool<T> I => instance ??= (GroupObjectPool<T>)ObjectPool<T>.CreatePool(typeof(GroupObjectPool<T>))
+            ?? throw new InvalidOperationException("No GroupObjectPool declared for " + typeof(T).Name);
+
+        private readonly Dictionary<string, Stack<T>> free = new Dictionary<string, Stack<T>>();
+        // Group of each item handed out; names are not used, callers rename their objects.
+        private readonly Dictionary<T, string> active = new Dictionary<T, string>(ReferenceEqualityComparer.Instance);
+        private readonly List<T> dead = new List<T>();
+
+        protected abstract T CreateNewOne(string groupName);
+
+        public int countActive
+        {
+            get
+            {
+                dead.Clear();
+                foreach (var item in active.Keys)
+                {
+                    if (ObjectPool<T>.IsDestroyed(item))
+                    {
+                        dead.Add(item);
+                    }
+                }
+                foreach (var item in dead)
+                {
+                    active.Remove(item);
+                }
+                return active.Count;
+            }
+        }
+
+        // Null when the group's asset cannot be made.
+        public T Get(string groupName)
+        {
+            var key = groupName ?? "";
+            T item = null;
+            if (free.TryGetValue(key, out var stack))
+            {
+                while (item == null && stack.Count > 0)
+                {
+                    item = stack.Pop();
+                    if (ObjectPool<T>.IsDestroyed(item))
+                    {
+                        item = null;
+                    }
+                }
+            }
+            item ??= CreateNewOne(groupName);
+            if (item == null)
+            {
+                return null;
+            }
+            active[item] = key;
+            (item as IPoolItem)?.OnGet();
+            return item;
+        }
+
+        // Only items handed out by Get come back; a second release of the same item is ignored.
+        public void Release(T item)
+        {
+            if (item == null || !active.Remove(item, out var key))
+            {
+                return;
+            }
+            (item as IPoolItem)?.OnRelease();
+            if (!free.TryGetValue(key, out var stack))
+            {
+                free[key] = stack = new Stack<T>();
+            }
+            stack.Push(item);
+        }
+    }
+}

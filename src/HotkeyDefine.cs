@@ -1,0 +1,32 @@
+namespace Dradavio
+{
+    // Logical inputs panels bind with UIMain.AddHotkey*; CustomInputManager maps them to keys and pad controls.
+    public enum HotkeyDefine
+    {
+        Confirm,
+        Escape,
+        MoveUp,
+        MoveDown,
+        MoveLeft,
+        MoveRight,
+        DirectionMove, // left stick
+        GeneralLB,
+        GeneralRB,
+        Inventory,
+        TrainOpenSetting,
+        SkillNodeComponentOp,
+        Detail,
+        SkillNodeRecycle,
+        SkillWorkShopY,
+        SkillWorkShopX,
+        SkillWorkShopA,
+        SkillWorkShopB,
+        SkillWorkShopLB,
+        SkillWorkShopRB,
+        SkillWorkShopLT,
+        SkillWorkShopRT,
+        SkillWorkShopComponent,
+        SkillWorkShopLS,
+        RightStick,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dradavio
+{
+    public interface IDynamicChangeRangeScale
+    {
+        EnumDynamicScaleType EnumDynamicScaleType { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Dradavio
+{
+    public interface IIntervalPosTrigger
+    {
+        void TriggerWithPos(Actor sender, Vector3 pos);
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Dradavio
+{
+    public interface IIntervalTransTrigger
+    {
+        void TriggerWithTrans(Actor sender, Transform trans);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dradavio
+{
+    public interface INoActorEffect
+    {
+        void Effect(Actor sender);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dradavio
+{
+    public interface INoActorTrigger
+    {
+        void Trigger(Actor sender);
+    }
+}

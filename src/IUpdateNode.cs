@@ -1,0 +1,7 @@
+namespace Dradavio
+{
+    public interface IUpdateNode
+    {
+        void UpDate(float deltaTime);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dradavio
+{
+    public enum InputDirection
+    {
+        Up,
+        Down,
+        Left,
+        Right,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dradavio
+{
+    public enum ItemType
+    {
+        NULL,
+        Skill,
+        Potion
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dradavio
+{
+    public enum MapMode
+    {
+        Normal,
+        Boss,
+        Train,
+    }
+}

@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Dradavio
+{
+    // The battle map of one level: the actors' scene objects and the room data.
+    public class MapScene : MonoBehaviour
+    {
+        // At most this many melee attacks per node and frame.
+        public const int MaxMeleePerFrame = 4;
+
+        private static Transform notDestoryTran;
+        // Root of pooled effect objects, kept across scenes.
+        public static Transform NotDestoryTran
+        {
+            get
+            {
+                if (notDestoryTran == null)
+                {
+                    var go = new GameObject("NotDestoryTran");
+                    DontDestroyOnLoad(go);
+                    notDestoryTran = go.transform;
+                }
+                return notDestoryTran;
+            }
+        }
+
+        public Transform NoLogicEffect { get; private set; }
+        public Dictionary<int, ActorObj> ActorDic { get; } = new Dictionary<int, ActorObj>();
+        public MapRoomData MapRoomData { get; private set; }
+
+        private int nextKey;
+        private readonly Dictionary<MeleeEffectNode, int> meleeCount = new Dictionary<MeleeEffectNode, int>();
+
+        // Places the player and the level's enemies (and boss) on the map.
+        public void Init(CsvLevel level, Player player)
+        {
+            NoLogicEffect = new GameObject("NoLogicEffect").transform;
+            NoLogicEffect.SetParent(transform, false);
+            MapRoomData = new MapRoomData(this, level);
+            SingletonObj<MapRoomsManager>.I.CurMapRoomData = MapRoomData;
+            if (player != null)
+            {
+                player.Pos = Vector2.zero;
+                AddActor(player);
+            }
+            var ids = new List<int>(level.enemies);
+            if (level.boss > 0) ids.Add(level.boss);
+            for (int i = 0; i < ids.Count; i++)
+            {
+                float a = Mathf.PI * 2 * i / ids.Count;
+                var actor = ActorFactory.I.CreateActor(ids[i], Mathf.RoundToInt(Mathf.Cos(a) * 6), Mathf.RoundToInt(Mathf.Sin(a) * 4));
+                if (actor != null) AddActor(actor);
+            }
+        }
+
+        public ActorObj AddActor(Actor actor)
+        {
+            var name = actor.Csv != null && !string.IsNullOrEmpty(actor.Csv.prefab) ? actor.Csv.prefab : "Actor";
+            var obj = AssetManager.LoadPrefab<ActorObj>("Actor/" + name, true, transform);
+            obj.name = $"{name}_{nextKey}";
+            obj.Init(actor);
+            actor.Map = this;
+            ActorDic[nextKey++] = obj;
+            return obj;
+        }
+
+        public void RemoveActor(Actor actor)
+        {
+            foreach (var kv in ActorDic)
+            {
+                if (kv.Value != null && kv.Value.Actor == actor)
+                {
+                    ActorDic.Remove(kv.Key);
+                    actor.Map = null;
+                    Destroy(kv.Value.gameObject);
+                    return;
+                }
+            }
+        }
+
+        public ActorObj GetActorObj(Actor actor)
+        {
+            if (actor == null) return null;
+            foreach (var kv in ActorDic)
+            {
+                if (kv.Value != null && kv.Value.Actor == actor) return kv.Value;
+            }
+            return null;
+        }
+
+        public bool CheckMeleeCanAdd(MeleeEffectNode node)
+        {
+            meleeCount.TryGetValue(node, out var n);
+            if (n >= MaxMeleePerFrame) return false;
+            meleeCount[node] = n + 1;
+            return true;
+        }
+
+        void LateUpdate()
+        {
+            meleeCount.Clear();
+        }
+
+        void OnDestroy()
+        {
+            foreach (var kv in ActorDic)
+            {
+                if (kv.Value != null && kv.Value.Actor != null && kv.Value.Actor.Map == (object)this) kv.Value.Actor.Map = null;
+            }
+            if (SingletonObj<MapRoomsManager>.I.CurMapRoomData == MapRoomData) SingletonObj<MapRoomsManager>.I.CurMapRoomData = null;
+        }
+    }
+}

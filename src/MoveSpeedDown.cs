@@ -1,0 +1,7 @@
+namespace Dradavio
+{
+    // A slow.
+    public class MoveSpeedDown : AbnormalBuff
+    {
+    }
+}

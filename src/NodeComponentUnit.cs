@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Dradavio
+{
+    // One entry of the component inventory: a detached subtree drawn as a small tree.
+    public class NodeComponentUnit : MonoBehaviour, IDrawSkillNodeMap, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerEnterHandler, IPointerClickHandler
+    {
+        public class Pool : ObjectPool<NodeComponentUnit>
+        {
+            public Transform Parent { get; }
+
+            public Pool(Transform parent)
+            {
+                Parent = parent;
+            }
+
+            protected override NodeComponentUnit CreateNewOne()
+            {
+                return AssetManager.LoadUIPrefabs<NodeComponentUnit>("NodeComponentUnit", true, Parent);
+            }
+
+            public new NodeComponentUnit Get()
+            {
+                var item = base.Get();
+                item.transform.SetParent(Parent, false);
+                item.transform.SetAsLastSibling();
+                item.gameObject.SetActive(true);
+                return item;
+            }
+
+            public new void Release(NodeComponentUnit item)
+            {
+                item.gameObject.SetActive(false);
+                if (UISkillWorkshop.GetPoolTrans != null)
+                    item.transform.SetParent(UISkillWorkshop.GetPoolTrans, false);
+                base.Release(item);
+            }
+        }
+
+        private const float Width = 300f, RowHeight = 128f;
+
+        [SerializeField] private Image BgImg;
+        [SerializeField] private RectTransform MapTrans;
+        [SerializeField] private Text NameText;
+        [SerializeField] private Button SplitBtn;
+        [SerializeField] private GameObject SelObj, PosSelObj, ReplaceSelObj;
+        [SerializeField] private GameObject CompatibleObj, PartlyCompatibleObj, NotCompatibleObj;
+
+        private SkillNodeIcon.Pool iconPool;
+        private SkillNodeSlotUnit.Pool slotPool;
+        private SkillNodeLineUnit.Pool linePool;
+        private bool splitHooked;
+
+        public SkillNode SkillNode { get; private set; }
+
+        public Action<NodeComponentUnit> Action_OnBeginDrag;
+        public Action<NodeComponentUnit, PointerEventData> Action_OnDrag;
+        public Action<NodeComponentUnit, PointerEventData> Action_OnEndDrag;
+        public Action<NodeComponentUnit> Action_OnPointerEnter;
+        public Action<NodeComponentUnit> Action_OnClickUnitBtn;
+        public Action<NodeComponentUnit> Action_OnClickSplitBtn;
+
+        public DrawMapMode DrawMapMode => DrawMapMode.ComponentInventory;
+        public BrainNodeUnit BrainNodeUnit => null;
+        public List<SkillNodeIcon> SkillNodeIcons { get; } = new List<SkillNodeIcon>();
+        public List<SkillNodeSlotUnit> SkillNodeSlotUnits { get; } = new List<SkillNodeSlotUnit>();
+        public List<SkillNodeLineUnit> SkillNodeLineUnits { get; } = new List<SkillNodeLineUnit>();
+        public SkillNodeIcon.Pool MapIconPool => iconPool ??= new SkillNodeIcon.Pool(MapTrans);
+        public SkillNodeSlotUnit.Pool MapSlotPool => slotPool ??= new SkillNodeSlotUnit.Pool(MapTrans);
+        public SkillNodeLineUnit.Pool MapLinePool => linePool ??= new SkillNodeLineUnit.Pool(MapTrans);
+
+        private RectTransform Rect => transform as RectTransform;
+
+        public void Initialize()
+        {
+            if (!splitHooked)
+            {
+                splitHooked = true;
+                SplitBtn.AddClickOp(() => Action_OnClickSplitBtn?.Invoke(this));
+            }
+            Action_OnBeginDrag = null;
+            Action_OnDrag = null;
+            Action_OnEndDrag = null;
+            Action_OnPointerEnter = null;
+            Action_OnClickUnitBtn = null;
+            Action_OnClickSplitBtn = null;
+            SetCompatibleState(CompatibleState.Default);
+            SetSelState(NodeSelState.Default);
+        }
+
+        public void ShowData(SkillNode node)
+        {
+            SkillNode = node;
+            name = "NodeComponentUnit_" + node.ID;
+            NameText.text = SkillNodeIcon.NodeName(node);
+            this.DrawSkillNodeMap(node, false, out _, out _, out _);
+            Rect.sizeDelta = new Vector2(Width, RowHeight);
+            BgImg.rectTransform.sizeDelta = Rect.sizeDelta;
+            MapTrans.anchoredPosition = new Vector2(-Width / 2 + 24f, 0);
+        }
+
+        public void SetCompatibleState(CompatibleState s)
+        {
+            CompatibleObj.SetActive(s == CompatibleState.Compatible);
+            PartlyCompatibleObj.SetActive(s == CompatibleState.PartlyCompatible);
+            NotCompatibleObj.SetActive(s == CompatibleState.NotCompatible);
+        }
+
+        public void SetSelState(NodeSelState s)
+        {
+            SelObj.SetActive(s == NodeSelState.Selected);
+            PosSelObj.SetActive(s == NodeSelState.PositionSelected);
+            ReplaceSelObj.SetActive(s == NodeSelState.ReplaceSelected);
+        }
+
+        // One column, in sibling order (the workshop reorders units by sibling index).
+        private void LateUpdate()
+        {
+            Rect.anchoredPosition = new Vector2(0, -RowHeight * (transform.GetSiblingIndex() + 0.5f));
+        }
+
+        public void OnBeginDrag(PointerEventData eventData) => Action_OnBeginDrag?.Invoke(this);
+        public void OnDrag(PointerEventData eventData) => Action_OnDrag?.Invoke(this, eventData);
+        public void OnEndDrag(PointerEventData eventData) => Action_OnEndDrag?.Invoke(this, eventData);
+        public void OnPointerEnter(PointerEventData eventData) => Action_OnPointerEnter?.Invoke(this);
+        public void OnPointerClick(PointerEventData eventData) => Action_OnClickUnitBtn?.Invoke(this);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dradavio
+{
+    public enum NodeEvent
+    {
+        Hit,
+        ActorDead,
+        BuffEnd
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dradavio
+{
+    public enum NodeSelState
+    {
+        Default,
+        Selected,
+        PositionSelected,
+        ReplaceSelected,
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using UnityEngine.UI;
+
+namespace Dradavio
+{
+    public static class OpManagerExt
+    {
+        // Runs op on every click of the button. flag: kept for the callers' signature.
+        public static void AddClickOp(this Button btn, Action op, bool flag = false)
+        {
+            btn.onClick.AddListener(() => op?.Invoke());
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Dradavio
+{
+    // A stack of potions of one table row.
+    public class Potion
+    {
+        public CsvPotion Csv { get; }
+        public int Count { get; set; }
+
+        public Potion(CsvPotion csv, int count)
+        {
+            Csv = csv;
+            Count = count;
+        }
+    }
+}

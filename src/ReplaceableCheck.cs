@@ -1,0 +1,9 @@
+namespace Dradavio
+{
+    public enum ReplaceableCheck
+    {
+        None,
+        ReplacedToInventory,
+        TotallyReplaced
+    }
+}

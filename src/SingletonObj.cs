@@ -1,0 +1,9 @@
+namespace Dradavio
+{
+    // Plain (non-MonoBehaviour) singleton: the first read of I creates the instance.
+    public class SingletonObj<T> where T : class, new()
+    {
+        private static T instance;
+        public static T I => instance ??= new T();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dradavio
+{
+    public enum SkillBigNodeType
+    {
+        Brain,
+        Trigger,
+        Effect
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+
+namespace Dradavio
+{
+    // Base of the nodes that act on actors (beam, buff, melee).
+    public class SkillEffectNode : SkillNode
+    {
+        public int ReleaseCount;
+
+        public virtual bool CanEffectActor(Actor sender, Actor actor) => sender != null && actor != null && !actor.IsDead();
+
+        // Counts the releases of this node (reset per battle by the battle flow).
+        protected void ReleaseSkill(Actor sender)
+        {
+            if (sender == null) return;
+            ReleaseCount++;
+        }
+
+        protected bool CanHitActor(Actor attacker, Actor target)
+        {
+            return attacker != null && target != null && target.State == ActorState.Alive && attacker.IsEnemy(target);
+        }
+
+        protected void ResolvesDamage(Actor releaser, Actor target)
+        {
+            var scale = 1f + ParameterCal.GetSkillNodeAttenuation(this, Player);
+            ResolvesDamage(releaser, target, (int)Math.Round(Damage * Math.Max(0f, scale)));
+        }
+
+        protected void ResolvesDamage(Actor releaser, Actor target, int damage)
+        {
+            if (target == null || target.IsDead() || damage <= 0) return;
+            LastWaveDamageSum += damage;
+            target.LoseHP(damage, releaser, this);
+        }
+    }
+}

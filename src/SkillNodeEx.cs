@@ -1,0 +1,161 @@
+using System;
+using UnityEngine;
+
+namespace Dradavio
+{
+    // Node-tree rules (what may connect where, replace checks, recycle value) and the helpers
+    // effect nodes use to make buffs, areas and auras.
+    public static class SkillNodeEx
+    {
+        // Nodes a brain may hold (the brain itself not counted).
+        public const int BrainNodeCapacity = 24;
+
+        public static void CreateAndAddBuff(SkillNode node, int buffId, Actor target, Actor sender, float duration, int maxLayer, int layer)
+        {
+            var csv = CsvManager.Instance.GetCsvActorBuff(buffId);
+            if (csv == null || target == null) return;
+            ActorBuff buff = csv.buff_type == EnumBuffType.Gain ? new GainBuff() : new AbnormalBuff();
+            buff.CsvActorBuff = csv;
+            buff.ReleaseNode = node;
+            buff.Releaser = sender;
+            buff.Owner = target;
+            buff.Duration = duration;
+            buff.MaxLayer = Math.Max(1, maxLayer);
+            buff.Layer = Math.Min(buff.MaxLayer, layer);
+            SingletonObj<BuffManager>.I.AddBuff(buff);
+        }
+
+        public static AreaSkill CreateAreaskill(SkillNode node, Actor sender, Vector3 pos, int buffId, float duration, int areaEffectId, float range)
+        {
+            var skill = new AreaSkill
+            {
+                ReleaseNode = node,
+                Releaser = sender,
+                Pos = pos,
+                BuffId = buffId,
+                DurationTime = duration,
+                AreaEffectId = areaEffectId,
+            };
+            skill.SetRange(range);
+            SingletonObj<SkillManager>.I.AddAreaSkill(skill);
+            return skill;
+        }
+
+        // An aura is an area that follows trans.
+        public static AreaSkill CreateAureole(SkillNode node, Actor sender, Transform trans, int buffId, float duration, int auraId, float range)
+        {
+            var skill = CreateAreaskill(node, sender, trans.position, buffId, duration, auraId, range);
+            skill.FollowTrans = trans;
+            return skill;
+        }
+
+        // Cells a recycle gives: the table's recycle_cell per node (the brain gives none).
+        public static int RecycleCellNum(SkillNode node, Player player, bool includeChild)
+        {
+            if (node == null) return 0;
+            if (!includeChild) return CellOf(node);
+            int sum = 0;
+            node.ForeachNodeFromParent(n => sum += CellOf(n), true);
+            return sum;
+        }
+
+        static int CellOf(SkillNode n) => n is BrainNode || n.CsvSkillNode == null ? 0 : n.CsvSkillNode.recycle_cell;
+
+        public static int CountNodes(SkillNode head)
+        {
+            int n = 0;
+            head?.ForeachNodeFromParent(_ => n++, true);
+            return n;
+        }
+
+        // Brain and effects take triggers, triggers take effects.
+        public static bool InterfaceFits(SkillNode parent, SkillNode child)
+        {
+            if (child.SkillBigNodeType == SkillBigNodeType.Brain) return false;
+            return parent.SkillBigNodeType == SkillBigNodeType.Trigger
+                ? child.SkillBigNodeType == SkillBigNodeType.Effect
+                : child.SkillBigNodeType == SkillBigNodeType.Trigger;
+        }
+
+        // Can child (a node, or a component head with its subtree) go into parent's slot?
+        // fromMap: child is already on the map and moves (it must not move into its own subtree,
+        // and on the same brain it is not counted again).
+        public static ConnectCheck CanConnect(SkillNode parent, SkillNode child, int childIndex, bool fromMap = false)
+        {
+            if (parent == null || child == null || parent.IsEmpty() || child.IsEmpty()) return ConnectCheck.ErrorInterface;
+            if (child.ParentNode == parent && !fromMap) return ConnectCheck.AlreadyConnected;
+            if (IsParent(child, parent, true)) return ConnectCheck.AlreadyConnected;
+            if (childIndex < 0 || childIndex >= parent.MaxChildNodeCount) return ConnectCheck.ErrorInterface;
+            if (!parent.GetChildNode[childIndex].IsEmpty()) return ConnectCheck.ChildExisted;
+            if (!InterfaceFits(parent, child)) return ConnectCheck.ErrorInterface;
+            if (HasSameSibling(parent, child, null)) return ConnectCheck.SameNodeType;
+            var brain = parent.GetBrain();
+            if (brain != null)
+            {
+                int add = fromMap && child.GetBrain() == brain ? 0 : CountNodes(child);
+                if (CountNodes(brain) - 1 + add > BrainNodeCapacity) return ConnectCheck.ChildCountLimit;
+            }
+            return ConnectCheck.Success;
+        }
+
+        // Another child of parent (other than ignore) made from the same basic node.
+        static bool HasSameSibling(SkillNode parent, SkillNode child, SkillNode ignore)
+        {
+            foreach (var s in parent.GetChildNode)
+            {
+                if (s.IsEmpty() || s == child || s == ignore) continue;
+                if (s.CsvSkillNode.basic_id == child.CsvSkillNode.basic_id) return true;
+            }
+            return false;
+        }
+
+        // Can src (alone) take target's place? Children of target that src can't hold go to the
+        // inventory.
+        public static ReplaceableCheck SkillNodeCanReplace(SkillNode src, SkillNode target)
+        {
+            if (!ReplaceFits(src, target)) return ReplaceableCheck.None;
+            return ChildrenStay(src, target, false) ? ReplaceableCheck.TotallyReplaced : ReplaceableCheck.ReplacedToInventory;
+        }
+
+        // The same for src with its whole subtree.
+        public static ReplaceableCheck SkillNodeComponentCanReplace(SkillNode src, SkillNode target)
+        {
+            if (!ReplaceFits(src, target)) return ReplaceableCheck.None;
+            if (IsParent(src, target, false) || IsParent(target, src, false)) return ReplaceableCheck.None;
+            var brain = target.GetBrain();
+            if (brain != null && src.GetBrain() != brain && CountNodes(brain) - 2 + CountNodes(src) > BrainNodeCapacity) return ReplaceableCheck.None;
+            return ChildrenStay(src, target, true) ? ReplaceableCheck.TotallyReplaced : ReplaceableCheck.ReplacedToInventory;
+        }
+
+        static bool ReplaceFits(SkillNode src, SkillNode target)
+        {
+            if (src == null || target == null || src == target || src.IsEmpty() || target.IsEmpty()) return false;
+            if (src is BrainNode || target is BrainNode || target.ParentNode == null) return false;
+            return InterfaceFits(target.ParentNode, src) && !HasSameSibling(target.ParentNode, src, target);
+        }
+
+        // Would every child of target find its slot free and fitting under src?
+        static bool ChildrenStay(SkillNode src, SkillNode target, bool srcKeepsChildren)
+        {
+            foreach (var kid in target.GetChildNode)
+            {
+                if (kid.IsEmpty() || kid == src) continue;
+                int i = kid.ChildIndex;
+                if (i >= src.MaxChildNodeCount || !InterfaceFits(src, kid)) return false;
+                if (srcKeepsChildren && !src.GetChildNode[i].IsEmpty()) return false;
+            }
+            return true;
+        }
+
+        // Is parent an ancestor of child (or child itself when includeSelf)?
+        public static bool IsParent(SkillNode parent, SkillNode child, bool includeSelf)
+        {
+            if (parent == null || child == null) return false;
+            for (var n = includeSelf ? child : child.ParentNode; n != null; n = n.ParentNode)
+            {
+                if (n == parent) return true;
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,128 @@
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Dradavio
+{
+    // One skill node drawn as an icon: on the workshop map, in the node inventory, in component views.
+    public class SkillNodeIcon : MonoBehaviour, IConnectedByLine, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerEnterHandler, IPointerClickHandler
+    {
+        public enum Mode
+        {
+            Default,
+            Component,
+            Inventory,
+        }
+
+        public class Pool : ObjectPool<SkillNodeIcon>
+        {
+            public Transform Parent { get; }
+
+            public Pool(Transform parent)
+            {
+                Parent = parent;
+            }
+
+            protected override SkillNodeIcon CreateNewOne()
+            {
+                return AssetManager.LoadUIPrefabs<SkillNodeIcon>("SkillNodeIcon", true, Parent);
+            }
+
+            public new SkillNodeIcon Get()
+            {
+                var item = base.Get();
+                item.transform.SetParent(Parent, false);
+                item.transform.SetAsLastSibling();
+                item.gameObject.SetActive(true);
+                return item;
+            }
+
+            public new void Release(SkillNodeIcon item)
+            {
+                // Parked out of the content so child order stays the order of the shown items.
+                item.gameObject.SetActive(false);
+                if (UISkillWorkshop.GetPoolTrans != null)
+                    item.transform.SetParent(UISkillWorkshop.GetPoolTrans, false);
+                base.Release(item);
+            }
+        }
+
+        [SerializeField] private Image IconImg;
+        [SerializeField] private Text NameText;
+        [SerializeField] private GameObject SelObj, PosSelObj, ReplaceSelObj;
+        [SerializeField] private GameObject CompatibleObj, PartlyCompatibleObj, NotCompatibleObj;
+
+        public SkillNode SkillNode { get; private set; }
+        public Mode CurMode { get; private set; }
+        public RectTransform Rect => transform as RectTransform;
+        public Vector2 StartPos => Rect.anchoredPosition + new Vector2(Rect.sizeDelta.x * Rect.localScale.x / 2, 0);
+        public Vector2 EndPos => Rect.anchoredPosition - new Vector2(Rect.sizeDelta.x * Rect.localScale.x / 2, 0);
+
+        public Action<SkillNodeIcon> Action_OnBeginDrag;
+        public Action<SkillNodeIcon, PointerEventData> Action_OnDrag;
+        public Action<SkillNodeIcon, PointerEventData> Action_OnEndDrag;
+        public Action<SkillNodeIcon> Action_OnPointerEnter;
+        public Action<SkillNodeIcon> Action_OnClickIconBtn;
+
+        // Reset after being taken from a pool.
+        public void Initialize()
+        {
+            Action_OnBeginDrag = null;
+            Action_OnDrag = null;
+            Action_OnEndDrag = null;
+            Action_OnPointerEnter = null;
+            Action_OnClickIconBtn = null;
+            transform.localScale = Vector3.one;
+            SetToDefault();
+        }
+
+        public void ShowData(SkillNode node, Mode mode)
+        {
+            SkillNode = node;
+            CurMode = mode;
+            name = "SkillNodeIcon_" + node.ID;
+            NameText.text = NodeName(node);
+            // Component views (mini trees, the dragged copy, detail) only show; clicks and drops go to what is below.
+            foreach (var g in GetComponentsInChildren<Graphic>(true))
+                g.raycastTarget = mode != Mode.Component;
+        }
+
+        public void SetPosition(float x, float y)
+        {
+            Rect.anchoredPosition = new Vector2(x, y);
+        }
+
+        public void SetToDefault()
+        {
+            SetSelState(NodeSelState.Default);
+            SetCompatibleState(CompatibleState.Default);
+        }
+
+        public void SetSelState(NodeSelState s)
+        {
+            SelObj.SetActive(s == NodeSelState.Selected);
+            PosSelObj.SetActive(s == NodeSelState.PositionSelected);
+            ReplaceSelObj.SetActive(s == NodeSelState.ReplaceSelected);
+        }
+
+        public void SetCompatibleState(CompatibleState s)
+        {
+            CompatibleObj.SetActive(s == CompatibleState.Compatible);
+            PartlyCompatibleObj.SetActive(s == CompatibleState.PartlyCompatible);
+            NotCompatibleObj.SetActive(s == CompatibleState.NotCompatible);
+        }
+
+        // Display name of a node (also used by the other workshop views).
+        public static string NodeName(SkillNode node)
+        {
+            return node?.CsvSkillNode?.name ?? "";
+        }
+
+        public void OnBeginDrag(PointerEventData eventData) => Action_OnBeginDrag?.Invoke(this);
+        public void OnDrag(PointerEventData eventData) => Action_OnDrag?.Invoke(this, eventData);
+        public void OnEndDrag(PointerEventData eventData) => Action_OnEndDrag?.Invoke(this, eventData);
+        public void OnPointerEnter(PointerEventData eventData) => Action_OnPointerEnter?.Invoke(this);
+        public void OnPointerClick(PointerEventData eventData) => Action_OnClickIconBtn?.Invoke(this);
+    }
+}

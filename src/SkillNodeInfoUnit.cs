@@ -1,0 +1,49 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Dradavio
+{
+    // The workshop's node detail panel; its gameObject.activeSelf is the "details open" flag.
+    public class SkillNodeInfoUnit : MonoBehaviour
+    {
+        [SerializeField] private Text NameText;
+        [SerializeField] private Text DescText;
+        [SerializeField] private ScrollRect DescScroll;
+        [SerializeField] private GameObject RStickHintObj;
+        [SerializeField] private GameObject HighlightObj;
+        [SerializeField] private float ScrollSpeed = 1f;
+
+        private SkillNode node;
+
+        // null shows an empty panel.
+        public void SetSkillNode(SkillNode node)
+        {
+            this.node = node;
+            DescScroll.verticalNormalizedPosition = 1f;
+            Refresh();
+        }
+
+        public void Refresh()
+        {
+            NameText.text = SkillNodeIcon.NodeName(node);
+            DescText.text = node?.CsvSkillNode?.desc ?? "";
+        }
+
+        // dir 1 scrolls down, -1 up (right stick, every frame while held).
+        public void ManualScroll(int dir)
+        {
+            DescScroll.verticalNormalizedPosition = Mathf.Clamp01(DescScroll.verticalNormalizedPosition - dir * ScrollSpeed * Time.deltaTime);
+        }
+
+        // Shows the right-stick scroll hint.
+        public void SetWithR(bool b)
+        {
+            RStickHintObj.SetActive(b);
+        }
+
+        public void UpdateHighlight(bool b)
+        {
+            HighlightObj.SetActive(b);
+        }
+    }
+}

@@ -1,0 +1,95 @@
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Dradavio
+{
+    // An empty child position (EmptyNode) on a node map.
+    public class SkillNodeSlotUnit : MonoBehaviour, IConnectedByLine, IPointerClickHandler
+    {
+        public enum State
+        {
+            Default,
+            Available,
+            NotAvailable,
+        }
+
+        public class Pool : ObjectPool<SkillNodeSlotUnit>
+        {
+            public Transform Parent { get; }
+
+            public Pool(Transform parent)
+            {
+                Parent = parent;
+            }
+
+            protected override SkillNodeSlotUnit CreateNewOne()
+            {
+                return AssetManager.LoadUIPrefabs<SkillNodeSlotUnit>("SkillNodeSlotUnit", true, Parent);
+            }
+
+            public new SkillNodeSlotUnit Get()
+            {
+                var item = base.Get();
+                item.transform.SetParent(Parent, false);
+                item.transform.SetAsLastSibling();
+                item.gameObject.SetActive(true);
+                return item;
+            }
+
+            public new void Release(SkillNodeSlotUnit item)
+            {
+                item.gameObject.SetActive(false);
+                if (UISkillWorkshop.GetPoolTrans != null)
+                    item.transform.SetParent(UISkillWorkshop.GetPoolTrans, false);
+                base.Release(item);
+            }
+        }
+
+        [SerializeField] private Image SlotImg;
+        [SerializeField] private GameObject AvailableObj, NotAvailableObj;
+        [SerializeField] private GameObject SelObj, PosSelObj, ReplaceSelObj;
+
+        public EmptyNode EmptyNode { get; private set; }
+        public RectTransform Rect => transform as RectTransform;
+        public Vector2 StartPos => Rect.anchoredPosition + new Vector2(Rect.sizeDelta.x * Rect.localScale.x / 2, 0);
+        public Vector2 EndPos => Rect.anchoredPosition - new Vector2(Rect.sizeDelta.x * Rect.localScale.x / 2, 0);
+
+        public Action<SkillNodeSlotUnit> Action_OnClickSlotBtn;
+
+        public void Initialize()
+        {
+            Action_OnClickSlotBtn = null;
+            transform.localScale = Vector3.one;
+            SetAvailableState(State.Default);
+            SetSelState(NodeSelState.Default);
+        }
+
+        public void ShowData(EmptyNode node)
+        {
+            EmptyNode = node;
+            name = "Slot_" + node.ParentNode?.ID + "_" + node.ChildIndex;
+        }
+
+        public void SetPosition(float x, float y)
+        {
+            Rect.anchoredPosition = new Vector2(x, y);
+        }
+
+        public void SetAvailableState(State s)
+        {
+            AvailableObj.SetActive(s == State.Available);
+            NotAvailableObj.SetActive(s == State.NotAvailable);
+        }
+
+        public void SetSelState(NodeSelState s)
+        {
+            SelObj.SetActive(s == NodeSelState.Selected);
+            PosSelObj.SetActive(s == NodeSelState.PositionSelected);
+            ReplaceSelObj.SetActive(s == NodeSelState.ReplaceSelected);
+        }
+
+        public void OnPointerClick(PointerEventData eventData) => Action_OnClickSlotBtn?.Invoke(this);
+    }
+}

@@ -1,0 +1,38 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Dradavio
+{
+    // Today's challenge: Confirm starts the daily run (the day's character and seed), Return/Escape closes.
+    public class UIDailyChallenge : UIMain
+    {
+        [SerializeField] private Text InfoText;
+        [SerializeField] private Button ConfirmBtn;
+        [SerializeField] private Button ReturnBtn;
+
+        private DailyChallengeContent content;
+
+        protected override void Awake()
+        {
+            base.Awake();
+            ConfirmBtn.AddClickOp(OnClickConfirm);
+            ReturnBtn.AddClickOp(CloseUI);
+            AddHotkeyButtonOp(HotkeyDefine.Confirm, OnClickConfirm);
+            AddHotkeyButtonOp(HotkeyDefine.Escape, CloseUI);
+        }
+
+        public void ShowUI(DailyChallengeContent content)
+        {
+            this.content = content;
+            var csv = CsvManager.Instance.GetCsvCharacter(content.CharacterID);
+            InfoText.text = $"{content.Date}  {csv?.name}  Seed {content.Seed}";
+        }
+
+        private void OnClickConfirm()
+        {
+            CloseUI();
+            UIManager.Instance.HideUIContent<UIStartGame>();
+            UISelectDifficulty.CreateNewGame(content.CharacterID, Difficulty.Daily, false, false, true, content);
+        }
+    }
+}

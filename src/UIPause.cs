@@ -1,0 +1,49 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Dradavio
+{
+    // Pause menu over the battle: time stands still while it is open; Continue (or Return/Escape) closes
+    // it and brings the music back up, Setting opens the settings on top.
+    public class UIPause : UIMain
+    {
+        [SerializeField] private Text TitleText;
+        [SerializeField] private Button ContinueBtn;
+        [SerializeField] private Button SettingBtn;
+
+        protected override void Awake()
+        {
+            base.Awake();
+            ContinueBtn.AddClickOp(CloseUI);
+            SettingBtn.AddClickOp(OnClickSetting);
+            AddHotkeyButtonOp(HotkeyDefine.Escape, CloseUI);
+            AddHotkeyButtonOp(HotkeyDefine.Confirm, CloseUI);
+        }
+
+        public void ShowUI()
+        {
+            TitleText.text = "Pause";
+            SetFreeze(true);
+        }
+
+        private void OnClickSetting()
+        {
+            UIManager.Instance.ShowUIContent<UISetting>(nameof(UISetting), UILayerType.General).ShowUI();
+        }
+
+        public override void CloseUI()
+        {
+            base.CloseUI();
+            SetFreeze(false);
+            SoundManager.Instance.SetBgmVolumeRecover();
+        }
+
+        private static void SetFreeze(bool b)
+        {
+            if (GameDriver.I != null)
+            {
+                GameDriver.I.TimeFreeze = b;
+            }
+        }
+    }
+}

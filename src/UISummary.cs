@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Dradavio
+{
+    // End-of-run summary; Confirm or Return/Escape goes back to the title.
+    public class UISummary : UIMain
+    {
+        [SerializeField] private Text InfoText;
+        [SerializeField] private Button ReturnBtn;
+
+        protected override void Awake()
+        {
+            base.Awake();
+            ReturnBtn.AddClickOp(OnClickReturn);
+            AddHotkeyButtonOp(HotkeyDefine.Escape, OnClickReturn);
+            AddHotkeyButtonOp(HotkeyDefine.Confirm, OnClickReturn);
+        }
+
+        public void ShowUI()
+        {
+            var p = Player.GetPlayer();
+            InfoText.text = p == null ? "" : $"{(p.Cleared ? "Cleared" : "Failed")}  Levels {p.CurFinishedLevelCount}  Cell {GameDataManager.Instance.GameSummaryCell(p.CharacterID)}";
+        }
+
+        private void OnClickReturn()
+        {
+            CloseUI();
+            UIManager.Instance.ShowUIContent<UIStartGame>(nameof(UIStartGame), UILayerType.General).ShowUI();
+        }
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Dradavio
+{
+    // Tutorial pages, one per moment of the game that has a guide. The title opens them all (left/right
+    // to page); AutoShowUI opens one moment's page the first time that moment comes in a session.
+    public class UITutorial : UIMain
+    {
+        public enum ShowTime
+        {
+            BattleStart = 0,
+            OpenWorkshop = 4,       // the workshop opened
+            NodeAttenuation = 7,    // a connected node weakens its parent
+        }
+
+        [SerializeField] private Text PageText;
+        [SerializeField] private Button LeftBtn;
+        [SerializeField] private Button RightBtn;
+        [SerializeField] private Button CloseBtn;
+
+        // Moments already shown, for the life of the current UIManager (one game session).
+        private static readonly HashSet<ShowTime> autoShown = new HashSet<ShowTime>();
+        private static UIManager shownIn;
+        private static readonly ShowTime[] Pages = (ShowTime[])Enum.GetValues(typeof(ShowTime));
+        private int page;
+        private bool single;
+
+        public static void AutoShowUI(ShowTime t)
+        {
+            if (shownIn != UIManager.Instance)
+            {
+                shownIn = UIManager.Instance;
+                autoShown.Clear();
+            }
+            if (autoShown.Add(t))
+            {
+                UIManager.Instance.ShowUIContent<UITutorial>(nameof(UITutorial), UILayerType.General).ShowPage(t);
+            }
+        }
+
+        // The workshop passes the moment's number.
+        public static void AutoShowUI(int step) => AutoShowUI((ShowTime)step);
+
+        protected override void Awake()
+        {
+            base.Awake();
+            LeftBtn.AddClickOp(() => Step(-1));
+            RightBtn.AddClickOp(() => Step(1));
+            CloseBtn.AddClickOp(CloseUI);
+            AddHotkeyButtonOp(HotkeyDefine.MoveLeft, () => Step(-1));
+            AddHotkeyButtonOp(HotkeyDefine.MoveRight, () => Step(1));
+            AddHotkeyButtonOp(HotkeyDefine.Confirm, CloseUI);
+            AddHotkeyButtonOp(HotkeyDefine.Escape, CloseUI);
+        }
+
+        public void ShowUI()
+        {
+            single = false;
+            page = 0;
+            Refresh();
+        }
+
+        private void ShowPage(ShowTime t)
+        {
+            single = true;
+            page = Math.Max(0, Array.IndexOf(Pages, t));
+            Refresh();
+        }
+
+        private void Step(int d)
+        {
+            if (!single)
+            {
+                page = (page + d + Pages.Length) % Pages.Length;
+                Refresh();
+            }
+        }
+
+        private void Refresh()
+        {
+            PageText.text = $"Tutorial {page + 1}/{Pages.Length}: {Pages[page]}";
+            LeftBtn.gameObject.SetActive(!single);
+            RightBtn.gameObject.SetActive(!single);
+        }
+    }
+}
