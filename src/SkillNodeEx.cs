@@ -87,8 +87,8 @@ namespace Dradavio
             if (IsParent(child, parent, true)) return ConnectCheck.AlreadyConnected;
             if (childIndex < 0 || childIndex >= parent.MaxChildNodeCount) return ConnectCheck.ErrorInterface;
             if (!parent.GetChildNode[childIndex].IsEmpty()) return ConnectCheck.ChildExisted;
+            if (child.NodeType == parent.NodeType) return ConnectCheck.SameNodeType;
             if (!InterfaceFits(parent, child)) return ConnectCheck.ErrorInterface;
-            if (HasSameSibling(parent, child, null)) return ConnectCheck.SameNodeType;
             var brain = parent.GetBrain();
             if (brain != null)
             {
@@ -96,17 +96,6 @@ namespace Dradavio
                 if (CountNodes(brain) - 1 + add > BrainNodeCapacity) return ConnectCheck.ChildCountLimit;
             }
             return ConnectCheck.Success;
-        }
-
-        // Another child of parent (other than ignore) made from the same basic node.
-        static bool HasSameSibling(SkillNode parent, SkillNode child, SkillNode ignore)
-        {
-            foreach (var s in parent.GetChildNode)
-            {
-                if (s.IsEmpty() || s == child || s == ignore) continue;
-                if (s.CsvSkillNode.basic_id == child.CsvSkillNode.basic_id) return true;
-            }
-            return false;
         }
 
         // Can src (alone) take target's place? Children of target that src can't hold go to the
@@ -131,7 +120,7 @@ namespace Dradavio
         {
             if (src == null || target == null || src == target || src.IsEmpty() || target.IsEmpty()) return false;
             if (src is BrainNode || target is BrainNode || target.ParentNode == null) return false;
-            return InterfaceFits(target.ParentNode, src) && !HasSameSibling(target.ParentNode, src, target);
+            return InterfaceFits(target.ParentNode, src);
         }
 
         // Would every child of target find its slot free and fitting under src?
