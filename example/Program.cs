@@ -48,7 +48,8 @@ namespace Example
                 line = line.Trim();
                 if (line.Length == 0 || line.StartsWith('#')) continue;
                 Console.WriteLine("> " + line);
-                if (!Run(line)) break;
+                // The game may quit itself (Application.Quit).
+                if (!Run(line) || EngineHost.QuitRequested) break;
             }
             EngineHost.Quit();
             return 0;
@@ -71,6 +72,8 @@ namespace Example
                     return true;
                 case "key" when arg != null:
                     InputHost.Press(arg);
+                    // The press frame, then the release frame, so the same key can be pressed again next.
+                    EngineHost.Step(Frame);
                     EngineHost.Step(Frame);
                     return true;
                 case "hold" when arg != null:
@@ -81,6 +84,7 @@ namespace Example
                     return true;
                 case "pad" when arg != null:
                     InputHost.Press("pad." + arg);
+                    EngineHost.Step(Frame);
                     EngineHost.Step(Frame);
                     return true;
                 case "stick" when parts.Length == 3 && TryFloat(parts[1], out float x) && TryFloat(parts[2], out float y):

@@ -1,7 +1,15 @@
+using UnityEngine;
+
 namespace Dradavio
 {
-    // A harmful buff (goes on enemies).
+    // A harmful buff (goes on enemies): each tick hurts its owner by value per layer, resolved by the node
+    // that released it.
     public class AbnormalBuff : ActorBuff
     {
+        protected override void Tick()
+        {
+            int damage = Mathf.RoundToInt(CsvActorBuff.value * Layer);
+            if (damage > 0) SingletonObj<EventHub>.I.NotifyActorBuffResolveDamage(ReleaseNode, Releaser, Owner, damage);
+        }
     }
 }

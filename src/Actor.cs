@@ -16,6 +16,9 @@ namespace Dradavio
         public Team Team { get; set; } = Team.Enemy;
         public int HP { get; set; }
         public int MaxHP { get; set; }
+        // Absorbs damage before HP; refilled to MaxShell at each battle start.
+        public int Shell { get; set; }
+        public int MaxShell { get; set; }
         public float MoveSpeed { get; set; }
         public float GetHPScale => MaxHP <= 0 ? 0 : (float)HP / MaxHP;
         public List<ActorBuff> BuffList { get; } = new List<ActorBuff>();
@@ -30,6 +33,7 @@ namespace Dradavio
             Csv = csv;
             ID = csv.id;
             MaxHP = HP = csv.hp;
+            MaxShell = Shell = csv.shell;
             MoveSpeed = csv.move_speed;
             Pos = new Vector2(x, y);
         }
@@ -46,14 +50,22 @@ namespace Dradavio
             return csv.buff_type == EnumBuffType.Gain ? !IsEnemy(target) : IsEnemy(target);
         }
 
+        // The shell takes the damage first (the player's loss raises OnPlayerLoseShell), the rest comes off HP;
+        // at 0 HP the actor dies.
         public void LoseHP(int damage, Actor attacker, SkillNode node)
         {
             if (IsDead() || damage <= 0) return;
+            int shell = Mathf.Min(Shell, damage);
+            if (shell > 0)
+            {
+                Shell -= shell;
+                damage -= shell;
+                if (this is Player) SingletonObj<EventHub>.I.NotifyPlayerLoseShell(shell);
+                if (damage == 0) return;
+            }
             HP = Mathf.Max(0, HP - damage);
             SingletonObj<EventHub>.I.NotifyActorLoseHP(this, damage);
-            if (HP > 0) return;
-            State = ActorState.Dead;
-            SingletonObj<EventHub>.I.NotifyActorDied(this, attacker, node);
+            if (HP == 0) SingletonObj<ActorManager>.I.Die(this, attacker, node);
         }
     }
 }

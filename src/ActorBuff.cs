@@ -1,6 +1,9 @@
+using UnityEngine;
+
 namespace Dradavio
 {
-    // A buff on an actor, released by a skill node; stacks up to MaxLayer and runs for Duration.
+    // A buff on an actor, released by a skill node; stacks up to MaxLayer, runs for Duration (0 = until
+    // removed) and ticks every CsvActorBuff.interval. BuffManager adds and removes it.
     public class ActorBuff
     {
         public CsvActorBuff CsvActorBuff { get; set; }
@@ -13,17 +16,42 @@ namespace Dradavio
         public float TimeLeft { get; set; }
         public int Layer { get; set; }
         public int MaxLayer { get; set; }
+        // The effect units shown on the owner (null when the buff shows none).
+        public ActorEffectCtrl EffectCtrl { get; set; }
+        internal int shownUnits;
+        private float tick;
+
+        // The buff class of a table row.
+        public static ActorBuff Create(CsvActorBuff csv) =>
+            csv.buff_type == EnumBuffType.Gain ? new GainBuff() : csv.slow ? new MoveSpeedDown() : new AbnormalBuff();
 
         // Adds layers (capped) and restarts the time.
         public void Stack(int layer)
         {
-            Layer = System.Math.Min(MaxLayer, Layer + layer);
+            Layer = Mathf.Min(MaxLayer, Layer + layer);
             TimeLeft = Duration;
         }
 
-        // False when the buff has run out.
-        public virtual bool OnUpdate(float dt)
+        public virtual void OnAttach()
         {
+        }
+
+        public virtual void OnDetach()
+        {
+        }
+
+        protected virtual void Tick()
+        {
+        }
+
+        // False when the buff has run out.
+        public bool OnUpdate(float dt)
+        {
+            if (CsvActorBuff.interval > 0 && (tick += dt) >= CsvActorBuff.interval)
+            {
+                tick -= CsvActorBuff.interval;
+                Tick();
+            }
             if (Duration <= 0) return true;
             TimeLeft -= dt;
             return TimeLeft > 0;

@@ -2,9 +2,12 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // The scene object of an actor; follows the actor's position.
-    public class ActorObj : MonoBehaviour
+    // The scene object of an actor under the map. On the game's update loop (stopped while time is frozen)
+    // an enemy walks to the nearest foe and hits it on contact, once per HitInterval.
+    public class ActorObj : MonoBehaviour, IUpdate
     {
+        public const float HitInterval = 1f;
+
         public Actor Actor { get; private set; }
         // Area over which buff effects are scattered, relative to the object.
         public Rect RectEffect { get; set; } = new Rect(-0.5f, 0f, 1f, 1.5f);
@@ -12,15 +15,55 @@ namespace Dradavio
         public RectangleBound RectangleBound { get; set; }
         public float MoveSpeed => Actor == null ? 0 : Actor.MoveSpeed;
 
+        private float hitCd;
+
         public void Init(Actor actor)
         {
             Actor = actor;
+            float size = actor.Csv == null ? 0 : actor.Csv.size;
+            if (size > 0)
+            {
+                RectangleBound = new RectangleBound(size * 2, size * 2);
+                RectEffect = new Rect(-size, 0, size * 2, size * 3);
+            }
             transform.position = actor.Pos.ToV3();
+            this.RegUpdate();
         }
 
-        void Update()
+        public void OnUpdate(float deltaTime)
+        {
+            var a = Actor;
+            if (a == null || a.IsDead() || a is Player || a.Csv == null || a.Csv.damage <= 0) return;
+            var room = MapSceneManager.CurMapScene == null ? null : MapSceneManager.CurMapScene.MapRoomData;
+            var target = room == null ? null : room.GetNearestEnemy(a, a.Pos);
+            if (target == null) return;
+            hitCd -= deltaTime;
+            var d = target.Pos - a.Pos;
+            float reach = a.Csv.size + (target.Csv == null ? 0 : target.Csv.size);
+            if (d.magnitude > reach)
+            {
+                a.Pos += d.normalized * Mathf.Min(MoveSpeed * deltaTime, d.magnitude - reach);
+                transform.position = a.Pos.ToV3();
+            }
+            else if (hitCd <= 0)
+            {
+                hitCd = HitInterval;
+                target.LoseHP(a.Csv.damage, a, null);
+                if (target is Player) SoundManager.Instance.PlaySE("hurt");
+            }
+        }
+
+        // What `screen` shows beside the object.
+        protected override string DumpState() => Actor == null ? null : $"hp {Actor.HP}/{Actor.MaxHP}" + (Actor.Shell > 0 ? $" shell {Actor.Shell}" : "") + (Actor.IsDead() ? " dead" : "");
+
+        void LateUpdate()
         {
             if (Actor != null) transform.position = Actor.Pos.ToV3();
+        }
+
+        void OnDestroy()
+        {
+            if (GameDriver.I != null) this.RegUpdate(false);
         }
     }
 }

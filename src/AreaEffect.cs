@@ -338,7 +338,7 @@ public class AreaEffect : MonoBehaviour, IUpdate ,IPoolItem,IAlphaAjust
 
                     }
                 }
-                else
+                // The pre-sampled sets are built once; every call (the first one too) picks a set.
                 {
                     //随机挑选一套
                     int index = UnityEngine.Random.Range(0, PreSamplePoints.Count);

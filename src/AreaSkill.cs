@@ -9,7 +9,6 @@ namespace Dradavio
         public SkillNode ReleaseNode { get; set; }
         public Actor Releaser { get; set; }
         public int BuffId { get; set; }
-        public int AreaEffectId { get; set; }
         public Vector3 Pos { get; set; }
         public Transform FollowTrans { get; set; }
         public float Interval { get; set; } = 0.25f;
@@ -18,7 +17,7 @@ namespace Dradavio
         public Vector3 Dir { get; set; } = Vector3.right;
         // Set when the area has started to end (no more hits).
         public bool PreUnEffect { get; set; }
-        public float BaseRange { get; set; }
+        public float BaseRange { get; private set; }
         public float GetRange { get; private set; }
 
         public void SetRange(float range)
@@ -30,11 +29,6 @@ namespace Dradavio
         public void ResetRange()
         {
             GetRange = BaseRange;
-        }
-
-        public void ScaleRange(float scale)
-        {
-            GetRange = BaseRange * scale;
         }
     }
 }

@@ -53,9 +53,8 @@ namespace Dradavio
             foreach (var target in targtes)
             {
                 ActorObj LightningNodeTarget = MapSceneManager.CurMapScene.GetActorObj(target);
-                // Returns rather than continues, so one target without a scene object stops beams
-                // for the rest of the list.
-                if (LightningNodeTarget == null) return;
+                // A target without a scene object is skipped; the rest of the list still gets beams.
+                if (LightningNodeTarget == null) continue;
                 CreateBeam(sender, LightningNodeTarget.transform);
             }
         }

@@ -2,9 +2,12 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // A beam between two transforms made by a beam node; lasts Duration (0 = until removed).
+    // A beam between two transforms made by a beam node; lasts Duration (0 = until removed) and hits what
+    // crosses it at once and then every HitInterval. SkillManager gives it its scene object (Obj).
     public class BeamSkill
     {
+        public const float HitInterval = 0.5f;
+
         public int BeamID { get; set; }
         public SkillNode ReleaseNode { get; private set; }
         public Actor Releaser { get; private set; }
@@ -12,6 +15,8 @@ namespace Dradavio
         public Transform End { get; private set; }
         public float Duration { get; private set; }
         public float TimeLeft { get; set; }
+        public BeamObj Obj { get; set; }
+        private float hitLeft;
 
         public void SetSkillNode(SkillNode node, Transform start, Transform end, Actor sender, float duration)
         {
@@ -20,6 +25,7 @@ namespace Dradavio
             End = end;
             Releaser = sender;
             Duration = TimeLeft = duration;
+            hitLeft = 0;
         }
 
         public bool CheckIsLinkedPoint(Transform t) => t != null && (t == Start || t == End);
@@ -31,6 +37,15 @@ namespace Dradavio
             if (Duration <= 0) return true;
             TimeLeft -= dt;
             return TimeLeft > 0;
+        }
+
+        // True when a hit is due this frame.
+        public bool HitDue(float dt)
+        {
+            hitLeft -= dt;
+            if (hitLeft > 0) return false;
+            hitLeft = HitInterval;
+            return true;
         }
     }
 }

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 
 namespace Dradavio
 {
-    // Every buff on every actor: adding, stacking, running out and removal.
+    // Every buff on every actor: adding (with its effect units on the owner's object and the timer of its
+    // node's interval triggers), stacking, ticking, running out and removal. SkillManager runs it.
     public class BuffManager : SingletonObj<BuffManager>
     {
         public List<ActorBuff> AllBuffs { get; } = new List<ActorBuff>();
@@ -15,6 +16,7 @@ namespace Dradavio
                 if (b.CsvActorBuff == buff.CsvActorBuff && b.ReleaseNode == buff.ReleaseNode)
                 {
                     b.Stack(buff.Layer);
+                    if (b.EffectCtrl != null) b.EffectCtrl.ActorBuffCount = b.Layer;
                     return b;
                 }
             }
@@ -22,22 +24,68 @@ namespace Dradavio
             buff.TimeLeft = buff.Duration;
             buff.Owner.BuffList.Add(buff);
             AllBuffs.Add(buff);
+            buff.OnAttach();
+            var csv = buff.CsvActorBuff;
+            var obj = MapSceneManager.CurMapScene?.GetActorObj(buff.Owner);
+            if (obj != null && !csv.close_buff_ani && CsvManager.Instance.GetActorEffect(csv.buff_effect) != null)
+            {
+                var ctrl = ObjectPool<ActorEffectCtrl>.I.Get();
+                ctrl.InitActorbuffWithOutPostion(buff, obj, csv.buff_effect, obj.transform);
+                ctrl.ActorBuffCount = buff.Layer;
+                buff.EffectCtrl = ctrl;
+                SingletonObj<SkillManager>.I.AddTimer<BuffWithTimeCount>(buff.ReleaseNode, buff.Releaser, ctrl);
+            }
             return buff;
         }
 
-        public void RemoveBuff(ActorBuff buff)
+        // The buff comes off: its effect units play their death, OnRemoveActorBuff is raised.
+        public void RemoveBuff(ActorBuff buff) => Detach(buff, false);
+
+        private void Detach(ActorBuff buff, bool clear)
         {
             if (!AllBuffs.Remove(buff)) return;
             buff.Attach = false;
             buff.Owner.BuffList.Remove(buff);
-            SingletonObj<EventHub>.I.NotifyRemoveActorBuff(buff);
+            buff.OnDetach();
+            var ctrl = buff.EffectCtrl;
+            buff.EffectCtrl = null;
+            if (ctrl != null && ctrl.ActorBuff == buff)
+            {
+                ctrl.ActorBuff = null;
+                ctrl.Finsh(clear);
+            }
+            if (!clear) SingletonObj<EventHub>.I.NotifyRemoveActorBuff(buff);
         }
 
+        // Battle end: every buff comes off at once, without events.
+        public void Clear()
+        {
+            foreach (var b in AllBuffs.ToArray()) Detach(b, true);
+        }
+
+        // Buffs of dead owners and buffs that ran out come off; units spawned since the last frame get the alpha.
         public void OnUpdate(float dt)
         {
             foreach (var b in AllBuffs.ToArray())
             {
-                if (!b.OnUpdate(dt) || b.Owner.IsDead()) RemoveBuff(b);
+                if (!b.Attach) continue;
+                if (b.Owner.IsDead() || !b.OnUpdate(dt))
+                {
+                    RemoveBuff(b);
+                }
+                else if (b.EffectCtrl != null && b.EffectCtrl.ActorEffects.Count != b.shownUnits)
+                {
+                    b.shownUnits = b.EffectCtrl.ActorEffects.Count;
+                    b.EffectCtrl.SetAlphaEffect();
+                }
+            }
+        }
+
+        public void SetAlphaEffect()
+        {
+            foreach (var b in AllBuffs)
+            {
+                if (b.EffectCtrl != null) b.EffectCtrl.SetAlphaEffect();
             }
         }
 

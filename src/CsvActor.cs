@@ -24,6 +24,10 @@ namespace Dradavio
         public string prefab;
         public int brain_id; // player actors: the brain node they start with
         public List<int> init_nodes = new List<int>(); // player actors: starting skill node ids
+        public int shell; // damage absorbed before HP, refilled each battle
+        public int cell; // cells the killer's player gains
+        public int exp; // experience the killer's player gains
+        public float drop; // chance (0..1) to drop a skill node
 
         public bool IsEliteOrBoss() => rank == Rank.Elite || rank == Rank.Boss;
     }

@@ -11,5 +11,6 @@ namespace Dradavio
         public int max_layer;
         public float value; // per layer: damage per tick, speed scale, heal ...
         public float interval; // tick seconds, 0 for none
+        public bool slow; // an abnormal buff that slows its owner by value (MoveSpeedDown)
     }
 }

@@ -9,8 +9,9 @@ namespace Dradavio
         public int index;
         public MapMode map_mode;
         public float duration; // milliseconds
-        public List<int> enemies = new List<int>(); // actor ids spawned in waves
+        public List<int> enemies = new List<int>(); // actor ids of one wave (training: the dummies)
         public int boss; // actor id, 0 for none
-        public float spawn_interval; // seconds between waves
+        public float spawn_interval; // seconds between waves (the first comes at the start)
+        public float boss_time; // seconds into the level when the boss wave comes
     }
 }

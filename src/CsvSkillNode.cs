@@ -17,6 +17,7 @@ namespace Dradavio
         public EnumBuffType buff_type;
         public int areaeffect_id;
         public int aura_id;
+        public NodeEvent trigger_event; // event triggers: the event they answer
         public float interval; // seconds, 0 for no timer
         public float range;
         public float duration; // seconds

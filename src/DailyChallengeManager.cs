@@ -1,19 +1,15 @@
 using System;
-using System.IO;
-using System.Net.Http;
 using System.Text.Json;
-using System.Threading.Tasks;
 using UnityEngine;
+using UnityEngine.Networking;
 
 namespace Dradavio
 {
-    // Fetches today's challenge from ClientCfg.DailyChallengeUrl (http(s) URL or a file path). The result is
+    // Fetches today's challenge from ClientCfg.DailyChallengeUrl through UnityWebRequest. The result is
     // handed back on the game's update loop; a failed fetch or bad JSON calls onFailed.
     public class DailyChallengeManager : Swift.Component, IUpdate
     {
-        private static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-
-        private Task<string> pending;
+        private UnityWebRequest request;
         private Action<DailyChallengeContent> onLoaded;
         private Action onFailed;
 
@@ -21,38 +17,28 @@ namespace Dradavio
         {
             this.onLoaded = onLoaded;
             this.onFailed = onFailed;
-            var url = ClientCfg.DailyChallengeUrl;
-            try
-            {
-                if (string.IsNullOrEmpty(url)) throw new InvalidOperationException("no daily challenge url");
-                pending = url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase)
-                    ? http.GetStringAsync(url)
-                    : Task.FromResult(File.ReadAllText(url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : url));
-            }
-            catch (Exception e)
-            {
-                pending = Task.FromException<string>(e);
-            }
+            request = UnityWebRequest.Get(ClientCfg.DailyChallengeUrl);
+            request.SendWebRequest();
             GameDriver.I.RegUpdate(this);
         }
 
         public void OnUpdate(float deltaTime)
         {
-            if (pending == null || !pending.IsCompleted) return;
-            var task = pending;
+            if (request == null || !request.isDone) return;
+            var r = request;
             var ok = onLoaded;
             var fail = onFailed;
-            pending = null;
+            request = null;
             onLoaded = null;
             onFailed = null;
             GameDriver.I.RegUpdate(this, false);
 
             DailyChallengeContent content = null;
-            if (task.Status == TaskStatus.RanToCompletion)
+            if (r.result == UnityWebRequest.Result.Success)
             {
                 try
                 {
-                    content = JsonSerializer.Deserialize<DailyChallengeContent>(task.Result, new JsonSerializerOptions { IncludeFields = true, PropertyNameCaseInsensitive = true });
+                    content = JsonSerializer.Deserialize<DailyChallengeContent>(r.downloadHandler.text, new JsonSerializerOptions { IncludeFields = true });
                 }
                 catch (JsonException e)
                 {
@@ -61,9 +47,10 @@ namespace Dradavio
             }
             else
             {
-                Debug.LogWarning("daily challenge fetch failed: " + task.Exception?.GetBaseException().Message);
+                Debug.LogWarning("daily challenge fetch failed: " + r.error);
             }
-            if (content != null) ok?.Invoke(content);
+            r.Dispose();
+            if (content != null && CsvManager.Instance.GetCsvCharacter(content.CharacterID) != null) ok?.Invoke(content);
             else fail?.Invoke();
         }
     }

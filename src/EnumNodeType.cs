@@ -11,6 +11,7 @@ namespace Dradavio
         Beam = 5,
         Buff = 6,
         Melee = 7,
-        Summon = 8
+        Summon = 8,
+        EventTrigger = 9
     }
 }

@@ -1,7 +1,10 @@
 namespace Dradavio
 {
-    // A helpful buff (goes on allies).
+    // A helpful buff (goes on allies): its owner moves faster by value while it lasts.
     public class GainBuff : ActorBuff
     {
+        public override void OnAttach() => Owner.MoveSpeed *= 1 + CsvActorBuff.value;
+
+        public override void OnDetach() => Owner.MoveSpeed /= 1 + CsvActorBuff.value;
     }
 }

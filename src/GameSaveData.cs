@@ -35,14 +35,10 @@ namespace Dradavio
         public SkillNodeSaveData[] SkillNodeInventory = new SkillNodeSaveData[0];
         public SkillNodeSaveData[] SkillNodeComponentInventory = new SkillNodeSaveData[0];
 
-        // A run save exists for a known character.
-        public static bool ContinueValid()
-        {
-            var data = GetData();
-            return data != null && CsvManager.Instance.GetCsvCharacter(data.CharacterID) != null;
-        }
+        // The title's labels and its click agree: whatever GetData gives can be continued.
+        public static bool ContinueValid() => GetData() != null;
 
-        // Null when there is no run save.
+        // Null when there is no run save (or none that can be continued).
         public static GameSaveData GetData() => GameSaveManager.Instance.Data;
 
         protected override void Sync()

@@ -24,7 +24,7 @@ namespace Dradavio
             SingletonObj<EventHub>.I.OnGameEnd += _ => DeleteSave();
         }
 
-        // The save on disk (read once per folder); null if none or unreadable.
+        // The save on disk (read once per folder); null if none, unreadable or of an unknown character.
         public GameSaveData Data
         {
             get
@@ -38,6 +38,8 @@ namespace Dradavio
                         try
                         {
                             data = new RingBuffer(File.ReadAllBytes(FilePath)).Read<GameSaveData>();
+                            // a save for a character the tables no longer have cannot be continued
+                            if (CsvManager.Instance.GetCsvCharacter(data.CharacterID) == null) data = null;
                         }
                         catch (Exception e)
                         {

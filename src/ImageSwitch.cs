@@ -2,19 +2,23 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Two looks of one switch: OnObj while on, OffObj while off.
+    // Two looks of one switch: OnObj while on, OffObj while off (off until set).
     public class ImageSwitch : MonoBehaviour
     {
         [SerializeField] private GameObject OnObj;
         [SerializeField] private GameObject OffObj;
 
+        private bool on;
+
+        // A switch set while its object was still inactive keeps that state.
         private void Awake()
         {
-            SetSwitch(false);
+            SetSwitch(on);
         }
 
         public void SetSwitch(bool on)
         {
+            this.on = on;
             OnObj.SetActive(on);
             OffObj.SetActive(!on);
         }

@@ -47,6 +47,7 @@ namespace Dradavio
         {
             Potion = potion;
             IconImg.sprite = AssetManager.LoadPotionIcon(Potion.Csv.icon, gameObject);
+            IconImg.gameObject.SetActive(true);
             SkillBgImg.gameObject.SetActive(false);
             RedPotionBgImg.gameObject.SetActive(Potion.Csv.type == PotionType.Red);
             BluePotionBgImg.gameObject.SetActive(Potion.Csv.type == PotionType.Blue);

@@ -33,32 +33,38 @@ namespace Dradavio
             }
         }
 
+        // The living enemy of sender (any actor when sender is null) closest to pos; null if none.
+        public Actor GetNearestEnemy(Actor sender, Vector2 pos, Func<Actor, bool> filter = null)
+        {
+            Actor best = null;
+            float bestD = float.MaxValue;
+            foreach (var a in Actors)
+            {
+                if (sender != null && !sender.IsEnemy(a) || filter != null && !filter(a)) continue;
+                float d = (a.Pos - pos).sqrMagnitude;
+                if (d < bestD)
+                {
+                    bestD = d;
+                    best = a;
+                }
+            }
+            return best;
+        }
+
         // Aim from pos for the sender: attackLogic 0 = nearest enemy, 1 = a random enemy, else a random
-        // direction. prefer (if given and passing filter) is aimed at first. Zero when there is no target.
+        // direction. prefer (if an enemy passing filter) is aimed at first. Zero when there is no target.
         public Vector3 GetAttackDir(Actor sender, Vector3 pos, int attackLogic, Actor prefer = null, Func<Actor, bool> filter = null)
         {
             if (attackLogic > 1) return MapEx.GetRandomDir(Vector3.zero, new Swift.SRandom());
-            var targets = new List<Actor>();
-            foreach (var a in Actors)
+            Func<Actor, bool> ok = a => (sender == null || sender.IsEnemy(a)) && (filter == null || filter(a));
+            Actor target = prefer != null && !prefer.IsDead() && ok(prefer) ? prefer : null;
+            if (target == null && attackLogic == 1)
             {
-                if (sender != null && !sender.IsEnemy(a)) continue;
-                if (filter != null && !filter(a)) continue;
-                targets.Add(a);
+                var targets = new List<Actor>();
+                foreach (var a in Actors) if (ok(a)) targets.Add(a);
+                if (targets.Count > 0) target = targets[UnityEngine.Random.Range(0, targets.Count)];
             }
-            Actor target = prefer != null && targets.Contains(prefer) ? prefer : null;
-            if (target == null && targets.Count > 0)
-            {
-                if (attackLogic == 1) target = targets[UnityEngine.Random.Range(0, targets.Count)];
-                else
-                {
-                    float best = float.MaxValue;
-                    foreach (var a in targets)
-                    {
-                        float d = (a.Pos.ToV3() - pos).sqrMagnitude;
-                        if (d < best) { best = d; target = a; }
-                    }
-                }
-            }
+            target ??= GetNearestEnemy(sender, new Vector2(pos.x, pos.y), filter);
             return target == null ? Vector3.zero : (target.Pos.ToV3() - pos).normalized;
         }
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Swift;
 using UnityEngine;
 
 namespace Dradavio
@@ -32,7 +33,7 @@ namespace Dradavio
         private int nextKey;
         private readonly Dictionary<MeleeEffectNode, int> meleeCount = new Dictionary<MeleeEffectNode, int>();
 
-        // Places the player and the level's enemies (and boss) on the map.
+        // Places the player in the middle; the enemies come in waves (LevelManager).
         public void Init(CsvLevel level, Player player)
         {
             NoLogicEffect = new GameObject("NoLogicEffect").transform;
@@ -44,14 +45,20 @@ namespace Dradavio
                 player.Pos = Vector2.zero;
                 AddActor(player);
             }
-            var ids = new List<int>(level.enemies);
-            if (level.boss > 0) ids.Add(level.boss);
+        }
+
+        // The actors spread on an oval round the middle (radius across, 5/8 of it up; a random turn).
+        public List<Actor> SpawnWave(IList<int> ids, SRandom srand, float radius = 8)
+        {
+            var list = new List<Actor>();
+            float turn = srand.NextFloat() * Mathf.PI * 2;
             for (int i = 0; i < ids.Count; i++)
             {
-                float a = Mathf.PI * 2 * i / ids.Count;
-                var actor = ActorFactory.I.CreateActor(ids[i], Mathf.RoundToInt(Mathf.Cos(a) * 6), Mathf.RoundToInt(Mathf.Sin(a) * 4));
-                if (actor != null) AddActor(actor);
+                float a = turn + Mathf.PI * 2 * i / ids.Count;
+                var actor = SingletonObj<ActorManager>.I.Spawn(ids[i], new Vector2(Mathf.Cos(a) * radius, Mathf.Sin(a) * radius * 0.625f));
+                if (actor != null) list.Add(actor);
             }
+            return list;
         }
 
         public ActorObj AddActor(Actor actor)

@@ -1,12 +1,17 @@
 using System;
-using System.Collections.Generic;
+using System.Collections;
 using UnityEngine;
 
 namespace Dradavio
 {
-    // Enters and leaves battle maps. Clearing a scene waits for the effects still playing (AddEffectWaitTime).
-    public class MapSceneManager : IUpdate
+    // Enters and leaves battle maps. A battle starts the player's brains and the HUD; it ends by time, by the
+    // player's death or by leaving the training map: time freezes, the scene waits for the effects still
+    // playing (AddEffectWaitTime), clears them, leaves the map, and goes on to the lobby or the game end.
+    public class MapSceneManager
     {
+        // The clearing scene's own wait (seconds) before the effects are cleared.
+        public const float ClearTime = 1f;
+
         private static MapSceneManager instance;
         public static MapSceneManager Instance => instance ??= new MapSceneManager();
 
@@ -16,7 +21,6 @@ namespace Dradavio
 
         public bool OnClearScene { get; private set; }
         private float clearWait;
-        private Action onCleared;
 
         // A new run: its first level (the difficulty is the player's; levels are shared).
         public void EnterMapScene(int difficulty)
@@ -29,7 +33,6 @@ namespace Dradavio
                 return;
             }
             player.CurLevelCount = 1;
-            player.CurLevelFinished = false;
             EnterLevel(levels[0], player, true);
         }
 
@@ -43,8 +46,21 @@ namespace Dradavio
                 EnterMapScene(difficulty);
                 return;
             }
-            player.CurLevelFinished = false;
             EnterLevel(level, player, true);
+        }
+
+        // From the lobby: the next level once the current one is finished, else the current one again.
+        public void EnterNextLevel()
+        {
+            var player = Player.GetPlayer();
+            if (!player.CurLevelFinished)
+            {
+                EnterMapSceneAndContinueBattle((int)player.PlayerGameData.Difficulty);
+                return;
+            }
+            var levels = CsvManager.Instance.GetRunLevels();
+            player.CurLevelCount = Mathf.Min(player.CurLevelCount + 1, levels.Count);
+            EnterLevel(levels[player.CurLevelCount - 1], player, true);
         }
 
         // The training map (the first Train level); the run's level progress is left as it is.
@@ -64,27 +80,69 @@ namespace Dradavio
         private void EnterLevel(CsvLevel level, Player player, bool runLevel)
         {
             ExitMapScene();
+            OnClearScene = false;
             if (runLevel)
             {
                 player.CurLevelID = level.id;
                 player.CurCsvLevel = level;
+                player.CurLevelFinished = false;
+                player.LevelLooted.Clear();
                 GameSaveManager.Instance.RecordPlayer();
             }
+            player.Shell = player.MaxShell;
             curMapScene = new GameObject("MapScene").AddComponent<MapScene>();
             curMapScene.Init(level, player);
             LevelManager.I.StartLevel(level);
+            foreach (var brain in player.Brains)
+            {
+                brain.ForeachNodeFromParent(n => n.StartEffect(), true);
+                brain.ClearCount();
+                GameDriver.I.RegUpdateNode(brain);
+            }
+            // Effect alphas follow the damage of the trees as they are now.
+            GameData.GetData().SetAlphaData(player);
+            var hub = SingletonObj<EventHub>.I;
+            hub.NotifyEffectAlphaUpdated();
+            hub.OnBattleEndWithOutLevel -= OnBattleEndWithOutLevel;
+            hub.OnBattleEndWithOutLevel += OnBattleEndWithOutLevel;
             UIManager.Instance.ShowUIContent<UICombatStage>(nameof(UICombatStage), UILayerType.General).ShowUI();
         }
 
-        // Ends the battle effects, waits for those that ask for time, then leaves the map and calls done.
+        // survived: the level's time is up; else the player died.
+        public void EndBattle(bool survived)
+        {
+            ClearScene(survived ? LevelPassed : () => GameEnd(Player.GetPlayer(), false));
+        }
+
+        // Leaving the training map.
+        private void OnBattleEndWithOutLevel()
+        {
+            ClearScene(() => UIManager.Instance.ShowUIContent<UILobby>(nameof(UILobby), UILayerType.General).ShowUI());
+        }
+
+        // Freezes time and waits (in real time) ClearTime or longer if effects ask, then clears the battle
+        // effects (the HUD closes), leaves the map, unfreezes and calls done.
         public void ClearScene(Action done)
         {
+            if (OnClearScene || CurMapScene == null) return;
+            GameDriver.I.TimeFreeze = true;
             OnClearScene = true;
-            clearWait = 0;
-            onCleared = done;
-            LevelManager.I?.EndLevel();
+            clearWait = ClearTime;
+            GameDriver.I.StartCoroutine(Clearing(done));
+        }
+
+        private IEnumerator Clearing(Action done)
+        {
+            while (clearWait > 0)
+            {
+                yield return null;
+                clearWait -= Time.unscaledDeltaTime;
+            }
             SingletonObj<EventHub>.I.NotifyClearBattleEffect();
-            GameDriver.I.RegUpdate(this);
+            OnClearScene = false;
+            ExitMapScene();
+            GameDriver.I.TimeFreeze = false;
+            done();
         }
 
         public void AddEffectWaitTime(float t)
@@ -92,28 +150,61 @@ namespace Dradavio
             if (OnClearScene && t > clearWait) clearWait = t;
         }
 
-        public void OnUpdate(float deltaTime)
+        private void LevelPassed()
         {
-            if (!OnClearScene) return;
-            clearWait -= deltaTime;
-            if (clearWait > 0) return;
-            OnClearScene = false;
-            GameDriver.I.RegUpdate(this, false);
-            ExitMapScene();
-            var done = onCleared;
-            onCleared = null;
-            done?.Invoke();
+            var p = Player.GetPlayer();
+            p.CurLevelFinished = true;
+            p.CurFinishedLevelCount++;
+            if (p.CurLevelCount >= CsvManager.Instance.GetRunLevels().Count)
+            {
+                GameEnd(p, true);
+                return;
+            }
+            p.PassLevelSkillNodeSelectChance++;
+            // Gives the picks owed and opens the lobby.
+            PlayerManager.I.ProvideSkillNodeRewardRemainds();
+            GameSaveManager.Instance.RecordPlayer();
         }
 
-        // Removes the map and its actors (the player stays in the run).
+        // The run is over: the game data records it (a clear) and is saved, the summary shows.
+        private void GameEnd(Player p, bool cleared)
+        {
+            p.Cleared = cleared;
+            p.SummaryPhase = true;
+            SingletonObj<EventHub>.I.NotifyGameEnd(p);
+            GameDataManager.Instance.Save(GameData.GetData());
+            UIManager.Instance.ShowUIContent<UISummary>(nameof(UISummary), UILayerType.General).ShowUI();
+        }
+
+        // From the pause menu: the run is saved as it stands and the title shows.
+        public void ReturnToTitle()
+        {
+            GameSaveManager.Instance.RecordPlayer();
+            SingletonObj<EventHub>.I.NotifyClearBattleEffect();
+            ExitMapScene();
+            UIManager.Instance.ShowUIContent<UIStartGame>(nameof(UIStartGame), UILayerType.General).ShowUI();
+        }
+
+        // Stops the brains and the level, removes the map and its actors (the player stays in the run).
         public void ExitMapScene()
         {
             LevelManager.I?.EndLevel();
-            if (curMapScene == null) return;
-            foreach (var kv in new List<KeyValuePair<int, ActorObj>>(curMapScene.ActorDic))
+            var player = Player.GetPlayer();
+            if (player != null && GameDriver.I != null)
             {
-                var actor = kv.Value == null ? null : kv.Value.Actor;
-                if (actor != null && !(actor is Player)) SingletonObj<ActorManager>.I.RemoveActor(actor, "ClearScene");
+                foreach (var brain in player.Brains)
+                {
+                    GameDriver.I.RegUpdateNode(brain, false);
+                }
+                foreach (var n in player.AllSkillNodes)
+                {
+                    if (!n.BattleEnd) n.EndEffect();
+                }
+            }
+            if (curMapScene == null) return;
+            foreach (var obj in curMapScene.GetComponentsInChildren<ActorObj>())
+            {
+                if (obj.Actor != null && !(obj.Actor is Player)) SingletonObj<ActorManager>.I.RemoveActor(obj.Actor, "ClearScene");
             }
             UnityEngine.Object.Destroy(curMapScene.gameObject);
             curMapScene = null;

@@ -95,7 +95,7 @@ namespace Dradavio
         public void ShowData(SkillNode node)
         {
             SkillNode = node;
-            name = "NodeComponentUnit_" + node.ID;
+            name = SkillNodeIcon.UniqueName(transform, "NodeComponentUnit_" + node.ID);
             NameText.text = SkillNodeIcon.NodeName(node);
             this.DrawSkillNodeMap(node, false, out _, out _, out _);
             Rect.sizeDelta = new Vector2(Width, RowHeight);
@@ -117,10 +117,10 @@ namespace Dradavio
             ReplaceSelObj.SetActive(s == NodeSelState.ReplaceSelected);
         }
 
-        // One column, in sibling order (the workshop reorders units by sibling index).
+        // One column from the content's top-left, in sibling order (the workshop reorders units by sibling index).
         private void LateUpdate()
         {
-            Rect.anchoredPosition = new Vector2(0, -RowHeight * (transform.GetSiblingIndex() + 0.5f));
+            Rect.anchoredPosition = new Vector2(Width / 2, -RowHeight * (transform.GetSiblingIndex() + 0.5f));
         }
 
         public void OnBeginDrag(PointerEventData eventData) => Action_OnBeginDrag?.Invoke(this);

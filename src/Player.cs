@@ -27,6 +27,7 @@ namespace Dradavio
         public bool NewComponentTip { get; set; }
         public int Cell { get; set; }
         public int StoredCell { get; set; }
+        public int Exp { get; set; } // toward the next level-up pick (ActorManager.ExpPerLevel)
 
         public bool FunMode { get; set; }
         public List<int> FunModeBannedOrgans { get; set; } = new List<int>();

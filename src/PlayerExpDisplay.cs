@@ -3,18 +3,31 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // The experience bar of the combat HUD. The player model holds no experience yet, so the bar stays
-    // empty; the level-up picks still waiting are shown beside it.
+    // The experience bar of the combat HUD (toward the next level-up pick) with the picks earned beside it;
+    // follows the deaths of actors.
     public class PlayerExpDisplay : MonoBehaviour
     {
         [SerializeField] private Image ExpFill;
         [SerializeField] private Text ExpText;
 
+        void Awake()
+        {
+            SingletonObj<EventHub>.I.OnActorDied += OnActorDied;
+        }
+
+        void OnDestroy()
+        {
+            SingletonObj<EventHub>.I.OnActorDied -= OnActorDied;
+        }
+
+        private void OnActorDied(Actor actor, Actor killer, SkillNode node) => ShowData();
+
         public void ShowData()
         {
             var player = Player.GetPlayer();
-            ExpFill.fillAmount = 0;
-            ExpText.text = player == null || player.LevelUpSkillNodeSelectChance <= 0 ? "" : "+" + player.LevelUpSkillNodeSelectChance;
+            if (player == null) return;
+            ExpFill.fillAmount = (float)player.Exp / ActorManager.ExpPerLevel;
+            ExpText.text = player.LevelUpSkillNodeSelectChance <= 0 ? "" : "+" + player.LevelUpSkillNodeSelectChance;
         }
     }
 }

@@ -3,33 +3,39 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // The player's HP bar of the combat HUD; follows the player every frame once shown.
+    // The player's HP bar and shell of the combat HUD; follows the player's HP and shell losses.
     public class PlayerHPDisplay : MonoBehaviour
     {
         [SerializeField] private Image HPFill;
         [SerializeField] private Text HPText;
+        [SerializeField] private Text ShellText;
 
-        private Player player;
+        void Awake()
+        {
+            SingletonObj<EventHub>.I.OnActorLoseHP += OnActorLoseHP;
+            SingletonObj<EventHub>.I.OnPlayerLoseShell += OnPlayerLoseShell;
+        }
+
+        void OnDestroy()
+        {
+            SingletonObj<EventHub>.I.OnActorLoseHP -= OnActorLoseHP;
+            SingletonObj<EventHub>.I.OnPlayerLoseShell -= OnPlayerLoseShell;
+        }
+
+        private void OnActorLoseHP(Actor actor, int hp)
+        {
+            if (actor == Player.GetPlayer()) ShowData();
+        }
+
+        private void OnPlayerLoseShell(int shell) => ShowData();
 
         public void ShowData()
         {
-            player = Player.GetPlayer();
-            Refresh();
-        }
-
-        private void Update()
-        {
-            Refresh();
-        }
-
-        private void Refresh()
-        {
-            if (player == null)
-            {
-                return;
-            }
+            var player = Player.GetPlayer();
+            if (player == null) return;
             HPFill.fillAmount = player.GetHPScale;
             HPText.text = player.HP + "/" + player.MaxHP;
+            ShellText.text = player.Shell > 0 ? player.Shell.ToString() : "";
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Dradavio
         }
 
         // Ids of the nodes a reward may give: no brains, organ unlocked, not banned in fun mode.
-        private static List<int> RewardPool(Player player)
+        internal static List<int> RewardPool(Player player)
         {
             var pool = new List<int>();
             var data = GameData.GetData();

@@ -2,7 +2,8 @@ using Swift;
 
 namespace Dradavio
 {
-    // The run's shared random stream (map and spawn picks), seeded from the run so a logged seed replays it.
+    // The run's shared random stream (map and spawn picks), seeded from the run so a logged seed replays it;
+    // a daily challenge takes the day's seed, so every player gets the same game.
     public class RandomManager : SingletonObj<RandomManager>
     {
         public static RandomManager Instance => I;
@@ -11,7 +12,8 @@ namespace Dradavio
 
         public void RandomGameType(Player player)
         {
-            GameRandom = new SRandom(player.PlayerGameData.BattleDebuffSeed);
+            var daily = player.DailyChallenge ? player.DailyChallengeContent : null;
+            GameRandom = new SRandom(daily != null ? daily.Seed : player.PlayerGameData.BattleDebuffSeed);
             UnityEngine.Random.InitState(GameRandom.Next());
         }
     }

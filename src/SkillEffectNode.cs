@@ -7,6 +7,14 @@ namespace Dradavio
     {
         public int ReleaseCount;
 
+        // A battle starts: the damage of the last battle is dropped and the skill manager runs.
+        public override void StartEffect()
+        {
+            base.StartEffect();
+            LastWaveDamageSum = 0;
+            SingletonObj<SkillManager>.I.Begin();
+        }
+
         public virtual bool CanEffectActor(Actor sender, Actor actor) => sender != null && actor != null && !actor.IsDead();
 
         // Counts the releases of this node (reset per battle by the battle flow).

@@ -46,7 +46,7 @@ namespace Dradavio
         public SkillBigNodeType SkillBigNodeType => NodeType switch
         {
             EnumNodeType.Brain => SkillBigNodeType.Brain,
-            EnumNodeType.Trigger or EnumNodeType.DiffuseTrigger or EnumNodeType.Aura => SkillBigNodeType.Trigger,
+            EnumNodeType.Trigger or EnumNodeType.DiffuseTrigger or EnumNodeType.Aura or EnumNodeType.EventTrigger => SkillBigNodeType.Trigger,
             _ => SkillBigNodeType.Effect,
         };
 

@@ -14,7 +14,7 @@ namespace Dradavio
         {
             var csv = CsvManager.Instance.GetCsvActorBuff(buffId);
             if (csv == null || target == null) return;
-            ActorBuff buff = csv.buff_type == EnumBuffType.Gain ? new GainBuff() : new AbnormalBuff();
+            var buff = ActorBuff.Create(csv);
             buff.CsvActorBuff = csv;
             buff.ReleaseNode = node;
             buff.Releaser = sender;
@@ -25,27 +25,27 @@ namespace Dradavio
             SingletonObj<BuffManager>.I.AddBuff(buff);
         }
 
+        // An area at pos (AreaEffect group "area_<id>") hitting the actors inside with the node's buff.
         public static AreaSkill CreateAreaskill(SkillNode node, Actor sender, Vector3 pos, int buffId, float duration, int areaEffectId, float range)
         {
-            var skill = new AreaSkill
-            {
-                ReleaseNode = node,
-                Releaser = sender,
-                Pos = pos,
-                BuffId = buffId,
-                DurationTime = duration,
-                AreaEffectId = areaEffectId,
-            };
-            skill.SetRange(range);
-            SingletonObj<SkillManager>.I.AddAreaSkill(skill);
+            var skill = NewAreaSkill(node, sender, pos, buffId, duration, range);
+            SingletonObj<SkillManager>.I.AddAreaSkill(skill, "area_" + areaEffectId);
             return skill;
         }
 
-        // An aura is an area that follows trans.
+        // An aura is an area that follows trans (AreaEffect group "aura_<id>").
         public static AreaSkill CreateAureole(SkillNode node, Actor sender, Transform trans, int buffId, float duration, int auraId, float range)
         {
-            var skill = CreateAreaskill(node, sender, trans.position, buffId, duration, auraId, range);
+            var skill = NewAreaSkill(node, sender, trans.position, buffId, duration, range);
             skill.FollowTrans = trans;
+            SingletonObj<SkillManager>.I.AddAreaSkill(skill, "aura_" + auraId);
+            return skill;
+        }
+
+        static AreaSkill NewAreaSkill(SkillNode node, Actor sender, Vector3 pos, int buffId, float duration, float range)
+        {
+            var skill = new AreaSkill { ReleaseNode = node, Releaser = sender, Pos = pos, BuffId = buffId, DurationTime = duration };
+            skill.SetRange(range);
             return skill;
         }
 
@@ -68,13 +68,17 @@ namespace Dradavio
             return n;
         }
 
-        // Brain and effects take triggers, triggers take effects.
+        // The brain takes triggers it can time (an interval), triggers take effects, effects take the
+        // triggers they can fire (at a position, on a transform or on actor events).
         public static bool InterfaceFits(SkillNode parent, SkillNode child)
         {
             if (child.SkillBigNodeType == SkillBigNodeType.Brain) return false;
-            return parent.SkillBigNodeType == SkillBigNodeType.Trigger
-                ? child.SkillBigNodeType == SkillBigNodeType.Effect
-                : child.SkillBigNodeType == SkillBigNodeType.Trigger;
+            return parent.SkillBigNodeType switch
+            {
+                SkillBigNodeType.Brain => child.SkillBigNodeType == SkillBigNodeType.Trigger && child.GetInterval(parent.Player) > 0,
+                SkillBigNodeType.Trigger => child.SkillBigNodeType == SkillBigNodeType.Effect,
+                _ => child is IIntervalPosTrigger || child is IIntervalTransTrigger || child is IActorEventTrigger,
+            };
         }
 
         // Can child (a node, or a component head with its subtree) go into parent's slot?

@@ -17,6 +17,8 @@ namespace Dradavio
             SkillNode node = (EnumNodeType)csv.node_type switch
             {
                 EnumNodeType.Brain => new BrainNode(),
+                EnumNodeType.Trigger => new IntervalTriggerNode(),
+                EnumNodeType.EventTrigger => new EventTriggerNode(),
                 EnumNodeType.DiffuseTrigger or EnumNodeType.Aura => new DiffuseTriggerNode(),
                 EnumNodeType.Beam => new BeamEffectNode(),
                 EnumNodeType.Buff => new BuffEffectNode(),

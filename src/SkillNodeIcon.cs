@@ -81,7 +81,7 @@ namespace Dradavio
         {
             SkillNode = node;
             CurMode = mode;
-            name = "SkillNodeIcon_" + node.ID;
+            name = UniqueName(transform, "SkillNodeIcon_" + node.ID);
             NameText.text = NodeName(node);
             // Component views (mini trees, the dragged copy, detail) only show; clicks and drops go to what is below.
             foreach (var g in GetComponentsInChildren<Graphic>(true))
@@ -117,6 +117,23 @@ namespace Dradavio
         public static string NodeName(SkillNode node)
         {
             return node?.CsvSkillNode?.name ?? "";
+        }
+
+        // A view item's name; one more active item of that name under the same parent makes it "name#2", and so on.
+        public static string UniqueName(Transform t, string baseName)
+        {
+            string n = baseName;
+            for (int k = 2; t.parent != null && Taken(t, n); k++)
+                n = baseName + "#" + k;
+            return n;
+        }
+
+        private static bool Taken(Transform t, string n)
+        {
+            foreach (Transform s in t.parent)
+                if (s != t && s.gameObject.activeSelf && s.name == n)
+                    return true;
+            return false;
         }
 
         public void OnBeginDrag(PointerEventData eventData) => Action_OnBeginDrag?.Invoke(this);

@@ -76,7 +76,8 @@ namespace Dradavio
         private bool Replace(Player player, SkillNode src, SkillNode target, bool group, out string failReason)
         {
             failReason = null;
-            if (SkillNodeEx.IsParent(src, target, false))
+            // A node can't take the place of a node under it; a group can't replace one above it either.
+            if (SkillNodeEx.IsParent(src, target, false) || group && SkillNodeEx.IsParent(target, src, false))
             {
                 failReason = "parentconflict";
                 return false;

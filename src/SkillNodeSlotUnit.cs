@@ -69,7 +69,7 @@ namespace Dradavio
         public void ShowData(EmptyNode node)
         {
             EmptyNode = node;
-            name = "Slot_" + node.ParentNode?.ID + "_" + node.ChildIndex;
+            name = SkillNodeIcon.UniqueName(transform, "Slot_" + node.ParentNode?.ID + "_" + node.ChildIndex);
         }
 
         public void SetPosition(float x, float y)

@@ -26,14 +26,11 @@ namespace Dradavio
         private bool low;
         private string bgmName;
 
-        private SoundManager()
+        // Once per engine world (a fresh world also has a fresh event hub).
+        private void CreateSources()
         {
             EventHub.I.OnMusicVolumeUpdated += ApplyVolume;
             EventHub.I.OnSEVolumeUpdated += ApplyVolume;
-        }
-
-        private void CreateSources()
-        {
             var root = new GameObject("SoundManager");
             Object.DontDestroyOnLoad(root);
             bgm = new GameObject("Bgm").AddComponent<AudioSource>();

@@ -3,28 +3,48 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // The hub between levels of a run: shows where the run stands; Return/Escape goes back to the title.
+    // The hub between levels of a run: shows where the run stands. Continue (Confirm) enters the next level,
+    // Train the training map, Return (Escape) saves the run and goes back to the title.
     public class UILobby : UIMain
     {
         [SerializeField] private Text InfoText;
+        [SerializeField] private Button ContinueBtn;
+        [SerializeField] private Button TrainBtn;
         [SerializeField] private Button ReturnBtn;
 
         protected override void Awake()
         {
             base.Awake();
+            ContinueBtn.AddClickOp(OnClickContinue);
+            TrainBtn.AddClickOp(OnClickTrain);
             ReturnBtn.AddClickOp(OnClickReturn);
+            AddHotkeyButtonOp(HotkeyDefine.Confirm, OnClickContinue);
             AddHotkeyButtonOp(HotkeyDefine.Escape, OnClickReturn);
         }
 
         public void ShowUI()
         {
             var p = Player.GetPlayer();
-            InfoText.text = p == null ? "" : $"Level {p.CurLevelCount}  Cell {p.Cell}  Stored {p.StoredCell}";
+            int levels = CsvManager.Instance.GetRunLevels().Count;
+            InfoText.text = p == null ? "" : $"Level {p.CurLevelCount}/{levels}{(p.CurLevelFinished ? " finished" : "")}  HP {p.HP}/{p.MaxHP}  Cell {p.Cell}  Looted {p.LevelLooted.Count}";
+        }
+
+        private void OnClickContinue()
+        {
+            CloseUI();
+            MapSceneManager.Instance.EnterNextLevel();
+        }
+
+        private void OnClickTrain()
+        {
+            CloseUI();
+            MapSceneManager.Instance.EnterTrainMapScene();
         }
 
         private void OnClickReturn()
         {
             CloseUI();
+            GameSaveManager.Instance.RecordPlayer();
             UIManager.Instance.ShowUIContent<UIStartGame>(nameof(UIStartGame), UILayerType.General).ShowUI();
         }
     }

@@ -4,18 +4,21 @@ using UnityEngine.UI;
 namespace Dradavio
 {
     // Pause menu over the battle: time stands still while it is open; Continue (or Return/Escape) closes
-    // it and brings the music back up, Setting opens the settings on top.
+    // it and brings the music back up, Setting opens the settings on top, Return to main menu saves the run
+    // and shows the title.
     public class UIPause : UIMain
     {
         [SerializeField] private Text TitleText;
         [SerializeField] private Button ContinueBtn;
         [SerializeField] private Button SettingBtn;
+        [SerializeField] private Button ReturnToMainMenuBtn;
 
         protected override void Awake()
         {
             base.Awake();
             ContinueBtn.AddClickOp(CloseUI);
             SettingBtn.AddClickOp(OnClickSetting);
+            ReturnToMainMenuBtn.AddClickOp(OnClickReturnToMainMenu);
             AddHotkeyButtonOp(HotkeyDefine.Escape, CloseUI);
             AddHotkeyButtonOp(HotkeyDefine.Confirm, CloseUI);
         }
@@ -29,6 +32,12 @@ namespace Dradavio
         private void OnClickSetting()
         {
             UIManager.Instance.ShowUIContent<UISetting>(nameof(UISetting), UILayerType.General).ShowUI();
+        }
+
+        private void OnClickReturnToMainMenu()
+        {
+            CloseUI();
+            MapSceneManager.Instance.ReturnToTitle();
         }
 
         public override void CloseUI()

@@ -4,18 +4,17 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // Pick the character of a new run: left/right step through the characters, Confirm goes on to the
-    // difficulty (unlocked characters only), Return goes back.
+    // Pick the character of a new run: one item per row of the character table (locked ones show "? ? ?"),
+    // Left/Right or a click selects, Confirm goes on to the difficulty (unlocked characters only), Return closes.
     public class UISelectCharacter : UIMain
     {
-        [SerializeField] private Text NameText;
-        [SerializeField] private GameObject LockedObj;
-        [SerializeField] private Button LeftBtn;
-        [SerializeField] private Button RightBtn;
+        [SerializeField] private RectTransform ListTrans;
+        [SerializeField] private Button ItemTemplate; // a Button with its name Text and a SelectedObj child
         [SerializeField] private Button ConfirmBtn;
         [SerializeField] private Button ReturnBtn;
 
         private readonly List<int> ids = new List<int>();
+        private readonly List<Button> items = new List<Button>();
         private int index;
 
         private int CurID => ids[index];
@@ -23,64 +22,56 @@ namespace Dradavio
         protected override void Awake()
         {
             base.Awake();
-            LeftBtn.AddClickOp(() => Step(-1));
-            RightBtn.AddClickOp(() => Step(1));
             ConfirmBtn.AddClickOp(OnClickConfirm);
             ReturnBtn.AddClickOp(CloseUI);
-            AddHotkeyButtonOp(HotkeyDefine.MoveLeft, () => Step(-1));
-            AddHotkeyButtonOp(HotkeyDefine.MoveRight, () => Step(1));
-            AddHotkeyDirctionInput(HotkeyDefine.DirectionMove, OnDirectionMove);
+            AddHotkeyButtonOp(HotkeyDefine.MoveLeft, () => Select(index - 1));
+            AddHotkeyButtonOp(HotkeyDefine.MoveRight, () => Select(index + 1));
+            AddHotkeyButtonOp(HotkeyDefine.GeneralLB, () => Select(index - 1));
+            AddHotkeyButtonOp(HotkeyDefine.GeneralRB, () => Select(index + 1));
             AddHotkeyButtonOp(HotkeyDefine.Confirm, OnClickConfirm);
             AddHotkeyButtonOp(HotkeyDefine.Escape, CloseUI);
         }
 
-        // Keeps the last pick when shown again.
+        // Rebuilds the list (unlocks may have changed); keeps the last pick.
         public void ShowUI()
         {
+            foreach (var item in items)
+            {
+                Destroy(item.gameObject);
+            }
+            items.Clear();
             ids.Clear();
-            ids.AddRange(CsvManager.Instance.GetCsvCharacters().Keys);
-            index = Mathf.Clamp(index, 0, Mathf.Max(0, ids.Count - 1));
-            Refresh();
+            var data = GameData.GetData();
+            foreach (var kv in CsvManager.Instance.GetCsvCharacters())
+            {
+                int i = ids.Count;
+                ids.Add(kv.Key);
+                var item = Instantiate(ItemTemplate, ListTrans);
+                item.name = $"char_{kv.Key}";
+                item.gameObject.SetActive(true);
+                item.GetComponent<Text>().text = data.IsCharacterUnlocked(kv.Key) ? kv.Value.name : "? ? ?";
+                item.AddClickOp(() => Select(i));
+                items.Add(item);
+            }
+            Select(index);
         }
 
-        private void OnDirectionMove(InputDirection dir)
-        {
-            if (dir == InputDirection.Left)
-            {
-                Step(-1);
-            }
-            else if (dir == InputDirection.Right)
-            {
-                Step(1);
-            }
-        }
-
-        private void Step(int d)
+        private void Select(int i)
         {
             if (ids.Count == 0)
             {
                 return;
             }
-            index = (index + d + ids.Count) % ids.Count;
-            Refresh();
-        }
-
-        private bool CurUnlocked => GameData.GetData().IsCharacterUnlocked(CurID);
-
-        private void Refresh()
-        {
-            if (ids.Count == 0)
+            index = (i + ids.Count) % ids.Count;
+            for (int k = 0; k < items.Count; k++)
             {
-                NameText.text = "";
-                return;
+                items[k].transform.Find("SelectedObj").gameObject.SetActive(k == index);
             }
-            NameText.text = CurUnlocked ? CsvManager.Instance.GetCsvCharacter(CurID).name : "? ? ?";
-            LockedObj.SetActive(!CurUnlocked);
         }
 
         private void OnClickConfirm()
         {
-            if (ids.Count == 0 || !CurUnlocked)
+            if (ids.Count == 0 || !GameData.GetData().IsCharacterUnlocked(CurID))
             {
                 return;
             }

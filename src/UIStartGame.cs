@@ -383,6 +383,10 @@ namespace Dradavio
 
             }, () =>
             {
+                if (stopped)
+                {
+                    return;
+                }
                 this.ShowGeneralConfirm("连接失败提示".Localize());
             }
             );

@@ -78,6 +78,7 @@ namespace UnityEngine
             var sb = new StringBuilder();
             foreach (var r in roots.ToArray()) DumpObj(r, 0, sb);
             foreach (var u in OpenedUrls) sb.Append("url: ").Append(u).Append('\n');
+            sb.Append($"display: {Screen.width}x{Screen.height} {(Screen.fullScreen ? "full screen" : "windowed")}, vSyncCount {QualitySettings.vSyncCount}, targetFrameRate {Application.targetFrameRate}, locale {Localization.Settings.LocalizationSettings.SelectedLocale?.Identifier.Code}\n");
             return sb.ToString();
         }
 

@@ -204,7 +204,7 @@ namespace UnityEngine
         {
             var names = Shots().Select(c => c.name).ToList();
             if (playing && clip != null && (loop || Time.time - startedAt < clip.length)) names.Insert(0, clip.name + (loop ? " (loop)" : ""));
-            return names.Count == 0 ? null : "plays " + string.Join(", ", names);
+            return UI.DumpText.Join(names.Count == 0 ? null : "plays " + string.Join(", ", names), volume != 1 ? "volume=" + UI.DumpText.Num(volume) : null);
         }
 
         internal override void EngineDisable() => Stop();

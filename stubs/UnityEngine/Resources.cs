@@ -73,37 +73,51 @@ namespace UnityEngine
         static GameObject LoadView(string path, string file)
         {
             if (views.TryGetValue(path, out var v)) return v;
-            using var doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
-            var pending = new List<(Component, JsonElement)>();
-            var root = Build(doc.RootElement, null, pending);
-            foreach (var (c, e) in pending)
+            var pending = new List<(Component, JsonElement, GameObject)>();
+            var root = Build(ParseView(file), null, null, pending);
+            foreach (var (c, e, r) in pending)
             {
                 if (e.TryGetProperty("fields", out var fields))
-                    foreach (var p in fields.EnumerateObject()) SetMember(c, p.Name, p.Value, root);
+                    foreach (var p in fields.EnumerateObject()) SetMember(c, p.Name, p.Value, r);
                 if (c is Animator a && e.TryGetProperty("controller", out var ctrl)) a.SetController(ctrl);
             }
-            foreach (var (c, _) in pending.ToArray()) Fill(c, 0);
+            foreach (var (c, _, _) in pending.ToArray()) Fill(c, 0);
             return views[path] = root;
         }
 
-        static GameObject Build(JsonElement e, GameObject parent, List<(Component, JsonElement)> pending)
+        static JsonElement ParseView(string file) =>
+            JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }).RootElement;
+
+        // "view": "UI/X" builds that view file here (its paths relative to its own root); this element's name,
+        // components (matched to the view's by type) and children then apply on top
+        static GameObject Build(JsonElement e, GameObject parent, GameObject root, List<(Component, JsonElement, GameObject)> pending)
         {
-            var g = new GameObject(e.TryGetProperty("name", out var n) ? n.GetString() : "GameObject", true, true);
-            if (e.TryGetProperty("active", out var act)) g.self = act.GetBoolean();
-            if (parent != null)
+            GameObject g;
+            if (e.TryGetProperty("view", out var inc))
             {
-                g.tr.par = parent.tr;
-                parent.tr.kids.Add(g.tr);
+                g = Build(ParseView(Path.Combine(EngineHost.ResourcesRoot, inc.GetString()) + ".json"), parent, null, pending);
+                if (e.TryGetProperty("name", out var iname)) g.name = iname.GetString();
             }
+            else
+            {
+                g = new GameObject(e.TryGetProperty("name", out var n) ? n.GetString() : "GameObject", true, true);
+                if (parent != null)
+                {
+                    g.tr.par = parent.tr;
+                    parent.tr.kids.Add(g.tr);
+                }
+            }
+            root ??= g;
+            if (e.TryGetProperty("active", out var act)) g.self = act.GetBoolean();
             if (e.TryGetProperty("components", out var comps))
                 foreach (var ce in comps.EnumerateArray())
                 {
                     var t = FindType(ce.GetProperty("type").GetString());
                     if (t == null) continue;
-                    pending.Add((typeof(Transform).IsAssignableFrom(t) ? (Component)g.AddComponent(t) : g.GetComponents<Component>().FirstOrDefault(c => c.GetType() == t && !pending.Any(p => p.Item1 == (object)c)) ?? g.AddComponent(t), ce));
+                    pending.Add((typeof(Transform).IsAssignableFrom(t) ? (Component)g.AddComponent(t) : g.GetComponents<Component>().FirstOrDefault(c => c.GetType() == t && !pending.Any(p => p.Item1 == (object)c && p.Item3 == root)) ?? g.AddComponent(t), ce, root));
                 }
             if (e.TryGetProperty("children", out var kids))
-                foreach (var ke in kids.EnumerateArray()) Build(ke, g, pending);
+                foreach (var ke in kids.EnumerateArray()) Build(ke, g, root, pending);
             return g;
         }
 

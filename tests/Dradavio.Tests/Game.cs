@@ -14,14 +14,39 @@ namespace Dradavio.Tests
     {
         public static string DataPath { get; private set; }
 
+        // GameDataManager.path is fixed at the first touch of the type, which may come before any Start: give it a
+        // folder of this process, not the engine's shared default (other test runs delete and write theirs).
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Init() => EngineHost.PersistentDataPath = Directory.CreateTempSubdirectory("dradavio").FullName;
+
         public static void Start(string dataPath = null, params string[] args)
         {
             EngineHost.Reset();
             InputHost.ReleaseAll();
-            // The event hub outlives the engine world: drop the listeners of the last test's objects.
-            typeof(SingletonObj<EventHub>).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            // A fresh start as in a new process: the game's singletons (the event hub among them) are made again.
+            var all = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            foreach (var t in typeof(GameDriver).Assembly.GetTypes())
+            {
+                if (t.IsGenericTypeDefinition)
+                {
+                    continue;
+                }
+                foreach (var f in t.GetFields(all))
+                {
+                    if (f.FieldType == t && !f.IsInitOnly && !f.IsLiteral)
+                    {
+                        f.SetValue(null, null);
+                    }
+                }
+                if (t.IsClass && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    typeof(SingletonObj<>).MakeGenericType(t).GetField("instance", all).SetValue(null, null);
+                }
+            }
             DataPath = dataPath ?? Directory.CreateTempSubdirectory("dradavio").FullName;
             EngineHost.PersistentDataPath = DataPath;
+            // GameDataManager.path keeps its first folder for the process: a fresh start drops its save.
+            if (dataPath == null) File.Delete(GameDataManager.path);
             ClientCfg.CommandLineArgs = args;
             new GameObject("GameDriver").AddComponent<GameDriver>();
             Frames(1);
@@ -33,6 +58,32 @@ namespace Dradavio.Tests
             Start(dataPath, args);
             Frames(300);
             return UnityEngine.Object.FindObjectOfType<UIStartGame>();
+        }
+
+        // A new run as the difficulty screen starts it (character 1), then a few frames into the first level.
+        public static Player NewRun(Difficulty difficulty = Difficulty.Easy, int characterId = 1)
+        {
+            Title();
+            UISelectDifficulty.CreateNewGame(characterId, difficulty, false, false, false, null);
+            Frames(5);
+            return Player.GetPlayer();
+        }
+
+        // A new run whose first level is ended at once (the level-pass pick goes to the inventory), then the
+        // lobby's Train entry: the player on the training map, the tutorial closed.
+        public static Player TrainRun()
+        {
+            var p = NewRun();
+            Key("Escape");
+            MapSceneManager.Instance.EndBattle(true);
+            // The clear takes a second, longer while effects ask for time.
+            for (int i = 0; i < 600 && !(EngineHost.Find("General/UILobby")?.activeInHierarchy ?? false); i++)
+            {
+                Frames(1);
+            }
+            UnityEngine.EventSystems.PointerHost.Click(EngineHost.Find("General/UILobby/TrainBtn"));
+            Frames(5);
+            return p;
         }
 
         public static void Frames(int n)

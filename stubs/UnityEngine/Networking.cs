@@ -1,0 +1,68 @@
+// Stand-in for UnityEngine.Networking.UnityWebRequest (GET of an http(s) URL, a file:// URL or a file path): the Unity engine is not on these machines.
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine.Networking
+{
+    public class UnityWebRequest : IDisposable
+    {
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+
+        static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        Task<string> task;
+
+        public string url { get; }
+        public DownloadHandler downloadHandler { get; }
+        public bool isDone => task != null && task.IsCompleted;
+        public Result result => !isDone ? Result.InProgress : task.Status == TaskStatus.RanToCompletion ? Result.Success
+            : task.Exception?.GetBaseException() is HttpRequestException { StatusCode: not null } ? Result.ProtocolError : Result.ConnectionError;
+        public string error => isDone && task.Status != TaskStatus.RanToCompletion ? task.Exception?.GetBaseException().Message ?? "cancelled" : null;
+
+        UnityWebRequest(string url)
+        {
+            this.url = url;
+            downloadHandler = new DownloadHandler(this);
+        }
+
+        internal string Text => isDone && task.Status == TaskStatus.RanToCompletion ? task.Result : null;
+
+        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri);
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            try
+            {
+                task = url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase)
+                    ? http.GetStringAsync(url)
+                    : File.ReadAllTextAsync(url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : url);
+            }
+            catch (Exception e)
+            {
+                task = Task.FromException<string>(e);
+            }
+            return new UnityWebRequestAsyncOperation(this);
+        }
+
+        public void Dispose() { }
+    }
+
+    public class DownloadHandler
+    {
+        readonly UnityWebRequest request;
+
+        internal DownloadHandler(UnityWebRequest r) { request = r; }
+        public string text => request.Text;
+    }
+
+    // Yielded by a coroutine, it waits until the request is done.
+    public class UnityWebRequestAsyncOperation : CustomYieldInstruction
+    {
+        public UnityWebRequest webRequest { get; }
+        public bool isDone => webRequest.isDone;
+        public override bool keepWaiting => !isDone;
+
+        internal UnityWebRequestAsyncOperation(UnityWebRequest r) { webRequest = r; }
+    }
+}

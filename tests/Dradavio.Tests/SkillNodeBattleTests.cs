@@ -1,0 +1,236 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Dradavio.Tests
+{
+    public class SkillNodeBattleTests
+    {
+        private static EventHub Hub => SingletonObj<EventHub>.I;
+        private static MapScene Scene => MapSceneManager.CurMapScene;
+
+        // A new run with the brains stopped and the first wave gone; enemies put where a test wants them.
+        private static Player Quiet()
+        {
+            var p = Game.NewRun();
+            p.Brains.ForEach(b => GameDriver.I.RegUpdateNode(b, false));
+            foreach (var a in Scene.ActorDic.Values.Select(o => o.Actor).Where(a => a != p).ToList()) Scene.RemoveActor(a);
+            return p;
+        }
+
+        private static Actor Enemy(float x, float y, int hp = 1000)
+        {
+            var a = SingletonObj<ActorManager>.I.Spawn(101, new Vector2(x, y));
+            a.MaxHP = a.HP = hp;
+            a.MoveSpeed = 0;
+            return a;
+        }
+
+        private static T Node<T>(int id, Player p) where T : SkillNode
+        {
+            var n = (T)SkillNodeFactory.I.CreateNode(id, 1, 0);
+            n.Player = p;
+            n.StartEffect();
+            return n;
+        }
+
+        [Fact]
+        public void NewRun_StartingBrainFires_MeleeBeamBuffAndAreaAct_EnemiesDieAndDrop()
+        {
+            var p = Game.NewRun();
+            var brain = p.Brains[0];
+            Assert.IsType<IntervalTriggerNode>(brain.GetChildNode[0]);
+            Assert.IsType<DiffuseTriggerNode>(brain.GetChildNode[1]);
+            Assert.IsType<EventTriggerNode>(brain.GetChildNode[0].GetChildNode[0].GetChildNode[0]);
+            var seen = new HashSet<string>();
+            int hurt = 0;
+            Hub.OnActorLoseHP += (a, d) => hurt += a is Player ? 0 : d;
+            for (int i = 0; i < 300; i++)
+            {
+                Game.Frames(1);
+                var s = Game.Screen;
+                foreach (var k in new[] { "Beam_1 [warrior_0 ->", "slash", "fire(Clone)", "area_1(Clone)", "fire_unit(Clone) [state death]" })
+                {
+                    if (s.Contains(k)) seen.Add(k);
+                }
+            }
+            Assert.Equal(5, seen.Count);
+            Assert.True(hurt > 0);
+            Assert.True(p.Cell > 0);
+            Assert.True(brain.GetChildNode[0].GetChildNode[1].LastWaveDamageSum > 0);
+        }
+
+        [Fact]
+        public void MeleeAttack_SceneAnswersWithActorsInTheFan()
+        {
+            var p = Quiet();
+            var front = Enemy(1, 0);
+            Enemy(-1, 0);
+            Enemy(3, 0);
+            var melee = Node<MeleeEffectNode>(3000, p);
+            List<Actor> hit = null;
+            Hub.OnMeleeHitActors += (n, s, t) => hit = t;
+            Hub.NotifyMeleeAttack(melee, p, Vector3.right, Vector3.zero);
+            Assert.Equal(new[] { front }, hit);
+            Assert.True(front.HP < 1000);
+            Assert.Contains("slash", Game.Screen);
+        }
+
+        [Fact]
+        public void Beam_HitsWhatCrossesIt_ExpiresAndTellsTheNode_ListPathSkipsMissingTargets()
+        {
+            var p = Quiet();
+            var far = Enemy(4, 0);
+            var between = Enemy(2, 0.3f);
+            between.HP = 999;
+            Enemy(0, 6);
+            var beam = Node<BeamEffectNode>(3100, p);
+            beam.Effect(p, new List<Actor> { new Actor(), p });
+            Assert.Single(beam.BeamSkills);
+            Game.Frames(1);
+            Assert.True(far.HP < 1000 && between.HP < 999);
+            int removed = 0;
+            Hub.OnRemoveBeam += b => removed++;
+            Game.Frames(70);
+            Assert.Equal(1, removed);
+            Assert.Empty(beam.BeamSkills);
+            Assert.DoesNotContain("Beam_1", Game.Screen);
+        }
+
+        [Fact]
+        public void Buff_ShowsUnits_TicksDamage_Stacks_EndsWithUnits()
+        {
+            var p = Quiet();
+            var e = Enemy(2, 0);
+            var node = Node<BuffEffectNode>(3200, p);
+            node.Effect(p, new List<Actor> { e });
+            node.Effect(p, new List<Actor> { e });
+            var buff = Assert.Single(e.BuffList);
+            Assert.IsType<AbnormalBuff>(buff);
+            Assert.Equal(2, buff.Layer);
+            Assert.False(p.CheckBuffCanAdd(p, 1));
+            Game.Frames(65);
+            Assert.Equal(1000 - 4 * 2, e.HP);
+            Assert.NotEmpty(buff.EffectCtrl.ActorEffects);
+            Assert.Contains("fire(Clone)", Game.Screen);
+            ActorBuff ended = null;
+            ActorEffectCtrl gone = null;
+            Hub.OnRemoveActorBuff += b => ended = b;
+            Hub.OnRemoveActorBuffObj += c => gone = c;
+            while (ended == null) Game.Frames(1);
+            Assert.Same(buff, ended);
+            Assert.Empty(e.BuffList);
+            Assert.Null(gone);
+            Game.Frames(30);
+            Assert.NotNull(gone);
+            Assert.DoesNotContain("fire(Clone)", Game.Screen);
+        }
+
+        [Fact]
+        public void GainAndSlowBuffs_ChangeSpeedWhileOn()
+        {
+            var p = Quiet();
+            var e = Enemy(2, 0);
+            e.MoveSpeed = 2;
+            float speed = p.MoveSpeed;
+            SkillNodeEx.CreateAndAddBuff(null, 2, p, p, 1, 1, 1);
+            SkillNodeEx.CreateAndAddBuff(null, 3, e, p, 1, 1, 1);
+            Assert.Equal(speed * 1.3f, p.MoveSpeed, 3);
+            Assert.Equal(1, e.MoveSpeed, 3);
+            Assert.True(SingletonObj<BuffManager>.I.CheckActorBuffExit<MoveSpeedDown>(e, out _));
+            Game.Frames(70);
+            Assert.Equal(speed, p.MoveSpeed, 3);
+            Assert.Equal(2, e.MoveSpeed, 3);
+        }
+
+        [Fact]
+        public void Area_FirstPoissonAreaGetsUnits_HitsEveryInterval_EndsThroughGroundDeath()
+        {
+            var p = Quiet();
+            AreaEffect.PreSamplePoints = null;
+            var e = Enemy(1, 0);
+            Enemy(5, 0);
+            var node = Node<BuffEffectNode>(3200, p);
+            var diffuse = Node<DiffuseTriggerNode>(2100, p);
+            diffuse.AttachChildNode(node);
+            int hits = 0;
+            Hub.OnAreaEffectHitActors += (s, a) => hits++;
+            diffuse.Trigger(p);
+            var area = Object.FindObjectOfType<AreaEffect>();
+            Assert.Equal(1, hits);
+            Game.Frames(60);
+            Assert.InRange(hits, 4, 6);
+            Assert.NotEmpty(area.AreaUnitEffects);
+            Assert.Equal(3, Assert.Single(e.BuffList).Layer);
+            Game.Frames(240);
+            Assert.False(area.active);
+            Assert.Empty(SingletonObj<SkillManager>.I.AreaSkills);
+        }
+
+        [Fact]
+        public void IntervalTriggerUnderBuff_ReportsFromItsUnitsTimer_UntilTheBuffEnds()
+        {
+            var p = Quiet();
+            var e = Enemy(2, 0);
+            var buff = Node<BuffEffectNode>(3200, p);
+            var pulse = Node<IntervalTriggerNode>(2400, p);
+            var melee = Node<MeleeEffectNode>(3000, p);
+            buff.AttachChildNode(pulse);
+            pulse.AttachChildNode(melee);
+            var at = new List<Vector3>();
+            Hub.OnMeleeAttack += (n, s, d, pos) => at.Add(pos);
+            buff.Effect(p, new List<Actor> { e });
+            Game.Frames(95);
+            Assert.Equal(3, at.Count);
+            Assert.All(at, v => Assert.Equal(2, v.x, 3));
+            Assert.Single(SingletonObj<SkillManager>.I.Timers);
+            Game.Frames(120);
+            Assert.Empty(SingletonObj<SkillManager>.I.Timers);
+        }
+
+        [Fact]
+        public void EventTrigger_FiresOnlyOnItsEvent()
+        {
+            var p = Quiet();
+            var e = Enemy(2, 0);
+            var onKill = Node<EventTriggerNode>(2310, p);
+            var slow = Node<BuffEffectNode>(3300, p);
+            onKill.AttachChildNode(slow);
+            onKill.TriggerEvent(p, NodeEvent.Hit, new List<Actor> { e });
+            Assert.Empty(e.BuffList);
+            onKill.TriggerEvent(p, NodeEvent.ActorDead, new List<Actor> { e });
+            Assert.IsType<MoveSpeedDown>(Assert.Single(e.BuffList));
+        }
+
+        [Fact]
+        public void EffectUnits_BornIdleReleaseDeath_FreezeAlphaClear_TimedEffectEnds()
+        {
+            var p = Quiet();
+            var e = Enemy(2, 0);
+            Node<BuffEffectNode>(3200, p).Effect(p, new List<Actor> { e });
+            Game.Frames(70);
+            var units = e.BuffList[0].EffectCtrl.ActorEffects;
+            bool All(params string[] s) => units.TrueForAll(u => s.Any(u.Animator_Effect.GetCurrentAnimatorStateInfo(0).IsName));
+            Assert.True(All("idle_1", "idle_2"));
+            e.BuffList[0].EffectCtrl.OutBurst();
+            Game.Frames(1);
+            Assert.True(All("release"));
+            GameDriver.I.TimeFreeze = true;
+            Assert.All(units, u => Assert.Equal(0, u.Animator_Effect.speed));
+            GameDriver.I.TimeFreeze = false;
+            GameDataManager.Instance.SetAutoEffectAlpha(false);
+            GameDataManager.Instance.SetEffectAlpha(4);
+            Assert.All(units, u => Assert.Equal(0.4f, u.GetComponentInChildren<SpriteRenderer>().color.a, 3));
+            Hub.NotifyClearBattleEffect();
+            Assert.Empty(e.BuffList);
+            Assert.DoesNotContain("fire(Clone)", Game.Screen);
+            var timed = ObjectPool<ActorEffectCtrl>.I.Get();
+            timed.InitActorEffectWithOutBuffSkill("slash", new Rect(0, 0, 1, 1), null);
+            Game.Frames(30);
+            Assert.True(timed.active);
+            Game.Frames(30);
+            Assert.False(timed.active);
+        }
+    }
+}
