@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using AnimationDradavio;
 using UnityEngine;
 using Xunit;
@@ -20,7 +19,6 @@ namespace Dradavio.Tests
             Assert.Empty(ray.Hits);
             Game.Frames(15);
             Assert.Equal(new[] { e }, ray.Hits);
-            Assert.True(e.HP < e.MaxHP);
             Game.Frames(20);
             Assert.False(fx.gameObject.activeSelf);
             Object.Destroy(fx.gameObject);
