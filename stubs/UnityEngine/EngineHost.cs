@@ -111,10 +111,10 @@ namespace UnityEngine
             return hit;
         }
 
-        // Destroys every object and clears the engine state (between tests)
+        // Destroys every object, the last made first, and clears the engine state (between tests)
         public static void Reset()
         {
-            foreach (var r in roots.ToArray())
+            foreach (var r in roots.ToArray().Reverse())
             {
                 try { DestroyNow(r); }
                 catch (Exception e) { Console.Error.WriteLine("Reset: " + e); }
