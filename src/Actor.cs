@@ -7,7 +7,6 @@ namespace Dradavio
     // actor table.
     public class Actor
     {
-        public int ID { get; set; }
         public CsvActor Csv { get; private set; }
         // The map scene the actor is on (null when off the map).
         public object Map { get; set; }
@@ -31,7 +30,6 @@ namespace Dradavio
         public virtual void Init(CsvActor csv, int x, int y)
         {
             Csv = csv;
-            ID = csv.id;
             MaxHP = HP = csv.hp;
             MaxShell = Shell = csv.shell;
             MoveSpeed = csv.move_speed;

@@ -16,18 +16,13 @@ namespace AnimationDradavio
             actions[e] = cur + a;
         }
 
-        public void Broadcast(AnimationMotionEvent e)
-        {
-            if (actions.TryGetValue(e, out var a))
-            {
-                a?.Invoke();
-            }
-        }
-
         // Animation event
         public void NotifySkillCal()
         {
-            Broadcast(AnimationMotionEvent.NotifySkillCal);
+            if (actions.TryGetValue(AnimationMotionEvent.NotifySkillCal, out var a))
+            {
+                a?.Invoke();
+            }
         }
     }
 }

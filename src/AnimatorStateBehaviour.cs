@@ -5,14 +5,13 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Attached to animator states in the controller; forwards their enter/update/exit to the callbacks
+    // Attached to animator states in the controller; forwards their enter/exit to the callbacks
     // registered for that animator with Regist (or animator.Regist, AnimatorStateBehaviourExt).
     public class AnimatorStateBehaviour : StateMachineBehaviour
     {
         public enum StateType
         {
             OnStateEnter,
-            OnStateUpdate,
             OnStateExit,
         }
 
@@ -27,11 +26,6 @@ namespace Dradavio
         public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
             Fire(animator, StateType.OnStateEnter, stateInfo, layerIndex);
-        }
-
-        public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-        {
-            Fire(animator, StateType.OnStateUpdate, stateInfo, layerIndex);
         }
 
         public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)

@@ -8,14 +8,14 @@ namespace Dradavio
     // The brain (root) of the workshop map.
     public class BrainNodeUnit : MonoBehaviour, IConnectedByLine, IPointerClickHandler
     {
-        [SerializeField] private Image IconImg;
         [SerializeField] private Text NameText;
         [SerializeField] private GameObject SelObj;
 
         public BrainNode BrainNode { get; private set; }
         private RectTransform Rect => transform as RectTransform;
-        public Vector2 StartPos => Rect.anchoredPosition + new Vector2(Rect.sizeDelta.x * Rect.localScale.x / 2, 0);
-        public Vector2 EndPos => Rect.anchoredPosition - new Vector2(Rect.sizeDelta.x * Rect.localScale.x / 2, 0);
+        private Vector2 HalfWidth => new Vector2(Rect.sizeDelta.x * Rect.localScale.x / 2, 0);
+        public Vector2 StartPos => Rect.anchoredPosition + HalfWidth;
+        public Vector2 EndPos => Rect.anchoredPosition - HalfWidth;
 
         public Action<BrainNodeUnit> Action_OnClickBrainBtn;
 

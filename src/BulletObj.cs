@@ -5,7 +5,5 @@ namespace Dradavio
     // The scene object of a bullet.
     public class BulletObj : MonoBehaviour
     {
-        public SkillNode ReleaseNode;
-        public Actor Sender;
     }
 }

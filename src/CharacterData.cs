@@ -13,7 +13,6 @@ namespace Dradavio
         // Reserved nodes per (int)difficulty; a taken reserve stays as a null entry.
         private Dictionary<int, List<SkillNodeSaveData>> reserveDic = new Dictionary<int, List<SkillNodeSaveData>>();
 
-        public int ID => id;
         public bool Unlocked { get => unlocked; set => unlocked = value; }
         public bool Cleared { get => cleared; set => cleared = value; }
         public Difficulty ClearMax { get => clearMax; set => clearMax = value; }

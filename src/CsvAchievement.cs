@@ -1,6 +1,6 @@
 namespace Dradavio
 {
-    // Row of Csv/Achievement. unlock_type/unlock_id name what reaching it unlocks (read by whoever grants it).
+    // Row of Csv/Achievement. unlock_type/unlock_id name what reaching it unlocks (nothing grants achievements yet).
     public class CsvAchievement
     {
         public int id;

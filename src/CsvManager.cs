@@ -58,20 +58,16 @@ namespace Dradavio
         public CsvCharacter GetCsvCharacter(int id) => Find(characters, id);
         public Dictionary<int, CsvDifficulty> GetCsvDifficultys() => difficultys;
         public CsvDifficulty GetCsvDifficulty(int id) => Find(difficultys, id);
-        public Dictionary<int, CsvAchievement> GetCsvAchievements() => achievements;
         public CsvAchievement GetCsvAchievement(int id) => Find(achievements, id);
         public Dictionary<int, CsvLevel> GetCsvLevels() => levels;
         public CsvLevel GetCsvLevel(int id) => Find(levels, id);
-        public Dictionary<int, CsvActor> GetCsvActors() => actors;
         public CsvActor GetCsvActor(int id) => Find(actors, id);
         public CsvActorBuff GetCsvActorBuff(int id) => Find(actorBuffs, id);
         public CsvActorEffect GetActorEffect(string name) => Find(actorEffects, name);
         public Dictionary<int, CsvSkillNode> GetCsvSkillNodes() => skillNodes;
         public CsvSkillNode GetCsvSkillNode(int id) => Find(skillNodes, id);
         public CsvSkillNodeEffect GetCsvSkillNodeEffect(int id) => Find(skillNodeEffects, id);
-        public Dictionary<int, CsvWeightSkillOrgan> GetCsvWeightSkillOrgans() => weightSkillOrgans;
         public CsvWeightSkillOrgan GetCsvWeightSkillOrgan(int id) => Find(weightSkillOrgans, id);
-        public Dictionary<int, CsvPotion> GetCsvPotions() => potions;
         public CsvPotion GetCsvPotion(int id) => Find(potions, id);
 
         // The levels of a run in play order (training maps left out).

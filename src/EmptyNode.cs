@@ -10,7 +10,5 @@ namespace Dradavio
         }
 
         public override bool IsEmpty() => true;
-
-        public override float GetInterval(Actor actor) => 0;
     }
 }

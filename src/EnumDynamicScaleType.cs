@@ -2,7 +2,6 @@ namespace Dradavio
 {
     public enum EnumDynamicScaleType
     {
-        None,
-        Range
+        None
     }
 }

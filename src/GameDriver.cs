@@ -53,34 +53,23 @@ namespace Dradavio
             UIManager.Instance.ShowUIContent<UIStartAni>(nameof(UIStartAni), UILayerType.General).ShowUI();
         }
 
-        // Registering twice keeps one entry.
-        public void RegUpdate(IUpdate u, bool reg = true)
-        {
-            if (reg)
-            {
-                if (updateSet.Add(u))
-                {
-                    updates.Add(u);
-                }
-            }
-            else if (updateSet.Remove(u))
-            {
-                updates.Remove(u);
-            }
-        }
+        public void RegUpdate(IUpdate u, bool reg = true) => Reg(updates, updateSet, u, reg);
 
-        public void RegUpdateNode(IUpdateNode n, bool reg = true)
+        public void RegUpdateNode(IUpdateNode n, bool reg = true) => Reg(nodes, nodeSet, n, reg);
+
+        // Registering twice keeps one entry.
+        private static void Reg<T>(List<T> list, HashSet<T> set, T item, bool reg)
         {
             if (reg)
             {
-                if (nodeSet.Add(n))
+                if (set.Add(item))
                 {
-                    nodes.Add(n);
+                    list.Add(item);
                 }
             }
-            else if (nodeSet.Remove(n))
+            else if (set.Remove(item))
             {
-                nodes.Remove(n);
+                list.Remove(item);
             }
         }
 
@@ -124,7 +113,7 @@ namespace Dradavio
             BugReporter.Instance.FlushReports();
         }
 
-        // The one place the game data is written (settings, unlocks, clears).
+        // Writes the game data (settings, unlocks, clears); a run's end writes it too (MapSceneManager).
         void OnApplicationQuit()
         {
             GameDataManager.Instance?.Save(GameData.GetData());

@@ -7,8 +7,8 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Keeps the run save in ClientCfg.PERSISTENT_PATH/gamesave: written by RecordPlayer (each run level
-    // entered, workshop closed), deleted when the run ends; RecoverPlayer rebuilds the player from it.
+    // Keeps the run save in ClientCfg.PERSISTENT_PATH/gamesave: written by RecordPlayer (a run level entered
+    // or won, workshop closed, back to the title), deleted when the run ends; RecoverPlayer rebuilds the player.
     public class GameSaveManager
     {
         private static GameSaveManager instance;

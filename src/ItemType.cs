@@ -2,8 +2,6 @@ namespace Dradavio
 {
     public enum ItemType
     {
-        NULL,
-        Skill,
-        Potion
+        NULL
     }
 }

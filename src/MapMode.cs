@@ -3,7 +3,6 @@ namespace Dradavio
     public enum MapMode
     {
         Normal,
-        Boss,
         Train,
     }
 }

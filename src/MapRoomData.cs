@@ -4,18 +4,15 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // One battle room: its mode, bounds and the actors on it (those of its scene).
+    // One battle room: its mode and the actors on it (those of its scene).
     public class MapRoomData
     {
         public MapMode MapMode { get; }
-        public CsvLevel CsvLevel { get; }
         public MapScene Scene { get; }
-        public Rect Bounds { get; } = new Rect(-12, -7, 24, 14);
 
         public MapRoomData(MapScene scene, CsvLevel level)
         {
             Scene = scene;
-            CsvLevel = level;
             MapMode = level.map_mode;
         }
 

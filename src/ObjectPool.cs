@@ -19,14 +19,6 @@ namespace Dradavio
         protected virtual bool initialStack => false;
         protected virtual int initialCapacity => 0;
 
-        public int countActive
-        {
-            get
-            {
-                active.RemoveWhere(IsDestroyed);
-                return active.Count;
-            }
-        }
         public int countInactive => stack.Count;
 
         public T Get()

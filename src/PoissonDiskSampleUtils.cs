@@ -6,8 +6,9 @@ namespace Dradavio
     // Bridson's Poisson-disk sampling: points at least radius apart over a size x size square from (0,0).
     public static class PoissonDiskSampleUtils
     {
-        public static List<Vector2> Generate(float radius, int k, float size = 20f)
+        public static List<Vector2> Generate(float radius, int k)
         {
+            const float size = 20f;
             var points = new List<Vector2>();
             float cell = radius / Mathf.Sqrt(2);
             int n = Mathf.CeilToInt(size / cell);

@@ -48,7 +48,7 @@ namespace Dradavio
             }
         }
 
-        [SerializeField] private Image IconImg;
+        [SerializeField] private Image IconImg; // not read, but its Graphic is what the pointer hits
         [SerializeField] private Text NameText;
         [SerializeField] private GameObject SelObj, PosSelObj, ReplaceSelObj;
         [SerializeField] private GameObject CompatibleObj, PartlyCompatibleObj, NotCompatibleObj;

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // A straight bar joining a node to its parent: x size is the length, y scale the thickness.
+    // A straight bar joining a node to its parent: x size is the length, y size the thickness.
     public class SkillNodeLineUnit : MonoBehaviour
     {
         public class Pool : ObjectPool<SkillNodeLineUnit>

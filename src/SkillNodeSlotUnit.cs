@@ -47,7 +47,7 @@ namespace Dradavio
             }
         }
 
-        [SerializeField] private Image SlotImg;
+        [SerializeField] private Image SlotImg; // not read, but its Graphic is what the pointer hits
         [SerializeField] private GameObject AvailableObj, NotAvailableObj;
         [SerializeField] private GameObject SelObj, PosSelObj, ReplaceSelObj;
 

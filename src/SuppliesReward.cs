@@ -3,6 +3,5 @@ namespace Dradavio
     // A supplies drop on the map: flies to the player (magnet) and is collected.
     public class SuppliesReward : IMagnet
     {
-        public int Cell;
     }
 }

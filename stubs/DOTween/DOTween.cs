@@ -10,12 +10,12 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic
+        Linear, OutQuad
     }
 
     public abstract class Tween
     {
-        public TweenCallback onComplete, onUpdate, onKill;
+        public TweenCallback onComplete;
         public object target;
         internal Ease ease = Ease.OutQuad;
         internal float duration, elapsed;
@@ -38,8 +38,7 @@ namespace DG.Tweening
             BeginOnce();
             elapsed += dt;
             float t = duration <= 0 ? 1 : Mathf.Min(elapsed / duration, 1);
-            Apply(Evaluate(ease, t));
-            onUpdate?.Invoke();
+            Apply(ease == Ease.Linear ? t : 1 - (1 - t) * (1 - t)); // OutQuad: DOTween's default ease
             if (t >= 1)
                 Finish(true);
         }
@@ -52,24 +51,6 @@ namespace DG.Tweening
             TweenRunner.Tweens.Remove(this);
             if (complete)
                 onComplete?.Invoke();
-            onKill?.Invoke();
-        }
-
-        static float Evaluate(Ease e, float t)
-        {
-            switch (e)
-            {
-                case Ease.Linear: return t;
-                case Ease.InSine: return 1 - Mathf.Cos(t * Mathf.PI / 2);
-                case Ease.OutSine: return Mathf.Sin(t * Mathf.PI / 2);
-                case Ease.InOutSine: return -(Mathf.Cos(Mathf.PI * t) - 1) / 2;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - (-2 * t + 2) * (-2 * t + 2) / 2;
-                case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: return 1 - (1 - t) * (1 - t) * (1 - t);
-                case Ease.InOutCubic: return t < 0.5f ? 4 * t * t * t : 1 - (-2 * t + 2) * (-2 * t + 2) * (-2 * t + 2) / 2;
-                default: return 1 - (1 - t) * (1 - t); // OutQuad, DOTween's default ease
-            }
         }
     }
 
@@ -130,13 +111,7 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
-            t.ease = ease == Ease.Unset ? Ease.OutQuad : ease;
-            return t;
-        }
-
-        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onComplete = action;
+            t.ease = ease;
             return t;
         }
     }

@@ -31,9 +31,6 @@ namespace Swift
         // 0 .. max-1 (0 when max <= 0).
         public int Next(int max) => max <= 0 ? 0 : (int)((long)Next() * max >> 31);
 
-        // min .. max-1.
-        public int Next(int min, int max) => min + Next(max - min);
-
         // 0 .. 1 (1 excluded).
         public float NextFloat() => (Next() >> 7) / 16777216f;
 

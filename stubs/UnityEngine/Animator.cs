@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Animator and its controller assets (states, transitions, clips with events, state machine behaviours): the Unity engine is not on these machines.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json;
@@ -11,7 +10,7 @@ namespace UnityEngine
     public sealed class AnimationClip : Object
     {
         internal float len = 1;
-        internal List<(float time, string function, object param)> events = new List<(float, string, object)>();
+        internal List<(float time, string function)> events = new List<(float, string)>();
 
         public float length => len;
 
@@ -20,11 +19,7 @@ namespace UnityEngine
             var c = new AnimationClip { name = name, len = e.TryGetProperty("length", out var l) ? l.GetSingle() : len };
             if (e.TryGetProperty("events", out var evs))
                 foreach (var ev in evs.EnumerateArray())
-                {
-                    object p = null;
-                    if (ev.TryGetProperty("param", out var pe)) p = pe.ValueKind == JsonValueKind.Number ? pe.GetDouble() : pe.ToString();
-                    c.events.Add((ev.GetProperty("time").GetSingle(), ev.GetProperty("function").GetString(), p));
-                }
+                    c.events.Add((ev.GetProperty("time").GetSingle(), ev.GetProperty("function").GetString()));
             return c;
         }
     }
@@ -192,14 +187,8 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) => triggers.Add(name);
-        public void ResetTrigger(string name) => triggers.Remove(name);
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
-
-        public T GetBehaviour<T>() where T : StateMachineBehaviour => GetBehaviours<T>().FirstOrDefault();
-
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour =>
-            ctrl == null ? new T[0] : ctrl.states.SelectMany(Behs).OfType<T>().ToArray();
 
         StateMachineBehaviour[] Behs(RuntimeAnimatorController.State s)
         {
@@ -266,23 +255,21 @@ namespace UnityEngine
             foreach (var b in Behs(s)) b.OnStateEnter(this, Info(s), 0);
         }
 
-        // Animation events call the named method on the MonoBehaviours of this GameObject
+        // Animation events call the named parameterless method on the MonoBehaviours of this GameObject
         void FireEvents(RuntimeAnimatorController.State s, float from, float to)
         {
             var clip = ctrl.ClipOf(s);
             if (clip == null || to <= from) return;
-            foreach (var (time, fn, param) in clip.events.ToArray())
+            foreach (var (time, fn) in clip.events.ToArray())
             {
                 if (time <= from || time > to) continue;
                 foreach (var mb in gameObject.GetComponents<MonoBehaviour>())
                 {
                     MethodInfo m = null;
                     for (var ty = mb.GetType(); ty != null && m == null; ty = ty.BaseType)
-                        m = ty.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == fn && x.GetParameters().Length <= 1);
+                        m = ty.GetMethod(fn, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
                     if (m == null) continue;
-                    var ps = m.GetParameters();
-                    object arg = ps.Length == 0 || param == null ? null : ps[0].ParameterType == typeof(string) ? param.ToString() : Convert.ChangeType(param, ps[0].ParameterType, CultureInfo.InvariantCulture);
-                    try { m.Invoke(mb, ps.Length == 0 ? null : new[] { arg }); }
+                    try { m.Invoke(mb, null); }
                     catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
                 }
             }

@@ -28,9 +28,8 @@ namespace UnityEngine
         public static void Step(float dt)
         {
             Time.unscaledDeltaTime = dt;
-            Time.deltaTime = dt * Time.timeScale;
-            Time.time += Time.deltaTime;
-            Time.unscaledTime += dt;
+            Time.deltaTime = dt;
+            Time.time += dt;
             Time.frameCount++;
             foreach (var r in roots.ToArray()) Sync(r);
             var now = behaviours.ToArray();
@@ -125,9 +124,8 @@ namespace UnityEngine
             toDestroy.Clear();
             OpenedUrls.Clear();
             QuitRequested = quitSent = false;
-            Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0;
+            Time.time = Time.deltaTime = Time.unscaledDeltaTime = 0;
             Time.frameCount = 0;
-            Time.timeScale = 1;
             Resources.ClearCache();
         }
 
@@ -274,7 +272,7 @@ namespace UnityEngine
             return c;
         }
 
-        // what: null stops all of owner's coroutines, else the one started as (or now waiting on) that IEnumerator, or that Coroutine
+        // what: null stops all of owner's coroutines, else that Coroutine or the one started as (or now waiting on) that IEnumerator
         internal static void StopCoroutines(MonoBehaviour owner, object what)
         {
             foreach (var c in coroutines.ToArray())

@@ -17,7 +17,6 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
     public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
-    public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
     public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
 
@@ -50,59 +49,27 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem)
         {
-            eventSystemRef = eventSystem;
-        }
-
-        private readonly EventSystem eventSystemRef;
-
-        public bool used { get; private set; }
-
-        public void Use() => used = true;
-
-        public GameObject selectedObject
-        {
-            get => eventSystemRef.currentSelectedGameObject;
-            set => eventSystemRef.SetSelectedGameObject(value, this);
         }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
+        public enum InputButton { Left }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
         }
 
-        public int pointerId { get; set; } = -1;
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public Vector2 scrollDelta { get; set; }
         public InputButton button { get; set; }
-        public int clickCount { get; set; }
         public bool dragging { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
-        public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
-        public List<GameObject> hovered = new List<GameObject>();
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
-        public float distance;
-        public int index;
-        public int depth;
-        public Vector2 screenPosition;
-
-        public bool isValid => gameObject != null;
-
-        public void Clear() => this = default;
-
-        public override string ToString() => "Name: " + gameObject + "\nscreenPosition: " + screenPosition;
     }
 
     public class EventSystem : UIBehaviour
@@ -119,7 +86,6 @@ namespace UnityEngine.EventSystems
                     s_Current = FindObjectOfType<EventSystem>() ?? new GameObject("EventSystem").AddComponent<EventSystem>();
                 return s_Current;
             }
-            set => s_Current = value;
         }
 
         public GameObject currentSelectedGameObject => m_Selected;
@@ -162,10 +128,7 @@ namespace UnityEngine.EventSystems
                 if (root.activeInHierarchy)
                     Collect(root.transform, eventData.position, hits);
             for (int i = hits.Count - 1; i >= 0; i--)
-                raycastResults.Add(new RaycastResult
-                {
-                    gameObject = hits[i].gameObject, depth = i, index = raycastResults.Count, screenPosition = eventData.position
-                });
+                raycastResults.Add(new RaycastResult { gameObject = hits[i].gameObject });
         }
 
         private static void Collect(Transform t, Vector2 pos, List<Graphic> hits)
@@ -233,18 +196,11 @@ namespace UnityEngine.EventSystems
             return go.transform.position;
         }
 
-        private static PointerEventData Data(GameObject go, Vector2 pos) => new PointerEventData(EventSystem.current)
-        {
-            position = pos, pressPosition = pos, clickCount = 1,
-            pointerCurrentRaycast = new RaycastResult { gameObject = go, screenPosition = pos },
-            pointerPressRaycast = new RaycastResult { gameObject = go, screenPosition = pos }
-        };
-
         public static void Hover(GameObject go)
         {
             Vector2 pos = Centre(go);
             InputHost.Pointer(pos);
-            Enter(go, Data(go, pos));
+            Enter(go, new PointerEventData(EventSystem.current) { position = pos });
         }
 
         // Enter, down, up and click on the object (or the nearest handler above it); Button.onClick fires on click.
@@ -269,11 +225,9 @@ namespace UnityEngine.EventSystems
                 EngineHost.Step(1f / 60);
                 Vector2 pos = Vector2.Lerp(a, b, (float)i / DragFrames);
                 InputHost.Pointer(pos);
-                e.delta = pos - e.position;
                 e.position = pos;
                 EventSystem.current.RaycastAll(e, hits);
-                e.pointerCurrentRaycast = hits.Count > 0 ? hits[0] : default;
-                Enter(i == DragFrames ? to : e.pointerCurrentRaycast.gameObject, e);
+                Enter(i == DragFrames ? to : hits.Count > 0 ? hits[0].gameObject : null, e);
                 if (e.pointerDrag == null)
                     continue;
                 if (!e.dragging)
@@ -305,7 +259,7 @@ namespace UnityEngine.EventSystems
         {
             Vector2 pos = Centre(go);
             InputHost.Pointer(pos);
-            PointerEventData e = Data(go, pos);
+            PointerEventData e = new PointerEventData(EventSystem.current) { position = pos };
             Enter(go, e);
             EventSystem es = EventSystem.current;
             if (Events.Handler<ISelectHandler>(go) != es.currentSelectedGameObject)
@@ -319,7 +273,6 @@ namespace UnityEngine.EventSystems
         private static void Enter(GameObject target, PointerEventData e)
         {
             GameObject old = entered;
-            e.pointerEnter = target;
             if (old == target)
                 return;
             HashSet<Transform> newChain = new HashSet<Transform>();
@@ -335,10 +288,7 @@ namespace UnityEngine.EventSystems
             }
             entered = target;
             for (Transform t = target != null ? target.transform : null; t != null && t != common; t = t.parent)
-            {
                 Events.Execute<IPointerEnterHandler>(t.gameObject, h => h.OnPointerEnter(e));
-                e.hovered.Add(t.gameObject);
-            }
         }
     }
 }

@@ -10,20 +10,16 @@ namespace UnityEngine.InputSystem.Controls
     {
         internal bool down, prev, pulse; // pulse: pressed by InputHost.Press, released after the next frame
         internal Func<bool> source;      // derived buttons (stick directions, anyKey) read their state from here
-        internal InputDevice device;
 
         public bool isPressed => source != null ? source() : down;
 
         public bool wasPressedThisFrame => isPressed && !prev;
-
-        public bool wasReleasedThisFrame => !isPressed && prev;
 
         public float ReadValue() => isPressed ? 1 : 0;
     }
 
     public class KeyControl : ButtonControl
     {
-        public Key keyCode { get; internal set; }
     }
 
     public class Vector2Control
@@ -57,27 +53,16 @@ namespace UnityEngine.InputSystem
 {
     public enum Key
     {
-        None, Space, Enter, Tab, Backquote, Quote, Semicolon, Comma, Period, Slash, Backslash, LeftBracket, RightBracket,
-        Minus, Equals, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Digit1, Digit2, Digit3, Digit4, Digit5, Digit6, Digit7, Digit8, Digit9, Digit0,
-        LeftShift, RightShift, LeftAlt, RightAlt, LeftCtrl, RightCtrl, LeftMeta, RightMeta, ContextMenu, Escape,
-        LeftArrow, RightArrow, UpArrow, DownArrow, Backspace, PageDown, PageUp, Home, End, Insert, Delete, CapsLock,
-        NumLock, PrintScreen, ScrollLock, Pause, NumpadEnter, NumpadDivide, NumpadMultiply, NumpadPlus, NumpadMinus,
-        NumpadPeriod, NumpadEquals, Numpad0, Numpad1, Numpad2, Numpad3, Numpad4, Numpad5, Numpad6, Numpad7, Numpad8,
-        Numpad9, F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12
+        None, Space, Enter, Tab, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        LeftShift, RightShift, Escape, LeftArrow, RightArrow, UpArrow, DownArrow, NumpadEnter
     }
 
     public class InputDevice
     {
         internal readonly List<ButtonControl> buttons = new List<ButtonControl>();
-        internal bool updated;
-
-        // True in the frame after the host changed one of the device's controls.
-        public bool wasUpdatedThisFrame => updated;
 
         internal T Add<T>(T b) where T : ButtonControl
         {
-            b.device = this;
             buttons.Add(b);
             return b;
         }
@@ -91,9 +76,9 @@ namespace UnityEngine.InputSystem
 
         internal Keyboard()
         {
-            keys = new KeyControl[(int)Key.F12 + 1];
+            keys = new KeyControl[(int)Key.NumpadEnter + 1];
             for (int i = 1; i < keys.Length; i++)
-                keys[i] = Add(new KeyControl { keyCode = (Key)i });
+                keys[i] = Add(new KeyControl());
             keys[0] = new KeyControl();
             anyKey = Button(() => Array.Exists(keys, k => k.down));
         }
@@ -103,39 +88,6 @@ namespace UnityEngine.InputSystem
         public KeyControl this[Key key] => keys[(int)key];
 
         public ButtonControl anyKey { get; }
-        public KeyControl escapeKey => this[Key.Escape];
-        public KeyControl enterKey => this[Key.Enter];
-        public KeyControl numpadEnterKey => this[Key.NumpadEnter];
-        public KeyControl spaceKey => this[Key.Space];
-        public KeyControl tabKey => this[Key.Tab];
-        public KeyControl backspaceKey => this[Key.Backspace];
-        public KeyControl deleteKey => this[Key.Delete];
-        public KeyControl upArrowKey => this[Key.UpArrow];
-        public KeyControl downArrowKey => this[Key.DownArrow];
-        public KeyControl leftArrowKey => this[Key.LeftArrow];
-        public KeyControl rightArrowKey => this[Key.RightArrow];
-        public KeyControl pageUpKey => this[Key.PageUp];
-        public KeyControl pageDownKey => this[Key.PageDown];
-        public KeyControl leftShiftKey => this[Key.LeftShift];
-        public KeyControl rightShiftKey => this[Key.RightShift];
-        public KeyControl leftCtrlKey => this[Key.LeftCtrl];
-        public KeyControl rightCtrlKey => this[Key.RightCtrl];
-        public KeyControl leftAltKey => this[Key.LeftAlt];
-        public KeyControl rightAltKey => this[Key.RightAlt];
-        public KeyControl aKey => this[Key.A]; public KeyControl bKey => this[Key.B]; public KeyControl cKey => this[Key.C];
-        public KeyControl dKey => this[Key.D]; public KeyControl eKey => this[Key.E]; public KeyControl fKey => this[Key.F];
-        public KeyControl gKey => this[Key.G]; public KeyControl hKey => this[Key.H]; public KeyControl iKey => this[Key.I];
-        public KeyControl jKey => this[Key.J]; public KeyControl kKey => this[Key.K]; public KeyControl lKey => this[Key.L];
-        public KeyControl mKey => this[Key.M]; public KeyControl nKey => this[Key.N]; public KeyControl oKey => this[Key.O];
-        public KeyControl pKey => this[Key.P]; public KeyControl qKey => this[Key.Q]; public KeyControl rKey => this[Key.R];
-        public KeyControl sKey => this[Key.S]; public KeyControl tKey => this[Key.T]; public KeyControl uKey => this[Key.U];
-        public KeyControl vKey => this[Key.V]; public KeyControl wKey => this[Key.W]; public KeyControl xKey => this[Key.X];
-        public KeyControl yKey => this[Key.Y]; public KeyControl zKey => this[Key.Z];
-        public KeyControl digit1Key => this[Key.Digit1]; public KeyControl digit2Key => this[Key.Digit2];
-        public KeyControl digit3Key => this[Key.Digit3]; public KeyControl digit4Key => this[Key.Digit4];
-        public KeyControl digit5Key => this[Key.Digit5]; public KeyControl digit6Key => this[Key.Digit6];
-        public KeyControl digit7Key => this[Key.Digit7]; public KeyControl digit8Key => this[Key.Digit8];
-        public KeyControl digit9Key => this[Key.Digit9]; public KeyControl digit0Key => this[Key.Digit0];
     }
 
     public class Pointer : InputDevice
@@ -144,8 +96,6 @@ namespace UnityEngine.InputSystem
         {
             press = Button();
         }
-
-        public static Pointer current => InputHost.Ms;
 
         public Vector2Control position { get; } = new Vector2Control();
         public Vector2Control delta { get; } = new Vector2Control();
@@ -157,15 +107,12 @@ namespace UnityEngine.InputSystem
         internal Mouse()
         {
             rightButton = Button();
-            middleButton = Button();
         }
 
-        public static new Mouse current => InputHost.Ms;
+        public static Mouse current => InputHost.Ms;
 
         public ButtonControl leftButton => press;
         public ButtonControl rightButton { get; }
-        public ButtonControl middleButton { get; }
-        public Vector2Control scroll { get; } = new Vector2Control();
     }
 
     public class Gamepad : InputDevice
@@ -198,10 +145,6 @@ namespace UnityEngine.InputSystem
         public ButtonControl buttonEast { get; }
         public ButtonControl buttonWest { get; }
         public ButtonControl buttonNorth { get; }
-        public ButtonControl aButton => buttonSouth;
-        public ButtonControl bButton => buttonEast;
-        public ButtonControl xButton => buttonWest;
-        public ButtonControl yButton => buttonNorth;
         public ButtonControl leftShoulder { get; }
         public ButtonControl rightShoulder { get; }
         public ButtonControl leftTrigger { get; }
@@ -228,7 +171,7 @@ namespace UnityEngine.InputSystem
 
         static InputHost()
         {
-            for (Key k = Key.Space; k <= Key.F12; k++)
+            for (Key k = Key.Space; k <= Key.NumpadEnter; k++)
                 controls[k.ToString()] = Kb[k];
             foreach (var p in typeof(Gamepad).GetProperties())
                 if (p.GetValue(Pad) is ButtonControl b)
@@ -258,22 +201,16 @@ namespace UnityEngine.InputSystem
         {
             b.down = down;
             b.pulse = pulse;
-            b.device.updated = true;
         }
 
-        // Gamepad left stick (right stick with right = true); stays until set again.
-        public static void Stick(float x, float y, bool right = false)
-        {
-            (right ? Pad.rightStick : Pad.leftStick).value = new Vector2(x, y);
-            Pad.updated = true;
-        }
+        // Gamepad left stick; stays until set again.
+        public static void Stick(float x, float y) => Pad.leftStick.value = new Vector2(x, y);
 
         // Moves the mouse; the move is the mouse delta of the next frame.
         public static void Pointer(Vector2 position)
         {
             Ms.delta.value += position - Ms.position.value;
             Ms.position.value = position;
-            Ms.updated = true;
         }
 
         // Releases every control and centres the sticks (for a fresh start in tests).
@@ -289,19 +226,15 @@ namespace UnityEngine.InputSystem
         {
             foreach (InputDevice dev in new InputDevice[] { Kb, Ms, Pad })
             {
-                dev.updated = false;
                 foreach (ButtonControl b in dev.buttons)
                     b.prev = b.isPressed;
                 foreach (ButtonControl b in dev.buttons)
                 {
                     if (b.pulse)
-                    {
                         b.down = b.pulse = false;
-                        dev.updated = true;
-                    }
                 }
             }
-            Ms.delta.value = Ms.scroll.value = Vector2.zero;
+            Ms.delta.value = Vector2.zero;
         }
     }
 }

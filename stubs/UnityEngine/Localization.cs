@@ -30,8 +30,6 @@ namespace UnityEngine.Localization
     {
         public LocaleIdentifier Identifier { get; set; }
 
-        public string LocaleName => Identifier.Code;
-
         public static Locale CreateLocale(string code) => new Locale { Identifier = new LocaleIdentifier(code) };
 
         public override string ToString() => Identifier.Code;
@@ -42,8 +40,6 @@ namespace UnityEngine.Localization.Settings
 {
     public interface ILocalesProvider
     {
-        List<Locale> Locales { get; }
-
         Locale GetLocale(LocaleIdentifier id);
     }
 
@@ -66,20 +62,12 @@ namespace UnityEngine.Localization.Settings
             selected = locales.GetLocale(new LocaleIdentifier("en"));
         }
 
-        public static event Action<Locale> SelectedLocaleChanged;
-
         public static ILocalesProvider AvailableLocales => locales;
 
         public static Locale SelectedLocale
         {
             get => selected;
-            set
-            {
-                if (value == selected)
-                    return;
-                selected = value;
-                SelectedLocaleChanged?.Invoke(value);
-            }
+            set => selected = value;
         }
     }
 }

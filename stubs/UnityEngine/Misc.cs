@@ -11,9 +11,7 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static int frameCount { get; internal set; }
-        public static float timeScale { get; set; } = 1;
     }
 
     public static class Debug
@@ -35,7 +33,6 @@ namespace UnityEngine
         }
 
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying => true;
         public static void OpenURL(string url) => EngineHost.OpenedUrls.Add(url);
         public static void Quit() => EngineHost.QuitRequested = true;
     }
@@ -79,47 +76,18 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute { }
-
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public abstract class PropertyAttribute : Attribute { }
 
     public class HeaderAttribute : PropertyAttribute
     {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
-    }
-
-    public class TooltipAttribute : PropertyAttribute
-    {
-        public readonly string tooltip;
-        public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
-    }
-
-    public class SpaceAttribute : PropertyAttribute
-    {
-        public SpaceAttribute() { }
-        public SpaceAttribute(float height) { }
-    }
-
-    public class RangeAttribute : PropertyAttribute
-    {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
-    }
-
-    public class TextAreaAttribute : PropertyAttribute
-    {
-        public TextAreaAttribute() { }
-        public TextAreaAttribute(int minLines, int maxLines) { }
+        public HeaderAttribute(string header) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class InspectorNameAttribute : PropertyAttribute
     {
-        public readonly string displayName;
-        public InspectorNameAttribute(string displayName) { this.displayName = displayName; }
+        public InspectorNameAttribute(string displayName) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
@@ -127,11 +95,7 @@ namespace UnityEngine
     {
         internal readonly Type[] types;
         public RequireComponent(Type requiredComponent) { types = new[] { requiredComponent }; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { types = new[] { requiredComponent, requiredComponent2 }; }
     }
-
-    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
-    public sealed class DisallowMultipleComponent : Attribute { }
 
     // ---- assets ----
 
@@ -139,11 +103,9 @@ namespace UnityEngine
     {
         readonly byte[] data;
 
-        public TextAsset(string text) { data = System.Text.Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { data = bytes; }
 
         public string text => System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
-        public byte[] bytes => data;
     }
 
     public sealed class Sprite : Object { }
@@ -187,9 +149,7 @@ namespace UnityEngine
             shots.Clear();
         }
 
-        public void Pause() => playing = false;
-
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1)
+        public void PlayOneShot(AudioClip clip)
         {
             if (clip != null) shots.Add((clip, Time.time + clip.length));
         }
@@ -219,25 +179,22 @@ namespace UnityEngine
     public sealed class SpriteRenderer : Renderer
     {
         public Color color { get; set; } = Color.white;
-        public Sprite sprite { get; set; }
     }
 
     public sealed class ParticleSystem : Component
     {
-        bool stopped, paused;
+        bool paused;
 
-        public bool isStopped => stopped;
-        public bool isPaused => paused;
-        public void Play() => stopped = paused = false;
+        // Nothing stops a particle system here, so it only plays or pauses.
+        public bool isStopped => false;
+        public void Play() => paused = false;
         public void Pause() => paused = true;
-        public void Stop() => stopped = true;
 
-        protected internal override string DumpState() => stopped ? "stopped" : paused ? "paused" : null;
+        protected internal override string DumpState() => paused ? "paused" : null;
     }
 
     public sealed class CircleCollider2D : Behaviour
     {
-        public float radius { get; set; } = 0.5f;
     }
 
     // UI world coordinates are screen pixels (an overlay canvas), so the main camera maps a point to itself

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Networking.UnityWebRequest (GET of an http(s) URL, a file:// URL or a file path): the Unity engine is not on these machines.
+// Stand-in for UnityEngine.Networking.UnityWebRequest (GET of an http(s) URL, or a file:// URL or file path read at once): the Unity engine is not on these machines.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -36,7 +36,7 @@ namespace UnityEngine.Networking
             {
                 task = url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase)
                     ? http.GetStringAsync(url)
-                    : File.ReadAllTextAsync(url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : url);
+                    : Task.FromResult(File.ReadAllText(url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : url));
             }
             catch (Exception e)
             {

@@ -18,7 +18,6 @@ namespace UnityEngine
         // Destroyed objects compare equal to null, as in Unity
         public static bool operator ==(Object a, Object b) => IsNull(a) ? IsNull(b) : !IsNull(b) && ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !IsNull(o);
         public override bool Equals(object other) => other is Object o ? this == o : other is null && destroyed;
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         public override string ToString() => $"{name} ({GetType().FullName})";
@@ -47,7 +46,6 @@ namespace UnityEngine
         internal bool self = true;
         internal bool template; // a loaded prefab or one being built: not in the scene, no lifecycle
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false, false) { }
 
         internal GameObject(string name, bool rect, bool template)
@@ -61,7 +59,6 @@ namespace UnityEngine
         }
 
         public Transform transform => tr;
-        public GameObject gameObject => this;
         public bool activeSelf => self;
         public bool activeInHierarchy => !template && !destroyed && ActiveChain;
         internal bool ActiveChain => self && (tr.par == null || tr.par.go.ActiveChain);
@@ -71,12 +68,6 @@ namespace UnityEngine
             if (self == value) return;
             self = value;
             EngineHost.Sync(this);
-        }
-
-        public static GameObject Find(string name)
-        {
-            if (name.Contains('/')) { var g = EngineHost.Find(name.TrimStart('/')); return g != null && g.activeInHierarchy ? g : null; }
-            return EngineHost.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -146,7 +137,6 @@ namespace UnityEngine
         public override string name { get => go?.name; set => go.name = value; }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
@@ -186,11 +176,6 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
         public void StopCoroutine(IEnumerator routine)
-        {
-            if (routine != null) EngineHost.StopCoroutines(this, routine);
-        }
-
-        public void StopCoroutine(Coroutine routine)
         {
             if (routine != null) EngineHost.StopCoroutines(this, routine);
         }

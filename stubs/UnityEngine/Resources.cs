@@ -15,10 +15,9 @@ namespace UnityEngine
         static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
         static readonly Dictionary<string, GameObject> views = new Dictionary<string, GameObject>();
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
-        const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        internal const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-        public static Object Load(string path) => Load(path, typeof(Object));
 
         public static Object Load(string path, Type type)
         {
@@ -226,7 +225,7 @@ namespace UnityEngine
     // Instantiate: a deep copy of a hierarchy; references to objects inside it point at the copies
     static class Cloner
     {
-        const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        const BindingFlags All = Resources.All;
 
         internal static T Instantiate<T>(T original, Transform parent) where T : Object
         {

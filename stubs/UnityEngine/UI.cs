@@ -10,19 +10,11 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
-    public abstract class UnityEventBase
-    {
-    }
-
-    public class UnityEvent : UnityEventBase
+    public class UnityEvent
     {
         private readonly List<UnityAction> calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => calls.Add(call);
-
-        public void RemoveListener(UnityAction call) => calls.RemoveAll(c => c.Equals(call));
-
-        public void RemoveAllListeners() => calls.Clear();
 
         public void Invoke()
         {
@@ -65,13 +57,9 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         [SerializeField] private float m_FillAmount = 1;
 
         public Sprite sprite { get; set; }
-
-        public Type type { get; set; }
 
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
 
@@ -91,11 +79,8 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         [SerializeField] private string m_Text = "";
-        [SerializeField] private int m_FontSize = 14;
 
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-
-        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
 
         protected internal override string DumpState() =>
             DumpText.Join("\"" + text.Replace("\n", "\\n") + "\"", base.DumpState());
@@ -105,22 +90,6 @@ namespace UnityEngine.UI
     {
         public Color normalColor { get; set; }
         public Color highlightedColor { get; set; }
-        public Color pressedColor { get; set; }
-        public Color selectedColor { get; set; }
-        public Color disabledColor { get; set; }
-        public float colorMultiplier { get; set; }
-        public float fadeDuration { get; set; }
-
-        public static ColorBlock defaultColorBlock => new ColorBlock
-        {
-            normalColor = Color.white,
-            highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1),
-            pressedColor = new Color(0.78f, 0.78f, 0.78f, 1),
-            selectedColor = new Color(0.96f, 0.96f, 0.96f, 1),
-            disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f),
-            colorMultiplier = 1,
-            fadeDuration = 0.1f
-        };
     }
 
     public struct Navigation
@@ -129,9 +98,6 @@ namespace UnityEngine.UI
         public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
 
         public Mode mode { get; set; }
-        public bool wrapAround { get; set; }
-        public Selectable selectOnUp { get; set; }
-        public Selectable selectOnDown { get; set; }
         public Selectable selectOnLeft { get; set; }
         public Selectable selectOnRight { get; set; }
 
@@ -143,13 +109,8 @@ namespace UnityEngine.UI
     {
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
-        [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
-
-        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
 
         public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
-
-        public ColorBlock colors { get => m_Colors; set => m_Colors = value; }
 
         public virtual bool IsInteractable() => m_Interactable;
 
@@ -226,8 +187,8 @@ namespace UnityEngine.UI
 
         private RectTransform View => viewport != null ? viewport : transform as RectTransform;
 
-        // Content is laid out from the view's top-left: anchoredPosition.y is how far it is scrolled down,
-        // -anchoredPosition.x how far right. 1 = top, 0 = bottom; 0 = left, 1 = right.
+        // Content is laid out from the view's top-left: anchoredPosition.y is how far it is scrolled down.
+        // 1 = top, 0 = bottom.
         public float verticalNormalizedPosition
         {
             get
@@ -240,28 +201,6 @@ namespace UnityEngine.UI
                 float range = Mathf.Max(0, content.rect.height - View.rect.height);
                 content.anchoredPosition = new Vector2(content.anchoredPosition.x, (1 - Mathf.Clamp01(value)) * range);
             }
-        }
-
-        public float horizontalNormalizedPosition
-        {
-            get
-            {
-                float range = content.rect.width - View.rect.width;
-                return range <= 0 ? 0 : Mathf.Clamp01(-content.anchoredPosition.x / range);
-            }
-            set
-            {
-                float range = Mathf.Max(0, content.rect.width - View.rect.width);
-                content.anchoredPosition = new Vector2(-Mathf.Clamp01(value) * range, content.anchoredPosition.y);
-            }
-        }
-    }
-
-    public static class LayoutRebuilder
-    {
-        // No layout groups in the stand-in: positions are whatever the code and the view files set.
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
         }
     }
 }
