@@ -268,6 +268,7 @@ namespace Dradavio
 			gameObject.SetActive(false);
 			active = false;
 			ActorBuff = null;
+			FllowActorObj = null;
 			ActorBuffCount = 0;
 		}
 		/// <summary>

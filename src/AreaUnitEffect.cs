@@ -91,8 +91,7 @@ public class AreaUnitEffect : MonoBehaviour, IPoolItem,IAlphaAjust
     {
         foreach (var item in SRs)
         {
-            // The sort order is set to the index of the named layer, not to a sorting layer name.
-            item.sortingOrder = LayerMask.NameToLayer(layer);
+            item.sortingLayerName = layer;
         }
     }
 

@@ -78,7 +78,7 @@ namespace Dradavio
             var elapsed = LevelManager.I.Elapsed;
             CsvLevel curCsvLevel =   Player.GetPlayer().CurCsvLevel;
             // Level duration is in milliseconds but elapsed is in seconds. For example, duration
-            // 300000 with elapsed 75.5 gives 04:24. The "mm\:ss" format drops hours and shows no
+            // 300000 with elapsed 75.5 gives 03:44. The "mm\:ss" format drops hours and shows no
             // sign, so an elapsed time past the duration does not show as a negative number.
             TimeText.text = (TimeSpan.FromMilliseconds(curCsvLevel.duration)- TimeSpan.FromSeconds(elapsed) ).ToString(@"mm\:ss");
         }

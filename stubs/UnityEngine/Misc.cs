@@ -64,13 +64,6 @@ namespace UnityEngine
         public static int vSyncCount { get; set; } = 1;
     }
 
-    public struct LayerMask
-    {
-        static readonly string[] layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-
-        public static int NameToLayer(string layerName) => Array.IndexOf(layers, layerName);
-    }
-
     // ---- attributes ----
 
     [AttributeUsage(AttributeTargets.Field)]

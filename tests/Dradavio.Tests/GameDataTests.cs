@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
@@ -52,6 +53,10 @@ namespace Dradavio.Tests
                 Assert.Equal(0.5f, GameData.GetData().MusicVolume);
                 Assert.Equal(bytes, File.ReadAllBytes(GameDataManager.path));
             }
+            File.WriteAllBytes(GameDataManager.path, save.Concat(new byte[64]).ToArray());
+            Game.Title(Game.DataPath);
+            EngineHost.Quit();
+            Assert.Equal(save.Length, new FileInfo(GameDataManager.path).Length); // a save truncates the old file
         }
     }
 }

@@ -152,6 +152,7 @@ namespace Dradavio.Tests
             Game.Frames(60);
             Assert.InRange(hits, 4, 6);
             Assert.NotEmpty(area.AreaUnitEffects);
+            Assert.Equal("effect_area_unit", area.AreaUnitEffects[0].GetComponent<SpriteRenderer>().sortingLayerName);
             Assert.Equal(3, Assert.Single(e.BuffList).Layer);
             Game.Frames(240);
             Assert.False(area.active);
@@ -216,9 +217,11 @@ namespace Dradavio.Tests
             Assert.Empty(e.BuffList);
             Assert.DoesNotContain("fire(Clone)", Game.Screen);
             var timed = ObjectPool<ActorEffectCtrl>.I.Get();
+            timed.transform.position = new Vector3(-3, 0, 0);
             timed.InitActorEffectWithOutBuffSkill("slash", new Rect(0, 0, 1, 1), null);
             Game.Frames(30);
             Assert.True(timed.active);
+            Assert.Equal(-3, timed.transform.position.x, 3); // a reused buff ctrl no longer follows its old actor
             Game.Frames(30);
             Assert.False(timed.active);
         }
