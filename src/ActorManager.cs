@@ -34,6 +34,8 @@ namespace Dradavio
         {
             if (actor == null || !Actors.Remove(actor)) return;
             if (reason == "Die") actor.State = ActorState.Dead;
+            // Collected supplies give the player what their actor row gives.
+            if (reason == "skill" && actor.SuppliesEffectNode != null && Player.GetPlayer() != null) Reward(Player.GetPlayer(), actor.Csv);
             if (MapSceneManager.CurMapScene != null) MapSceneManager.CurMapScene.RemoveActor(actor);
             actor.Map = null;
         }

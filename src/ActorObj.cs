@@ -1,3 +1,4 @@
+using AnimationDradavio;
 using UnityEngine;
 
 namespace Dradavio
@@ -16,6 +17,10 @@ namespace Dradavio
         public float MoveSpeed => Actor == null ? 0 : Actor.MoveSpeed;
 
         private float hitCd;
+        private Animator animator;
+        private string aniName;
+        private ActorMagnetEffect magnet => GetComponent<ActorMagnetEffect>();
+        private OrganObj summon => GetComponent<OrganObj>();
 
         public void Init(Actor actor)
         {
@@ -27,6 +32,7 @@ namespace Dradavio
                 RectEffect = new Rect(-size, 0, size * 2, size * 3);
             }
             transform.position = actor.Pos.ToV3();
+            animator = GetComponentInChildren<Animator>();
             this.RegUpdate();
         }
 
@@ -58,12 +64,31 @@ namespace Dradavio
 
         void LateUpdate()
         {
-            if (Actor != null) transform.position = Actor.Pos.ToV3();
+            if (Actor == null) return;
+            // A flying supply (its magnet) or a summon (its organ) moves the object; the actor goes with it.
+            if (magnet != null || summon != null) Actor.Pos = transform.position;
+            else transform.position = Actor.Pos.ToV3();
+            var cur = animator == null ? null : animator.GetCurAniName();
+            if (cur != aniName) SyncOrgans(cur);
+        }
+
+        /// <summary>
+        /// The organs shown on this object (OrganObj under its "Organs" child) play the animator's state name (or
+        /// the state it plays now, for a null name).
+        /// </summary>
+        public void SyncOrgans(string state)
+        {
+            aniName = state;
+            foreach (var o in GetComponentsInChildren<OrganObj>())
+            {
+                if (!o.IsSummonOrgan) o.SyncAni(state, false, Vector3.up, transform.position);
+            }
         }
 
         void OnDestroy()
         {
             if (GameDriver.I != null) this.RegUpdate(false);
+            if (magnet != null) magnet.OnRelease();
         }
     }
 }

@@ -1,43 +1,41 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Dradavio
 {
-    // A ray an actor fires along Dir: its ActorRayEffect (Effect/Ray/<name>) reports the hit at the clip's
-    // NotifySkillCal event; then the owner's enemies within Length along Dir (1 wide) lose the node's damage.
+    /// <summary>
+    /// A ray an actor fires along Dir (RayEffectNode): its ActorRayEffect (Effect/Ray/name) reports the hit at the
+    /// clip's NotifySkillCal event; then the owner's enemies within Length along Dir (1 wide) lose the node's damage.
+    /// </summary>
     public class ActorRaySkill
     {
         public Actor Owner { get; set; }
         public SkillNode ReleaseNode { get; set; }
-        public Vector3 Dir { get; set; } = Vector3.right;
-        public float Length { get; set; } = 5;
-        public List<Actor> Hits { get; } = new List<Actor>();
-        public ActorRayEffect Effect { get; private set; }
+        public Vector3 Dir { get; set; }
+        public float Length { get; set; }
+        private ActorRayEffect effect;
 
-        public ActorRayEffect Fire(string effectName, Transform from, int layer)
+        public void Fire(string effectName, Transform from, int layer)
         {
-            Effect = GroupObjectPool<ActorRayEffect>.I.Get(effectName);
-            if (Effect == null) return null;
+            effect = GroupObjectPool<ActorRayEffect>.I.Get(effectName);
+            if (effect == null) return;
             SingletonObj<EventHub>.I.OnRaySkillHitActor += OnHit;
             SingletonObj<EventHub>.I.OnRayEffectRelease += OnRelease;
-            Effect.Init(this, from, layer);
-            return Effect;
+            effect.Init(this, from, layer);
         }
 
         private void OnHit(ActorRaySkill skill, Actor owner)
         {
             if (skill != this) return;
-            int damage = ReleaseNode == null ? 0 : Mathf.RoundToInt(ReleaseNode.Damage);
+            int damage = Mathf.RoundToInt(ReleaseNode.Damage);
             foreach (var a in MapEx.GetActorsInRectangle(SingletonObj<MapRoomsManager>.I.CurMapRoomData, owner.Pos.ToV3(), Dir, 1, Length, owner.IsEnemy))
             {
-                Hits.Add(a);
                 a.LoseHP(damage, owner, ReleaseNode);
             }
         }
 
-        private void OnRelease(SkillNode node, ActorRayEffect effect)
+        private void OnRelease(SkillNode node, ActorRayEffect released)
         {
-            if (effect != Effect) return;
+            if (released != effect) return;
             SingletonObj<EventHub>.I.OnRaySkillHitActor -= OnHit;
             SingletonObj<EventHub>.I.OnRayEffectRelease -= OnRelease;
         }

@@ -27,6 +27,7 @@ namespace Dradavio
         public float link_range;
         public int child_count;
         public int recycle_cell;
+        public int actor_id; // the actor a summon or supplies node makes
         public float roll; // random spread of the rolled stats, 0.1 = +-10%
         private string nameKey;
         private string descKey;

@@ -12,6 +12,8 @@ namespace Dradavio
         Buff = 6,
         Melee = 7,
         Summon = 8,
-        EventTrigger = 9
+        EventTrigger = 9,
+        Ray = 10,
+        Supplies = 11
     }
 }

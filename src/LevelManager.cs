@@ -72,7 +72,7 @@ namespace Dradavio
             int alive = 0;
             foreach (var a in scene.MapRoomData.Actors)
             {
-                if (!(a is Player)) alive++;
+                if (a.Team == Team.Enemy) alive++;
             }
             if (alive >= level.enemies.Count) return;
             var ids = level.enemies.GetRange(0, level.enemies.Count - alive);

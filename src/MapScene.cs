@@ -30,7 +30,15 @@ namespace Dradavio
         public Dictionary<int, ActorObj> ActorDic { get; } = new Dictionary<int, ActorObj>();
         public MapRoomData MapRoomData { get; private set; }
 
+        /// <summary>
+        /// Damage numbers: hits are summed per actor for DamageDelay seconds, then each sum shows for DamageShowTime.
+        /// </summary>
+        public const float DamageDelay = 0.2f;
+        public const float DamageShowTime = 0.8f;
+
         private int nextKey;
+        private readonly Dictionary<Actor, ActorHpEffectData> hpEffects = new Dictionary<Actor, ActorHpEffectData>();
+        private float damageWait;
         private readonly Dictionary<MeleeEffectNode, int> meleeCount = new Dictionary<MeleeEffectNode, int>();
 
         // Places the player in the middle; the enemies come in waves (LevelManager).
@@ -40,6 +48,7 @@ namespace Dradavio
             NoLogicEffect.SetParent(transform, false);
             MapRoomData = new MapRoomData(this, level);
             SingletonObj<MapRoomsManager>.I.CurMapRoomData = MapRoomData;
+            SingletonObj<EventHub>.I.OnActorLoseHP += OnActorLoseHP;
             if (player != null)
             {
                 player.Pos = Vector2.zero;
@@ -109,8 +118,44 @@ namespace Dradavio
             meleeCount.Clear();
         }
 
+        // While Show damage is on, a hit adds to its actor's sum (the first one starts the delay).
+        private void OnActorLoseHP(Actor actor, int hp)
+        {
+            if (!GameData.GetData().ShowDamage) return;
+            if (!hpEffects.TryGetValue(actor, out var data))
+            {
+                if (hpEffects.Count == 0) damageWait = DamageDelay;
+                hpEffects[actor] = data = ObjectPool<ActorHpEffectData>.I.Get();
+            }
+            data.DelayNormalHpSum += hp;
+        }
+
+        // After the delay one number per hit actor shows its sum over the actor.
+        void Update()
+        {
+            if (hpEffects.Count == 0 || (damageWait -= Time.deltaTime) > 0) return;
+            foreach (var kv in hpEffects)
+            {
+                var text = new GameObject("damage").AddComponent<UnityEngine.UI.Text>();
+                text.transform.SetParent(NoLogicEffect, false);
+                text.transform.position = kv.Key.Pos.ToV3();
+                text.text = kv.Value.DelayNormalHpSum.ToString();
+                StartCoroutine(HideDamage(text.gameObject));
+                ObjectPool<ActorHpEffectData>.I.Release(kv.Value);
+            }
+            hpEffects.Clear();
+        }
+
+        private System.Collections.IEnumerator HideDamage(GameObject number)
+        {
+            yield return new WaitForSeconds(DamageShowTime);
+            Destroy(number);
+        }
+
         void OnDestroy()
         {
+            SingletonObj<EventHub>.I.OnActorLoseHP -= OnActorLoseHP;
+            foreach (var data in hpEffects.Values) ObjectPool<ActorHpEffectData>.I.Release(data);
             foreach (var kv in ActorDic)
             {
                 if (kv.Value != null && kv.Value.Actor != null && kv.Value.Actor.Map == (object)this) kv.Value.Actor.Map = null;

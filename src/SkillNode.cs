@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using AnimationDradavio;
 using Swift;
+using UnityEngine;
 
 namespace Dradavio
 {
@@ -132,6 +134,7 @@ namespace Dradavio
             child.ForeachNodeFromParent(n =>
             {
                 n.IsConnectWithBrain = false;
+                n.HideOrgan();
                 SingletonObj<EventHub>.I.NotifyDisconnectFromBrain(Player, n, brain);
             }, true);
         }
@@ -207,11 +210,39 @@ namespace Dradavio
         public virtual void StartEffect()
         {
             BattleEnd = false;
+            ShowOrgan();
         }
 
         public virtual void EndEffect()
         {
             BattleEnd = true;
+            HideOrgan();
+        }
+
+        /// <summary>
+        /// The organ a node on the brain shows on its player's view in battle (its row's organ; a summon node's
+        /// organ is its summon instead).
+        /// </summary>
+        private OrganObj organ;
+
+        private void ShowOrgan()
+        {
+            var csv = CsvManager.Instance.GetCsvSkillNodeEffect(CsvSkillNode.organ);
+            var owner = MapSceneManager.CurMapScene == null ? null : MapSceneManager.CurMapScene.GetActorObj(Player);
+            var mount = owner == null ? null : owner.transform.Find("Organs");
+            var ani = owner == null ? null : owner.GetComponentInChildren<Animator>();
+            if (csv == null || mount == null || ani == null || !IsConnectWithBrain || this is SummonEffectNode) return;
+            HideOrgan();
+            organ = AssetManager.LoadPrefab<OrganObj>("Organ/" + csv.prefab, true, mount);
+            organ.Init(ani, Player, this, csv);
+            organ.AdjustLayer(AnimationDirection.Front);
+            organ.SyncAni(null, false, Vector3.up, owner.transform.position);
+        }
+
+        private void HideOrgan()
+        {
+            if (organ != null) organ.End();
+            organ = null;
         }
 
         public override string ToString() => $"{GetType().Name}({ID})";

@@ -24,6 +24,8 @@ namespace Dradavio
                 EnumNodeType.Buff => new BuffEffectNode(),
                 EnumNodeType.Melee => new MeleeEffectNode(),
                 EnumNodeType.Summon => new SummonEffectNode(),
+                EnumNodeType.Ray => new RayEffectNode(),
+                EnumNodeType.Supplies => new SuppliesEffectNode(),
                 _ => new SkillNode(),
             };
             node.ID = id;

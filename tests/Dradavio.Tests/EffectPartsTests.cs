@@ -1,80 +1,103 @@
-using AnimationDradavio;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 namespace Dradavio.Tests
 {
-    // The effect parts no node of the first commit creates, run through their public calls.
+    // Rays, supplies with the magnet, summons and organs, damage numbers: made by their nodes on the brain in battle.
     public class EffectPartsTests
     {
-        private static ActorObj Obj(Actor a) => MapSceneManager.CurMapScene.GetActorObj(a);
+        private static MapScene Scene => MapSceneManager.CurMapScene;
 
-        [Fact]
-        public void Ray_HitsOnTheClipEvent_GoesBackToThePoolAfterIdle()
+        // A new run whose brain holds only an interval trigger (1 s) over the chain of nodes given, back in its
+        // level (the nodes start as a battle starts them), the wave gone and enemies standing at the given x.
+        private static SkillNode[] Run(int[] chain, params float[] enemyX)
         {
             var p = Game.NewRun();
-            var e = SingletonObj<ActorManager>.I.Spawn(101, new Vector2(3, 0));
-            var ray = new ActorRaySkill { Owner = p, ReleaseNode = p.Brains[0].GetChildNode[0].GetChildNode[0] };
-            var fx = ray.Fire("ray", Obj(p).transform, 7);
-            Assert.Empty(ray.Hits);
-            Game.Frames(15);
-            Assert.Equal(new[] { e }, ray.Hits);
-            Game.Frames(20);
-            Assert.False(fx.gameObject.activeSelf);
-            Object.Destroy(fx.gameObject);
+            var brain = p.Brains[0];
+            foreach (var c in brain.GetChildNode.Where(c => !c.IsEmpty()).ToArray()) brain.DetachFromChildNode(c);
+            SkillNode parent = brain;
+            var nodes = chain.Prepend(2000).Select(id => p.AddSkillNode(id)).ToArray();
+            foreach (var n in nodes)
+            {
+                parent.AttachChildNode(n);
+                parent = n;
+            }
+            MapSceneManager.Instance.EnterNextLevel();
             Game.Frames(1);
+            foreach (var a in Scene.ActorDic.Values.Select(o => o.Actor).Where(a => a != p).ToList()) Scene.RemoveActor(a);
+            foreach (var x in enemyX) SingletonObj<ActorManager>.I.Spawn(101, new Vector2(x, 0)).MoveSpeed = 0;
+            return nodes;
         }
 
+        private static Actor Enemy(float x) => Scene.MapRoomData.Actors.First(a => a.Pos.x == x);
+
         [Fact]
-        public void Magnet_FliesToTheFollower_RemovesSuppliesAsTaken()
+        public void Ray_HitsTheEnemiesOnItsLineAtTheClipEvent_GoesBackAfterIdle()
         {
-            var p = Game.NewRun();
-            var s = SingletonObj<ActorManager>.I.Spawn(101, new Vector2(4, 0));
-            s.MoveSpeed = 0;
-            s.MapFuncs.Add(new SuppliesReward());
-            var magnet = new GameObject("drop").AddComponent<ActorMagnetEffect>();
-            magnet.transform.position = Obj(s).transform.position;
-            magnet.SetMagnet(Obj(s), Obj(p));
-            magnet.StartMove();
+            var ray = Run(new[] { 5000 }, 3, 5.5f, 7)[1];
+            Game.Frames(60);
+            Assert.Contains("ray(Clone)", Game.Screen);
+            Assert.Equal(20, Enemy(3).HP);
+            Game.Frames(11);
+            int hit = 20 - Mathf.RoundToInt(ray.Damage);
+            Assert.Equal(new[] { hit, hit, 20 }, new[] { Enemy(3).HP, Enemy(5.5f).HP, Enemy(7).HP });
             Game.Frames(20);
-            Assert.Null(s.Map);
-            Assert.False(s.IsDead());
-            Assert.DoesNotContain(s, SingletonObj<ActorManager>.I.Actors);
+            Assert.DoesNotContain("ray(Clone)", Game.Screen);
         }
 
         [Fact]
-        public void Organ_DieAnimationEnd_RemovesTheOrgan_LayersFollowTheCsv()
+        public void Supplies_AppearNearTheReleaser_FlyToThePlayer_CollectedForTheirCells()
         {
-            Game.NewRun();
-            var owner = new GameObject("owner").AddComponent<Animator>();
-            var mount = new GameObject("mount");
-            var organ = new GameObject("organ");
-            organ.transform.SetParent(mount.transform, false);
-            new GameObject("ani").transform.SetParent(organ.transform, false);
-            organ.transform.GetChild(0).gameObject.AddComponent<Animator>();
-            organ.transform.GetChild(0).gameObject.AddComponent<SpriteRenderer>();
-            var o = organ.AddComponent<OrganObj>();
-            var csv = CsvManager.Instance.GetCsvSkillNodeEffect(1);
-            o.Init(owner, Player.GetPlayer(), new SummonEffectNode(), csv);
-            o.AdjustLayer(AnimationDirection.Front);
-            Assert.Equal(5020 + csv.layer_back, organ.GetComponentInChildren<SpriteRenderer>().sortingOrder);
-            OrganObj removed = null;
-            SingletonObj<EventHub>.I.OnRemoveOrganObj += x => removed = x;
-            o.SyncAni(AnimationStateName.Die, false, Vector3.up, Vector3.zero);
-            Game.Frames(4);
-            Assert.Same(o, removed);
-            Assert.True(o == null);
+            var node = Run(new[] { 5100 })[1];
+            var p = Player.GetPlayer();
+            int cells = p.Cell;
+            Game.Frames(60);
+            var supply = Scene.MapRoomData.Actors.Single(a => a != p);
+            Assert.Same(node, supply.SuppliesEffectNode);
+            Assert.Equal(3, supply.Pos.magnitude, 1);
+            Game.Frames(3);
+            Assert.InRange(supply.Pos.magnitude, 0.6f, 2.5f);
+            Game.Frames(10);
+            Assert.Null(supply.Map);
+            Assert.False(supply.IsDead());
+            Assert.Contains($"CellNumText [\"{cells + 3}\"]", Game.Screen);
         }
 
         [Fact]
-        public void HpEffectData_PoolPrewarms_ReleaseZeroes()
+        public void Summon_WalksToItsOwner_FiresItsChild_OrganOnThePlayerMirrorsItsState()
         {
-            var d = ObjectPool<ActorHpEffectData>.I.Get();
-            Assert.True(ObjectPool<ActorHpEffectData>.I.countInactive >= 199);
-            d.DelayNormalHpSum = 5;
-            d.DelayCirtHpSum = 7;
-            ObjectPool<ActorHpEffectData>.I.Release(d);
-            Assert.Equal(0, d.DelayNormalHpSum + d.DelayCirtHpSum);
+            var nodes = Run(new[] { 5200, 2001, 3000 }, 1.5f);
+            SkillNode summon = nodes[1], slash = nodes[3];
+            var player = Scene.GetActorObj(Player.GetPlayer());
+            var organ = player.GetComponentInChildren<OrganObj>();
+            Assert.Contains("Organs\n      blade(Clone)\n        ani [state idle]", Game.Screen);
+            Game.Frames(63);
+            Assert.Contains("Organs\n      blade(Clone)\n        ani [state blink]", Game.Screen);
+            var imp = Scene.MapRoomData.Actors.Single(a => a.SummonEffectNode == summon);
+            float start = imp.Pos.x;
+            Game.Frames(30);
+            Assert.InRange(imp.Pos.x, 0.9f, start - 1);
+            Assert.Equal(20, Enemy(1.5f).HP);
+            Game.Frames(30);
+            Assert.True(Enemy(1.5f).HP < 20);
+            slash.ParentNode.DetachFromChildNode(slash);
+            Game.Frames(1);
+            Assert.True(organ == null);
+        }
+
+        [Fact]
+        public void DamageNumbers_OneSumPerActorAfterTheDelay_NoneWithShowDamageOff()
+        {
+            var ray = Run(new[] { 5000 }, 3)[1];
+            Game.Frames(72);
+            Assert.DoesNotContain("damage", Game.Screen);
+            Game.Frames(12);
+            Assert.Contains($"NoLogicEffect\n    damage [\"{Mathf.RoundToInt(ray.Damage)}\"]", Game.Screen);
+            GameDataManager.Instance.SetShowDamage(false);
+            Game.Frames(60);
+            Assert.Equal(20 - 2 * Mathf.RoundToInt(ray.Damage), Enemy(3).HP);
+            Assert.DoesNotContain("damage", Game.Screen);
         }
     }
 }
