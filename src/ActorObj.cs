@@ -60,7 +60,8 @@ namespace Dradavio
         }
 
         // What `screen` shows beside the object.
-        protected override string DumpState() => Actor == null ? null : $"hp {Actor.HP}/{Actor.MaxHP}" + (Actor.Shell > 0 ? $" shell {Actor.Shell}" : "") + (Actor.IsDead() ? " dead" : "");
+        protected override string DumpState() => Actor == null ? null : $"hp {Actor.HP}/{Actor.MaxHP}" + (Actor.Shell > 0 ? $" shell {Actor.Shell}" : "") + (Actor.IsDead() ? " dead" : "")
+            + (magnet != null || summon != null ? " at " + Actor.Pos : "");
 
         void LateUpdate()
         {
