@@ -2,11 +2,15 @@ using System.Collections.Generic;
 
 namespace Dradavio
 {
-    // Row of Csv/Level: one battle; a run plays the non-training levels in index order (any difficulty).
+    // Row of Csv/Level: one battle; a run plays the non-training levels of its difficulty in index order.
     public class CsvLevel
     {
         public int id;
         public int index;
+        /// <summary>
+        /// The difficulty whose runs play it (Daily has levels of its own); empty for training.
+        /// </summary>
+        public Difficulty difficulty;
         public MapMode map_mode;
         public float duration; // milliseconds
         public List<int> enemies = new List<int>(); // actor ids of one wave (training: the dummies)

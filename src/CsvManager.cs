@@ -70,13 +70,13 @@ namespace Dradavio
         public CsvWeightSkillOrgan GetCsvWeightSkillOrgan(int id) => Find(weightSkillOrgans, id);
         public CsvPotion GetCsvPotion(int id) => Find(potions, id);
 
-        // The levels of a run in play order (training maps left out).
-        public List<CsvLevel> GetRunLevels()
+        // The levels of a run of the difficulty in play order (training maps left out).
+        public List<CsvLevel> GetRunLevels(Difficulty difficulty)
         {
             var list = new List<CsvLevel>();
             foreach (var kv in levels)
             {
-                if (kv.Value.map_mode != MapMode.Train) list.Add(kv.Value);
+                if (kv.Value.map_mode != MapMode.Train && kv.Value.difficulty == difficulty) list.Add(kv.Value);
             }
             list.Sort((a, b) => a.index.CompareTo(b.index));
             return list;

@@ -22,6 +22,10 @@ namespace Dradavio
         public int HP;
         public int Cell;
         public int StoredCell;
+        /// <summary>
+        /// The player's experience toward the next level-up pick.
+        /// </summary>
+        public int Exp;
         public int CurLevelID;
         public int CurLevelCount;
         public bool CurLevelFinished;
@@ -34,6 +38,10 @@ namespace Dradavio
         public SkillNodeSaveData[] Brains = new SkillNodeSaveData[0];
         public SkillNodeSaveData[] SkillNodeInventory = new SkillNodeSaveData[0];
         public SkillNodeSaveData[] SkillNodeComponentInventory = new SkillNodeSaveData[0];
+        /// <summary>
+        /// The nodes looted in the current level (id, seed and level only).
+        /// </summary>
+        public SkillNodeSaveData[] LevelLooted = new SkillNodeSaveData[0];
 
         // The title's labels and its click agree: whatever GetData gives can be continued.
         public static bool ContinueValid() => GetData() != null;
@@ -61,6 +69,7 @@ namespace Dradavio
             SyncInt(ref HP);
             SyncInt(ref Cell);
             SyncInt(ref StoredCell);
+            SyncInt(ref Exp);
             SyncInt(ref CurLevelID);
             SyncInt(ref CurLevelCount);
             SyncBool(ref CurLevelFinished);
@@ -73,6 +82,7 @@ namespace Dradavio
             SyncArrayObj(ref Brains);
             SyncArrayObj(ref SkillNodeInventory);
             SyncArrayObj(ref SkillNodeComponentInventory);
+            SyncArrayObj(ref LevelLooted);
             EndSync();
         }
     }

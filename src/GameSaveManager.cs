@@ -8,7 +8,8 @@ using UnityEngine;
 namespace Dradavio
 {
     // Keeps the run save in ClientCfg.PERSISTENT_PATH/gamesave: written by RecordPlayer (a run level entered
-    // or won, workshop closed, back to the title), deleted when the run ends; RecoverPlayer rebuilds the player.
+    // or won, workshop closed, back to the title, the run's end in its summary phase), deleted by the summary's
+    // Return; RecoverPlayer rebuilds the player.
     public class GameSaveManager
     {
         private static GameSaveManager instance;
@@ -21,7 +22,7 @@ namespace Dradavio
 
         private GameSaveManager()
         {
-            SingletonObj<EventHub>.I.OnGameEnd += _ => DeleteSave();
+            SingletonObj<EventHub>.I.OnGameEnd += _ => RecordPlayer();
         }
 
         // The save on disk (read once per folder); null if none, unreadable or of an unknown character.
@@ -69,6 +70,7 @@ namespace Dradavio
                 HP = p.HP,
                 Cell = p.Cell,
                 StoredCell = p.StoredCell,
+                Exp = p.Exp,
                 CurLevelID = p.CurLevelID,
                 CurLevelCount = p.CurLevelCount,
                 CurLevelFinished = p.CurLevelFinished,
@@ -81,6 +83,7 @@ namespace Dradavio
                 Brains = p.Brains.Select(b => SkillNodeSaveData.CreateFromHead(b)).ToArray(),
                 SkillNodeInventory = p.SkillNodeInventory.Select(n => SkillNodeSaveData.CreateFromHead(n)).ToArray(),
                 SkillNodeComponentInventory = p.SkillNodeComponentInventory.Select(n => SkillNodeSaveData.CreateFromHead(n)).ToArray(),
+                LevelLooted = p.LevelLooted.Select(SkillNodeSaveData.CreateReserveByNode).ToArray(),
             };
             var c = p.DailyChallengeContent;
             if (c != null)
@@ -129,6 +132,7 @@ namespace Dradavio
             p.HP = d.HP;
             p.Cell = d.Cell;
             p.StoredCell = d.StoredCell;
+            p.Exp = d.Exp;
             p.CurLevelID = d.CurLevelID;
             p.CurCsvLevel = CsvManager.Instance.GetCsvLevel(d.CurLevelID);
             p.CurLevelCount = d.CurLevelCount;
@@ -150,6 +154,11 @@ namespace Dradavio
             p.SkillNodeInventory = BuildList(d.SkillNodeInventory, p);
             p.SkillNodeComponentInventory.Clear();
             p.SkillNodeComponentInventory.AddRange(BuildList(d.SkillNodeComponentInventory, p));
+            // The looted nodes are the rebuilt ones of the same id and seed (a new one if it is gone).
+            foreach (var l in d.LevelLooted ?? new SkillNodeSaveData[0])
+            {
+                p.LevelLooted.Add(p.AllSkillNodes.Find(n => n.ID == l.ID && n.RandomSeed == l.Seed) ?? SkillNodeFactory.I.CreateNode(l.ID, l.Seed, l.LevelCount));
+            }
             return p;
         }
 

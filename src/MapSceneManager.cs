@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using Swift;
 using UnityEngine;
 
 namespace Dradavio
@@ -22,11 +23,11 @@ namespace Dradavio
         public bool OnClearScene { get; private set; }
         private float clearWait;
 
-        // A new run: its first level (the difficulty is the player's; levels are shared).
+        // A new run: the first level of its difficulty.
         public void EnterMapScene(int difficulty)
         {
             var player = Player.GetPlayer();
-            var levels = CsvManager.Instance.GetRunLevels();
+            var levels = CsvManager.Instance.GetRunLevels((Difficulty)difficulty);
             if (player == null || levels.Count == 0)
             {
                 Debug.LogError($"cannot enter map of difficulty {difficulty}");
@@ -50,6 +51,7 @@ namespace Dradavio
         }
 
         // From the lobby: the next level once the current one is finished, else the current one again.
+        // An endless run goes on past the last level with levels picked by its endless stream.
         public void EnterNextLevel()
         {
             var player = Player.GetPlayer();
@@ -58,7 +60,13 @@ namespace Dradavio
                 EnterMapSceneAndContinueBattle((int)player.PlayerGameData.Difficulty);
                 return;
             }
-            var levels = CsvManager.Instance.GetRunLevels();
+            var levels = CsvManager.Instance.GetRunLevels(player.PlayerGameData.Difficulty);
+            if (player.EndlessMode && player.CurLevelCount >= levels.Count)
+            {
+                player.CurLevelCount++;
+                EnterLevel(FC.GetRandomOne(levels, player.EndlessLevelSrand), player, true);
+                return;
+            }
             player.CurLevelCount = Mathf.Min(player.CurLevelCount + 1, levels.Count);
             EnterLevel(levels[player.CurLevelCount - 1], player, true);
         }
@@ -155,7 +163,7 @@ namespace Dradavio
             var p = Player.GetPlayer();
             p.CurLevelFinished = true;
             p.CurFinishedLevelCount++;
-            if (p.CurLevelCount >= CsvManager.Instance.GetRunLevels().Count)
+            if (!p.EndlessMode && p.CurLevelCount >= CsvManager.Instance.GetRunLevels(p.PlayerGameData.Difficulty).Count)
             {
                 GameEnd(p, true);
                 return;
@@ -166,7 +174,8 @@ namespace Dradavio
             GameSaveManager.Instance.RecordPlayer();
         }
 
-        // The run is over: the game data records it (a clear) and is saved, the summary shows.
+        // The run is over: the game data records it (a clear) and is saved, the run save keeps it in its
+        // summary phase, the summary shows.
         private void GameEnd(Player p, bool cleared)
         {
             p.Cleared = cleared;

@@ -25,8 +25,8 @@ namespace Dradavio
         public void ShowUI()
         {
             var p = Player.GetPlayer();
-            int levels = CsvManager.Instance.GetRunLevels().Count;
-            InfoText.text = p == null ? "" : $"Level {p.CurLevelCount}/{levels}{(p.CurLevelFinished ? " finished" : "")}  HP {p.HP}/{p.MaxHP}  Cell {p.Cell}  Looted {p.LevelLooted.Count}";
+            int levels = p == null ? 0 : CsvManager.Instance.GetRunLevels(p.PlayerGameData.Difficulty).Count;
+            InfoText.text = p == null ? "" : $"Level {p.CurLevelCount}{(p.EndlessMode ? "" : "/" + levels)}{(p.CurLevelFinished ? " finished" : "")}  HP {p.HP}/{p.MaxHP}  Cell {p.Cell}  Looted {p.LevelLooted.Count}";
         }
 
         private void OnClickContinue()

@@ -272,7 +272,7 @@ namespace Dradavio
             // run. The order of the random.Next() calls below fixes which sub-seed each stream
             // gets, so reordering them or adding a call before them changes every run for a given
             // seed.
-            var random = new SRandom();
+            var random = dailyChallenge ? new SRandom(challengeContent.Seed) : new SRandom();
             Debug.Log($"start game. seed {random.Seed}");
 
             var c = GameData.GetData();

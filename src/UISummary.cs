@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // End-of-run summary; Confirm or Return/Escape goes back to the title.
+    // End-of-run summary; Confirm or Return/Escape ends the run save and goes back to the title.
     public class UISummary : UIMain
     {
         [SerializeField] private Text InfoText;
@@ -20,12 +20,13 @@ namespace Dradavio
         public void ShowUI()
         {
             var p = Player.GetPlayer();
-            InfoText.text = p == null ? "" : $"{(p.Cleared ? "Cleared" : "Failed")}  Levels {p.CurFinishedLevelCount}  Cell {GameDataManager.Instance.GameSummaryCell(p.CharacterID)}";
+            InfoText.text = p == null ? "" : $"{(p.Cleared ? "Cleared" : "Failed")}  Levels {p.CurFinishedLevelCount}";
         }
 
         private void OnClickReturn()
         {
             CloseUI();
+            GameSaveManager.Instance.DeleteSave();
             UIManager.Instance.ShowUIContent<UIStartGame>(nameof(UIStartGame), UILayerType.General).ShowUI();
         }
     }
