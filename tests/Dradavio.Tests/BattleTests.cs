@@ -3,6 +3,7 @@ using System.Linq;
 using Swift;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Dradavio.Tests
@@ -121,6 +122,54 @@ namespace Dradavio.Tests
             Assert.True(saved.GetCharacterData(1).Cleared);
         }
 
+        // Passes the level being played and waits for the lobby.
+        private static void PassLevel()
+        {
+            MapSceneManager.Instance.EndBattle(true);
+            for (int i = 0; i < 600 && !Shown("General/UILobby"); i++)
+            {
+                Game.Frames(1);
+            }
+        }
+
+        [Fact]
+        public void EachDifficultyPlaysItsOwnLevels_NormalSendsMoreEnemies()
+        {
+            Game.NewRun(Difficulty.Easy);
+            int easy = Enemies.Length;
+            var p = Game.NewRun(Difficulty.Normal);
+            Assert.Equal(Difficulty.Normal, p.CurCsvLevel.difficulty);
+            Assert.True(Enemies.Length > easy);
+            PassLevel();
+            Game.Key("Enter");
+            Assert.Equal((2, Difficulty.Normal), (p.CurCsvLevel.index, p.CurCsvLevel.difficulty));
+        }
+
+        [Fact]
+        public void EndlessRunGoesOnPastTheLastLevelUntilDeath()
+        {
+            Game.Title();
+            GameData.GetData().UnlockEndlessDifficulty(2);
+            UISelectDifficulty.CreateNewGame(1, Difficulty.Normal, true, false, false, null);
+            var p = Player.GetPlayer();
+            var endless = new SRandom(p.EndlessLevelSrand.Seed);
+            var levels = CsvManager.Instance.GetRunLevels(Difficulty.Normal);
+            for (int i = 0; i < 2; i++)
+            {
+                PassLevel();
+                Game.Key("Enter");
+            }
+            Assert.Equal((3, 2), (p.CurLevelCount, p.CurFinishedLevelCount));
+            Assert.Same(levels[endless.Next(levels.Count)], p.CurCsvLevel);
+            Assert.Contains("LevelCountText [\"3\"]", Game.Screen);
+            Player ended = null;
+            Hub.OnGameEnd += x => ended = x;
+            MapSceneManager.Instance.EndBattle(false);
+            Game.Frames(70);
+            Assert.Same(p, ended);
+            Assert.False(p.Cleared);
+        }
+
         [Fact]
         public void PlayerDeathEndsTheRunNotCleared()
         {
@@ -137,6 +186,7 @@ namespace Dradavio.Tests
             Assert.False(p.Cleared);
             Assert.True(Shown("General/UISummary"));
             Assert.Contains("Failed", Game.Screen);
+            Assert.DoesNotContain("Cell", EngineHost.Find("General/UISummary/InfoText").GetComponent<Text>().text);
         }
 
         [Fact]

@@ -157,6 +157,45 @@ namespace Dradavio.Tests
             Assert.False(Shown<UIStartGame>());
         }
 
+        [Fact]
+        public void ContinueKeepsExpAndLootedThenTheEndedRunInItsSummaryUntilReturn()
+        {
+            var run = Game.NewRun();
+            run.Exp = 3;
+            run.CurLevelFinished = true;
+            run.AddSkillNode(2000);
+            run.LevelLooted.Add(run.AddSkillNode(2000));
+            GameSaveManager.Instance.RecordPlayer();
+            var p = Continue();
+            Assert.Equal(3, p.Exp);
+            Assert.Equal(run.LevelLooted[0].RandomSeed, p.LevelLooted.Single().RandomSeed);
+            Assert.Contains(p.LevelLooted[0], p.SkillNodeInventory);
+            Assert.Contains("Looted 1", Game.Screen);
+
+            Game.Key("Enter");
+            MapSceneManager.Instance.EndBattle(false);
+            Game.Frames(70);
+            Assert.True(Shown<UISummary>());
+            Continue();
+            Assert.True(Shown<UISummary>());
+            Game.Key("Enter");
+            Assert.True(Shown<UIStartGame>());
+            Assert.Null(GameSaveData.GetData());
+        }
+
+        [Fact]
+        public void DailyRunStreamsComeFromTheDaysSeed()
+        {
+            Game.Title();
+            var day = new DailyChallengeContent { Seed = 7, CharacterID = 1 };
+            UISelectDifficulty.CreateNewGame(1, Difficulty.Daily, false, false, true, day);
+            var a = Player.GetPlayer();
+            UISelectDifficulty.CreateNewGame(1, Difficulty.Daily, false, false, true, day);
+            var b = Player.GetPlayer();
+            Assert.Equal((a.SRandom.Seed, a.BattleSRandom.Seed), (b.SRandom.Seed, b.BattleSRandom.Seed));
+            Assert.Equal(Difficulty.Daily, b.CurCsvLevel.difficulty);
+        }
+
         // The title with daily unlocked, its Daily Challenge pressed with the server's stand-in at file
         private static void Daily(string file)
         {
