@@ -24,8 +24,17 @@ namespace Dradavio
         public void ShowUI(DailyChallengeContent content)
         {
             this.content = content;
+            TranslatableTextContentDisplay();
+        }
+
+        /// <summary>
+        /// Today's challenge in the current language.
+        /// </summary>
+        protected override void TranslatableTextContentDisplay()
+        {
+            base.TranslatableTextContentDisplay();
             var csv = CsvManager.Instance.GetCsvCharacter(content.CharacterID);
-            InfoText.text = $"{content.Date}  {csv?.name}  Seed {content.Seed}";
+            InfoText.text = $"{content.Date}  {csv?.name}  {"种子".Localize()} {content.Seed}";
         }
 
         private void OnClickConfirm()

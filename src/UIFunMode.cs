@@ -55,6 +55,19 @@ namespace Dradavio
             Select(index);
         }
 
+        /// <summary>
+        /// The organs' names follow the language.
+        /// </summary>
+        protected override void TranslatableTextContentDisplay()
+        {
+            base.TranslatableTextContentDisplay();
+            var nodes = new List<CsvSkillNode>(CsvManager.Instance.GetCsvSkillNodes().Values);
+            for (int k = 0; k < items.Count; k++)
+            {
+                items[k].GetComponent<Text>().text = nodes.Find(n => n.basic_id == organs[k]).name;
+            }
+        }
+
         private void Select(int i)
         {
             if (items.Count == 0)

@@ -29,9 +29,18 @@ namespace Dradavio
                     continue;
                 }
                 var data = gd.GetCharacterData(csv.id);
-                lines.Add(data != null && data.Cleared ? $"{csv.name}  {data.ClearMax}" : csv.name);
+                lines.Add(data != null && data.Cleared ? $"{csv.name}  {CsvManager.Instance.GetCsvDifficulty((int)data.ClearMax)?.name}" : csv.name);
             }
             InfoText.text = string.Join("\n", lines);
+        }
+
+        /// <summary>
+        /// The list is rebuilt in the current language.
+        /// </summary>
+        protected override void TranslatableTextContentDisplay()
+        {
+            base.TranslatableTextContentDisplay();
+            ShowUI();
         }
     }
 }

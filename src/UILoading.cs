@@ -13,8 +13,17 @@ namespace Dradavio
 
         public void ShowUI()
         {
-            LoadingText.text = "Loading...";
+            LoadingText.text = "加载中".Localize();
             StartCoroutine(Load());
+        }
+
+        /// <summary>
+        /// Re-reads the loading text in the current language.
+        /// </summary>
+        protected override void TranslatableTextContentDisplay()
+        {
+            base.TranslatableTextContentDisplay();
+            LoadingText.text = "加载中".Localize();
         }
 
         private IEnumerator Load()

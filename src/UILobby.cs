@@ -26,7 +26,16 @@ namespace Dradavio
         {
             var p = Player.GetPlayer();
             int levels = CsvManager.Instance.GetRunLevels().Count;
-            InfoText.text = p == null ? "" : $"Level {p.CurLevelCount}/{levels}{(p.CurLevelFinished ? " finished" : "")}  HP {p.HP}/{p.MaxHP}  Cell {p.Cell}  Looted {p.LevelLooted.Count}";
+            InfoText.text = p == null ? "" : $"{"关卡".Localize()} {p.CurLevelCount}/{levels}{(p.CurLevelFinished ? " " + "已完成".Localize() : "")}  {"生命".Localize()} {p.HP}/{p.MaxHP}  {"细胞".Localize()} {p.Cell}  {"已拾取".Localize()} {p.LevelLooted.Count}";
+        }
+
+        /// <summary>
+        /// The run info is rebuilt in the current language.
+        /// </summary>
+        protected override void TranslatableTextContentDisplay()
+        {
+            base.TranslatableTextContentDisplay();
+            ShowUI();
         }
 
         private void OnClickContinue()

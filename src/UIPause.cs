@@ -25,8 +25,17 @@ namespace Dradavio
 
         public void ShowUI()
         {
-            TitleText.text = "Pause";
+            TitleText.text = "暂停".Localize();
             SetFreeze(true);
+        }
+
+        /// <summary>
+        /// The title follows a language change made in the settings opened from here.
+        /// </summary>
+        protected override void TranslatableTextContentDisplay()
+        {
+            base.TranslatableTextContentDisplay();
+            TitleText.text = "暂停".Localize();
         }
 
         private void OnClickSetting()

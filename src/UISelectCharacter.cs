@@ -56,6 +56,15 @@ namespace Dradavio
             Select(index);
         }
 
+        /// <summary>
+        /// The names are rebuilt in the current language.
+        /// </summary>
+        protected override void TranslatableTextContentDisplay()
+        {
+            base.TranslatableTextContentDisplay();
+            ShowUI();
+        }
+
         private void Select(int i)
         {
             if (ids.Count == 0)

@@ -20,7 +20,16 @@ namespace Dradavio
         public void ShowUI()
         {
             var p = Player.GetPlayer();
-            InfoText.text = p == null ? "" : $"{(p.Cleared ? "Cleared" : "Failed")}  Levels {p.CurFinishedLevelCount}  Cell {GameDataManager.Instance.GameSummaryCell(p.CharacterID)}";
+            InfoText.text = p == null ? "" : $"{(p.Cleared ? "通关" : "失败").Localize()}  {"关卡数".Localize()} {p.CurFinishedLevelCount}  {"细胞".Localize()} {GameDataManager.Instance.GameSummaryCell(p.CharacterID)}";
+        }
+
+        /// <summary>
+        /// The summary is rebuilt in the current language.
+        /// </summary>
+        protected override void TranslatableTextContentDisplay()
+        {
+            base.TranslatableTextContentDisplay();
+            ShowUI();
         }
 
         private void OnClickReturn()

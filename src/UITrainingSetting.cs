@@ -81,11 +81,21 @@ namespace Dradavio
             }
         }
 
+        /// <summary>
+        /// The option rows follow the language.
+        /// </summary>
+        protected override void TranslatableTextContentDisplay()
+        {
+            base.TranslatableTextContentDisplay();
+            Refresh();
+        }
+
         private void Refresh()
         {
             var gd = GameData.GetData();
-            HPText.text = "HP " + gd.TrainHPOption;
-            FrequencyText.text = "Frequency " + gd.TrainFrequencyOption;
+            // the options' names are keys 训练<option>
+            HPText.text = "生命".Localize() + " " + ("训练" + gd.TrainHPOption).Localize();
+            FrequencyText.text = "刷新频率".Localize() + " " + ("训练" + gd.TrainFrequencyOption).Localize();
             HPSelObj.SetActive(!onFrequency);
             FrequencySelObj.SetActive(onFrequency);
         }

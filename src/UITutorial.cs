@@ -79,9 +79,19 @@ namespace Dradavio
             }
         }
 
+        /// <summary>
+        /// The page text follows the language.
+        /// </summary>
+        protected override void TranslatableTextContentDisplay()
+        {
+            base.TranslatableTextContentDisplay();
+            Refresh();
+        }
+
         private void Refresh()
         {
-            PageText.text = $"Tutorial {page + 1}/{Pages.Length}: {Pages[page]}";
+            // each page has a title and a line in the table: 教程<ShowTime>, 教程<ShowTime>说明
+            PageText.text = $"{"教程".Localize()} {page + 1}/{Pages.Length}: {("教程" + Pages[page]).Localize()}\n{("教程" + Pages[page] + "说明").Localize()}";
             LeftBtn.gameObject.SetActive(!single);
             RightBtn.gameObject.SetActive(!single);
         }

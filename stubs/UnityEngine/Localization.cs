@@ -1,6 +1,10 @@
-// Stand-in for Unity's Localization package (locales and the selected locale): the Unity engine is not on these machines.
+// Stand-in for Unity's Localization package (locales, the selected locale, the string table and the localized
+// string component): the Unity engine is not on these machines.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Microsoft.VisualBasic.FileIO;
+using UnityEngine.Localization.Settings;
 
 namespace UnityEngine.Localization
 {
@@ -64,10 +68,63 @@ namespace UnityEngine.Localization.Settings
 
         public static ILocalesProvider AvailableLocales => locales;
 
+        public static event Action<Locale> SelectedLocaleChanged;
+
         public static Locale SelectedLocale
         {
             get => selected;
-            set => selected = value;
+            set
+            {
+                if (selected == value) return;
+                selected = value;
+                SelectedLocaleChanged?.Invoke(value);
+            }
+        }
+    }
+}
+
+namespace UnityEngine.Localization.Components
+{
+    // The localized string component: while enabled, keeps its object's Text at the key's entry in
+    // Resources/Localization.csv (key, then one column per locale code) for the selected locale; a key
+    // missing from the table, or an empty cell, shows the key itself
+    public class LocalizeStringEvent : Behaviour
+    {
+        static Dictionary<string, string[]> table;
+        static string[] header;
+
+        [SerializeField] internal string key = "";
+
+        internal override void EngineEnable()
+        {
+            LocalizationSettings.SelectedLocaleChanged += Refresh;
+            Refresh(LocalizationSettings.SelectedLocale);
+        }
+
+        internal override void EngineDisable() => LocalizationSettings.SelectedLocaleChanged -= Refresh;
+
+        internal void Refresh(Locale locale)
+        {
+            var text = GetComponent<UI.Text>();
+            if (text != null) text.text = Lookup(key, locale?.Identifier.Code);
+        }
+
+        static string Lookup(string key, string code)
+        {
+            if (table == null)
+            {
+                table = new Dictionary<string, string[]>();
+                using var p = new TextFieldParser(Path.Combine(EngineHost.ResourcesRoot, "Localization.csv")) { HasFieldsEnclosedInQuotes = true, TrimWhiteSpace = false };
+                p.SetDelimiters(",");
+                header = p.ReadFields();
+                while (!p.EndOfData)
+                {
+                    var row = p.ReadFields();
+                    table[row[0]] = row;
+                }
+            }
+            int col = Array.IndexOf(header, code);
+            return table.TryGetValue(key, out var r) && col > 0 && col < r.Length && r[col].Length > 0 ? r[col] : key;
         }
     }
 }

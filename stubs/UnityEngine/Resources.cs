@@ -79,6 +79,13 @@ namespace UnityEngine
                 if (e.TryGetProperty("fields", out var fields))
                     foreach (var p in fields.EnumerateObject()) SetMember(c, p.Name, p.Value, r);
                 if (c is Animator a && e.TryGetProperty("controller", out var ctrl)) a.SetController(ctrl);
+                // "key": the Text shows that localisation key's entry, now and whenever the locale changes
+                if (c is UI.Text && e.TryGetProperty("key", out var key))
+                {
+                    var l = c.go.AddComponent<Localization.Components.LocalizeStringEvent>();
+                    l.key = key.GetString();
+                    l.Refresh(Localization.Settings.LocalizationSettings.SelectedLocale);
+                }
             }
             foreach (var (c, _, _) in pending.ToArray()) Fill(c, 0);
             return views[path] = root;
