@@ -31,7 +31,7 @@ namespace Dradavio
             var lines = new List<string>();
             foreach (var buff in player.Buffs)
             {
-                string name = buff.CsvActorBuff?.name ?? "";
+                string name = buff.CsvActorBuff?.name.Localize() ?? "";
                 lines.Add(buff.Layer > 1 ? name + " x" + buff.Layer : name);
             }
             BuffsText.text = string.Join("\n", lines);

@@ -138,6 +138,20 @@ namespace Dradavio.Tests
         }
 
         [Fact]
+        public void ViewLabelsAndPanelTextsFollowTheLanguage()
+        {
+            Game.Title();
+            Click(Title + "MenuBtn");
+            Keys("DownArrow", "DownArrow", "DownArrow", "DownArrow", "RightArrow"); // Language: English -> Deutsch
+            Assert.True(new[] { "\"Einstellungen\"", "\"Musik\"", "\"An\"", "\"Zurück\"" }.All(Game.Screen.Contains));
+            Keys("Escape");
+            Click(Title + "TutorialBtn");
+            Assert.Contains("Kampfbeginn", Game.Screen);
+            GameDataManager.Instance.SetLanguage(GameLanguage.Chinese_Simplified); // while the panel is open
+            Assert.True(new[] { "战斗开始", "\"设置\"" }.All(Game.Screen.Contains));
+        }
+
+        [Fact]
         public void ConfirmWindowTipAndTutorial()
         {
             var title = Game.Title();
