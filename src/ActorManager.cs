@@ -47,6 +47,14 @@ namespace Dradavio
             if (player != null && actor != player && actor.IsEnemy(player) && actor.Csv != null)
             {
                 Reward(player, actor.Csv);
+                if (actor.Csv.rank != CsvActor.Rank.Dummy)
+                {
+                    player.KillCount++;
+                }
+                if (actor.Csv.rank == CsvActor.Rank.Boss)
+                {
+                    player.BossKillCount++;
+                }
             }
             SingletonObj<EventHub>.I.NotifyActorDied(actor, killer, node);
             if (actor is Player)

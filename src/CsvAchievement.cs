@@ -1,11 +1,14 @@
 namespace Dradavio
 {
-    // Row of Csv/Achievement. unlock_type/unlock_id name what reaching it unlocks (nothing grants achievements yet).
+    // Row of Csv/Achievement: granted at a run's end when the run met cond/cond_value; unlock_type/unlock_id name
+    // what it unlocks (GameDataManager.GrantAchievements).
     public class CsvAchievement
     {
         public int id;
         public string unlock_type; // Difficulty, Character, Organ, EndlessDifficulty, FunMode, DailyChallenge, ReservePoint
         public int unlock_id;
+        public string cond; // Clear (cond_value: the difficulty cleared), Boss / Kill (bosses / enemies killed in the run)
+        public int cond_value;
         private string nameKey;
         private string descKey;
         public string name { get => nameKey.Localize(); set => nameKey = value; }

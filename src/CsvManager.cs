@@ -59,6 +59,7 @@ namespace Dradavio
         public Dictionary<int, CsvDifficulty> GetCsvDifficultys() => difficultys;
         public CsvDifficulty GetCsvDifficulty(int id) => Find(difficultys, id);
         public CsvAchievement GetCsvAchievement(int id) => Find(achievements, id);
+        public Dictionary<int, CsvAchievement> GetCsvAchievements() => achievements;
         public Dictionary<int, CsvLevel> GetCsvLevels() => levels;
         public CsvLevel GetCsvLevel(int id) => Find(levels, id);
         public CsvActor GetCsvActor(int id) => Find(actors, id);

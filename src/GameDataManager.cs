@@ -38,9 +38,57 @@ namespace Dradavio
             if (p.FunMode) return;
             if (p.PlayerGameData.Difficulty == Difficulty.Daily) return;
             // An endless run counts as cleared once 15 levels are finished.
-            if (p.Cleared || (p.EndlessMode && p.CurFinishedLevelCount >= 15))
+            bool cleared = p.Cleared || (p.EndlessMode && p.CurFinishedLevelCount >= 15);
+            if (cleared)
             {
                 GameData.GetData().Clear(p.CharacterID, p.PlayerGameData.Difficulty);
+            }
+            GrantAchievements(p, cleared);
+        }
+
+        /// <summary>
+        /// Grants every achievement whose condition the ended run met: its unlock goes through the GameData
+        /// Unlock* call of its type (a repeat is refused there). The caller saves GameData afterwards.
+        /// </summary>
+        private void GrantAchievements(Player p, bool cleared)
+        {
+            foreach (var a in CM.GetCsvAchievements().Values)
+            {
+                bool met = a.cond switch
+                {
+                    "Clear" => cleared && (int)p.PlayerGameData.Difficulty == a.cond_value,
+                    "Boss" => p.BossKillCount >= a.cond_value,
+                    "Kill" => p.KillCount >= a.cond_value,
+                    _ => false,
+                };
+                if (!met)
+                {
+                    continue;
+                }
+                switch (a.unlock_type)
+                {
+                    case "Difficulty":
+                        GD.UnlockDifficulty(a.unlock_id);
+                        break;
+                    case "Character":
+                        GD.UnlockCharacter(a.unlock_id);
+                        break;
+                    case "Organ":
+                        GD.UnlockOrgan(a.unlock_id);
+                        break;
+                    case "EndlessDifficulty":
+                        GD.UnlockEndlessDifficulty(a.unlock_id);
+                        break;
+                    case "FunMode":
+                        GD.UnlockFunMode();
+                        break;
+                    case "DailyChallenge":
+                        GD.UnlockDailyChallenge();
+                        break;
+                    case "ReservePoint":
+                        GD.AddEndlessReservePointByAchivement(a.id);
+                        break;
+                }
             }
         }
 

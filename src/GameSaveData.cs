@@ -31,6 +31,8 @@ namespace Dradavio
         public bool SummaryPhase;
         public bool Cleared;
         public bool NewComponentTip;
+        public int KillCount;
+        public int BossKillCount;
         public SkillNodeSaveData[] Brains = new SkillNodeSaveData[0];
         public SkillNodeSaveData[] SkillNodeInventory = new SkillNodeSaveData[0];
         public SkillNodeSaveData[] SkillNodeComponentInventory = new SkillNodeSaveData[0];
@@ -70,6 +72,8 @@ namespace Dradavio
             SyncBool(ref SummaryPhase);
             SyncBool(ref Cleared);
             SyncBool(ref NewComponentTip);
+            SyncInt(ref KillCount);
+            SyncInt(ref BossKillCount);
             SyncArrayObj(ref Brains);
             SyncArrayObj(ref SkillNodeInventory);
             SyncArrayObj(ref SkillNodeComponentInventory);

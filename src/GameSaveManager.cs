@@ -78,6 +78,8 @@ namespace Dradavio
                 SummaryPhase = p.SummaryPhase,
                 Cleared = p.Cleared,
                 NewComponentTip = p.NewComponentTip,
+                KillCount = p.KillCount,
+                BossKillCount = p.BossKillCount,
                 Brains = p.Brains.Select(b => SkillNodeSaveData.CreateFromHead(b)).ToArray(),
                 SkillNodeInventory = p.SkillNodeInventory.Select(n => SkillNodeSaveData.CreateFromHead(n)).ToArray(),
                 SkillNodeComponentInventory = p.SkillNodeComponentInventory.Select(n => SkillNodeSaveData.CreateFromHead(n)).ToArray(),
@@ -139,6 +141,8 @@ namespace Dradavio
             p.SummaryPhase = d.SummaryPhase;
             p.Cleared = d.Cleared;
             p.NewComponentTip = d.NewComponentTip;
+            p.KillCount = d.KillCount;
+            p.BossKillCount = d.BossKillCount;
             foreach (var b in d.Brains ?? new SkillNodeSaveData[0])
             {
                 if (Build(b, p) is BrainNode brain)

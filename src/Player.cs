@@ -36,6 +36,14 @@ namespace Dradavio
         public DailyChallengeContent DailyChallengeContent { get; set; }
         public bool Cleared { get; set; }
         public bool SummaryPhase { get; set; }
+        /// <summary>
+        /// Enemies killed in this run (training dummies left out); read by the achievements at the run's end.
+        /// </summary>
+        public int KillCount { get; set; }
+        /// <summary>
+        /// Bosses killed in this run.
+        /// </summary>
+        public int BossKillCount { get; set; }
 
         public SRandom SRandom { get; set; } = new SRandom();
         public SRandom BattleSRandom { get; set; } = new SRandom();

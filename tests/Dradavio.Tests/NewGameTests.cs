@@ -122,6 +122,53 @@ namespace Dradavio.Tests
             Assert.DoesNotContain(Player.GetPlayer().SkillNodeInventory, n => n.RandomSeed == kept.RandomSeed);
         }
 
+        private static void WaitFor<T>() where T : Behaviour
+        {
+            for (int i = 0; i < 600 && !Shown<T>(); i++)
+            {
+                Game.Frames(1);
+            }
+        }
+
+        [Fact]
+        public void ClearingEasyWithABossKilledGrantsTheirAchievementsSaved()
+        {
+            var p = Game.NewRun();
+            ActorManager.I.Die(ActorManager.I.Spawn(201, Vector2.zero), p, null);
+            MapSceneManager.Instance.EndBattle(true);
+            WaitFor<UILobby>();
+            Click("General/UILobby/ContinueBtn");
+            MapSceneManager.Instance.EndBattle(true);
+            WaitFor<UISummary>();
+
+            Game.Title(Game.DataPath);
+            var data = GameData.GetData();
+            Assert.True(data.IsDifficultyUnlocked(2) && data.IsEndlessDifficultyUnlocked(2) && data.IsCharacterUnlocked(2));
+            // one boss and one kill: the two-boss and kill-count rows wait, as does Normal's clear
+            Assert.False(data.IsFunModeUnlocked() || data.IsOrganUnlocked(220) || data.IsDailyChallengeUnlocked());
+            Assert.Equal(0, data.GetEndlessReservePoints());
+        }
+
+        [Fact]
+        public void EndlessSummaryReservesAPickWithinThePointsForTheNextEndlessStart()
+        {
+            Game.Title();
+            var data = GameData.GetData();
+            data.UnlockEndlessDifficulty(2);
+            data.AddEndlessReservePointByAchivement(7);
+            UISelectDifficulty.CreateNewGame(1, Difficulty.Normal, true, false, false, null);
+            var kept = Player.GetPlayer().AllSkillNodes.First(n => !(n is BrainNode));
+            MapSceneManager.Instance.EndBattle(false);
+            WaitFor<UISummary>();
+            Click("General/UISummary/ReserveListTrans/node_0");
+            Click("General/UISummary/ReserveListTrans/node_1");
+            Assert.Contains("保留节点提示".Localize() + "1/1", Game.Screen);
+            Game.Key("Escape");
+
+            UISelectDifficulty.CreateNewGame(1, Difficulty.Normal, true, false, false, null);
+            Assert.Single(Player.GetPlayer().SkillNodeInventory, n => n.ID == kept.ID && n.RandomSeed == kept.RandomSeed);
+        }
+
         // The next start (a copy of the data folder, so the run save is read from disk) and its Continue
         private static Player Continue()
         {
