@@ -150,6 +150,8 @@ namespace Dradavio
             p.SkillNodeInventory = BuildList(d.SkillNodeInventory, p);
             p.SkillNodeComponentInventory.Clear();
             p.SkillNodeComponentInventory.AddRange(BuildList(d.SkillNodeComponentInventory, p));
+            // Each brain's status (an over-full one is paralysed), as after an edit.
+            SingletonObj<SkillNodeManager>.I.AfterEdit(p);
             return p;
         }
 

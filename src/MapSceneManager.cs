@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Dradavio
@@ -105,7 +106,50 @@ namespace Dradavio
             hub.NotifyEffectAlphaUpdated();
             hub.OnBattleEndWithOutLevel -= OnBattleEndWithOutLevel;
             hub.OnBattleEndWithOutLevel += OnBattleEndWithOutLevel;
+            hub.OnWorkShopClose -= OnWorkShopClose;
+            hub.OnWorkShopClose += OnWorkShopClose;
+            battleNodes = NodesOnBrains(player);
             UIManager.Instance.ShowUIContent<UICombatStage>(nameof(UICombatStage), UILayerType.General).ShowUI();
+        }
+
+        /// <summary>
+        /// The nodes started for the running battle: those on the brains at level start or at the last workshop close.
+        /// </summary>
+        private List<SkillNode> battleNodes = new List<SkillNode>();
+
+        /// <summary>
+        /// Every node on the player's brains, the brains included.
+        /// </summary>
+        private static List<SkillNode> NodesOnBrains(Player player)
+        {
+            var nodes = new List<SkillNode>();
+            foreach (var brain in player.Brains)
+            {
+                brain.ForeachNodeFromParent(nodes.Add, true);
+            }
+            return nodes;
+        }
+
+        /// <summary>
+        /// Workshop edits act in the running battle: nodes taken off the brains (recycled ones too) end, nodes
+        /// put on them start, and the effect alphas follow the new trees, as at level start.
+        /// </summary>
+        private void OnWorkShopClose()
+        {
+            var player = Player.GetPlayer();
+            if (CurMapScene == null || OnClearScene || player == null) return;
+            var nodes = NodesOnBrains(player);
+            foreach (var n in battleNodes)
+            {
+                if (!nodes.Contains(n) && !n.BattleEnd) n.EndEffect();
+            }
+            foreach (var n in nodes)
+            {
+                if (n.BattleEnd) n.StartEffect();
+            }
+            battleNodes = nodes;
+            GameData.GetData().SetAlphaData(player);
+            SingletonObj<EventHub>.I.NotifyEffectAlphaUpdated();
         }
 
         // survived: the level's time is up; else the player died.

@@ -4,13 +4,18 @@ using UnityEngine.UI;
 namespace Dradavio
 {
     // The hub between levels of a run: shows where the run stands. Continue (Confirm) enters the next level,
-    // Train the training map, Return (Escape) saves the run and goes back to the title.
+    // Train the training map, Return (Escape) saves the run and goes back to the title. The nodes looted in
+    // the level just finished are listed; choosing one opens the workshop based on it.
     public class UILobby : UIMain
     {
         [SerializeField] private Text InfoText;
         [SerializeField] private Button ContinueBtn;
         [SerializeField] private Button TrainBtn;
         [SerializeField] private Button ReturnBtn;
+        /// <summary>
+        /// Holds one button per looted node.
+        /// </summary>
+        [SerializeField] private RectTransform LootedTrans;
 
         protected override void Awake()
         {
@@ -20,6 +25,19 @@ namespace Dradavio
             ReturnBtn.AddClickOp(OnClickReturn);
             AddHotkeyButtonOp(HotkeyDefine.Confirm, OnClickContinue);
             AddHotkeyButtonOp(HotkeyDefine.Escape, OnClickReturn);
+            SingletonObj<EventHub>.I.OnWorkShopClose += OnWorkShopClose;
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            SingletonObj<EventHub>.I.OnWorkShopClose -= OnWorkShopClose;
+        }
+
+        // The list and the cells follow the edits made in the workshop opened from here.
+        private void OnWorkShopClose()
+        {
+            if (gameObject.activeSelf) ShowUI();
         }
 
         public void ShowUI()
@@ -27,6 +45,28 @@ namespace Dradavio
             var p = Player.GetPlayer();
             int levels = CsvManager.Instance.GetRunLevels().Count;
             InfoText.text = p == null ? "" : $"Level {p.CurLevelCount}/{levels}{(p.CurLevelFinished ? " finished" : "")}  HP {p.HP}/{p.MaxHP}  Cell {p.Cell}  Looted {p.LevelLooted.Count}";
+            foreach (Transform t in LootedTrans)
+            {
+                Destroy(t.gameObject);
+            }
+            if (p == null) return;
+            foreach (var node in p.LevelLooted)
+            {
+                // a looted node recycled since is no longer the player's
+                if (!p.AllSkillNodes.Contains(node)) continue;
+                var item = new GameObject($"Looted_{node.ID}").AddComponent<Button>();
+                item.transform.SetParent(LootedTrans, false);
+                item.gameObject.AddComponent<Text>().text = SkillNodeIcon.NodeName(node);
+                item.AddClickOp(() => Action_OnClickLooted(node));
+            }
+        }
+
+        /// <summary>
+        /// Opens the workshop with the looted node as its based-on node.
+        /// </summary>
+        private void Action_OnClickLooted(SkillNode node)
+        {
+            UIManager.Instance.ShowUIContent<UISkillWorkshop>(nameof(UISkillWorkshop), UILayerType.General).ShowUI(node);
         }
 
         private void OnClickContinue()
