@@ -81,6 +81,8 @@ namespace Dradavio.Tests
             {
                 Frames(1);
             }
+            // the pick may have been a second brain: the workshop tests start from one
+            p.Brains.RemoveRange(1, p.Brains.Count - 1);
             UnityEngine.EventSystems.PointerHost.Click(EngineHost.Find("General/UILobby/TrainBtn"));
             Frames(5);
             return p;

@@ -146,7 +146,7 @@ namespace Dradavio.Tests
             GameSaveManager.Instance.RecordPlayer();
             int owned = p.SkillNodeInventory.Count;
             p = Continue();
-            Assert.Equal(owned + 2, p.SkillNodeInventory.Count);
+            Assert.Equal(owned + 2, p.SkillNodeInventory.Count + p.Brains.Count - 1); // a pick may be a brain
             Assert.Equal(0, p.PassLevelSkillNodeSelectChance);
             Assert.True(Shown<UILobby>());
 
@@ -155,6 +155,16 @@ namespace Dradavio.Tests
             Continue();
             Assert.True(Shown<UISummary>());
             Assert.False(Shown<UIStartGame>());
+        }
+
+        [Fact]
+        public void ARecoveredOverFullBrainIsParalysedAtOnce()
+        {
+            var run = Game.NewRun();
+            WorkshopRuleTests.Fill(run, run.Brains[0].GetChildNode[1].GetChildNode[0]);
+            run.Brains[0].GetChildNode[2].AttachChildNode(SkillNodeFactory.I.CreateNode(3000, 1, 0)); // as a save from a larger capacity would
+            GameSaveManager.Instance.RecordPlayer();
+            Assert.Equal(BrainUnEffectReason.BrainNodeCapacityLimit, Continue().Brains[0].UnEffectReason);
         }
 
         // The title with daily unlocked, its Daily Challenge pressed with the server's stand-in at file

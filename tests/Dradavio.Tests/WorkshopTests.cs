@@ -67,10 +67,62 @@ namespace Dradavio.Tests
             Drag(Iv(3000), Map + "Slot_2001_1");
             Same(node, Kid(B, 2, 1));
             Empty(P.SkillNodeInventory);
+            bool fired = false;
+            EventHub.I.OnMeleeAttack += (n, s, d, at) => fired |= n == node;
             Game.Key("Escape");
             True(closed && !On(""));
             Game.Frames(120);
-            True(node.ReleaseCount > 0);
+            True(fired);
+            Game.Key("Tab");
+            Drag(Ic(3001), "DisconnetcAreaSet/DisconnectOnlyUnitArea");
+            var off = P.SkillNodeInventory.Single();
+            Game.Key("Escape");
+            True(off.BattleEnd && !node.BattleEnd);
+        }
+
+        // Level-pass picks (a fixed seed) give brains up to the workshop's three pages, which a click and LT/RT turn.
+        [Fact]
+        public void LevelPicksGiveBrainsThatTheWorkshopPages()
+        {
+            P = Game.NewRun();
+            P.SRandom = new Swift.SRandom(7);
+            P.LevelUpSkillNodeSelectChance = 300;
+            Game.Key("Escape");
+            MapSceneManager.Instance.EndBattle(true);
+            Game.Frames(70);
+            Equal(3, P.Brains.Count);
+            DoesNotContain(P.SkillNodeInventory, n => n is BrainNode);
+            PointerHost.Click(EngineHost.Find("General/UILobby/TrainBtn"));
+            Game.Frames(5);
+            Game.Key("Tab");
+            Game.Key("Escape");
+            Click("BrainTrans/BrainPageIcon2");
+            True(On("BrainTrans/BrainPageIcon2/HighlightObj") && On(Map + "Slot_1000_0") && !On(Ic(2000)));
+            Pad("leftTrigger");
+            True(On("BrainTrans/BrainPageIcon1/HighlightObj"));
+            Pad("rightTrigger");
+            Pad("rightTrigger");
+            True(On("BrainTrans/BrainPageIcon0/HighlightObj") && On(Ic(2000)));
+        }
+
+        // The lobby lists the level's loot; one opens the workshop based on it; with no loot the list is empty.
+        [Fact]
+        public void LobbyLootOpensTheWorkshopBasedOnIt()
+        {
+            P = Game.NewRun();
+            P.LevelUpSkillNodeSelectChance = 2;
+            Game.Key("Escape");
+            MapSceneManager.Instance.EndBattle(true);
+            Game.Frames(70);
+            var loot = P.LevelLooted[0];
+            PointerHost.Click(EngineHost.Find("General/UILobby/LootedTrans/Looted_" + loot.ID));
+            Game.Frames(2);
+            Same(loot, W.transform.Find("BasedOnSkillNodeObj/SkillNodeIcon_" + loot.ID).GetComponent<SkillNodeIcon>().SkillNode);
+            True(On("BasedOnSkillNodeObj/SkillNodeIcon_" + loot.ID + "/SelObj"));
+            P.LevelLooted.Clear();
+            Game.Key("Escape");
+            Game.Key("Escape");
+            Equal(0, EngineHost.Find("General/UILobby/LootedTrans").transform.childCount);
         }
 
         [Fact]
