@@ -163,6 +163,8 @@ namespace Dradavio
             {
                 p.LevelLooted.Add(p.AllSkillNodes.Find(n => n.ID == l.ID && n.RandomSeed == l.Seed) ?? SkillNodeFactory.I.CreateNode(l.ID, l.Seed, l.LevelCount));
             }
+            // Each brain's status (an over-full one is paralysed), as after an edit.
+            SingletonObj<SkillNodeManager>.I.AfterEdit(p);
             return p;
         }
 
