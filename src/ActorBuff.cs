@@ -16,7 +16,7 @@ namespace Dradavio
         public float TimeLeft { get; set; }
         public int Layer { get; set; }
         public int MaxLayer { get; set; }
-        // The effect units shown on the owner (null when the buff shows none).
+        // The controller of the effect units shown on the owner (null when the owner has no scene object).
         public ActorEffectCtrl EffectCtrl { get; set; }
         internal int shownUnits;
         private float tick;

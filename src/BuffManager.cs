@@ -25,12 +25,13 @@ namespace Dradavio
             buff.Owner.BuffList.Add(buff);
             AllBuffs.Add(buff);
             buff.OnAttach();
-            var csv = buff.CsvActorBuff;
+            // Every buff gets its controller (it shows no units when there is nothing to show), so the
+            // timer of the node's interval triggers runs for hidden buffs too.
             var obj = MapSceneManager.CurMapScene?.GetActorObj(buff.Owner);
-            if (obj != null && !csv.close_buff_ani && CsvManager.Instance.GetActorEffect(csv.buff_effect) != null)
+            if (obj != null)
             {
                 var ctrl = ObjectPool<ActorEffectCtrl>.I.Get();
-                ctrl.InitActorbuffWithOutPostion(buff, obj, csv.buff_effect, obj.transform);
+                ctrl.InitActorbuffWithOutPostion(buff, obj, buff.CsvActorBuff.buff_effect, obj.transform);
                 ctrl.ActorBuffCount = buff.Layer;
                 buff.EffectCtrl = ctrl;
                 SingletonObj<SkillManager>.I.AddTimer<BuffWithTimeCount>(buff.ReleaseNode, buff.Releaser, ctrl);

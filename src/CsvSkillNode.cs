@@ -28,6 +28,10 @@ namespace Dradavio
         public int child_count;
         public int recycle_cell;
         public float roll; // random spread of the rolled stats, 0.1 = +-10%
+        /// <summary>
+        /// Shape of the areas a buff node makes (AreaSkill.AreaShape); empty is Circle.
+        /// </summary>
+        public AreaShape area_shape;
         private string nameKey;
         private string descKey;
         public string name { get => nameKey.Localize(); set => nameKey = value; }

@@ -25,10 +25,11 @@ namespace Dradavio
             SingletonObj<BuffManager>.I.AddBuff(buff);
         }
 
-        // An area at pos (AreaEffect group "area_<id>") hitting the actors inside with the node's buff.
+        // An area at pos (AreaEffect group "area_<id>", shaped by the node's area_shape) hitting the actors inside with the node's buff.
         public static AreaSkill CreateAreaskill(SkillNode node, Actor sender, Vector3 pos, int buffId, float duration, int areaEffectId, float range)
         {
             var skill = NewAreaSkill(node, sender, pos, buffId, duration, range);
+            skill.AreaShape = node.CsvSkillNode.area_shape;
             SingletonObj<SkillManager>.I.AddAreaSkill(skill, "area_" + areaEffectId);
             return skill;
         }

@@ -225,5 +225,130 @@ namespace Dradavio.Tests
             Game.Frames(30);
             Assert.False(timed.active);
         }
+            [Fact]
+        public void HiddenFrostBuff_GetsAController_ItsPulseStrikes()
+        {
+            var p = Quiet();
+            var e = Enemy(2, 0);
+            var frost = Node<BuffEffectNode>(3300, p);
+            var pulse = Node<IntervalTriggerNode>(2400, p);
+            frost.AttachChildNode(pulse);
+            pulse.AttachChildNode(Node<MeleeEffectNode>(3000, p));
+            int strikes = 0;
+            Hub.OnMeleeAttack += (n, s, d, pos) => strikes++;
+            frost.Effect(p, new List<Actor> { e });
+            Game.Frames(65);
+            Assert.Equal(2, strikes);
+            Assert.Empty(e.BuffList[0].EffectCtrl.ActorEffects);
+        }
+
+        [Fact]
+        public void BeamWithPulseChild_FiresTheChildAtBothEnds()
+        {
+            var p = Quiet();
+            var e = Enemy(2, 0);
+            SkillNodeEx.CreateAndAddBuff(null, 1, e, p, 5, 1, 1);
+            var beam = Node<BeamEffectNode>(4110, p);
+            var pulse = Node<IntervalTriggerNode>(2400, p);
+            beam.AttachChildNode(pulse);
+            pulse.AttachChildNode(Node<MeleeEffectNode>(3000, p));
+            var at = new List<Vector3>();
+            Hub.OnMeleeAttack += (n, s, d, pos) => at.Add(pos);
+            beam.Effect(p);
+            Game.Frames(35);
+            Assert.Equal(new[] { p.Pos.ToV3(), e.Pos.ToV3() }, at);
+        }
+
+        [Fact]
+        public void BeamLinkTypes_LinkOnlyTheActorsTheyName()
+        {
+            var p = Quiet();
+            var beams = new[] { 4100, 4110, 4120, 4130 }.Select(id => Node<BeamEffectNode>(id, p)).ToArray();
+            beams[1].Effect(p);
+            Assert.Empty(beams[1].BeamSkills);
+            var burnt = Enemy(1, 0);
+            var chilled = Enemy(0, 1);
+            Enemy(-1, 0);
+            var boss = SingletonObj<ActorManager>.I.Spawn(201, new Vector2(0, -1));
+            SkillNodeEx.CreateAndAddBuff(null, 1, burnt, p, 5, 1, 1);
+            SkillNodeEx.CreateAndAddBuff(null, 3, chilled, p, 5, 1, 1);
+            SkillNodeEx.CreateAndAddBuff(null, 2, p, p, 5, 1, 1);
+            Actor[] Linked(BeamEffectNode b)
+            {
+                b.Effect(p);
+                return b.BeamSkills.Select(s => s.End.GetComponent<ActorObj>().Actor).OrderBy(a => a.Pos.y).ToArray();
+            }
+            Assert.Equal(new[] { p }, Linked(beams[0]));
+            Assert.Equal(new[] { burnt, chilled }, Linked(beams[1]));
+            Assert.Equal(new[] { chilled }, Linked(beams[2]));
+            Assert.Equal(new[] { boss }, Linked(beams[3]));
+        }
+
+        [Fact]
+        public void SelfCentredMeleeStrikesUp_TwoWayMeleeStrikesBothWays()
+        {
+            var p = Quiet();
+            var front = Enemy(1, 0);
+            var back = Enemy(-1.2f, 0);
+            var dirs = new List<Vector3>();
+            Hub.OnMeleeAttack += (n, s, d, pos) => dirs.Add(d);
+            Node<MeleeEffectNode>(4140, p).Effect(p);
+            Assert.True(front.HP < 1000 && back.HP < 1000);
+            front.HP = back.HP = 1000;
+            Node<MeleeEffectNode>(4150, p).Effect(p);
+            Assert.Equal(new[] { Vector3.up, Vector3.right, Vector3.left }, dirs);
+            Assert.True(front.HP < 1000 && back.HP < 1000);
+        }
+
+        [Fact]
+        public void BuffEndTrigger_FiresWhenItsBuffEnds()
+        {
+            var p = Quiet();
+            var e = Enemy(2, 0);
+            var burn = Node<BuffEffectNode>(3200, p);
+            var onEnd = Node<EventTriggerNode>(4160, p);
+            burn.AttachChildNode(onEnd);
+            onEnd.AttachChildNode(Node<BuffEffectNode>(3300, p));
+            burn.Effect(p, new List<Actor> { e });
+            Game.Frames(150);
+            Assert.IsType<AbnormalBuff>(Assert.Single(e.BuffList));
+            Game.Frames(90);
+            Assert.IsType<MoveSpeedDown>(Assert.Single(e.BuffList));
+        }
+
+        [Fact]
+        public void RectangleArea_HitsOnlyInside_CircleSampledAreaGetsItsRings()
+        {
+            var p = Quiet();
+            var inside = Enemy(2, 0.3f);
+            var beside = Enemy(0, 2);
+            var behind = Enemy(-2, 0);
+            var wall = Node<DiffuseTriggerNode>(2100, p);
+            wall.AttachChildNode(Node<BuffEffectNode>(4170, p));
+            wall.Trigger(p);
+            Assert.Single(inside.BuffList);
+            Assert.Empty(beside.BuffList);
+            Assert.Empty(behind.BuffList);
+            var field = Node<DiffuseTriggerNode>(2100, p);
+            field.AttachChildNode(Node<BuffEffectNode>(4180, p));
+            field.Trigger(p);
+            Assert.IsType<MoveSpeedDown>(Assert.Single(behind.BuffList));
+            Game.Frames(40);
+            var area = MapScene.NotDestoryTran.GetComponentsInChildren<AreaEffect>().Single(a => a.name.StartsWith("area_2"));
+            Assert.Equal(7, area.AreaUnitEffects.Count);
+        }
+
+        [Fact]
+        public void WarlockAura_FiresItsChild_MovesWithTheWarlock()
+        {
+            var p = Game.NewRun(Difficulty.Easy, 2);
+            var aura = p.Brains[0].GetChildNode[1];
+            Assert.Equal((2200, 3300), (aura.ID, aura.GetChildNode[0].ID));
+            Game.Frames(65);
+            var area = MapScene.NotDestoryTran.GetComponentsInChildren<AreaEffect>().First(a => a.name.StartsWith("aura_1"));
+            p.Pos = new Vector2(2, 1);
+            Game.Frames(2);
+            Assert.Equal(new Vector3(2, 1, 0), area.transform.position);
+        }
     }
 }
