@@ -59,6 +59,7 @@ namespace Dradavio
         public Dictionary<int, CsvDifficulty> GetCsvDifficultys() => difficultys;
         public CsvDifficulty GetCsvDifficulty(int id) => Find(difficultys, id);
         public CsvAchievement GetCsvAchievement(int id) => Find(achievements, id);
+        public Dictionary<int, CsvAchievement> GetCsvAchievements() => achievements;
         public Dictionary<int, CsvLevel> GetCsvLevels() => levels;
         public CsvLevel GetCsvLevel(int id) => Find(levels, id);
         public CsvActor GetCsvActor(int id) => Find(actors, id);
@@ -70,13 +71,13 @@ namespace Dradavio
         public CsvWeightSkillOrgan GetCsvWeightSkillOrgan(int id) => Find(weightSkillOrgans, id);
         public CsvPotion GetCsvPotion(int id) => Find(potions, id);
 
-        // The levels of a run in play order (training maps left out).
-        public List<CsvLevel> GetRunLevels()
+        // The levels of a run of the difficulty in play order (training maps left out).
+        public List<CsvLevel> GetRunLevels(Difficulty difficulty)
         {
             var list = new List<CsvLevel>();
             foreach (var kv in levels)
             {
-                if (kv.Value.map_mode != MapMode.Train) list.Add(kv.Value);
+                if (kv.Value.map_mode != MapMode.Train && kv.Value.difficulty == difficulty) list.Add(kv.Value);
             }
             list.Sort((a, b) => a.index.CompareTo(b.index));
             return list;

@@ -29,6 +29,10 @@ namespace Dradavio
         public int recycle_cell;
         public int actor_id; // the actor a summon or supplies node makes
         public float roll; // random spread of the rolled stats, 0.1 = +-10%
+        /// <summary>
+        /// Shape of the areas a buff node makes (AreaSkill.AreaShape); empty is Circle.
+        /// </summary>
+        public AreaShape area_shape;
         private string nameKey;
         private string descKey;
         public string name { get => nameKey.Localize(); set => nameKey = value; }

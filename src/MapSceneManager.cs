@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using Swift;
 using UnityEngine;
 
 namespace Dradavio
@@ -22,11 +24,11 @@ namespace Dradavio
         public bool OnClearScene { get; private set; }
         private float clearWait;
 
-        // A new run: its first level (the difficulty is the player's; levels are shared).
+        // A new run: the first level of its difficulty.
         public void EnterMapScene(int difficulty)
         {
             var player = Player.GetPlayer();
-            var levels = CsvManager.Instance.GetRunLevels();
+            var levels = CsvManager.Instance.GetRunLevels((Difficulty)difficulty);
             if (player == null || levels.Count == 0)
             {
                 Debug.LogError($"cannot enter map of difficulty {difficulty}");
@@ -50,6 +52,7 @@ namespace Dradavio
         }
 
         // From the lobby: the next level once the current one is finished, else the current one again.
+        // An endless run goes on past the last level with levels picked by its endless stream.
         public void EnterNextLevel()
         {
             var player = Player.GetPlayer();
@@ -58,7 +61,13 @@ namespace Dradavio
                 EnterMapSceneAndContinueBattle((int)player.PlayerGameData.Difficulty);
                 return;
             }
-            var levels = CsvManager.Instance.GetRunLevels();
+            var levels = CsvManager.Instance.GetRunLevels(player.PlayerGameData.Difficulty);
+            if (player.EndlessMode && player.CurLevelCount >= levels.Count)
+            {
+                player.CurLevelCount++;
+                EnterLevel(FC.GetRandomOne(levels, player.EndlessLevelSrand), player, true);
+                return;
+            }
             player.CurLevelCount = Mathf.Min(player.CurLevelCount + 1, levels.Count);
             EnterLevel(levels[player.CurLevelCount - 1], player, true);
         }
@@ -105,7 +114,50 @@ namespace Dradavio
             hub.NotifyEffectAlphaUpdated();
             hub.OnBattleEndWithOutLevel -= OnBattleEndWithOutLevel;
             hub.OnBattleEndWithOutLevel += OnBattleEndWithOutLevel;
+            hub.OnWorkShopClose -= OnWorkShopClose;
+            hub.OnWorkShopClose += OnWorkShopClose;
+            battleNodes = NodesOnBrains(player);
             UIManager.Instance.ShowUIContent<UICombatStage>(nameof(UICombatStage), UILayerType.General).ShowUI();
+        }
+
+        /// <summary>
+        /// The nodes started for the running battle: those on the brains at level start or at the last workshop close.
+        /// </summary>
+        private List<SkillNode> battleNodes = new List<SkillNode>();
+
+        /// <summary>
+        /// Every node on the player's brains, the brains included.
+        /// </summary>
+        private static List<SkillNode> NodesOnBrains(Player player)
+        {
+            var nodes = new List<SkillNode>();
+            foreach (var brain in player.Brains)
+            {
+                brain.ForeachNodeFromParent(nodes.Add, true);
+            }
+            return nodes;
+        }
+
+        /// <summary>
+        /// Workshop edits act in the running battle: nodes taken off the brains (recycled ones too) end, nodes
+        /// put on them start, and the effect alphas follow the new trees, as at level start.
+        /// </summary>
+        private void OnWorkShopClose()
+        {
+            var player = Player.GetPlayer();
+            if (CurMapScene == null || OnClearScene || player == null) return;
+            var nodes = NodesOnBrains(player);
+            foreach (var n in battleNodes)
+            {
+                if (!nodes.Contains(n) && !n.BattleEnd) n.EndEffect();
+            }
+            foreach (var n in nodes)
+            {
+                if (n.BattleEnd) n.StartEffect();
+            }
+            battleNodes = nodes;
+            GameData.GetData().SetAlphaData(player);
+            SingletonObj<EventHub>.I.NotifyEffectAlphaUpdated();
         }
 
         // survived: the level's time is up; else the player died.
@@ -155,7 +207,7 @@ namespace Dradavio
             var p = Player.GetPlayer();
             p.CurLevelFinished = true;
             p.CurFinishedLevelCount++;
-            if (p.CurLevelCount >= CsvManager.Instance.GetRunLevels().Count)
+            if (!p.EndlessMode && p.CurLevelCount >= CsvManager.Instance.GetRunLevels(p.PlayerGameData.Difficulty).Count)
             {
                 GameEnd(p, true);
                 return;
@@ -166,7 +218,8 @@ namespace Dradavio
             GameSaveManager.Instance.RecordPlayer();
         }
 
-        // The run is over: the game data records it (a clear) and is saved, the summary shows.
+        // The run is over: the game data records it (a clear) and is saved, the run save keeps it in its
+        // summary phase, the summary shows.
         private void GameEnd(Player p, bool cleared)
         {
             p.Cleared = cleared;

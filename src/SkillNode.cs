@@ -118,6 +118,8 @@ namespace Dradavio
             {
                 n.IsConnectWithBrain = true;
                 n.Player = Player;
+                // A node moved within the brains in battle shows its organ again.
+                if (!n.BattleEnd) n.ShowOrgan();
                 SingletonObj<EventHub>.I.NotifyConnectToBrain(Player, n);
             }, true);
         }
