@@ -26,16 +26,11 @@ namespace DG.Tweening
 
         internal abstract void Begin();
 
-        internal void BeginOnce()
+        internal void Advance(float dt)
         {
             if (!begun)
                 Begin();
             begun = true;
-        }
-
-        internal void Advance(float dt)
-        {
-            BeginOnce();
             elapsed += dt;
             float t = duration <= 0 ? 1 : Mathf.Min(elapsed / duration, 1);
             Apply(ease == Ease.Linear ? t : 1 - (1 - t) * (1 - t)); // OutQuad: DOTween's default ease
@@ -118,18 +113,8 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
-        // Kill(true) first completes the tween: end value set and onComplete called.
-        public static void Kill(this Tween t, bool complete = false)
-        {
-            if (t == null || !t.active)
-                return;
-            if (complete)
-            {
-                t.BeginOnce();
-                t.Apply(1);
-            }
-            t.Finish(complete);
-        }
+        // The game kills without completing: no end value, no onComplete.
+        public static void Kill(this Tween t, bool complete = false) => t?.Finish(false);
     }
 
     public static class DOTweenModuleUI

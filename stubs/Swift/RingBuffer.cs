@@ -8,22 +8,16 @@ namespace Swift
 {
     public class RingBuffer
     {
-        private readonly byte[] data;
         private readonly MemoryStream ms;
         private readonly BinaryReader br;
 
         public RingBuffer(byte[] data)
         {
-            this.data = data;
             ms = new MemoryStream(data, false);
             br = new BinaryReader(ms);
         }
 
-        internal int Position
-        {
-            get => (int)ms.Position;
-            set => ms.Position = value;
-        }
+        internal int Position => (int)ms.Position;
 
         internal int Length => (int)ms.Length;
 
@@ -43,11 +37,7 @@ namespace Swift
 
         private SerializableData ReadData(Type t)
         {
-            if (Length - Position >= 4 && BitConverter.ToInt32(data, Position) == -1)
-            {
-                Position += 4;
-                return null;
-            }
+            if (ReadInt() == -1) return null;
             var d = (SerializableData)Activator.CreateInstance(t, true);
             d.SyncWith(null, this);
             return d;

@@ -19,8 +19,6 @@ namespace Swift
         // Exactly the bytes written so far.
         public byte[] Data => ms.ToArray();
 
-        internal int Position => (int)ms.Position;
-
         public void Write(int v) => bw.Write(v);
         public void Write(bool v) => bw.Write(v);
         public void Write(float v) => bw.Write(v);
@@ -40,16 +38,8 @@ namespace Swift
 
         public void Write(SerializableData v)
         {
-            if (v == null) bw.Write(-1);
-            else v.SyncWith(this, null);
-        }
-
-        internal void Patch(int pos, int v)
-        {
-            long end = ms.Position;
-            ms.Position = pos;
-            bw.Write(v);
-            ms.Position = end;
+            bw.Write(v == null ? -1 : 0);
+            v?.SyncWith(this, null);
         }
 
         // Arrays, lists and dictionaries: int count (-1 for null), then the items (keys before values).

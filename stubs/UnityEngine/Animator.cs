@@ -286,12 +286,14 @@ namespace UnityEngine
         }
     }
 
-    // Legacy animation component: no clip data here, it only records whether it plays
+    // Legacy animation component: no clip data here, it only records whether it plays (Dump() shows it)
     public sealed class Animation : Behaviour
     {
-        public bool isPlaying { get; private set; }
+        bool playing;
 
-        public bool Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public bool Play() => playing = true;
+        public void Stop() => playing = false;
+
+        protected internal override string DumpState() => playing ? "playing" : null;
     }
 }

@@ -272,7 +272,7 @@ namespace UnityEngine
             return c;
         }
 
-        // what: null stops all of owner's coroutines, else that Coroutine or the one started as (or now waiting on) that IEnumerator
+        // what: null stops all of owner's coroutines, else that Coroutine or the one started as (or now running) that IEnumerator
         internal static void StopCoroutines(MonoBehaviour owner, object what)
         {
             foreach (var c in coroutines.ToArray())
@@ -286,9 +286,7 @@ namespace UnityEngine
         static void Advance(Coroutine c)
         {
             c.frame = Time.frameCount;
-            if (c.waitFor != null && !c.waitFor.done) return;
             if (Time.time < c.resumeAt) return;
-            c.waitFor = null;
             while (!c.done)
             {
                 var top = c.stack.Peek();
@@ -299,9 +297,6 @@ namespace UnityEngine
                     {
                         c.done = true;
                         coroutines.Remove(c);
-                        // a coroutine yielding this one resumes in the same frame
-                        foreach (var w in coroutines.ToArray())
-                            if (w.waitFor == c) Advance(w);
                     }
                     continue;
                 }
@@ -310,9 +305,6 @@ namespace UnityEngine
                 {
                     case WaitForSeconds w:
                         c.resumeAt = Time.time + w.seconds;
-                        return;
-                    case Coroutine other:
-                        c.waitFor = other;
                         return;
                     case IEnumerator nested:
                         c.stack.Push(nested);
@@ -328,7 +320,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal Coroutine waitFor;
         internal float resumeAt;
         internal int frame;
         internal bool done;

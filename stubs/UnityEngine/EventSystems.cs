@@ -11,14 +11,10 @@ namespace UnityEngine.EventSystems
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
-    public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
-    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
-    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
 
     public abstract class UIBehaviour : MonoBehaviour
     {
@@ -45,25 +41,17 @@ namespace UnityEngine.EventSystems
         public virtual bool IsActive() => isActiveAndEnabled;
     }
 
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem)
-        {
-        }
-    }
-
-    public class PointerEventData : BaseEventData
+    public class PointerEventData
     {
         public enum InputButton { Left }
 
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        public PointerEventData(EventSystem eventSystem)
         {
         }
 
         public Vector2 position { get; set; }
         public InputButton button { get; set; }
         public bool dragging { get; set; }
-        public GameObject pointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
     }
 
@@ -90,34 +78,9 @@ namespace UnityEngine.EventSystems
 
         public GameObject currentSelectedGameObject => m_Selected;
 
-        public bool alreadySelecting { get; private set; }
-
         internal static bool IsSelected(GameObject go) => s_Current != null && s_Current.m_Selected != null && s_Current.m_Selected == go;
 
-        public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
-
-        // Deselect goes to the old object, select to the new one (their own components only).
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
-        {
-            if (alreadySelecting)
-            {
-                Debug.LogError("Attempting to select " + selected + " while already selecting an object.");
-                return;
-            }
-            alreadySelecting = true;
-            try
-            {
-                if (selected == m_Selected)
-                    return;
-                Events.Execute<IDeselectHandler>(m_Selected, h => h.OnDeselect(pointer));
-                m_Selected = selected;
-                Events.Execute<ISelectHandler>(m_Selected, h => h.OnSelect(pointer));
-            }
-            finally
-            {
-                alreadySelecting = false;
-            }
-        }
+        public void SetSelectedGameObject(GameObject selected) => m_Selected = selected;
 
         // Every active raycast-target Graphic whose rect holds the position, topmost (drawn last) first.
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
@@ -203,16 +166,15 @@ namespace UnityEngine.EventSystems
             Enter(go, new PointerEventData(EventSystem.current) { position = pos });
         }
 
-        // Enter, down, up and click on the object (or the nearest handler above it); Button.onClick fires on click.
+        // Enter, down and click on the object (or the nearest handler above it); Button.onClick fires on click.
         public static void Click(GameObject go)
         {
             PointerEventData e = Press(go);
             InputHost.Press("mouse.leftButton");
-            Events.Execute<IPointerUpHandler>(e.pointerPress, h => h.OnPointerUp(e));
             Events.ExecuteHierarchy<IPointerClickHandler>(go, h => h.OnPointerClick(e));
         }
 
-        // Down and begin drag at from, a few frames of drag (EngineHost.Step between) to to, then drop and end drag.
+        // Down and begin drag at from, a few frames of drag (EngineHost.Step between) to to, then end drag.
         public static void Drag(GameObject from, GameObject to)
         {
             PointerEventData e = Press(from);
@@ -235,20 +197,12 @@ namespace UnityEngine.EventSystems
                     Events.Execute<IBeginDragHandler>(e.pointerDrag, h => h.OnBeginDrag(e));
                     e.dragging = true;
                 }
-                // A press on something other than the dragged object is let go when the drag starts.
-                if (e.pointerPress != e.pointerDrag && e.pointerPress != null)
-                {
-                    Events.Execute<IPointerUpHandler>(e.pointerPress, h => h.OnPointerUp(e));
-                    e.pointerPress = null;
-                }
                 Events.Execute<IDragHandler>(e.pointerDrag, h => h.OnDrag(e));
             }
             EngineHost.Step(1f / 60);
             InputHost.Release("mouse.leftButton");
-            Events.Execute<IPointerUpHandler>(e.pointerPress, h => h.OnPointerUp(e));
             if (e.dragging)
             {
-                Events.ExecuteHierarchy<IDropHandler>(to, h => h.OnDrop(e));
                 Events.Execute<IEndDragHandler>(e.pointerDrag, h => h.OnEndDrag(e));
                 e.dragging = false;
             }
@@ -262,10 +216,9 @@ namespace UnityEngine.EventSystems
             PointerEventData e = new PointerEventData(EventSystem.current) { position = pos };
             Enter(go, e);
             EventSystem es = EventSystem.current;
-            if (Events.Handler<ISelectHandler>(go) != es.currentSelectedGameObject)
-                es.SetSelectedGameObject(null, e);
-            e.pointerPress = Events.ExecuteHierarchy<IPointerDownHandler>(go, h => h.OnPointerDown(e))
-                ?? Events.Handler<IPointerClickHandler>(go);
+            if (Events.Handler<Selectable>(go) != es.currentSelectedGameObject)
+                es.SetSelectedGameObject(null);
+            Events.ExecuteHierarchy<IPointerDownHandler>(go, h => h.OnPointerDown(e));
             return e;
         }
 

@@ -174,16 +174,29 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
     }
 
-    public sealed class ParticleSystem : Component
+    // Plays when its object is activated (play on awake), stops when it is deactivated
+    public sealed class ParticleSystem : Behaviour
     {
-        bool paused;
+        bool playing, paused;
 
-        // Nothing stops a particle system here, so it only plays or pauses.
-        public bool isStopped => false;
-        public void Play() => paused = false;
-        public void Pause() => paused = true;
+        public bool isStopped => !playing && !paused;
 
-        protected internal override string DumpState() => paused ? "paused" : null;
+        public void Play()
+        {
+            playing = true;
+            paused = false;
+        }
+
+        public void Pause()
+        {
+            paused |= playing;
+            playing = false;
+        }
+
+        internal override void EngineEnable() => Play();
+        internal override void EngineDisable() => playing = paused = false;
+
+        protected internal override string DumpState() => playing ? "playing" : paused ? "paused" : null;
     }
 
     public sealed class CircleCollider2D : Behaviour

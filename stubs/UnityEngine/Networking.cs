@@ -8,7 +8,7 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        public enum Result { InProgress, Success, ConnectionError }
 
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         Task<string> task;
@@ -16,8 +16,7 @@ namespace UnityEngine.Networking
         public string url { get; }
         public DownloadHandler downloadHandler { get; }
         public bool isDone => task != null && task.IsCompleted;
-        public Result result => !isDone ? Result.InProgress : task.Status == TaskStatus.RanToCompletion ? Result.Success
-            : task.Exception?.GetBaseException() is HttpRequestException { StatusCode: not null } ? Result.ProtocolError : Result.ConnectionError;
+        public Result result => !isDone ? Result.InProgress : task.Status == TaskStatus.RanToCompletion ? Result.Success : Result.ConnectionError;
         public string error => isDone && task.Status != TaskStatus.RanToCompletion ? task.Exception?.GetBaseException().Message ?? "cancelled" : null;
 
         UnityWebRequest(string url)
@@ -42,7 +41,7 @@ namespace UnityEngine.Networking
             {
                 task = Task.FromException<string>(e);
             }
-            return new UnityWebRequestAsyncOperation(this);
+            return new UnityWebRequestAsyncOperation();
         }
 
         public void Dispose() { }
@@ -56,13 +55,8 @@ namespace UnityEngine.Networking
         public string text => request.Text;
     }
 
-    // Yielded by a coroutine, it waits until the request is done.
-    public class UnityWebRequestAsyncOperation : CustomYieldInstruction
+    // What SendWebRequest returns; the game polls the request's isDone instead.
+    public class UnityWebRequestAsyncOperation
     {
-        public UnityWebRequest webRequest { get; }
-        public bool isDone => webRequest.isDone;
-        public override bool keepWaiting => !isDone;
-
-        internal UnityWebRequestAsyncOperation(UnityWebRequest r) { webRequest = r; }
     }
 }

@@ -104,8 +104,7 @@ namespace UnityEngine.UI
         public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic };
     }
 
-    public class Selectable : UIBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler,
-        ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler
     {
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
@@ -114,12 +113,7 @@ namespace UnityEngine.UI
 
         public virtual bool IsInteractable() => m_Interactable;
 
-        public virtual void Select()
-        {
-            EventSystem es = EventSystem.current;
-            if (!es.alreadySelecting)
-                es.SetSelectedGameObject(gameObject);
-        }
+        public virtual void Select() => EventSystem.current.SetSelectedGameObject(gameObject);
 
         public virtual void OnPointerEnter(PointerEventData eventData)
         {
@@ -133,19 +127,7 @@ namespace UnityEngine.UI
         public virtual void OnPointerDown(PointerEventData eventData)
         {
             if (eventData.button == PointerEventData.InputButton.Left && IsInteractable() && navigation.mode != Navigation.Mode.None)
-                EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-        }
-
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-        }
-
-        public virtual void OnSelect(BaseEventData eventData)
-        {
-        }
-
-        public virtual void OnDeselect(BaseEventData eventData)
-        {
+                EventSystem.current.SetSelectedGameObject(gameObject);
         }
 
         protected internal override string DumpState() =>
