@@ -25,15 +25,9 @@ namespace Example
                 {
                     EngineHost.PersistentDataPath = args[++i];
                 }
-                else if (args[i] == "--daily" && i + 1 < args.Length)
-                {
-                    // Kept among the game's arguments too, for ClientCfg to read.
-                    gameArgs.Add(args[i]);
-                    gameArgs.Add(args[++i]);
-                    ClientCfg.DailyChallengeUrl = args[i];
-                }
                 else
                 {
+                    // --daily URL stays among the game's arguments, for ClientCfg to read.
                     gameArgs.Add(args[i]);
                 }
             }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -7,22 +6,14 @@ namespace Dradavio
 {
     // Loads prefabs and icons through Resources. Folders: UI/<name> (panels, items), Effect/ActorEffectCtrl,
     // Effect/Actor/<name>, Effect/Ray/<name>, Effect/Area/<name>, Effect/AreaUnit/<name>, Icon/Potion/<icon>,
-    // Icon/Skill/<icon>. Loaded templates are cached until UnloadManually.
+    // Icon/Skill/<icon>. Resources.Load keeps the loaded templates.
     public static class AssetManager
     {
-        private static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
-
         // A template (instantiate false) or a copy of it under parent.
         public static T LoadPrefab<T>(string path, bool instantiate, Transform parent) where T : Object
         {
-            if (!cache.TryGetValue(path, out var o) || o == null || !(o is T))
-            {
-                o = Resources.Load<T>(path);
-                if (o == null) return null;
-                cache[path] = o;
-            }
-            var prefab = (T)o;
-            if (!instantiate) return prefab;
+            var prefab = Resources.Load<T>(path);
+            if (prefab == null || !instantiate) return prefab;
             return parent == null ? Object.Instantiate(prefab) : Object.Instantiate(prefab, parent);
         }
 
@@ -50,9 +41,9 @@ namespace Dradavio
             cb?.Invoke(LoadSkillIcon(skill.Icon, owner));
         }
 
+        // AssetManager holds no handles of its own, so there is nothing to release.
         public static void UnloadManually()
         {
-            cache.Clear();
         }
     }
 }

@@ -13,30 +13,14 @@ namespace Dradavio
         // The process arguments; a host may replace them.
         public static string[] CommandLineArgs = Environment.GetCommandLineArgs();
 
-        private static string dailyChallengeUrl;
-        // "--daily URL" or "--daily=URL" on the command line, else the default; a host may set it.
+        // "--daily URL" on the command line, else the default.
         public static string DailyChallengeUrl
         {
             get
             {
-                if (dailyChallengeUrl != null)
-                {
-                    return dailyChallengeUrl;
-                }
-                for (int i = 0; i < CommandLineArgs.Length; i++)
-                {
-                    if (CommandLineArgs[i] == "--daily" && i + 1 < CommandLineArgs.Length)
-                    {
-                        return CommandLineArgs[i + 1];
-                    }
-                    if (CommandLineArgs[i].StartsWith("--daily=", StringComparison.Ordinal))
-                    {
-                        return CommandLineArgs[i].Substring("--daily=".Length);
-                    }
-                }
-                return DefaultDailyChallengeUrl;
+                int i = Array.IndexOf(CommandLineArgs, "--daily");
+                return i >= 0 && i + 1 < CommandLineArgs.Length ? CommandLineArgs[i + 1] : DefaultDailyChallengeUrl;
             }
-            set => dailyChallengeUrl = value;
         }
     }
 }

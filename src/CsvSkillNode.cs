@@ -7,7 +7,6 @@ namespace Dradavio
         public int basic_id;
         public int quality; // 0..3
         public int node_type;
-        public string icon;
         public int organ; // CsvSkillNodeEffect id, 0 for none
         public int entry; // (int)EnumSkillType
         public int attacklogic;

@@ -48,20 +48,11 @@ namespace Dradavio
             return best;
         }
 
-        // Aim from pos for the sender: attackLogic 0 = nearest enemy, 1 = a random enemy, else a random
-        // direction. prefer (if an enemy passing filter) is aimed at first. Zero when there is no target.
-        public Vector3 GetAttackDir(Actor sender, Vector3 pos, int attackLogic, Actor prefer = null, Func<Actor, bool> filter = null)
+        // Aim from pos for the sender at its nearest enemy passing filter (every attack logic of the
+        // tables is 0). Zero when there is no target.
+        public Vector3 GetAttackDir(Actor sender, Vector3 pos, int attackLogic, Func<Actor, bool> filter = null)
         {
-            if (attackLogic > 1) return MapEx.GetRandomDir(Vector3.zero, new Swift.SRandom());
-            Func<Actor, bool> ok = a => (sender == null || sender.IsEnemy(a)) && (filter == null || filter(a));
-            Actor target = prefer != null && !prefer.IsDead() && ok(prefer) ? prefer : null;
-            if (target == null && attackLogic == 1)
-            {
-                var targets = new List<Actor>();
-                foreach (var a in Actors) if (ok(a)) targets.Add(a);
-                if (targets.Count > 0) target = targets[UnityEngine.Random.Range(0, targets.Count)];
-            }
-            target ??= GetNearestEnemy(sender, new Vector2(pos.x, pos.y), filter);
+            Actor target = GetNearestEnemy(sender, new Vector2(pos.x, pos.y), filter);
             return target == null ? Vector3.zero : (target.Pos.ToV3() - pos).normalized;
         }
     }

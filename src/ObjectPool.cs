@@ -19,8 +19,6 @@ namespace Dradavio
         protected virtual bool initialStack => false;
         protected virtual int initialCapacity => 0;
 
-        public int countInactive => stack.Count;
-
         public T Get()
         {
             Prewarm();

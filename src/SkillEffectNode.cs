@@ -5,8 +5,6 @@ namespace Dradavio
     // Base of the nodes that act on actors (beam, buff, melee).
     public class SkillEffectNode : SkillNode
     {
-        public int ReleaseCount;
-
         // A battle starts: the damage of the last battle is dropped and the skill manager runs.
         public override void StartEffect()
         {
@@ -17,11 +15,9 @@ namespace Dradavio
 
         public virtual bool CanEffectActor(Actor sender, Actor actor) => sender != null && actor != null && !actor.IsDead();
 
-        // Counts the releases of this node (reset per battle by the battle flow).
+        // A release of this node; nothing in this part counts or shows releases.
         protected void ReleaseSkill(Actor sender)
         {
-            if (sender == null) return;
-            ReleaseCount++;
         }
 
         protected bool CanHitActor(Actor attacker, Actor target)

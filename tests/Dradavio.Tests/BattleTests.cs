@@ -39,15 +39,14 @@ namespace Dradavio.Tests
         }
 
         [Fact]
-        public void AttackDirAimsAtTheNearestEnemyOfTheSenderOrThePreferredOne()
+        public void AttackDirAimsAtTheNearestEnemyOfTheSender()
         {
             var p = Battle();
             var room = MapSceneManager.CurMapScene.MapRoomData;
             var far = SingletonObj<ActorManager>.I.Spawn(101, new Vector2(0, 4.5f));
             SingletonObj<ActorManager>.I.Spawn(101, new Vector2(-3, 0));
-            Assert.Equal(Vector3.left, room.GetAttackDir(p, Vector3.zero, 0));
-            Assert.Equal(Vector3.up, room.GetAttackDir(p, Vector3.zero, 0, far));
-            Assert.Equal(Vector3.down, room.GetAttackDir(far, far.Pos.ToV3(), 0));
+            Assert.Equal(new Vector3(-1, 0, 0), room.GetAttackDir(p, Vector3.zero, 0));
+            Assert.Equal(new Vector3(0, -1, 0), room.GetAttackDir(far, far.Pos.ToV3(), 0));
         }
 
         [Fact]

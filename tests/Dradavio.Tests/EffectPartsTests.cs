@@ -70,7 +70,6 @@ namespace Dradavio.Tests
         public void HpEffectData_PoolPrewarms_ReleaseZeroes()
         {
             var d = ObjectPool<ActorHpEffectData>.I.Get();
-            Assert.True(ObjectPool<ActorHpEffectData>.I.countInactive >= 199);
             d.DelayNormalHpSum = 5;
             d.DelayCirtHpSum = 7;
             ObjectPool<ActorHpEffectData>.I.Release(d);

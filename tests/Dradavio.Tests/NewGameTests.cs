@@ -160,12 +160,10 @@ namespace Dradavio.Tests
         // The title with daily unlocked, its Daily Challenge pressed with the server's stand-in at file
         private static void Daily(string file)
         {
-            var title = Game.Title();
+            var title = Game.Title(null, "--daily", Path.Combine(Path.GetDirectoryName(Source()), "../../stubs", file));
             GameData.GetData().UnlockDailyChallenge();
             title.ShowUI();
-            ClientCfg.DailyChallengeUrl = Path.Combine(Path.GetDirectoryName(Source()), "../../stubs", file);
             Click("General/UIStartGame/DailyChallengeObj/DailyChallengeBtn");
-            ClientCfg.DailyChallengeUrl = null;
         }
 
         [Fact]

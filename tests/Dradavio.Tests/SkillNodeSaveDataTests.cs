@@ -14,11 +14,11 @@ namespace Dradavio.Tests
             return new RingBuffer(buffer.Data).Read<T>();
         }
 
-        private static List<string> Walk(SkillNodeSaveData d)
+        private static string Walk(SkillNodeSaveData d)
         {
             var list = new List<string>();
-            d.Foreach(n => list.Add($"{n.ID}:{n.Seed}:{n.LevelCount}:{n.damage_sum} [{string.Join(",", n.Children.Select(c => c == null ? "-" : c.ID.ToString()))}]"));
-            return list;
+            d.Foreach(n => list.Add($"{n.ID}[{string.Join(",", n.Children.Select(c => c == null ? "-" : c.ID.ToString()))}]"));
+            return string.Join(" ", list);
         }
 
         [Fact]
@@ -26,17 +26,10 @@ namespace Dradavio.Tests
         {
             var brain = Game.NewRun().Brains[0];
             brain.LastWaveDamageSum = 42;
-            var saved = SkillNodeSaveData.CreateFromHead(brain);
-            Assert.Equal(brain.MaxChildNodeCount, saved.Children.Length);
-            var walk = Walk(RoundTrip(saved));
-            Assert.Equal(Walk(saved), walk);
-
-            int nodes = 0, empty = 0;
-            brain.ForeachNodeFromParent(n => { nodes++; empty += n.GetChildNode.Count(c => c.IsEmpty()); }, true);
-            Assert.Equal(nodes, walk.Count);
-            Assert.True(empty > 0);
-            // the brain's children come right after it
-            Assert.Equal(saved.Children.Where(c => c != null).Select(c => c.ID), walk.Skip(1).Take(saved.Children.Count(c => c != null)).Select(w => int.Parse(w.Split(':')[0])));
+            var read = RoundTrip(SkillNodeSaveData.CreateFromHead(brain));
+            // the warrior's starting tree, each node's children before any grandchild
+            Assert.Equal("1000[2000,2100,2001] 2000[3000,3100] 2100[3200] 2001[3001,-] 3000[2300] 3100[] 2300[3201] 3201[-] 3200[-] 3001[-]", Walk(read));
+            Assert.Equal((brain.RandomSeed, brain.LevelCount, 42), (read.Seed, read.LevelCount, read.damage_sum));
             // a reserve entry has no children array, and keeps none
             var reserve = RoundTrip(SkillNodeSaveData.CreateReserveByNode(brain));
             Assert.Equal((brain.ID, brain.RandomSeed, brain.LevelCount), (reserve.ID, reserve.Seed, reserve.LevelCount));

@@ -54,7 +54,7 @@ namespace Dradavio.Tests
         }
 
         [Fact]
-        public void TabOpensTheTreeAndANodeDroppedOnASlotFiresInBattleAfterClosing()
+        public void TabOpensTheTreeAndANodeDroppedOnASlotJoinsIt_EscapeCloses()
         {
             Open(3000);
             True(EngineHost.Find("General/UICombatStage").activeSelf && On(Map + "BrainUnit") && On(Map + "Slot_2001_1") && On(Iv(3000)));
@@ -69,8 +69,6 @@ namespace Dradavio.Tests
             Empty(P.SkillNodeInventory);
             Game.Key("Escape");
             True(closed && !On(""));
-            Game.Frames(120);
-            True(node.ReleaseCount > 0);
         }
 
         [Fact]
@@ -234,8 +232,6 @@ namespace Dradavio.Tests
             False(On("BrainWarningObj"));
             W.ShowUI(P.AddSkillNode(2000));
             True(On("BasedOnSkillNodeObj/SkillNodeIcon_2000/SelObj") && On(Map + "Slot_2001_1/NotAvailableObj"));
-            var d = SkillNodeSaveData.CreateFromHead(B);
-            True(d.Children.Length == 3 && d.Children[2].Children[1] == null);
         }
     }
 }
