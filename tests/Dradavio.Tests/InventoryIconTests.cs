@@ -26,11 +26,13 @@ namespace Dradavio.Tests
             InventoryPotionIcon clicked = null;
             icon.Action_OnClickIconBtn = i => clicked = i;
             icon.SetPotion(new Potion(CsvManager.Instance.GetCsvPotion(2), 3));
-            Assert.Equal((true, false, "3"), (On(icon, "BlueLightObj"), On(icon, "RedLightObj"), Part<Text>(icon, "BlueLayerText").text));
+            Assert.Equal((true, false, "3", 0.4f), (On(icon, "BlueLightObj"), On(icon, "RedLightObj"), Part<Text>(icon, "BlueLayerText").text, Part<Image>(icon, "BlueLightObj").color.a));
             icon.SetPotion(1, 1);
             Assert.Equal((true, false), (On(icon, "RedLightObj"), On(icon, "RedLayerText")));
             icon.SetHighlight(true);
-            Assert.True(Part<Animator>(icon, "Ani").GetBool("highlight"));
+            Assert.Equal((true, 1f), (Part<Animator>(icon, "Ani").GetBool("highlight"), Part<Image>(icon, "RedLightObj").color.a));
+            icon.SetPotion(2, 1);
+            Assert.Equal(1f, Part<Image>(icon, "BlueLightObj").color.a);
             PointerHost.Click(icon.transform.Find("IconBtn").gameObject);
             Assert.Same(icon, clicked);
         }
@@ -56,6 +58,11 @@ namespace Dradavio.Tests
             icon.SetPotion(new Potion(CsvManager.Instance.GetCsvPotion(1), 1));
             Assert.Equal((false, true, false, true), (On(icon, "SkillBgImg"), On(icon, "RedPotionBgImg"), On(icon, "BluePotionBgImg"), On(icon, "IconImg")));
             Assert.Equal("potion_red", Part<Image>(icon, "IconImg").sprite.name);
+            var ani = icon.transform.Find("Ani");
+            icon.PlayIdle(true);
+            ani.localPosition = new Vector3(0, 5, 0);
+            icon.PlayIdle(false);
+            Assert.Equal(Vector3.zero, ani.localPosition);
         }
     }
 }
