@@ -65,21 +65,17 @@ namespace Example
                     for (int i = 0; i < n; i++) EngineHost.Step(Frame);
                     return true;
                 case "key" when arg != null:
-                    InputHost.Press(arg);
+                case "pad" when arg != null:
+                    if (!Input(InputHost.Press, parts[0] == "pad" ? "pad." + arg : arg)) return true;
                     // The press frame, then the release frame, so the same key can be pressed again next.
                     EngineHost.Step(Frame);
                     EngineHost.Step(Frame);
                     return true;
                 case "hold" when arg != null:
-                    InputHost.Hold(arg);
+                    Input(InputHost.Hold, arg);
                     return true;
                 case "release" when arg != null:
-                    InputHost.Release(arg);
-                    return true;
-                case "pad" when arg != null:
-                    InputHost.Press("pad." + arg);
-                    EngineHost.Step(Frame);
-                    EngineHost.Step(Frame);
+                    Input(InputHost.Release, arg);
                     return true;
                 case "stick" when parts.Length == 3 && TryFloat(parts[1], out float x) && TryFloat(parts[2], out float y):
                     InputHost.Stick(x, y);
@@ -102,6 +98,21 @@ namespace Example
                 default:
                     Console.WriteLine(Usage);
                     return true;
+            }
+        }
+
+        // Sets a key or control; false, with a message, for a name the input stand-in does not know.
+        private static bool Input(Action<string> set, string name)
+        {
+            try
+            {
+                set(name);
+                return true;
+            }
+            catch (ArgumentException)
+            {
+                Console.WriteLine("unknown key " + name);
+                return false;
             }
         }
 
