@@ -9,37 +9,7 @@ namespace Dradavio
     // One entry of the component inventory: a detached subtree drawn as a small tree.
     public class NodeComponentUnit : MonoBehaviour, IDrawSkillNodeMap, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerEnterHandler, IPointerClickHandler
     {
-        public class Pool : ObjectPool<NodeComponentUnit>
-        {
-            public Transform Parent { get; }
-
-            public Pool(Transform parent)
-            {
-                Parent = parent;
-            }
-
-            protected override NodeComponentUnit CreateNewOne()
-            {
-                return AssetManager.LoadUIPrefabs<NodeComponentUnit>("NodeComponentUnit", true, Parent);
-            }
-
-            public new NodeComponentUnit Get()
-            {
-                var item = base.Get();
-                item.transform.SetParent(Parent, false);
-                item.transform.SetAsLastSibling();
-                item.gameObject.SetActive(true);
-                return item;
-            }
-
-            public new void Release(NodeComponentUnit item)
-            {
-                item.gameObject.SetActive(false);
-                if (UISkillWorkshop.GetPoolTrans != null)
-                    item.transform.SetParent(UISkillWorkshop.GetPoolTrans, false);
-                base.Release(item);
-            }
-        }
+        public class Pool : ViewPool<NodeComponentUnit> { public Pool(Transform parent) : base(parent) { } }
 
         private const float Width = 300f, RowHeight = 128f;
 

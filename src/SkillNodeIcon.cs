@@ -15,38 +15,7 @@ namespace Dradavio
             Inventory,
         }
 
-        public class Pool : ObjectPool<SkillNodeIcon>
-        {
-            public Transform Parent { get; }
-
-            public Pool(Transform parent)
-            {
-                Parent = parent;
-            }
-
-            protected override SkillNodeIcon CreateNewOne()
-            {
-                return AssetManager.LoadUIPrefabs<SkillNodeIcon>("SkillNodeIcon", true, Parent);
-            }
-
-            public new SkillNodeIcon Get()
-            {
-                var item = base.Get();
-                item.transform.SetParent(Parent, false);
-                item.transform.SetAsLastSibling();
-                item.gameObject.SetActive(true);
-                return item;
-            }
-
-            public new void Release(SkillNodeIcon item)
-            {
-                // Parked out of the content so child order stays the order of the shown items.
-                item.gameObject.SetActive(false);
-                if (UISkillWorkshop.GetPoolTrans != null)
-                    item.transform.SetParent(UISkillWorkshop.GetPoolTrans, false);
-                base.Release(item);
-            }
-        }
+        public class Pool : ViewPool<SkillNodeIcon> { public Pool(Transform parent) : base(parent) { } }
 
         [SerializeField] private Image IconImg; // not read, but its Graphic is what the pointer hits
         [SerializeField] private Text NameText;

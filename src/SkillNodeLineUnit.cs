@@ -6,37 +6,7 @@ namespace Dradavio
     // A straight bar joining a node to its parent: x size is the length, y size the thickness.
     public class SkillNodeLineUnit : MonoBehaviour
     {
-        public class Pool : ObjectPool<SkillNodeLineUnit>
-        {
-            public Transform Parent { get; }
-
-            public Pool(Transform parent)
-            {
-                Parent = parent;
-            }
-
-            protected override SkillNodeLineUnit CreateNewOne()
-            {
-                return AssetManager.LoadUIPrefabs<SkillNodeLineUnit>("SkillNodeLineUnit", true, Parent);
-            }
-
-            public new SkillNodeLineUnit Get()
-            {
-                var item = base.Get();
-                item.transform.SetParent(Parent, false);
-                item.transform.SetAsLastSibling();
-                item.gameObject.SetActive(true);
-                return item;
-            }
-
-            public new void Release(SkillNodeLineUnit item)
-            {
-                item.gameObject.SetActive(false);
-                if (UISkillWorkshop.GetPoolTrans != null)
-                    item.transform.SetParent(UISkillWorkshop.GetPoolTrans, false);
-                base.Release(item);
-            }
-        }
+        public class Pool : ViewPool<SkillNodeLineUnit> { public Pool(Transform parent) : base(parent) { } }
 
         [SerializeField] private Image LineImg;
         [SerializeField] private float Thickness = 4f;

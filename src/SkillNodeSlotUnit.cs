@@ -15,37 +15,7 @@ namespace Dradavio
             NotAvailable,
         }
 
-        public class Pool : ObjectPool<SkillNodeSlotUnit>
-        {
-            public Transform Parent { get; }
-
-            public Pool(Transform parent)
-            {
-                Parent = parent;
-            }
-
-            protected override SkillNodeSlotUnit CreateNewOne()
-            {
-                return AssetManager.LoadUIPrefabs<SkillNodeSlotUnit>("SkillNodeSlotUnit", true, Parent);
-            }
-
-            public new SkillNodeSlotUnit Get()
-            {
-                var item = base.Get();
-                item.transform.SetParent(Parent, false);
-                item.transform.SetAsLastSibling();
-                item.gameObject.SetActive(true);
-                return item;
-            }
-
-            public new void Release(SkillNodeSlotUnit item)
-            {
-                item.gameObject.SetActive(false);
-                if (UISkillWorkshop.GetPoolTrans != null)
-                    item.transform.SetParent(UISkillWorkshop.GetPoolTrans, false);
-                base.Release(item);
-            }
-        }
+        public class Pool : ViewPool<SkillNodeSlotUnit> { public Pool(Transform parent) : base(parent) { } }
 
         [SerializeField] private Image SlotImg; // not read, but its Graphic is what the pointer hits
         [SerializeField] private GameObject AvailableObj, NotAvailableObj;
