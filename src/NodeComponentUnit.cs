@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -7,7 +6,7 @@ using UnityEngine.UI;
 namespace Dradavio
 {
     // One entry of the component inventory: a detached subtree drawn as a small tree.
-    public class NodeComponentUnit : MonoBehaviour, IDrawSkillNodeMap, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerEnterHandler, IPointerClickHandler
+    public class NodeComponentUnit : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerEnterHandler, IPointerClickHandler
     {
         public class Pool : ViewPool<NodeComponentUnit> { public Pool(Transform parent) : base(parent) { } }
 
@@ -20,9 +19,7 @@ namespace Dradavio
         [SerializeField] private GameObject SelObj, PosSelObj, ReplaceSelObj;
         [SerializeField] private GameObject CompatibleObj, PartlyCompatibleObj, NotCompatibleObj;
 
-        private SkillNodeIcon.Pool iconPool;
-        private SkillNodeSlotUnit.Pool slotPool;
-        private SkillNodeLineUnit.Pool linePool;
+        private SkillNodeMap map;
         private bool splitHooked;
 
         public SkillNode SkillNode { get; private set; }
@@ -34,14 +31,7 @@ namespace Dradavio
         public Action<NodeComponentUnit> Action_OnClickUnitBtn;
         public Action<NodeComponentUnit> Action_OnClickSplitBtn;
 
-        public DrawMapMode DrawMapMode => DrawMapMode.ComponentInventory;
-        public BrainNodeUnit BrainNodeUnit => null;
-        public List<SkillNodeIcon> SkillNodeIcons { get; } = new List<SkillNodeIcon>();
-        public List<SkillNodeSlotUnit> SkillNodeSlotUnits { get; } = new List<SkillNodeSlotUnit>();
-        public List<SkillNodeLineUnit> SkillNodeLineUnits { get; } = new List<SkillNodeLineUnit>();
-        public SkillNodeIcon.Pool MapIconPool => iconPool ??= new SkillNodeIcon.Pool(MapTrans);
-        public SkillNodeSlotUnit.Pool MapSlotPool => slotPool ??= new SkillNodeSlotUnit.Pool(MapTrans);
-        public SkillNodeLineUnit.Pool MapLinePool => linePool ??= new SkillNodeLineUnit.Pool(MapTrans);
+        private SkillNodeMap Map => map ??= new SkillNodeMap(DrawMapMode.ComponentInventory, MapTrans);
 
         private RectTransform Rect => transform as RectTransform;
 
@@ -67,7 +57,7 @@ namespace Dradavio
             SkillNode = node;
             name = SkillNodeIcon.UniqueName(transform, "NodeComponentUnit_" + node.ID);
             NameText.text = SkillNodeIcon.NodeName(node);
-            this.DrawSkillNodeMap(node, false, out _, out _, out _);
+            Map.DrawSkillNodeMap(node, false, out _, out _, out _);
             Rect.sizeDelta = new Vector2(Width, RowHeight);
             BgImg.rectTransform.sizeDelta = Rect.sizeDelta;
             MapTrans.anchoredPosition = new Vector2(-Width / 2 + 24f, 0);

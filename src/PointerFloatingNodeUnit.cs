@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
@@ -6,39 +5,30 @@ using UnityEngine.UI;
 namespace Dradavio
 {
     // The copy of a dragged node (or its whole subtree) that follows the pointer; never blocks raycasts.
-    public class PointerFloatingNodeUnit : MonoBehaviour, IDrawSkillNodeMap
+    public class PointerFloatingNodeUnit : MonoBehaviour
     {
         [SerializeField] private RectTransform MapTrans;
         [SerializeField] private GameObject CompatibleObj, NotCompatibleObj;
 
-        private SkillNodeIcon.Pool iconPool;
-        private SkillNodeSlotUnit.Pool slotPool;
-        private SkillNodeLineUnit.Pool linePool;
+        private SkillNodeMap map;
 
-        public DrawMapMode DrawMapMode => DrawMapMode.Drag;
-        public BrainNodeUnit BrainNodeUnit => null;
-        public List<SkillNodeIcon> SkillNodeIcons { get; } = new List<SkillNodeIcon>();
-        public List<SkillNodeSlotUnit> SkillNodeSlotUnits { get; } = new List<SkillNodeSlotUnit>();
-        public List<SkillNodeLineUnit> SkillNodeLineUnits { get; } = new List<SkillNodeLineUnit>();
-        public SkillNodeIcon.Pool MapIconPool => iconPool ??= new SkillNodeIcon.Pool(MapTrans);
-        public SkillNodeSlotUnit.Pool MapSlotPool => slotPool ??= new SkillNodeSlotUnit.Pool(MapTrans);
-        public SkillNodeLineUnit.Pool MapLinePool => linePool ??= new SkillNodeLineUnit.Pool(MapTrans);
+        private SkillNodeMap Map => map ??= new SkillNodeMap(DrawMapMode.Drag, MapTrans);
 
         public void ShowData(SkillNode node, bool onlySelf)
         {
             gameObject.SetActive(true);
             if (onlySelf)
             {
-                this.ReleaseAllMapItem();
-                var icon = this.GetMapSkillNodeUnit();
+                Map.ReleaseAllMapItem();
+                var icon = Map.GetMapSkillNodeUnit();
                 icon.Initialize();
                 icon.ShowData(node, SkillNodeIcon.Mode.Component);
-                var pos = this.CalcNodePosition(0, 0);
+                var pos = Map.CalcNodePosition(0, 0);
                 icon.SetPosition(pos.x, pos.y);
             }
             else
             {
-                this.DrawSkillNodeMap(node, false, out _, out _, out _);
+                Map.DrawSkillNodeMap(node, false, out _, out _, out _);
             }
             foreach (var g in GetComponentsInChildren<Graphic>(true))
                 g.raycastTarget = false;
@@ -48,7 +38,7 @@ namespace Dradavio
 
         public void Hide()
         {
-            this.ReleaseAllMapItem();
+            Map.ReleaseAllMapItem();
             gameObject.SetActive(false);
         }
 

@@ -1,28 +1,18 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace Dradavio
 {
     // Screen showing one inventory component's whole tree (opened from the workshop with the pad Menu button).
-    public class UINodeComponentDetail : UIMain, IDrawSkillNodeMap
+    public class UINodeComponentDetail : UIMain
     {
         [SerializeField] private RectTransform MapTrans;
         [SerializeField] private Text NameText;
         [SerializeField] private Button CloseBtn;
 
-        private SkillNodeIcon.Pool iconPool;
-        private SkillNodeSlotUnit.Pool slotPool;
-        private SkillNodeLineUnit.Pool linePool;
+        private SkillNodeMap map;
 
-        public DrawMapMode DrawMapMode => DrawMapMode.OtherMap;
-        public BrainNodeUnit BrainNodeUnit => null;
-        public List<SkillNodeIcon> SkillNodeIcons { get; } = new List<SkillNodeIcon>();
-        public List<SkillNodeSlotUnit> SkillNodeSlotUnits { get; } = new List<SkillNodeSlotUnit>();
-        public List<SkillNodeLineUnit> SkillNodeLineUnits { get; } = new List<SkillNodeLineUnit>();
-        public SkillNodeIcon.Pool MapIconPool => iconPool ??= new SkillNodeIcon.Pool(MapTrans);
-        public SkillNodeSlotUnit.Pool MapSlotPool => slotPool ??= new SkillNodeSlotUnit.Pool(MapTrans);
-        public SkillNodeLineUnit.Pool MapLinePool => linePool ??= new SkillNodeLineUnit.Pool(MapTrans);
+        private SkillNodeMap Map => map ??= new SkillNodeMap(DrawMapMode.OtherMap, MapTrans);
 
         protected override void Awake()
         {
@@ -35,7 +25,7 @@ namespace Dradavio
         public void ShowUI(SkillNode node)
         {
             NameText.text = SkillNodeIcon.NodeName(node);
-            this.DrawSkillNodeMap(node, false, out _, out _, out _);
+            Map.DrawSkillNodeMap(node, false, out _, out _, out _);
         }
     }
 }
