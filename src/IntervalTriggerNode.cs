@@ -14,7 +14,7 @@ namespace Dradavio
 
         // A report from a timed object reaches each child once: a position report the children that take only a
         // position, a transform report the children that take a transform.
-        public void TriggerWithPos(Actor sender, Vector3 pos)
+        public virtual void TriggerWithPos(Actor sender, Vector3 pos)
         {
             if (BattleEnd) return;
             foreach (var c in GetChildNode)

@@ -7,21 +7,18 @@ namespace Dradavio
     // brains afterwards.
     public class SkillNodeManager : SingletonObj<SkillNodeManager>
     {
-        public ConnectCheck ConnectFromInventory(Player player, SkillNode parent, SkillNode child, int slotIndex)
-        {
-            var r = SkillNodeEx.CanConnect(parent, child, slotIndex);
-            if (r != ConnectCheck.Success) return r;
-            player.SkillNodeInventory.Remove(child);
-            Attach(parent, child, slotIndex);
-            AfterEdit(player);
-            return r;
-        }
+        public ConnectCheck ConnectFromInventory(Player player, SkillNode parent, SkillNode child, int slotIndex) =>
+            Connect(player, player.SkillNodeInventory, parent, child, slotIndex);
 
-        public ConnectCheck ConnectFromComponentInventory(Player player, SkillNode parent, SkillNode child, int slotIndex)
+        public ConnectCheck ConnectFromComponentInventory(Player player, SkillNode parent, SkillNode child, int slotIndex) =>
+            Connect(player, player.SkillNodeComponentInventory, parent, child, slotIndex);
+
+        // Takes child out of the inventory list it is in and attaches it to parent's slot.
+        private ConnectCheck Connect(Player player, List<SkillNode> from, SkillNode parent, SkillNode child, int slotIndex)
         {
             var r = SkillNodeEx.CanConnect(parent, child, slotIndex);
             if (r != ConnectCheck.Success) return r;
-            player.SkillNodeComponentInventory.Remove(child);
+            from.Remove(child);
             Attach(parent, child, slotIndex);
             AfterEdit(player);
             return r;
