@@ -63,19 +63,9 @@ namespace Dradavio
             MapTrans.anchoredPosition = new Vector2(-Width / 2 + 24f, 0);
         }
 
-        public void SetCompatibleState(CompatibleState s)
-        {
-            CompatibleObj.SetActive(s == CompatibleState.Compatible);
-            PartlyCompatibleObj.SetActive(s == CompatibleState.PartlyCompatible);
-            NotCompatibleObj.SetActive(s == CompatibleState.NotCompatible);
-        }
+        public void SetCompatibleState(CompatibleState s) => SkillNodeIcon.ShowCompatibleState(s, CompatibleObj, PartlyCompatibleObj, NotCompatibleObj);
 
-        public void SetSelState(NodeSelState s)
-        {
-            SelObj.SetActive(s == NodeSelState.Selected);
-            PosSelObj.SetActive(s == NodeSelState.PositionSelected);
-            ReplaceSelObj.SetActive(s == NodeSelState.ReplaceSelected);
-        }
+        public void SetSelState(NodeSelState s) => SkillNodeIcon.ShowSelState(s, SelObj, PosSelObj, ReplaceSelObj);
 
         // One column from the content's top-left, in sibling order (the workshop reorders units by sibling index).
         private void LateUpdate()

@@ -68,18 +68,28 @@ namespace Dradavio
             SetCompatibleState(CompatibleState.Default);
         }
 
-        public void SetSelState(NodeSelState s)
+        public void SetSelState(NodeSelState s) => ShowSelState(s, SelObj, PosSelObj, ReplaceSelObj);
+
+        /// <summary>
+        /// Shows the frame of selection state s among a node view's three frames (the slot and component views too).
+        /// </summary>
+        public static void ShowSelState(NodeSelState s, GameObject sel, GameObject posSel, GameObject replaceSel)
         {
-            SelObj.SetActive(s == NodeSelState.Selected);
-            PosSelObj.SetActive(s == NodeSelState.PositionSelected);
-            ReplaceSelObj.SetActive(s == NodeSelState.ReplaceSelected);
+            sel.SetActive(s == NodeSelState.Selected);
+            posSel.SetActive(s == NodeSelState.PositionSelected);
+            replaceSel.SetActive(s == NodeSelState.ReplaceSelected);
         }
 
-        public void SetCompatibleState(CompatibleState s)
+        public void SetCompatibleState(CompatibleState s) => ShowCompatibleState(s, CompatibleObj, PartlyCompatibleObj, NotCompatibleObj);
+
+        /// <summary>
+        /// Shows the mark of compatibility s among a node view's three marks (the component view too).
+        /// </summary>
+        public static void ShowCompatibleState(CompatibleState s, GameObject compatible, GameObject partly, GameObject not)
         {
-            CompatibleObj.SetActive(s == CompatibleState.Compatible);
-            PartlyCompatibleObj.SetActive(s == CompatibleState.PartlyCompatible);
-            NotCompatibleObj.SetActive(s == CompatibleState.NotCompatible);
+            compatible.SetActive(s == CompatibleState.Compatible);
+            partly.SetActive(s == CompatibleState.PartlyCompatible);
+            not.SetActive(s == CompatibleState.NotCompatible);
         }
 
         // Display name of a node (also used by the other workshop views).

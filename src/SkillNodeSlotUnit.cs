@@ -53,12 +53,7 @@ namespace Dradavio
             NotAvailableObj.SetActive(s == State.NotAvailable);
         }
 
-        public void SetSelState(NodeSelState s)
-        {
-            SelObj.SetActive(s == NodeSelState.Selected);
-            PosSelObj.SetActive(s == NodeSelState.PositionSelected);
-            ReplaceSelObj.SetActive(s == NodeSelState.ReplaceSelected);
-        }
+        public void SetSelState(NodeSelState s) => SkillNodeIcon.ShowSelState(s, SelObj, PosSelObj, ReplaceSelObj);
 
         public void OnPointerClick(PointerEventData eventData) => Action_OnClickSlotBtn?.Invoke(this);
     }
