@@ -122,6 +122,53 @@ namespace Dradavio.Tests
             Assert.DoesNotContain(Player.GetPlayer().SkillNodeInventory, n => n.RandomSeed == kept.RandomSeed);
         }
 
+        private static void WaitFor<T>() where T : Behaviour
+        {
+            for (int i = 0; i < 600 && !Shown<T>(); i++)
+            {
+                Game.Frames(1);
+            }
+        }
+
+        [Fact]
+        public void ClearingEasyWithABossKilledGrantsTheirAchievementsSaved()
+        {
+            var p = Game.NewRun();
+            ActorManager.I.Die(ActorManager.I.Spawn(201, Vector2.zero), p, null);
+            MapSceneManager.Instance.EndBattle(true);
+            WaitFor<UILobby>();
+            Click("General/UILobby/ContinueBtn");
+            MapSceneManager.Instance.EndBattle(true);
+            WaitFor<UISummary>();
+
+            Game.Title(Game.DataPath);
+            var data = GameData.GetData();
+            Assert.True(data.IsDifficultyUnlocked(2) && data.IsEndlessDifficultyUnlocked(2) && data.IsCharacterUnlocked(2));
+            // one boss and one kill: the two-boss and kill-count rows wait, as does Normal's clear
+            Assert.False(data.IsFunModeUnlocked() || data.IsOrganUnlocked(220) || data.IsDailyChallengeUnlocked());
+            Assert.Equal(0, data.GetEndlessReservePoints());
+        }
+
+        [Fact]
+        public void EndlessSummaryReservesAPickWithinThePointsForTheNextEndlessStart()
+        {
+            Game.Title();
+            var data = GameData.GetData();
+            data.UnlockEndlessDifficulty(2);
+            data.AddEndlessReservePointByAchivement(7);
+            UISelectDifficulty.CreateNewGame(1, Difficulty.Normal, true, false, false, null);
+            var kept = Player.GetPlayer().AllSkillNodes.First(n => !(n is BrainNode));
+            MapSceneManager.Instance.EndBattle(false);
+            WaitFor<UISummary>();
+            Click("General/UISummary/ReserveListTrans/node_0");
+            Click("General/UISummary/ReserveListTrans/node_1");
+            Assert.Contains("保留节点提示".Localize() + "1/1", Game.Screen);
+            Game.Key("Escape");
+
+            UISelectDifficulty.CreateNewGame(1, Difficulty.Normal, true, false, false, null);
+            Assert.Single(Player.GetPlayer().SkillNodeInventory, n => n.ID == kept.ID && n.RandomSeed == kept.RandomSeed);
+        }
+
         // The next start (a copy of the data folder, so the run save is read from disk) and its Continue
         private static Player Continue()
         {
@@ -146,7 +193,7 @@ namespace Dradavio.Tests
             GameSaveManager.Instance.RecordPlayer();
             int owned = p.SkillNodeInventory.Count;
             p = Continue();
-            Assert.Equal(owned + 2, p.SkillNodeInventory.Count);
+            Assert.Equal(owned + 2, p.SkillNodeInventory.Count + p.Brains.Count - 1); // a pick may be a brain
             Assert.Equal(0, p.PassLevelSkillNodeSelectChance);
             Assert.True(Shown<UILobby>());
 
@@ -155,6 +202,55 @@ namespace Dradavio.Tests
             Continue();
             Assert.True(Shown<UISummary>());
             Assert.False(Shown<UIStartGame>());
+        }
+
+        [Fact]
+        public void ARecoveredOverFullBrainIsParalysedAtOnce()
+        {
+            var run = Game.NewRun();
+            WorkshopRuleTests.Fill(run, run.Brains[0].GetChildNode[1].GetChildNode[0]);
+            run.Brains[0].GetChildNode[2].AttachChildNode(SkillNodeFactory.I.CreateNode(3000, 1, 0)); // as a save from a larger capacity would
+            GameSaveManager.Instance.RecordPlayer();
+            Assert.Equal(BrainUnEffectReason.BrainNodeCapacityLimit, Continue().Brains[0].UnEffectReason);
+        }
+
+        [Fact]
+        public void ContinueKeepsExpAndLootedThenTheEndedRunInItsSummaryUntilReturn()
+        {
+            var run = Game.NewRun();
+            run.Exp = 3;
+            run.CurLevelFinished = true;
+            run.AddSkillNode(2000);
+            run.LevelLooted.Add(run.AddSkillNode(2000));
+            GameSaveManager.Instance.RecordPlayer();
+            var p = Continue();
+            Assert.Equal(3, p.Exp);
+            Assert.Equal(run.LevelLooted[0].RandomSeed, p.LevelLooted.Single().RandomSeed);
+            Assert.Contains(p.LevelLooted[0], p.SkillNodeInventory);
+            Assert.Contains("Looted 1", Game.Screen);
+
+            Game.Key("Enter");
+            MapSceneManager.Instance.EndBattle(false);
+            Game.Frames(70);
+            Assert.True(Shown<UISummary>());
+            Continue();
+            Assert.True(Shown<UISummary>());
+            Game.Key("Enter");
+            Assert.True(Shown<UIStartGame>());
+            Assert.Null(GameSaveData.GetData());
+        }
+
+        [Fact]
+        public void DailyRunStreamsComeFromTheDaysSeed()
+        {
+            Game.Title();
+            var day = new DailyChallengeContent { Seed = 7, CharacterID = 1 };
+            UISelectDifficulty.CreateNewGame(1, Difficulty.Daily, false, false, true, day);
+            var a = Player.GetPlayer();
+            UISelectDifficulty.CreateNewGame(1, Difficulty.Daily, false, false, true, day);
+            var b = Player.GetPlayer();
+            Assert.Equal((a.SRandom.Seed, a.BattleSRandom.Seed), (b.SRandom.Seed, b.BattleSRandom.Seed));
+            Assert.Equal(Difficulty.Daily, b.CurCsvLevel.difficulty);
         }
 
         // The title with daily unlocked, its Daily Challenge pressed with the server's stand-in at file
