@@ -23,6 +23,8 @@ namespace Dradavio.Tests
         {
             EngineHost.Reset();
             InputHost.ReleaseAll();
+            // The engine's Random is seeded per process: a fixed seed keeps each test's effects the same run to run.
+            UnityEngine.Random.InitState(0);
             // A fresh start as in a new process: the game's singletons (the event hub among them) are made again.
             var all = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
             foreach (var t in typeof(GameDriver).Assembly.GetTypes())

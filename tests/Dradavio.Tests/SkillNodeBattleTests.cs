@@ -331,6 +331,8 @@ namespace Dradavio.Tests
             Assert.Empty(behind.BuffList);
             var field = Node<DiffuseTriggerNode>(2100, p);
             field.AttachChildNode(Node<BuffEffectNode>(4180, p));
+            // The rings' points are jittered at random and those pushed outside are dropped.
+            UnityEngine.Random.InitState(1);
             field.Trigger(p);
             Assert.IsType<MoveSpeedDown>(Assert.Single(behind.BuffList));
             Game.Frames(40);
