@@ -15,37 +15,7 @@ namespace Dradavio
             NotAvailable,
         }
 
-        public class Pool : ObjectPool<SkillNodeSlotUnit>
-        {
-            public Transform Parent { get; }
-
-            public Pool(Transform parent)
-            {
-                Parent = parent;
-            }
-
-            protected override SkillNodeSlotUnit CreateNewOne()
-            {
-                return AssetManager.LoadUIPrefabs<SkillNodeSlotUnit>("SkillNodeSlotUnit", true, Parent);
-            }
-
-            public new SkillNodeSlotUnit Get()
-            {
-                var item = base.Get();
-                item.transform.SetParent(Parent, false);
-                item.transform.SetAsLastSibling();
-                item.gameObject.SetActive(true);
-                return item;
-            }
-
-            public new void Release(SkillNodeSlotUnit item)
-            {
-                item.gameObject.SetActive(false);
-                if (UISkillWorkshop.GetPoolTrans != null)
-                    item.transform.SetParent(UISkillWorkshop.GetPoolTrans, false);
-                base.Release(item);
-            }
-        }
+        public class Pool : ViewPool<SkillNodeSlotUnit> { public Pool(Transform parent) : base(parent) { } }
 
         [SerializeField] private Image SlotImg; // not read, but its Graphic is what the pointer hits
         [SerializeField] private GameObject AvailableObj, NotAvailableObj;
@@ -83,12 +53,7 @@ namespace Dradavio
             NotAvailableObj.SetActive(s == State.NotAvailable);
         }
 
-        public void SetSelState(NodeSelState s)
-        {
-            SelObj.SetActive(s == NodeSelState.Selected);
-            PosSelObj.SetActive(s == NodeSelState.PositionSelected);
-            ReplaceSelObj.SetActive(s == NodeSelState.ReplaceSelected);
-        }
+        public void SetSelState(NodeSelState s) => SkillNodeIcon.ShowSelState(s, SelObj, PosSelObj, ReplaceSelObj);
 
         public void OnPointerClick(PointerEventData eventData) => Action_OnClickSlotBtn?.Invoke(this);
     }

@@ -296,7 +296,7 @@ namespace Dradavio.Tests
             Assert.True(front.HP < 1000 && back.HP < 1000);
             front.HP = back.HP = 1000;
             Node<MeleeEffectNode>(4150, p).Effect(p);
-            Assert.Equal(new[] { Vector3.up, Vector3.right, Vector3.left }, dirs);
+            Assert.Equal(new[] { Vector3.up, Vector3.right, new Vector3(-1, 0, 0) }, dirs);
             Assert.True(front.HP < 1000 && back.HP < 1000);
         }
 
@@ -331,6 +331,8 @@ namespace Dradavio.Tests
             Assert.Empty(behind.BuffList);
             var field = Node<DiffuseTriggerNode>(2100, p);
             field.AttachChildNode(Node<BuffEffectNode>(4180, p));
+            // The rings' points are jittered at random and those pushed outside are dropped.
+            UnityEngine.Random.InitState(1);
             field.Trigger(p);
             Assert.IsType<MoveSpeedDown>(Assert.Single(behind.BuffList));
             Game.Frames(40);

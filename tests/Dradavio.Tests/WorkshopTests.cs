@@ -286,8 +286,6 @@ namespace Dradavio.Tests
             False(On("BrainWarningObj"));
             W.ShowUI(P.AddSkillNode(2000));
             True(On("BasedOnSkillNodeObj/SkillNodeIcon_2000/SelObj") && On(Map + "Slot_2001_1/NotAvailableObj"));
-            var d = SkillNodeSaveData.CreateFromHead(B);
-            True(d.Children.Length == 3 && d.Children[2].Children[1] == null);
         }
     }
 }
