@@ -2,8 +2,10 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // A harmful buff (goes on enemies): each tick hurts its owner by value per layer, resolved by the node
-    // that released it.
+    /// <summary>
+    /// A harmful buff (goes on enemies): each tick hurts its owner by value per layer, resolved by the node
+    /// that released it.
+    /// </summary>
     public class AbnormalBuff : ActorBuff
     {
         protected override void Tick()

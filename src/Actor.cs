@@ -3,19 +3,25 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // A unit in the game world (the player, monsters, supplies), built by ActorFactory from the
-    // actor table.
+    /// <summary>
+    /// A unit in the game world (the player, monsters, supplies), built by ActorFactory from the
+    /// actor table.
+    /// </summary>
     public class Actor
     {
         public CsvActor Csv { get; private set; }
-        // The map scene the actor is on (null when off the map).
+        /// <summary>
+        /// The map scene the actor is on (null when off the map).
+        /// </summary>
         public object Map { get; set; }
         public ActorState State { get; set; } = ActorState.Alive;
         public Vector2 Pos { get; set; }
         public Team Team { get; set; } = Team.Enemy;
         public int HP { get; set; }
         public int MaxHP { get; set; }
-        // Absorbs damage before HP; refilled to MaxShell at each battle start.
+        /// <summary>
+        /// Absorbs damage before HP; refilled to MaxShell at each battle start.
+        /// </summary>
         public int Shell { get; set; }
         public int MaxShell { get; set; }
         public float MoveSpeed { get; set; }
@@ -40,7 +46,9 @@ namespace Dradavio
 
         public bool IsEnemy(Actor other) => other != null && Team.IsEnemyEach(other.Team);
 
-        // A gain buff goes on allies (self included), an abnormal one on enemies.
+        /// <summary>
+        /// A gain buff goes on allies (self included), an abnormal one on enemies.
+        /// </summary>
         public bool CheckBuffCanAdd(Actor target, int buffId)
         {
             var csv = CsvManager.Instance.GetCsvActorBuff(buffId);
@@ -48,8 +56,10 @@ namespace Dradavio
             return csv.buff_type == EnumBuffType.Gain ? !IsEnemy(target) : IsEnemy(target);
         }
 
-        // The shell takes the damage first (the player's loss raises OnPlayerLoseShell), the rest comes off HP;
-        // at 0 HP the actor dies.
+        /// <summary>
+        /// The shell takes the damage first (the player's loss raises OnPlayerLoseShell), the rest comes off HP;
+        /// at 0 HP the actor dies.
+        /// </summary>
         public void LoseHP(int damage, Actor attacker, SkillNode node)
         {
             if (IsDead() || damage <= 0) return;

@@ -4,8 +4,10 @@ using UnityEngine;
 
 namespace AnimationDradavio
 {
-    // Sits beside an Animator and turns its clips' animation events into actions. A clip event
-    // calls the method named after the AnimationMotionEvent member (e.g. "NotifySkillCal").
+    /// <summary>
+    /// Sits beside an Animator and turns its clips' animation events into actions. A clip event
+    /// calls the method named after the AnimationMotionEvent member (e.g. "NotifySkillCal").
+    /// </summary>
     public class ActorAnimationStateEventBroadcast : MonoBehaviour
     {
         private readonly Dictionary<AnimationMotionEvent, Action> actions = new Dictionary<AnimationMotionEvent, Action>();
@@ -16,7 +18,9 @@ namespace AnimationDradavio
             actions[e] = cur + a;
         }
 
-        // Animation event
+        /// <summary>
+        /// Animation event
+        /// </summary>
         public void NotifySkillCal()
         {
             if (actions.TryGetValue(AnimationMotionEvent.NotifySkillCal, out var a))

@@ -2,12 +2,16 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // A buff on an actor, released by a skill node; stacks up to MaxLayer, runs for Duration (0 = until
-    // removed) and ticks every CsvActorBuff.interval. BuffManager adds and removes it.
+    /// <summary>
+    /// A buff on an actor, released by a skill node; stacks up to MaxLayer, runs for Duration (0 = until
+    /// removed) and ticks every CsvActorBuff.interval. BuffManager adds and removes it.
+    /// </summary>
     public class ActorBuff
     {
         public CsvActorBuff CsvActorBuff { get; set; }
-        // True while the buff is on its owner.
+        /// <summary>
+        /// True while the buff is on its owner.
+        /// </summary>
         public bool Attach { get; set; }
         public SkillNode ReleaseNode { get; set; }
         public Actor Releaser { get; set; }
@@ -16,16 +20,22 @@ namespace Dradavio
         public float TimeLeft { get; set; }
         public int Layer { get; set; }
         public int MaxLayer { get; set; }
-        // The controller of the effect units shown on the owner (null when the owner has no scene object).
+        /// <summary>
+        /// The controller of the effect units shown on the owner (null when the owner has no scene object).
+        /// </summary>
         public ActorEffectCtrl EffectCtrl { get; set; }
         internal int shownUnits;
         private float tick;
 
-        // The buff class of a table row.
+        /// <summary>
+        /// The buff class of a table row.
+        /// </summary>
         public static ActorBuff Create(CsvActorBuff csv) =>
             csv.buff_type == EnumBuffType.Gain ? new GainBuff() : csv.slow ? new MoveSpeedDown() : new AbnormalBuff();
 
-        // Adds layers (capped) and restarts the time.
+        /// <summary>
+        /// Adds layers (capped) and restarts the time.
+        /// </summary>
         public void Stack(int layer)
         {
             Layer = Mathf.Min(MaxLayer, Layer + layer);
@@ -44,7 +54,9 @@ namespace Dradavio
         {
         }
 
-        // False when the buff has run out.
+        /// <summary>
+        /// False when the buff has run out.
+        /// </summary>
         public bool OnUpdate(float dt)
         {
             if (CsvActorBuff.interval > 0 && (tick += dt) >= CsvActorBuff.interval)

@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Builds actors from the actor table; a player-rank row becomes a Player.
+    /// <summary>
+    /// Builds actors from the actor table; a player-rank row becomes a Player.
+    /// </summary>
     public class ActorFactory : SingletonObj<ActorFactory>
     {
         public Actor CreateActor(int actorId, int x, int y)

@@ -4,10 +4,14 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // The live actors of the run: spawning onto the map, death and its rewards, removal.
+    /// <summary>
+    /// The live actors of the run: spawning onto the map, death and its rewards, removal.
+    /// </summary>
     public class ActorManager : SingletonObj<ActorManager>
     {
-        // Experience for one level-up pick.
+        /// <summary>
+        /// Experience for one level-up pick.
+        /// </summary>
         public const int ExpPerLevel = 10;
 
         public List<Actor> Actors { get; } = new List<Actor>();
@@ -17,7 +21,9 @@ namespace Dradavio
             if (!Actors.Contains(actor)) Actors.Add(actor);
         }
 
-        // A new actor from the table placed on the current map; null without a map or table row.
+        /// <summary>
+        /// A new actor from the table placed on the current map; null without a map or table row.
+        /// </summary>
         public Actor Spawn(int actorId, Vector2 pos)
         {
             var scene = MapSceneManager.CurMapScene;
@@ -29,7 +35,9 @@ namespace Dradavio
             return actor;
         }
 
-        // reason: "Die" (killed), "skill" (taken by a skill, e.g. collected supplies), "ClearScene".
+        /// <summary>
+        /// reason: "Die" (killed), "skill" (taken by a skill, e.g. collected supplies), "ClearScene".
+        /// </summary>
         public void RemoveActor(Actor actor, string reason)
         {
             if (actor == null || !Actors.Remove(actor)) return;
@@ -40,8 +48,10 @@ namespace Dradavio
             actor.Map = null;
         }
 
-        // An enemy's death gives the player its cells and experience and may drop a skill node (before
-        // OnActorDied, so its listeners see the reward), then it leaves the map; the player's ends the battle.
+        /// <summary>
+        /// An enemy's death gives the player its cells and experience and may drop a skill node (before
+        /// OnActorDied, so its listeners see the reward), then it leaves the map; the player's ends the battle.
+        /// </summary>
         public void Die(Actor actor, Actor killer, SkillNode node)
         {
             actor.State = ActorState.Dead;

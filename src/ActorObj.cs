@@ -3,16 +3,22 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // The scene object of an actor under the map. On the game's update loop (stopped while time is frozen)
-    // an enemy walks to the nearest foe and hits it on contact, once per HitInterval.
+    /// <summary>
+    /// The scene object of an actor under the map. On the game's update loop (stopped while time is frozen)
+    /// an enemy walks to the nearest foe and hits it on contact, once per HitInterval.
+    /// </summary>
     public class ActorObj : MonoBehaviour, IUpdate
     {
         public const float HitInterval = 1f;
 
         public Actor Actor { get; private set; }
-        // Area over which buff effects are scattered, relative to the object.
+        /// <summary>
+        /// Area over which buff effects are scattered, relative to the object.
+        /// </summary>
         public Rect RectEffect { get; set; } = new Rect(-0.5f, 0f, 1f, 1.5f);
-        // Null for a point-sized actor.
+        /// <summary>
+        /// Null for a point-sized actor.
+        /// </summary>
         public RectangleBound RectangleBound { get; set; }
         public float MoveSpeed => Actor == null ? 0 : Actor.MoveSpeed;
 
@@ -59,7 +65,9 @@ namespace Dradavio
             }
         }
 
-        // What `screen` shows beside the object.
+        /// <summary>
+        /// What `screen` shows beside the object.
+        /// </summary>
         protected override string DumpState() => Actor == null ? null : $"hp {Actor.HP}/{Actor.MaxHP}" + (Actor.Shell > 0 ? $" shell {Actor.Shell}" : "") + (Actor.IsDead() ? " dead" : "")
             + (magnet != null || summon != null ? " at " + Actor.Pos : "");
 

@@ -3,14 +3,18 @@ using UnityEngine;
 
 namespace AnimationDradavio
 {
-    // (original, override) clip pairs filled by AnimatorOverrideController.GetOverrides.
+    /// <summary>
+    /// (original, override) clip pairs filled by AnimatorOverrideController.GetOverrides.
+    /// </summary>
     public class AnimationClipOverrides : List<KeyValuePair<AnimationClip, AnimationClip>>
     {
         public AnimationClipOverrides(int capacity) : base(capacity)
         {
         }
 
-        // The clips that are really overridden.
+        /// <summary>
+        /// The clips that are really overridden.
+        /// </summary>
         public IEnumerable<AnimationClip> GetAllOverrideClips()
         {
             foreach (var pair in this)

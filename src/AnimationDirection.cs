@@ -1,6 +1,8 @@
 namespace AnimationDradavio
 {
-    // Facing of an actor's animation set.
+    /// <summary>
+    /// Facing of an actor's animation set.
+    /// </summary>
     public static class AnimationDirection
     {
         public const string Front = "front";

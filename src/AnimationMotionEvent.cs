@@ -1,6 +1,8 @@
 namespace AnimationDradavio
 {
-    // Moments in a clip that animation events announce (see ActorAnimationStateEventBroadcast).
+    /// <summary>
+    /// Moments in a clip that animation events announce (see ActorAnimationStateEventBroadcast).
+    /// </summary>
     public enum AnimationMotionEvent
     {
         NotifySkillCal,

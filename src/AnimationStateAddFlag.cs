@@ -1,9 +1,13 @@
 namespace AnimationDradavio
 {
-    // Keys of the flag table passed to AnimationStatesManager.SetMachineState.
+    /// <summary>
+    /// Keys of the flag table passed to AnimationStatesManager.SetMachineState.
+    /// </summary>
     public static class AnimationStateAddFlag
     {
-        // The state plays on while the game is frozen.
+        /// <summary>
+        /// The state plays on while the game is frozen.
+        /// </summary>
         public const string IgnoreFreeze = "ignorefreeze";
     }
 }

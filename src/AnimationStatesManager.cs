@@ -3,7 +3,9 @@ using UnityEngine;
 
 namespace AnimationDradavio
 {
-    // Animator state machines by owner uid.
+    /// <summary>
+    /// Animator state machines by owner uid.
+    /// </summary>
     public class AnimationStatesManager
     {
         private static AnimationStatesManager ins;
@@ -11,7 +13,9 @@ namespace AnimationDradavio
 
         private readonly Dictionary<string, AnimatorMachine> machines = new Dictionary<string, AnimatorMachine>();
 
-        // Adds a machine of type T to go, driving the Animator found in go's children.
+        /// <summary>
+        /// Adds a machine of type T to go, driving the Animator found in go's children.
+        /// </summary>
         public void CreatMachine<T>(string uid, GameObject go) where T : AnimatorMachine
         {
             var machine = go.AddComponent<T>();

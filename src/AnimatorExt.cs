@@ -5,8 +5,10 @@ namespace AnimationDradavio
 {
     public static class AnimatorExt
     {
-        // Name of the clip whose state is playing on layer 0, or null. With an override
-        // controller the original clip names (the state names) count too.
+        /// <summary>
+        /// Name of the clip whose state is playing on layer 0, or null. With an override
+        /// controller the original clip names (the state names) count too.
+        /// </summary>
         public static string GetCurAniName(this Animator animator)
         {
             var ctrl = animator.runtimeAnimatorController;

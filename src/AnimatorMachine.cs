@@ -4,8 +4,10 @@ using UnityEngine;
 
 namespace AnimationDradavio
 {
-    // Plays states on an Animator for AnimationStatesManager and raises EventHub.OnDieAnimationEnd(uid)
-    // once the Die state has played out (or at once when the animator has no Die state).
+    /// <summary>
+    /// Plays states on an Animator for AnimationStatesManager and raises EventHub.OnDieAnimationEnd(uid)
+    /// once the Die state has played out (or at once when the animator has no Die state).
+    /// </summary>
     public class AnimatorMachine : MonoBehaviour
     {
         public string UID { get; private set; }

@@ -5,8 +5,10 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Attached to animator states in the controller; forwards their enter/exit to the callbacks
-    // registered for that animator with Regist (or animator.Regist, AnimatorStateBehaviourExt).
+    /// <summary>
+    /// Attached to animator states in the controller; forwards their enter/exit to the callbacks
+    /// registered for that animator with Regist (or animator.Regist, AnimatorStateBehaviourExt).
+    /// </summary>
     public class AnimatorStateBehaviour : StateMachineBehaviour
     {
         public enum StateType

@@ -3,7 +3,9 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Extension form of AnimatorStateBehaviour.Regist: animator.Regist(type, cb).
+    /// <summary>
+    /// Extension form of AnimatorStateBehaviour.Regist: animator.Regist(type, cb).
+    /// </summary>
     public static class AnimatorStateBehaviourExt
     {
         public static void Regist(this Animator animator, AnimatorStateBehaviour.StateType type, Action<AnimatorStateInfo, int> cb)

@@ -2,8 +2,10 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // An area (or, with FollowTrans, an aura) made by a buff node: hits the actors inside every
-    // Interval for DurationTime. Its AreaEffect shows it.
+    /// <summary>
+    /// An area (or, with FollowTrans, an aura) made by a buff node: hits the actors inside every
+    /// Interval for DurationTime. Its AreaEffect shows it.
+    /// </summary>
     public class AreaSkill
     {
         public SkillNode ReleaseNode { get; set; }
@@ -15,7 +17,9 @@ namespace Dradavio
         public float DurationTime { get; set; }
         public AreaShape AreaShape { get; set; } = AreaShape.Circle;
         public Vector3 Dir { get; set; } = Vector3.right;
-        // Set when the area has started to end (no more hits).
+        /// <summary>
+        /// Set when the area has started to end (no more hits).
+        /// </summary>
         public bool PreUnEffect { get; set; }
         public float BaseRange { get; private set; }
         public float GetRange { get; private set; }
@@ -25,7 +29,9 @@ namespace Dradavio
             BaseRange = GetRange = range;
         }
 
-        // Back to the range the area was made with (after a growing effect changed it).
+        /// <summary>
+        /// Back to the range the area was made with (after a growing effect changed it).
+        /// </summary>
         public void ResetRange()
         {
             GetRange = BaseRange;

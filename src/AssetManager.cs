@@ -4,12 +4,16 @@ using Object = UnityEngine.Object;
 
 namespace Dradavio
 {
-    // Loads prefabs and icons through Resources. Folders: UI/<name> (panels, items), Effect/ActorEffectCtrl,
-    // Effect/Actor/<name>, Effect/Ray/<name>, Effect/Area/<name>, Effect/AreaUnit/<name>, Icon/Potion/<icon>,
-    // Icon/Skill/<icon>. Resources.Load keeps the loaded templates.
+    /// <summary>
+    /// Loads prefabs and icons through Resources. Folders: UI/<name> (panels, items), Effect/ActorEffectCtrl,
+    /// Effect/Actor/<name>, Effect/Ray/<name>, Effect/Area/<name>, Effect/AreaUnit/<name>, Icon/Potion/<icon>,
+    /// Icon/Skill/<icon>. Resources.Load keeps the loaded templates.
+    /// </summary>
     public static class AssetManager
     {
-        // A template (instantiate false) or a copy of it under parent.
+        /// <summary>
+        /// A template (instantiate false) or a copy of it under parent.
+        /// </summary>
         public static T LoadPrefab<T>(string path, bool instantiate, Transform parent) where T : Object
         {
             var prefab = Resources.Load<T>(path);
@@ -31,7 +35,9 @@ namespace Dradavio
         public static GameObject LoadAreaEffect(string name, bool instantiate, Transform parent) => LoadObj<AreaEffect>("Effect/Area/" + name, instantiate, parent);
         public static GameObject LoadAreaEffectUnit(string name, bool instantiate, Transform parent) => LoadObj<AreaUnitEffect>("Effect/AreaUnit/" + name, instantiate, parent);
 
-        // owner is the object the sprite is shown on (Unity releases the handle with it); art is a blank placeholder here.
+        /// <summary>
+        /// owner is the object the sprite is shown on (Unity releases the handle with it); art is a blank placeholder here.
+        /// </summary>
         public static Sprite LoadPotionIcon(string icon, GameObject owner) => LoadPrefab<Sprite>("Icon/Potion/" + icon, false, null);
         public static void LoadPotionIconAsync(string icon, GameObject owner, Action<Sprite> cb) => cb?.Invoke(LoadPotionIcon(icon, owner));
         public static Sprite LoadSkillIcon(string icon, GameObject owner) => LoadPrefab<Sprite>("Icon/Skill/" + icon, false, null);
@@ -41,7 +47,9 @@ namespace Dradavio
             cb?.Invoke(LoadSkillIcon(skill.Icon, owner));
         }
 
-        // AssetManager holds no handles of its own, so there is nothing to release.
+        /// <summary>
+        /// AssetManager holds no handles of its own, so there is nothing to release.
+        /// </summary>
         public static void UnloadManually()
         {
         }

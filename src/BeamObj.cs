@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // The scene object of a beam, drawn between two transforms (it sits in their middle).
+    /// <summary>
+    /// The scene object of a beam, drawn between two transforms (it sits in their middle).
+    /// </summary>
     public class BeamObj : MonoBehaviour
     {
         public Transform m_start;

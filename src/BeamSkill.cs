@@ -2,8 +2,10 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // A beam between two transforms made by a beam node; lasts Duration (0 = until removed) and hits what
-    // crosses it at once and then every HitInterval. SkillManager gives it its scene object (Obj).
+    /// <summary>
+    /// A beam between two transforms made by a beam node; lasts Duration (0 = until removed) and hits what
+    /// crosses it at once and then every HitInterval. SkillManager gives it its scene object (Obj).
+    /// </summary>
     public class BeamSkill
     {
         public const float HitInterval = 0.5f;
@@ -30,7 +32,9 @@ namespace Dradavio
 
         public bool CheckIsLinkedPoint(Transform t) => t != null && (t == Start || t == End);
 
-        // False when the beam has run out or lost an end.
+        /// <summary>
+        /// False when the beam has run out or lost an end.
+        /// </summary>
         public bool OnUpdate(float dt)
         {
             if (Start == null || End == null) return false;
@@ -39,7 +43,9 @@ namespace Dradavio
             return TimeLeft > 0;
         }
 
-        // True when a hit is due this frame.
+        /// <summary>
+        /// True when a hit is due this frame.
+        /// </summary>
         public bool HitDue(float dt)
         {
             hitLeft -= dt;

@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // The per-battle counter group of the combat HUD.
+    /// <summary>
+    /// The per-battle counter group of the combat HUD.
+    /// </summary>
     public class BladderCounterGroup : MonoBehaviour
     {
         public void Show()

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // The buttons of the bottom bar (GeneralBottomBtns), one per action a panel can offer.
+    /// <summary>
+    /// The buttons of the bottom bar (GeneralBottomBtns), one per action a panel can offer.
+    /// </summary>
     public enum BottomBtnType
     {
         Detail,

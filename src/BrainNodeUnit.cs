@@ -5,7 +5,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // The brain (root) of the workshop map.
+    /// <summary>
+    /// The brain (root) of the workshop map.
+    /// </summary>
     public class BrainNodeUnit : MonoBehaviour, IConnectedByLine, IPointerClickHandler
     {
         [SerializeField] private Text NameText;

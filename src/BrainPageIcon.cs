@@ -5,7 +5,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // One page button per brain at the top of the workshop.
+    /// <summary>
+    /// One page button per brain at the top of the workshop.
+    /// </summary>
     public class BrainPageIcon : MonoBehaviour, IPointerClickHandler
     {
         [SerializeField] private Text IndexText;
@@ -33,7 +35,9 @@ namespace Dradavio
             HighlightObj.SetActive(b);
         }
 
-        // Flashes the page when the brain's node capacity stops a connect.
+        /// <summary>
+        /// Flashes the page when the brain's node capacity stops a connect.
+        /// </summary>
         public void PlayLimitAni()
         {
             LimitAni.Play("limit", 0, 0f);

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Why a brain does not work (read by the workshop warning).
+    /// <summary>
+    /// Why a brain does not work (read by the workshop warning).
+    /// </summary>
     public enum BrainUnEffectReason
     {
         NormalEffect,

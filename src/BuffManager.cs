@@ -2,13 +2,17 @@ using System.Collections.Generic;
 
 namespace Dradavio
 {
-    // Every buff on every actor: adding (with its effect units on the owner's object and the timer of its
-    // node's interval triggers), stacking, ticking, running out and removal. SkillManager runs it.
+    /// <summary>
+    /// Every buff on every actor: adding (with its effect units on the owner's object and the timer of its
+    /// node's interval triggers), stacking, ticking, running out and removal. SkillManager runs it.
+    /// </summary>
     public class BuffManager : SingletonObj<BuffManager>
     {
         public List<ActorBuff> AllBuffs { get; } = new List<ActorBuff>();
 
-        // A buff of the same table row and releasing node stacks instead of adding a second one.
+        /// <summary>
+        /// A buff of the same table row and releasing node stacks instead of adding a second one.
+        /// </summary>
         public ActorBuff AddBuff(ActorBuff buff)
         {
             foreach (var b in buff.Owner.BuffList)
@@ -39,7 +43,9 @@ namespace Dradavio
             return buff;
         }
 
-        // The buff comes off: its effect units play their death, OnRemoveActorBuff is raised.
+        /// <summary>
+        /// The buff comes off: its effect units play their death, OnRemoveActorBuff is raised.
+        /// </summary>
         public void RemoveBuff(ActorBuff buff) => Detach(buff, false);
 
         private void Detach(ActorBuff buff, bool clear)
@@ -58,13 +64,20 @@ namespace Dradavio
             if (!clear) SingletonObj<EventHub>.I.NotifyRemoveActorBuff(buff);
         }
 
-        // Battle end: every buff comes off at once, without events.
+        /// <summary>
+        /// Battle end: every buff comes off at once, without events.
+        /// </summary>
         public void Clear()
         {
-            foreach (var b in AllBuffs.ToArray()) Detach(b, true);
+            foreach (var b in AllBuffs.ToArray())
+            {
+                Detach(b, true);
+            }
         }
 
-        // Buffs of dead owners and buffs that ran out come off; units spawned since the last frame get the alpha.
+        /// <summary>
+        /// Buffs of dead owners and buffs that ran out come off; units spawned since the last frame get the alpha.
+        /// </summary>
         public void OnUpdate(float dt)
         {
             foreach (var b in AllBuffs.ToArray())

@@ -4,8 +4,10 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Collects bug reports during a frame and writes them to the error log at the frame's end
-    // (GameDriver.LateUpdate calls FlushReports).
+    /// <summary>
+    /// Collects bug reports during a frame and writes them to the error log at the frame's end
+    /// (GameDriver.LateUpdate calls FlushReports).
+    /// </summary>
     public class BugReporter
     {
         private static BugReporter instance;

@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // The scene object of a bullet.
+    /// <summary>
+    /// The scene object of a bullet.
+    /// </summary>
     public class BulletObj : MonoBehaviour
     {
     }

@@ -3,14 +3,18 @@ using Swift;
 
 namespace Dradavio
 {
-    // Saved progress of one character (inside GameData's CharacterDic).
+    /// <summary>
+    /// Saved progress of one character (inside GameData's CharacterDic).
+    /// </summary>
     public class CharacterData : SerializableData
     {
         private int id;
         private bool unlocked;
         private bool cleared;
         private Difficulty clearMax;
-        // Reserved nodes per (int)difficulty; a taken reserve stays as a null entry.
+        /// <summary>
+        /// Reserved nodes per (int)difficulty; a taken reserve stays as a null entry.
+        /// </summary>
         private Dictionary<int, List<SkillNodeSaveData>> reserveDic = new Dictionary<int, List<SkillNodeSaveData>>();
 
         public bool Unlocked { get => unlocked; set => unlocked = value; }

@@ -3,17 +3,23 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Client settings from the platform and the command line.
+    /// <summary>
+    /// Client settings from the platform and the command line.
+    /// </summary>
     public static class ClientCfg
     {
         public const string DefaultDailyChallengeUrl = "http://localhost:8080/daily-challenge.json";
 
         public static string PERSISTENT_PATH => Application.persistentDataPath;
 
-        // The process arguments; a host may replace them.
+        /// <summary>
+        /// The process arguments; a host may replace them.
+        /// </summary>
         public static string[] CommandLineArgs = Environment.GetCommandLineArgs();
 
-        // "--daily URL" on the command line, else the default.
+        /// <summary>
+        /// "--daily URL" on the command line, else the default.
+        /// </summary>
         public static string DailyChallengeUrl
         {
             get

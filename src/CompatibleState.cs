@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // How well a node fits the current selection; None marks the dragged node itself (same look as Default).
+    /// <summary>
+    /// How well a node fits the current selection; None marks the dragged node itself (same look as Default).
+    /// </summary>
     public enum CompatibleState
     {
         Default,

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Order matters: the workshop shows tips only for results after SameNodeType.
+    /// <summary>
+    /// Order matters: the workshop shows tips only for results after SameNodeType.
+    /// </summary>
     public enum ConnectCheck
     {
         Success,

@@ -1,7 +1,9 @@
 namespace Dradavio
 {
-    // Row of Csv/Achievement: granted at a run's end when the run met cond/cond_value; unlock_type/unlock_id name
-    // what it unlocks (GameDataManager.GrantAchievements).
+    /// <summary>
+    /// Row of Csv/Achievement: granted at a run's end when the run met cond/cond_value; unlock_type/unlock_id name
+    /// what it unlocks (GameDataManager.GrantAchievements).
+    /// </summary>
     public class CsvAchievement
     {
         public int id;

@@ -2,7 +2,9 @@ using System.Collections.Generic;
 
 namespace Dradavio
 {
-    // Row of Csv/Actor: players, enemies, bosses and the training dummy.
+    /// <summary>
+    /// Row of Csv/Actor: players, enemies, bosses and the training dummy.
+    /// </summary>
     public class CsvActor
     {
         public enum Rank

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Row of Csv/ActorBuff: what a buff does to its owner and which effect it shows.
+    /// <summary>
+    /// Row of Csv/ActorBuff: what a buff does to its owner and which effect it shows.
+    /// </summary>
     public class CsvActorBuff
     {
         public int id;

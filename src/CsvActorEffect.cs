@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Row of Csv/ActorEffect, keyed by name (also the unit prefab name).
+    /// <summary>
+    /// Row of Csv/ActorEffect, keyed by name (also the unit prefab name).
+    /// </summary>
     public class CsvActorEffect
     {
         public string name;

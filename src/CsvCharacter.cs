@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Row of Csv/Character: a playable character and the actor it plays as.
+    /// <summary>
+    /// Row of Csv/Character: a playable character and the actor it plays as.
+    /// </summary>
     public class CsvCharacter
     {
         public int id;

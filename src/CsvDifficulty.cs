@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Row of Csv/Difficulty. Rule: id == (int)difficulty (the UI keys endless unlocks by id, the run by the enum).
+    /// <summary>
+    /// Row of Csv/Difficulty. Rule: id == (int)difficulty (the UI keys endless unlocks by id, the run by the enum).
+    /// </summary>
     public class CsvDifficulty
     {
         public int id;

@@ -2,7 +2,9 @@ using System.Collections.Generic;
 
 namespace Dradavio
 {
-    // Row of Csv/Level: one battle; a run plays the non-training levels of its difficulty in index order.
+    /// <summary>
+    /// Row of Csv/Level: one battle; a run plays the non-training levels of its difficulty in index order.
+    /// </summary>
     public class CsvLevel
     {
         public int id;

@@ -2,8 +2,10 @@ using System.Collections.Generic;
 
 namespace Dradavio
 {
-    // "key".Localize(): the key's text in the current language, from Resources/Localization.csv
-    // (key, then one column per locale code). Unknown keys and empty cells give the key itself.
+    /// <summary>
+    /// "key".Localize(): the key's text in the current language, from Resources/Localization.csv
+    /// (key, then one column per locale code). Unknown keys and empty cells give the key itself.
+    /// </summary>
     public static class CsvLocalizeMiscExt
     {
         private static Dictionary<string, List<string>> table;
@@ -26,8 +28,14 @@ namespace Dradavio
             columns = new Dictionary<string, int>();
             var lines = CsvManager.ReadLines("Localization");
             if (lines.Count == 0) return;
-            for (int i = 1; i < lines[0].Count; i++) columns[lines[0][i].Trim()] = i;
-            for (int l = 1; l < lines.Count; l++) table[lines[l][0]] = lines[l];
+            for (int i = 1; i < lines[0].Count; i++)
+            {
+                columns[lines[0][i].Trim()] = i;
+            }
+            for (int l = 1; l < lines.Count; l++)
+            {
+                table[lines[l][0]] = lines[l];
+            }
         }
     }
 }

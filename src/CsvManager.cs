@@ -8,7 +8,9 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Reads the CSV tables under Resources/Csv (header row of field names) into the Csv* row classes.
+    /// <summary>
+    /// Reads the CSV tables under Resources/Csv (header row of field names) into the Csv* row classes.
+    /// </summary>
     public class CsvManager : Swift.Component
     {
         public static CsvManager Instance => GameCore.I?.Get<CsvManager>();
@@ -40,7 +42,10 @@ namespace Dradavio
             actors = ById<CsvActor>("Actor", r => r.id);
             actorBuffs = ById<CsvActorBuff>("ActorBuff", r => r.id);
             actorEffects = new Dictionary<string, CsvActorEffect>();
-            foreach (var r in ReadTable<CsvActorEffect>("Csv/ActorEffect")) actorEffects[r.name] = r;
+            foreach (var r in ReadTable<CsvActorEffect>("Csv/ActorEffect"))
+            {
+                actorEffects[r.name] = r;
+            }
             skillNodes = ById<CsvSkillNode>("SkillNode", r => r.id);
             skillNodeEffects = ById<CsvSkillNodeEffect>("SkillNodeEffect", r => r.id);
             weightSkillOrgans = ById<CsvWeightSkillOrgan>("WeightSkillOrgan", r => r.id);
@@ -71,7 +76,9 @@ namespace Dradavio
         public CsvWeightSkillOrgan GetCsvWeightSkillOrgan(int id) => Find(weightSkillOrgans, id);
         public CsvPotion GetCsvPotion(int id) => Find(potions, id);
 
-        // The levels of a run of the difficulty in play order (training maps left out).
+        /// <summary>
+        /// The levels of a run of the difficulty in play order (training maps left out).
+        /// </summary>
         public List<CsvLevel> GetRunLevels(Difficulty difficulty)
         {
             var list = new List<CsvLevel>();
@@ -86,12 +93,17 @@ namespace Dradavio
         private static Dictionary<int, T> ById<T>(string name, Func<T, int> key) where T : new()
         {
             var dic = new Dictionary<int, T>();
-            foreach (var r in ReadTable<T>("Csv/" + name)) dic[key(r)] = r;
+            foreach (var r in ReadTable<T>("Csv/" + name))
+            {
+                dic[key(r)] = r;
+            }
             return dic;
         }
 
         #region Parsing
-        // Rows of a table: the header names fields or settable properties of T; unknown columns are skipped.
+        /// <summary>
+        /// Rows of a table: the header names fields or settable properties of T; unknown columns are skipped.
+        /// </summary>
         public static List<T> ReadTable<T>(string path) where T : new()
         {
             var rows = new List<T>();
@@ -99,7 +111,10 @@ namespace Dradavio
             if (lines.Count == 0) return rows;
             var header = lines[0];
             var setters = new Action<object, string>[header.Count];
-            for (int i = 0; i < header.Count; i++) setters[i] = Setter(typeof(T), header[i].Trim());
+            for (int i = 0; i < header.Count; i++)
+            {
+                setters[i] = Setter(typeof(T), header[i].Trim());
+            }
             for (int l = 1; l < lines.Count; l++)
             {
                 var row = new T();
@@ -113,7 +128,9 @@ namespace Dradavio
             return rows;
         }
 
-        // The cells of a CSV text asset, blank lines dropped; quoted cells may hold commas and "" quotes.
+        /// <summary>
+        /// The cells of a CSV text asset, blank lines dropped; quoted cells may hold commas and "" quotes.
+        /// </summary>
         public static List<List<string>> ReadLines(string path)
         {
             var result = new List<List<string>>();
@@ -165,7 +182,9 @@ namespace Dradavio
             return null;
         }
 
-        // int, float, bool (1/true), string, enum (member name or number), Vector2 "x|y", int lists/arrays "a|b|c".
+        /// <summary>
+        /// int, float, bool (1/true), string, enum (member name or number), Vector2 "x|y", int lists/arrays "a|b|c".
+        /// </summary>
         private static object Parse(Type t, string s)
         {
             s = s.Trim();
@@ -184,14 +203,20 @@ namespace Dradavio
             {
                 var et = t.GetElementType();
                 var arr = Array.CreateInstance(et, parts.Length);
-                for (int i = 0; i < parts.Length; i++) arr.SetValue(Parse(et, parts[i]), i);
+                for (int i = 0; i < parts.Length; i++)
+                {
+                    arr.SetValue(Parse(et, parts[i]), i);
+                }
                 return arr;
             }
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var et = t.GetGenericArguments()[0];
                 var list = (IList)Activator.CreateInstance(t);
-                foreach (var part in parts) list.Add(Parse(et, part));
+                foreach (var part in parts)
+                {
+                    list.Add(Parse(et, part));
+                }
                 return list;
             }
             throw new NotSupportedException("csv column type " + t);

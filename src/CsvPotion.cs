@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Row of Csv/Potion.
+    /// <summary>
+    /// Row of Csv/Potion.
+    /// </summary>
     public class CsvPotion
     {
         public int tid;

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Row of Csv/SkillNode. id = basic_id * 10 + quality; node_type is (int)EnumNodeType.
+    /// <summary>
+    /// Row of Csv/SkillNode. id = basic_id * 10 + quality; node_type is (int)EnumNodeType.
+    /// </summary>
     public class CsvSkillNode
     {
         public int id;

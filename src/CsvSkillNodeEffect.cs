@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Row of Csv/SkillNodeEffect: how an organ object sits on its owner.
+    /// <summary>
+    /// Row of Csv/SkillNodeEffect: how an organ object sits on its owner.
+    /// </summary>
     public class CsvSkillNodeEffect
     {
         public int id;

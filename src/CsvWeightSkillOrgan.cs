@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Row of Csv/WeightSkillOrgan, keyed by the node's basic_id: whether it must be unlocked.
+    /// <summary>
+    /// Row of Csv/WeightSkillOrgan, keyed by the node's basic_id: whether it must be unlocked.
+    /// </summary>
     public class CsvWeightSkillOrgan
     {
         public int id;

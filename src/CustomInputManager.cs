@@ -6,9 +6,11 @@ using UnityEngine.InputSystem.Controls;
 
 namespace Dradavio
 {
-    // Reads keyboard, mouse and gamepad each frame, follows the device used last (CurInputMode) and hands
-    // the hotkeys to the top-most shown panel. The left stick drives DirectionMove only and the arrow keys
-    // and d-pad MoveUp/Down/Left/Right only, so one press never moves a selection twice.
+    /// <summary>
+    /// Reads keyboard, mouse and gamepad each frame, follows the device used last (CurInputMode) and hands
+    /// the hotkeys to the top-most shown panel. The left stick drives DirectionMove only and the arrow keys
+    /// and d-pad MoveUp/Down/Left/Right only, so one press never moves a selection twice.
+    /// </summary>
     public class CustomInputManager : MonoBehaviour
     {
         public struct KeyState
@@ -146,7 +148,9 @@ namespace Dradavio
                 : (v.y > 0 ? InputDirection.Up : InputDirection.Down);
         }
 
-        // A press on the pad switches to Gamepad, a key press or any mouse use back to Keyboard.
+        /// <summary>
+        /// A press on the pad switches to Gamepad, a key press or any mouse use back to Keyboard.
+        /// </summary>
         private void UpdateInputMode()
         {
             InputMode mode = CurInputMode;

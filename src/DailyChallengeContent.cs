@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // One day's challenge as the daily-challenge server sends it (JSON with these field names).
+    /// <summary>
+    /// One day's challenge as the daily-challenge server sends it (JSON with these field names).
+    /// </summary>
     public class DailyChallengeContent
     {
         public string Date;

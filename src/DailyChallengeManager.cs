@@ -5,8 +5,10 @@ using UnityEngine.Networking;
 
 namespace Dradavio
 {
-    // Fetches today's challenge from ClientCfg.DailyChallengeUrl through UnityWebRequest. The result is
-    // handed back on the game's update loop; a failed fetch or bad JSON calls onFailed.
+    /// <summary>
+    /// Fetches today's challenge from ClientCfg.DailyChallengeUrl through UnityWebRequest. The result is
+    /// handed back on the game's update loop; a failed fetch or bad JSON calls onFailed.
+    /// </summary>
     public class DailyChallengeManager : Swift.Component, IUpdate
     {
         private UnityWebRequest request;

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Values are the ids of the difficulty table (also save keys and map scene ids).
+    /// <summary>
+    /// Values are the ids of the difficulty table (also save keys and map scene ids).
+    /// </summary>
     public enum Difficulty
     {
         Easy = 1,

@@ -2,8 +2,10 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Area (diffuse) or aura trigger: fires its effect children, which spread over Range, as an interval
-    // trigger does, but a position report reaches every child that takes a position.
+    /// <summary>
+    /// Area (diffuse) or aura trigger: fires its effect children, which spread over Range, as an interval
+    /// trigger does, but a position report reaches every child that takes a position.
+    /// </summary>
     public class DiffuseTriggerNode : IntervalTriggerNode
     {
         public bool IsAura => NodeType == EnumNodeType.Aura;
@@ -11,7 +13,10 @@ namespace Dradavio
         public override void TriggerWithPos(Actor sender, Vector3 pos)
         {
             if (BattleEnd) return;
-            foreach (var e in GetTrigggerChildNodes<IEffectWithPos>()) e.Effect(sender, pos);
+            foreach (var e in GetTrigggerChildNodes<IEffectWithPos>())
+            {
+                e.Effect(sender, pos);
+            }
         }
     }
 }

@@ -3,7 +3,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // Drop zone that takes a dragged map node off the map (Unit: into the node inventory, Component: as one component).
+    /// <summary>
+    /// Drop zone that takes a dragged map node off the map (Unit: into the node inventory, Component: as one component).
+    /// </summary>
     public class DisconnectArea : MonoBehaviour
     {
         [SerializeField] private DisconnectType type;

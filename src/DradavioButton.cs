@@ -4,7 +4,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // A button that reports the pointer entering it (the title menu selects by hover).
+    /// <summary>
+    /// A button that reports the pointer entering it (the title menu selects by hover).
+    /// </summary>
     public class DradavioButton : Button
     {
         public Action<DradavioButton, PointerEventData> Action_OnPointerEnter;

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // MainMap must stay 0: UISkillWorkshop.DrawMapMode is never assigned.
+    /// <summary>
+    /// MainMap must stay 0: UISkillWorkshop.DrawMapMode is never assigned.
+    /// </summary>
     public enum DrawMapMode
     {
         MainMap = 0,

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Placeholder in an unused child slot: knows the node owning the slot and the slot index.
+    /// <summary>
+    /// Placeholder in an unused child slot: knows the node owning the slot and the slot index.
+    /// </summary>
     public class EmptyNode : SkillNode
     {
         public EmptyNode(SkillNode parent, int index)

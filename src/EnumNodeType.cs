@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // The skill-node table's node_type column; the factory picks the node class by it.
+    /// <summary>
+    /// The skill-node table's node_type column; the factory picks the node class by it.
+    /// </summary>
     public enum EnumNodeType
     {
         None = 0,

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // The skill-node table's entry column (effect placement).
+    /// <summary>
+    /// The skill-node table's entry column (effect placement).
+    /// </summary>
     public enum EnumSkillType
     {
         FXTabel_Target = 0,

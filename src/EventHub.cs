@@ -4,12 +4,16 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Game-wide event hub: each NotifyX raises the matching OnX event. EventHub.I and
-    // SingletonObj<EventHub>.I are the same object. A few Notify names keep the spelling their callers
-    // use (NofityOnRayEffectRelease, NotifyOnRenoveOrganObj, OnNotifyRemoveAreaObj).
+    /// <summary>
+    /// Game-wide event hub: each NotifyX raises the matching OnX event. EventHub.I and
+    /// SingletonObj<EventHub>.I are the same object. A few Notify names keep the spelling their callers
+    /// use (NofityOnRayEffectRelease, NotifyOnRenoveOrganObj, OnNotifyRemoveAreaObj).
+    /// </summary>
     public class EventHub : SingletonObj<EventHub>
     {
-        // Game flow
+        /// <summary>
+        /// Game flow
+        /// </summary>
         public event Action<Player> OnCreateNewGame;
         public void NotifyCreateNewGame(Player player) => OnCreateNewGame?.Invoke(player);
         public event Action<Player> OnStartGame;
@@ -27,7 +31,9 @@ namespace Dradavio
         public event Action OnWorkShopClose;
         public void NotifyOnWorkShopClose() => OnWorkShopClose?.Invoke();
 
-        // Settings and input
+        /// <summary>
+        /// Settings and input
+        /// </summary>
         public event Action<bool> OnSetInfoDetail;
         public void NotifySetInfoDetail(bool b) => OnSetInfoDetail?.Invoke(b);
         public event Action<GameLanguage> OnSetLanguage;
@@ -47,7 +53,9 @@ namespace Dradavio
         public event Action<InputMode> OnInputModeChangeTo;
         public void NotifyInputModeChangeTo(InputMode mode) => OnInputModeChangeTo?.Invoke(mode);
 
-        // Player and actors
+        /// <summary>
+        /// Player and actors
+        /// </summary>
         public event Action<Actor, int> OnActorLoseHP;
         public void NotifyActorLoseHP(Actor actor, int hp) => OnActorLoseHP?.Invoke(actor, hp);
         public event Action<Actor, Actor, SkillNode> OnActorDied;
@@ -67,7 +75,9 @@ namespace Dradavio
         public event Action<OrganObj> OnRemoveOrganObj;
         public void NotifyOnRenoveOrganObj(OrganObj organ) => OnRemoveOrganObj?.Invoke(organ);
 
-        // Skill tree and workshop
+        /// <summary>
+        /// Skill tree and workshop
+        /// </summary>
         public event Action<Actor, SkillNode> OnConnectToBrain;
         public void NotifyConnectToBrain(Actor actor, SkillNode node) => OnConnectToBrain?.Invoke(actor, node);
         public event Action<Actor, SkillNode, BrainNode> OnDisconnectFromBrain;
@@ -81,7 +91,9 @@ namespace Dradavio
         public event Action<SkillNode> OnGetSkillNodeComponentInventory;
         public void NotifyGetSkillNodeComponentInventory(SkillNode node) => OnGetSkillNodeComponentInventory?.Invoke(node);
 
-        // Skills, buffs and hits
+        /// <summary>
+        /// Skills, buffs and hits
+        /// </summary>
         public event Action<SkillNode, Actor, List<Actor>> OnSkillNodeHitActors;
         public void NotifyOnSkillNodeHitActors(SkillNode node, Actor attacker, List<Actor> targets) => OnSkillNodeHitActors?.Invoke(node, attacker, targets);
         public event Action<MeleeEffectNode, Actor, Vector3, Vector3> OnMeleeAttack;
@@ -109,7 +121,9 @@ namespace Dradavio
         public event Action<ActorEffectCtrl> OnRemoveActorBuffObj;
         public void NotifyOnRemoveActorBuffObj(ActorEffectCtrl ctrl) => OnRemoveActorBuffObj?.Invoke(ctrl);
 
-        // Interval reports from timers on game objects (GameObjCount)
+        /// <summary>
+        /// Interval reports from timers on game objects (GameObjCount)
+        /// </summary>
         public event Action<SkillNode, SkillNode, Actor, ActorEffectCtrl> OnGameobjectReportBuff;
         public void NotifyOnGameobjectReportBuff(SkillNode reportNode, SkillNode intervalNode, Actor sender, ActorEffectCtrl obj) => OnGameobjectReportBuff?.Invoke(reportNode, intervalNode, sender, obj);
         public event Action<SkillNode, SkillNode, Actor, BulletObj> OnGameobjectReportBullet;

@@ -3,7 +3,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // Shows the frame rate, averaged over half a second.
+    /// <summary>
+    /// Shows the frame rate, averaged over half a second.
+    /// </summary>
     public class FPSMonitor : MonoBehaviour
     {
         [SerializeField] private Text FpsText;

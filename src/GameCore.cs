@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // The game's Swift core: holds the Swift components (managers); GameCore.I.Get<T>() finds one.
+    /// <summary>
+    /// The game's Swift core: holds the Swift components (managers); GameCore.I.Get<T>() finds one.
+    /// </summary>
     public class GameCore : Swift.Core
     {
         public static GameCore I { get; private set; }

@@ -3,15 +3,19 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // The game's start: the first MonoBehaviour the engine runs. Awake builds the core and its
-    // managers, the UI and the input, then shows the logo. Update drives the registered IUpdate
-    // objects and IUpdateNode brains (both paused while TimeFreeze). Quitting saves the game data.
+    /// <summary>
+    /// The game's start: the first MonoBehaviour the engine runs. Awake builds the core and its
+    /// managers, the UI and the input, then shows the logo. Update drives the registered IUpdate
+    /// objects and IUpdateNode brains (both paused while TimeFreeze). Quitting saves the game data.
+    /// </summary>
     public class GameDriver : MonoBehaviour
     {
         public static GameDriver I { get; private set; }
 
         private bool timeFreeze;
-        // Setting it raises OnGameFreeze when the value changes.
+        /// <summary>
+        /// Setting it raises OnGameFreeze when the value changes.
+        /// </summary>
         public bool TimeFreeze
         {
             get => timeFreeze;
@@ -57,7 +61,9 @@ namespace Dradavio
 
         public void RegUpdateNode(IUpdateNode n, bool reg = true) => Reg(nodes, nodeSet, n, reg);
 
-        // Registering twice keeps one entry.
+        /// <summary>
+        /// Registering twice keeps one entry.
+        /// </summary>
         private static void Reg<T>(List<T> list, HashSet<T> set, T item, bool reg)
         {
             if (reg)
@@ -113,7 +119,9 @@ namespace Dradavio
             BugReporter.Instance.FlushReports();
         }
 
-        // Writes the game data (settings, unlocks, clears); a run's end writes it too (MapSceneManager).
+        /// <summary>
+        /// Writes the game data (settings, unlocks, clears); a run's end writes it too (MapSceneManager).
+        /// </summary>
         void OnApplicationQuit()
         {
             GameDataManager.Instance?.Save(GameData.GetData());

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Order is the settings selector's order and the saved value (SyncEnum).
+    /// <summary>
+    /// Order is the settings selector's order and the saved value (SyncEnum).
+    /// </summary>
     public enum GameLanguage
     {
         Chinese_Simplified,

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // One interval timer of a GameObjCount.
+    /// <summary>
+    /// One interval timer of a GameObjCount.
+    /// </summary>
     public class GameObjNodeCount : IPoolItem
     {
         public class Pool : ObjectPool<GameObjNodeCount>

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // The first member is the first-launch default (GameData.Init leaves the field unset).
+    /// <summary>
+    /// The first member is the first-launch default (GameData.Init leaves the field unset).
+    /// </summary>
     public enum GameResolution
     {
         FullScreen,

@@ -3,7 +3,9 @@ using Swift;
 
 namespace Dradavio
 {
-    // The run save ("continue"): the player's run state and node trees. GameSaveManager reads and writes it.
+    /// <summary>
+    /// The run save ("continue"): the player's run state and node trees. GameSaveManager reads and writes it.
+    /// </summary>
     public class GameSaveData : SerializableData
     {
         public int CharacterID;
@@ -45,10 +47,14 @@ namespace Dradavio
         /// </summary>
         public SkillNodeSaveData[] LevelLooted = new SkillNodeSaveData[0];
 
-        // The title's labels and its click agree: whatever GetData gives can be continued.
+        /// <summary>
+        /// The title's labels and its click agree: whatever GetData gives can be continued.
+        /// </summary>
         public static bool ContinueValid() => GetData() != null;
 
-        // Null when there is no run save (or none that can be continued).
+        /// <summary>
+        /// Null when there is no run save (or none that can be continued).
+        /// </summary>
         public static GameSaveData GetData() => GameSaveManager.Instance.Data;
 
         protected override void Sync()

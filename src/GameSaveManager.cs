@@ -7,9 +7,11 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Keeps the run save in ClientCfg.PERSISTENT_PATH/gamesave: written by RecordPlayer (a run level entered
-    // or won, workshop closed, back to the title, the run's end in its summary phase), deleted by the summary's
-    // Return; RecoverPlayer rebuilds the player.
+    /// <summary>
+    /// Keeps the run save in ClientCfg.PERSISTENT_PATH/gamesave: written by RecordPlayer (a run level entered
+    /// or won, workshop closed, back to the title, the run's end in its summary phase), deleted by the summary's
+    /// Return; RecoverPlayer rebuilds the player.
+    /// </summary>
     public class GameSaveManager
     {
         private static GameSaveManager instance;
@@ -25,7 +27,9 @@ namespace Dradavio
             SingletonObj<EventHub>.I.OnGameEnd += _ => RecordPlayer();
         }
 
-        // The save on disk (read once per folder); null if none, unreadable or of an unknown character.
+        /// <summary>
+        /// The save on disk (read once per folder); null if none, unreadable or of an unknown character.
+        /// </summary>
         public GameSaveData Data
         {
             get
@@ -110,7 +114,9 @@ namespace Dradavio
             loadedFrom = FilePath;
         }
 
-        // A new player built from the save (becomes Player.GetPlayer()); null if there is no save.
+        /// <summary>
+        /// A new player built from the save (becomes Player.GetPlayer()); null if there is no save.
+        /// </summary>
         public Player RecoverPlayer()
         {
             var d = Data;

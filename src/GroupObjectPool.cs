@@ -3,8 +3,10 @@ using System.Collections.Generic;
 
 namespace Dradavio
 {
-    // Pool keyed by group (prefab) name. Callers write GroupObjectPool<T>.I, which is the concrete
-    // pool class declared for T. Each item goes back to the group it was taken from.
+    /// <summary>
+    /// Pool keyed by group (prefab) name. Callers write GroupObjectPool<T>.I, which is the concrete
+    /// pool class declared for T. Each item goes back to the group it was taken from.
+    /// </summary>
     public abstract class GroupObjectPool<T> where T : class
     {
         private static GroupObjectPool<T> instance;
@@ -12,7 +14,9 @@ namespace Dradavio
             ?? throw new InvalidOperationException("No GroupObjectPool declared for " + typeof(T).Name);
 
         private readonly Dictionary<string, Stack<T>> free = new Dictionary<string, Stack<T>>();
-        // Group of each item handed out; names are not used, callers rename their objects.
+        /// <summary>
+        /// Group of each item handed out; names are not used, callers rename their objects.
+        /// </summary>
         private readonly Dictionary<T, string> active = new Dictionary<T, string>(ReferenceEqualityComparer.Instance);
         private readonly List<T> dead = new List<T>();
 
@@ -38,7 +42,9 @@ namespace Dradavio
             }
         }
 
-        // Null when the group's asset cannot be made.
+        /// <summary>
+        /// Null when the group's asset cannot be made.
+        /// </summary>
         public T Get(string groupName)
         {
             var key = groupName ?? "";
@@ -64,7 +70,9 @@ namespace Dradavio
             return item;
         }
 
-        // Only items handed out by Get come back; a second release of the same item is ignored.
+        /// <summary>
+        /// Only items handed out by Get come back; a second release of the same item is ignored.
+        /// </summary>
         public void Release(T item)
         {
             if (item == null || !active.Remove(item, out var key))

@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Shows a sign object while its owner is highlighted (added by UIWidgetExt.SetHighlightSignObj).
+    /// <summary>
+    /// Shows a sign object while its owner is highlighted (added by UIWidgetExt.SetHighlightSignObj).
+    /// </summary>
     public class Highlightable : MonoBehaviour
     {
         public GameObject SignObj;

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Logical inputs panels bind with UIMain.AddHotkey*; CustomInputManager maps them to keys and pad controls.
+    /// <summary>
+    /// Logical inputs panels bind with UIMain.AddHotkey*; CustomInputManager maps them to keys and pad controls.
+    /// </summary>
     public enum HotkeyDefine
     {
         Confirm,

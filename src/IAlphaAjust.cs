@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // An effect whose tint follows the effect-alpha setting (UIUtils.GetAlpha).
+    /// <summary>
+    /// An effect whose tint follows the effect-alpha setting (UIUtils.GetAlpha).
+    /// </summary>
     public interface IAlphaAjust
     {
         void SetAlphaEffect();

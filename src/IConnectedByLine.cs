@@ -2,12 +2,18 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Something a SkillNodeLineUnit can join; positions are local to the map the item sits in.
+    /// <summary>
+    /// Something a SkillNodeLineUnit can join; positions are local to the map the item sits in.
+    /// </summary>
     public interface IConnectedByLine
     {
-        // Where lines to the children leave (right edge).
+        /// <summary>
+        /// Where lines to the children leave (right edge).
+        /// </summary>
         Vector2 StartPos { get; }
-        // Where the line from the parent arrives (left edge).
+        /// <summary>
+        /// Where the line from the parent arrives (left edge).
+        /// </summary>
         Vector2 EndPos { get; }
     }
 }

@@ -2,7 +2,9 @@ using System.Collections.Generic;
 
 namespace Dradavio
 {
-    // A view that UISkillWorkshopUtils.DrawSkillNodeMap can draw a node tree into.
+    /// <summary>
+    /// A view that UISkillWorkshopUtils.DrawSkillNodeMap can draw a node tree into.
+    /// </summary>
     public interface IDrawSkillNodeMap
     {
         DrawMapMode DrawMapMode { get; }

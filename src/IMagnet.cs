@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Marks a map function that flies to its collector (ActorMagnetEffect).
+    /// <summary>
+    /// Marks a map function that flies to its collector (ActorMagnetEffect).
+    /// </summary>
     public interface IMagnet
     {
     }

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Callbacks a pool makes when it hands an item out and when it takes it back.
+    /// <summary>
+    /// Callbacks a pool makes when it hands an item out and when it takes it back.
+    /// </summary>
     public interface IPoolItem
     {
         void OnGet();

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Called every frame by GameDriver while registered (RegUpdate) and the game is not frozen.
+    /// <summary>
+    /// Called every frame by GameDriver while registered (RegUpdate) and the game is not frozen.
+    /// </summary>
     public interface IUpdate
     {
         void OnUpdate(float deltaTime);

@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Two looks of one switch: OnObj while on, OffObj while off (off until set).
+    /// <summary>
+    /// Two looks of one switch: OnObj while on, OffObj while off (off until set).
+    /// </summary>
     public class ImageSwitch : MonoBehaviour
     {
         [SerializeField] private GameObject OnObj;
@@ -10,7 +12,9 @@ namespace Dradavio
 
         private bool on;
 
-        // A switch set while its object was still inactive keeps that state.
+        /// <summary>
+        /// A switch set while its object was still inactive keeps that state.
+        /// </summary>
         private void Awake()
         {
             SetSwitch(on);

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // The device family used last (CustomInputManager.CurInputMode); the mouse counts as Keyboard.
+    /// <summary>
+    /// The device family used last (CustomInputManager.CurInputMode); the mouse counts as Keyboard.
+    /// </summary>
     public enum InputMode
     {
         Keyboard,

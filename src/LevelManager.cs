@@ -2,9 +2,11 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // The level being played: its table row and the seconds it has run (on the game's update loop, so it
-    // stops while time is frozen). Sends the enemy waves and the boss wave, refills the training dummies,
-    // and ends the level when its duration is up.
+    /// <summary>
+    /// The level being played: its table row and the seconds it has run (on the game's update loop, so it
+    /// stops while time is frozen). Sends the enemy waves and the boss wave, refills the training dummies,
+    /// and ends the level when its duration is up.
+    /// </summary>
     public class LevelManager : Swift.Component, IUpdate
     {
         public static LevelManager I => GameCore.I?.Get<LevelManager>();
@@ -66,7 +68,9 @@ namespace Dradavio
             }
         }
 
-        // Dummies killed since the last refill come back near the player, with the HP the training setting asks for.
+        /// <summary>
+        /// Dummies killed since the last refill come back near the player, with the HP the training setting asks for.
+        /// </summary>
         private static void RefillDummies(MapScene scene, CsvLevel level, Swift.SRandom srand)
         {
             int alive = 0;
@@ -91,7 +95,9 @@ namespace Dradavio
             _ => 5000,
         };
 
-        // Seconds between dummy refills.
+        /// <summary>
+        /// Seconds between dummy refills.
+        /// </summary>
         public static float TrainInterval(TrainFrequencyOption o) => o switch
         {
             TrainFrequencyOption.Low => 6,

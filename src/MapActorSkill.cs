@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // An active skill an actor carries on the map (shown by the skill icons).
+    /// <summary>
+    /// An active skill an actor carries on the map (shown by the skill icons).
+    /// </summary>
     public class MapActorSkill
     {
         public int ID;

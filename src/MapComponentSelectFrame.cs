@@ -3,7 +3,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // Frame drawn around a node and its whole subtree on the map (group selection).
+    /// <summary>
+    /// Frame drawn around a node and its whole subtree on the map (group selection).
+    /// </summary>
     public class MapComponentSelectFrame : MonoBehaviour
     {
         [SerializeField] private float Margin = 8f;
@@ -35,7 +37,9 @@ namespace Dradavio
             Rect.anchoredPosition = new Vector2(minX + maxX, minY + maxY) / 2;
             Rect.sizeDelta = new Vector2(maxX - minX + Margin * 2, maxY - minY + Margin * 2);
             foreach (var g in GetComponentsInChildren<Graphic>(true))
+            {
                 g.raycastTarget = false;
+            }
             gameObject.SetActive(true);
         }
     }

@@ -4,7 +4,9 @@ using UnityEngine.EventSystems;
 
 namespace Dradavio
 {
-    // Catches drags on the empty map area and reports the pointer's screen position.
+    /// <summary>
+    /// Catches drags on the empty map area and reports the pointer's screen position.
+    /// </summary>
     public class MapDragLayer : MonoBehaviour, IBeginDragHandler, IDragHandler
     {
         public Action<Vector2> Action_OnBeginDrag;

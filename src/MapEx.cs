@@ -7,14 +7,18 @@ namespace Dradavio
 {
     public static class MapEx
     {
-        // center plus a random unit direction in the map plane.
+        /// <summary>
+        /// center plus a random unit direction in the map plane.
+        /// </summary>
         public static Vector3 GetRandomDir(Vector3 center, SRandom srand)
         {
             float a = srand.NextFloat() * Mathf.PI * 2;
             return center + new Vector3(Mathf.Cos(a), Mathf.Sin(a), 0);
         }
 
-        // Actors of the room inside the rectangle that starts at pos and runs length along dir, width wide.
+        /// <summary>
+        /// Actors of the room inside the rectangle that starts at pos and runs length along dir, width wide.
+        /// </summary>
         public static List<Actor> GetActorsInRectangle(MapRoomData room, Vector3 pos, Vector3 dir, float width, float length, Func<Actor, bool> filter)
         {
             var result = new List<Actor>();

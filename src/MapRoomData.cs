@@ -4,7 +4,9 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // One battle room: its mode and the actors on it (those of its scene).
+    /// <summary>
+    /// One battle room: its mode and the actors on it (those of its scene).
+    /// </summary>
     public class MapRoomData
     {
         public MapMode MapMode { get; }
@@ -16,7 +18,9 @@ namespace Dradavio
             MapMode = level.map_mode;
         }
 
-        // Living actors of the room.
+        /// <summary>
+        /// Living actors of the room.
+        /// </summary>
         public IEnumerable<Actor> Actors
         {
             get
@@ -30,7 +34,9 @@ namespace Dradavio
             }
         }
 
-        // The living enemy of sender (any actor when sender is null) closest to pos; null if none.
+        /// <summary>
+        /// The living enemy of sender (any actor when sender is null) closest to pos; null if none.
+        /// </summary>
         public Actor GetNearestEnemy(Actor sender, Vector2 pos, Func<Actor, bool> filter = null)
         {
             Actor best = null;
@@ -48,8 +54,10 @@ namespace Dradavio
             return best;
         }
 
-        // Aim from pos for the sender at its nearest enemy passing filter (every attack logic of the
-        // tables is 0). Zero when there is no target.
+        /// <summary>
+        /// Aim from pos for the sender at its nearest enemy passing filter (every attack logic of the
+        /// tables is 0). Zero when there is no target.
+        /// </summary>
         public Vector3 GetAttackDir(Actor sender, Vector3 pos, int attackLogic, Func<Actor, bool> filter = null)
         {
             Actor target = GetNearestEnemy(sender, new Vector2(pos.x, pos.y), filter);

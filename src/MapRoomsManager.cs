@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // The room the battle is in.
+    /// <summary>
+    /// The room the battle is in.
+    /// </summary>
     public class MapRoomsManager : SingletonObj<MapRoomsManager>
     {
         public MapRoomData CurMapRoomData { get; set; }

@@ -4,14 +4,20 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // The battle map of one level: the actors' scene objects and the room data.
+    /// <summary>
+    /// The battle map of one level: the actors' scene objects and the room data.
+    /// </summary>
     public class MapScene : MonoBehaviour
     {
-        // At most this many melee attacks per node and frame.
+        /// <summary>
+        /// At most this many melee attacks per node and frame.
+        /// </summary>
         public const int MaxMeleePerFrame = 4;
 
         private static Transform notDestoryTran;
-        // Root of pooled effect objects, kept across scenes.
+        /// <summary>
+        /// Root of pooled effect objects, kept across scenes.
+        /// </summary>
         public static Transform NotDestoryTran
         {
             get
@@ -41,7 +47,9 @@ namespace Dradavio
         private float damageWait;
         private readonly Dictionary<MeleeEffectNode, int> meleeCount = new Dictionary<MeleeEffectNode, int>();
 
-        // Places the player in the middle; the enemies come in waves (LevelManager).
+        /// <summary>
+        /// Places the player in the middle; the enemies come in waves (LevelManager).
+        /// </summary>
         public void Init(CsvLevel level, Player player)
         {
             NoLogicEffect = new GameObject("NoLogicEffect").transform;
@@ -56,7 +64,9 @@ namespace Dradavio
             }
         }
 
-        // The actors spread on an oval round the middle (radius across, 5/8 of it up; a random turn).
+        /// <summary>
+        /// The actors spread on an oval round the middle (radius across, 5/8 of it up; a random turn).
+        /// </summary>
         public List<Actor> SpawnWave(IList<int> ids, SRandom srand, float radius = 8)
         {
             var list = new List<Actor>();
@@ -118,7 +128,9 @@ namespace Dradavio
             meleeCount.Clear();
         }
 
-        // While Show damage is on, a hit adds to its actor's sum (the first one starts the delay).
+        /// <summary>
+        /// While Show damage is on, a hit adds to its actor's sum (the first one starts the delay).
+        /// </summary>
         private void OnActorLoseHP(Actor actor, int hp)
         {
             if (!GameData.GetData().ShowDamage) return;
@@ -130,7 +142,9 @@ namespace Dradavio
             data.DelayNormalHpSum += hp;
         }
 
-        // After the delay one number per hit actor shows its sum over the actor.
+        /// <summary>
+        /// After the delay one number per hit actor shows its sum over the actor.
+        /// </summary>
         void Update()
         {
             if (hpEffects.Count == 0 || (damageWait -= Time.deltaTime) > 0) return;
@@ -155,7 +169,10 @@ namespace Dradavio
         void OnDestroy()
         {
             SingletonObj<EventHub>.I.OnActorLoseHP -= OnActorLoseHP;
-            foreach (var data in hpEffects.Values) ObjectPool<ActorHpEffectData>.I.Release(data);
+            foreach (var data in hpEffects.Values)
+            {
+                ObjectPool<ActorHpEffectData>.I.Release(data);
+            }
             foreach (var kv in ActorDic)
             {
                 if (kv.Value != null && kv.Value.Actor != null && kv.Value.Actor.Map == (object)this) kv.Value.Actor.Map = null;

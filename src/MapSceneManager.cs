@@ -6,25 +6,33 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Enters and leaves battle maps. A battle starts the player's brains and the HUD; it ends by time, by the
-    // player's death or by leaving the training map: time freezes, the scene waits for the effects still
-    // playing (AddEffectWaitTime), clears them, leaves the map, and goes on to the lobby or the game end.
+    /// <summary>
+    /// Enters and leaves battle maps. A battle starts the player's brains and the HUD; it ends by time, by the
+    /// player's death or by leaving the training map: time freezes, the scene waits for the effects still
+    /// playing (AddEffectWaitTime), clears them, leaves the map, and goes on to the lobby or the game end.
+    /// </summary>
     public class MapSceneManager
     {
-        // The clearing scene's own wait (seconds) before the effects are cleared.
+        /// <summary>
+        /// The clearing scene's own wait (seconds) before the effects are cleared.
+        /// </summary>
         public const float ClearTime = 1f;
 
         private static MapSceneManager instance;
         public static MapSceneManager Instance => instance ??= new MapSceneManager();
 
         private static MapScene curMapScene;
-        // Null outside a map.
+        /// <summary>
+        /// Null outside a map.
+        /// </summary>
         public static MapScene CurMapScene => curMapScene == null ? null : curMapScene;
 
         public bool OnClearScene { get; private set; }
         private float clearWait;
 
-        // A new run: the first level of its difficulty.
+        /// <summary>
+        /// A new run: the first level of its difficulty.
+        /// </summary>
         public void EnterMapScene(int difficulty)
         {
             var player = Player.GetPlayer();
@@ -38,7 +46,9 @@ namespace Dradavio
             EnterLevel(levels[0], player, true);
         }
 
-        // A recovered run: back into the level it was in.
+        /// <summary>
+        /// A recovered run: back into the level it was in.
+        /// </summary>
         public void EnterMapSceneAndContinueBattle(int difficulty)
         {
             var player = Player.GetPlayer();
@@ -51,8 +61,10 @@ namespace Dradavio
             EnterLevel(level, player, true);
         }
 
-        // From the lobby: the next level once the current one is finished, else the current one again.
-        // An endless run goes on past the last level with levels picked by its endless stream.
+        /// <summary>
+        /// From the lobby: the next level once the current one is finished, else the current one again.
+        /// An endless run goes on past the last level with levels picked by its endless stream.
+        /// </summary>
         public void EnterNextLevel()
         {
             var player = Player.GetPlayer();
@@ -72,7 +84,9 @@ namespace Dradavio
             EnterLevel(levels[player.CurLevelCount - 1], player, true);
         }
 
-        // The training map (the first Train level); the run's level progress is left as it is.
+        /// <summary>
+        /// The training map (the first Train level); the run's level progress is left as it is.
+        /// </summary>
         public void EnterTrainMapScene()
         {
             foreach (var kv in CsvManager.Instance.GetCsvLevels())
@@ -160,20 +174,26 @@ namespace Dradavio
             SingletonObj<EventHub>.I.NotifyEffectAlphaUpdated();
         }
 
-        // survived: the level's time is up; else the player died.
+        /// <summary>
+        /// survived: the level's time is up; else the player died.
+        /// </summary>
         public void EndBattle(bool survived)
         {
             ClearScene(survived ? LevelPassed : () => GameEnd(Player.GetPlayer(), false));
         }
 
-        // Leaving the training map.
+        /// <summary>
+        /// Leaving the training map.
+        /// </summary>
         private void OnBattleEndWithOutLevel()
         {
             ClearScene(() => UIManager.Instance.ShowUIContent<UILobby>(nameof(UILobby), UILayerType.General).ShowUI());
         }
 
-        // Freezes time and waits (in real time) ClearTime or longer if effects ask, then clears the battle
-        // effects (the HUD closes), leaves the map, unfreezes and calls done.
+        /// <summary>
+        /// Freezes time and waits (in real time) ClearTime or longer if effects ask, then clears the battle
+        /// effects (the HUD closes), leaves the map, unfreezes and calls done.
+        /// </summary>
         public void ClearScene(Action done)
         {
             if (OnClearScene || CurMapScene == null) return;
@@ -218,8 +238,10 @@ namespace Dradavio
             GameSaveManager.Instance.RecordPlayer();
         }
 
-        // The run is over: the game data records it (a clear) and is saved, the run save keeps it in its
-        // summary phase, the summary shows.
+        /// <summary>
+        /// The run is over: the game data records it (a clear) and is saved, the run save keeps it in its
+        /// summary phase, the summary shows.
+        /// </summary>
         private void GameEnd(Player p, bool cleared)
         {
             p.Cleared = cleared;
@@ -229,7 +251,9 @@ namespace Dradavio
             UIManager.Instance.ShowUIContent<UISummary>(nameof(UISummary), UILayerType.General).ShowUI();
         }
 
-        // From the pause menu: the run is saved as it stands and the title shows.
+        /// <summary>
+        /// From the pause menu: the run is saved as it stands and the title shows.
+        /// </summary>
         public void ReturnToTitle()
         {
             GameSaveManager.Instance.RecordPlayer();
@@ -238,7 +262,9 @@ namespace Dradavio
             UIManager.Instance.ShowUIContent<UIStartGame>(nameof(UIStartGame), UILayerType.General).ShowUI();
         }
 
-        // Stops the brains and the level, removes the map and its actors (the player stays in the run).
+        /// <summary>
+        /// Stops the brains and the level, removes the map and its actors (the player stays in the run).
+        /// </summary>
         public void ExitMapScene()
         {
             LevelManager.I?.EndLevel();

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // A slow: its owner moves slower by value (a fraction) while it lasts; it does no damage.
+    /// <summary>
+    /// A slow: its owner moves slower by value (a fraction) while it lasts; it does no damage.
+    /// </summary>
     public class MoveSpeedDown : AbnormalBuff
     {
         public override void OnAttach() => Owner.MoveSpeed *= 1 - CsvActorBuff.value;

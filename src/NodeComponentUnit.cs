@@ -5,7 +5,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // One entry of the component inventory: a detached subtree drawn as a small tree.
+    /// <summary>
+    /// One entry of the component inventory: a detached subtree drawn as a small tree.
+    /// </summary>
     public class NodeComponentUnit : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerEnterHandler, IPointerClickHandler
     {
         public class Pool : ViewPool<NodeComponentUnit> { public Pool(Transform parent) : base(parent) { } }
@@ -67,7 +69,9 @@ namespace Dradavio
 
         public void SetSelState(NodeSelState s) => SkillNodeIcon.ShowSelState(s, SelObj, PosSelObj, ReplaceSelObj);
 
-        // One column from the content's top-left, in sibling order (the workshop reorders units by sibling index).
+        /// <summary>
+        /// One column from the content's top-left, in sibling order (the workshop reorders units by sibling index).
+        /// </summary>
         private void LateUpdate()
         {
             Rect.anchoredPosition = new Vector2(Width / 2, -RowHeight * (transform.GetSiblingIndex() + 0.5f));

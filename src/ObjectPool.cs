@@ -4,8 +4,10 @@ using System.Linq;
 
 namespace Dradavio
 {
-    // Pool of reusable items. Callers always write ObjectPool<T>.I: it is the concrete pool class
-    // declared for T (found by reflection, nested or top level), or a pool that makes new T().
+    /// <summary>
+    /// Pool of reusable items. Callers always write ObjectPool<T>.I: it is the concrete pool class
+    /// declared for T (found by reflection, nested or top level), or a pool that makes new T().
+    /// </summary>
     public abstract class ObjectPool<T> where T : class
     {
         private static ObjectPool<T> instance;
@@ -41,7 +43,9 @@ namespace Dradavio
             return item;
         }
 
-        // Only items handed out by Get come back; a second release of the same item is ignored.
+        /// <summary>
+        /// Only items handed out by Get come back; a second release of the same item is ignored.
+        /// </summary>
         public void Release(T item)
         {
             if (item == null || !active.Remove(item))
@@ -71,11 +75,15 @@ namespace Dradavio
             }
         }
 
-        // A pooled MonoBehaviour whose object was destroyed (e.g. with its scene) is dropped.
+        /// <summary>
+        /// A pooled MonoBehaviour whose object was destroyed (e.g. with its scene) is dropped.
+        /// </summary>
         internal static bool IsDestroyed(T item) => item is UnityEngine.Object o && o == null;
 
-        // The first non-abstract, non-generic subclass of poolBase with a parameterless constructor,
-        // looked up in the assemblies of the pool and of T.
+        /// <summary>
+        /// The first non-abstract, non-generic subclass of poolBase with a parameterless constructor,
+        /// looked up in the assemblies of the pool and of T.
+        /// </summary>
         internal static object CreatePool(Type poolBase)
         {
             var poolType = new[] { poolBase.Assembly, typeof(T).Assembly }.Distinct()

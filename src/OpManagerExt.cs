@@ -5,7 +5,9 @@ namespace Dradavio
 {
     public static class OpManagerExt
     {
-        // Runs op on every click of the button. flag: kept for the callers' signature.
+        /// <summary>
+        /// Runs op on every click of the button. flag: kept for the callers' signature.
+        /// </summary>
         public static void AddClickOp(this Button btn, Action op, bool flag = false)
         {
             btn.onClick.AddListener(() => op?.Invoke());

@@ -2,7 +2,9 @@ using System;
 
 namespace Dradavio
 {
-    // Steps through a fixed list of values; each step reports the new value (the constructor does not).
+    /// <summary>
+    /// Steps through a fixed list of values; each step reports the new value (the constructor does not).
+    /// </summary>
     public class PageUpDown<T>
     {
         private readonly T[] values;

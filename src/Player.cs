@@ -3,12 +3,16 @@ using Swift;
 
 namespace Dradavio
 {
-    // The player's actor and run state: brains (node trees), node inventories, cells, level progress.
+    /// <summary>
+    /// The player's actor and run state: brains (node trees), node inventories, cells, level progress.
+    /// </summary>
     public class Player : Actor
     {
         private static Player current;
 
-        // The newest player is the current one.
+        /// <summary>
+        /// The newest player is the current one.
+        /// </summary>
         public static Player GetPlayer() => current;
 
         public Player()
@@ -64,7 +68,9 @@ namespace Dradavio
             AllSkillNodes.AddWithoutDuplicated(brain);
         }
 
-        // A new node owned by the player, put into the node inventory.
+        /// <summary>
+        /// A new node owned by the player, put into the node inventory.
+        /// </summary>
         public SkillNode AddSkillNode(int id, int levelCount = 0)
         {
             var node = SkillNodeFactory.I.CreateNode(id, SRandom.Next(), levelCount);
@@ -75,19 +81,25 @@ namespace Dradavio
             return node;
         }
 
-        // Talents are character upgrades bought outside a run; this build has none to apply yet.
+        /// <summary>
+        /// Talents are character upgrades bought outside a run; this build has none to apply yet.
+        /// </summary>
         public void SetTalent()
         {
         }
 
-        // A daily challenge starts with the day's skill node in the inventory.
+        /// <summary>
+        /// A daily challenge starts with the day's skill node in the inventory.
+        /// </summary>
         public void SetDailySkill()
         {
             if (!DailyChallenge || DailyChallengeContent == null || DailyChallengeContent.DailySkill <= 0) return;
             AddSkillNode(DailyChallengeContent.DailySkill);
         }
 
-        // The character's brain plus its starting nodes, each connected to the brain where it fits.
+        /// <summary>
+        /// The character's brain plus its starting nodes, each connected to the brain where it fits.
+        /// </summary>
         public void SetInitSkillNodes()
         {
             if (Brains.Count == 0 && Csv != null && Csv.brain_id > 0)
@@ -103,7 +115,9 @@ namespace Dradavio
             }
         }
 
-        // Puts an inventory node into the first slot of any brain tree that accepts it.
+        /// <summary>
+        /// Puts an inventory node into the first slot of any brain tree that accepts it.
+        /// </summary>
         private void ConnectFirstFree(SkillNode node)
         {
             foreach (var brain in Brains)

@@ -4,7 +4,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // The buffs on the player, one line each with its layers; follows the player every frame once shown.
+    /// <summary>
+    /// The buffs on the player, one line each with its layers; follows the player every frame once shown.
+    /// </summary>
     public class PlayerBuffsDisplay : MonoBehaviour
     {
         [SerializeField] private Text BuffsText;

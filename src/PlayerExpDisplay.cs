@@ -3,8 +3,10 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // The experience bar of the combat HUD (toward the next level-up pick) with the picks earned beside it;
-    // follows the deaths of actors.
+    /// <summary>
+    /// The experience bar of the combat HUD (toward the next level-up pick) with the picks earned beside it;
+    /// follows the deaths of actors.
+    /// </summary>
     public class PlayerExpDisplay : MonoBehaviour
     {
         [SerializeField] private Image ExpFill;

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Run settings of the current game.
+    /// <summary>
+    /// Run settings of the current game.
+    /// </summary>
     public class PlayerGameData
     {
         public Difficulty Difficulty { get; set; } = Difficulty.Easy;

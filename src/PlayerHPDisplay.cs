@@ -3,7 +3,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // The player's HP bar and shell of the combat HUD; follows the player's HP and shell losses.
+    /// <summary>
+    /// The player's HP bar and shell of the combat HUD; follows the player's HP and shell losses.
+    /// </summary>
     public class PlayerHPDisplay : MonoBehaviour
     {
         [SerializeField] private Image HPFill;

@@ -3,7 +3,9 @@ using Swift;
 
 namespace Dradavio
 {
-    // Run-level player services.
+    /// <summary>
+    /// Run-level player services.
+    /// </summary>
     public class PlayerManager : SingletonObj<PlayerManager>
     {
         /// <summary>
@@ -11,8 +13,10 @@ namespace Dradavio
         /// </summary>
         public const int MaxBrainCount = 3;
 
-        // Pays out the skill-node picks still owed (level passes and level-ups), one node each, then opens the lobby.
-        // A brain row drawn gives the run another brain while it has fewer than MaxBrainCount.
+        /// <summary>
+        /// Pays out the skill-node picks still owed (level passes and level-ups), one node each, then opens the lobby.
+        /// A brain row drawn gives the run another brain while it has fewer than MaxBrainCount.
+        /// </summary>
         public void ProvideSkillNodeRewardRemainds()
         {
             var player = Player.GetPlayer();
@@ -36,7 +40,9 @@ namespace Dradavio
             UIManager.Instance.ShowUIContent<UILobby>(nameof(UILobby), UILayerType.General).ShowUI();
         }
 
-        // Ids of the nodes a reward may give: brains only if asked, organ unlocked, not banned in fun mode.
+        /// <summary>
+        /// Ids of the nodes a reward may give: brains only if asked, organ unlocked, not banned in fun mode.
+        /// </summary>
         internal static List<int> RewardPool(Player player, bool brains = false)
         {
             var pool = new List<int>();

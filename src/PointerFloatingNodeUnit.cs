@@ -4,7 +4,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // The copy of a dragged node (or its whole subtree) that follows the pointer; never blocks raycasts.
+    /// <summary>
+    /// The copy of a dragged node (or its whole subtree) that follows the pointer; never blocks raycasts.
+    /// </summary>
     public class PointerFloatingNodeUnit : MonoBehaviour
     {
         [SerializeField] private RectTransform MapTrans;
@@ -31,7 +33,9 @@ namespace Dradavio
                 Map.DrawSkillNodeMap(node, false, out _, out _, out _);
             }
             foreach (var g in GetComponentsInChildren<Graphic>(true))
+            {
                 g.raycastTarget = false;
+            }
             SetDraggingReplaceState(DraggingReplaceState.Default);
             FollowPointer();
         }
@@ -53,7 +57,9 @@ namespace Dradavio
             FollowPointer();
         }
 
-        // UI world space is screen pixels (overlay canvas).
+        /// <summary>
+        /// UI world space is screen pixels (overlay canvas).
+        /// </summary>
         private void FollowPointer()
         {
             Vector2 p = Mouse.current.position.ReadValue();

@@ -3,7 +3,9 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Bridson's Poisson-disk sampling: points at least radius apart over a size x size square from (0,0).
+    /// <summary>
+    /// Bridson's Poisson-disk sampling: points at least radius apart over a size x size square from (0,0).
+    /// </summary>
     public static class PoissonDiskSampleUtils
     {
         public static List<Vector2> Generate(float radius, int k)
@@ -14,7 +16,12 @@ namespace Dradavio
             int n = Mathf.CeilToInt(size / cell);
             var grid = new int[n, n];
             for (int x = 0; x < n; x++)
-                for (int y = 0; y < n; y++) grid[x, y] = -1;
+            {
+                for (int y = 0; y < n; y++)
+                {
+                    grid[x, y] = -1;
+                }
+            }
             var active = new List<Vector2>();
 
             void Add(Vector2 p)

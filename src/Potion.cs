@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // A stack of potions of one table row.
+    /// <summary>
+    /// A stack of potions of one table row.
+    /// </summary>
     public class Potion
     {
         public CsvPotion Csv { get; }

@@ -2,8 +2,10 @@ using Swift;
 
 namespace Dradavio
 {
-    // The run's shared random stream (map and spawn picks), seeded from the run so a logged seed replays it;
-    // a daily challenge takes the day's seed, so every player gets the same game.
+    /// <summary>
+    /// The run's shared random stream (map and spawn picks), seeded from the run so a logged seed replays it;
+    /// a daily challenge takes the day's seed, so every player gets the same game.
+    /// </summary>
     public class RandomManager : SingletonObj<RandomManager>
     {
         public static RandomManager Instance => I;

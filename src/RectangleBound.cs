@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Rectangular hit bound of an actor object.
+    /// <summary>
+    /// Rectangular hit bound of an actor object.
+    /// </summary>
     public class RectangleBound
     {
         public float Width;

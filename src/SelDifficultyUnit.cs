@@ -4,7 +4,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // One difficulty in the list of the difficulty panel.
+    /// <summary>
+    /// One difficulty in the list of the difficulty panel.
+    /// </summary>
     public class SelDifficultyUnit : MonoBehaviour
     {
         [SerializeField] private Button Btn;

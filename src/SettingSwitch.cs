@@ -4,7 +4,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // An on/off row of the settings panel: a click reports to the panel, which saves and redraws.
+    /// <summary>
+    /// An on/off row of the settings panel: a click reports to the panel, which saves and redraws.
+    /// </summary>
     public class SettingSwitch : MonoBehaviour
     {
         [SerializeField] private Button Btn;
@@ -19,7 +21,9 @@ namespace Dradavio
             Btn.AddClickOp(() => Action_OnClickBtn?.Invoke());
         }
 
-        // Row focus.
+        /// <summary>
+        /// Row focus.
+        /// </summary>
         public void SetSel(bool b)
         {
             SelObj.SetActive(b);

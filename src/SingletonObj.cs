@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Plain (non-MonoBehaviour) singleton: the first read of I creates the instance.
+    /// <summary>
+    /// Plain (non-MonoBehaviour) singleton: the first read of I creates the instance.
+    /// </summary>
     public class SingletonObj<T> where T : class, new()
     {
         private static T instance;

@@ -2,10 +2,14 @@ using System;
 
 namespace Dradavio
 {
-    // Base of the nodes that act on actors (beam, buff, melee).
+    /// <summary>
+    /// Base of the nodes that act on actors (beam, buff, melee).
+    /// </summary>
     public class SkillEffectNode : SkillNode
     {
-        // A battle starts: the damage of the last battle is dropped and the skill manager runs.
+        /// <summary>
+        /// A battle starts: the damage of the last battle is dropped and the skill manager runs.
+        /// </summary>
         public override void StartEffect()
         {
             base.StartEffect();
@@ -15,7 +19,9 @@ namespace Dradavio
 
         public virtual bool CanEffectActor(Actor sender, Actor actor) => sender != null && actor != null && !actor.IsDead();
 
-        // A release of this node; nothing in this part counts or shows releases.
+        /// <summary>
+        /// A release of this node; nothing in this part counts or shows releases.
+        /// </summary>
         protected void ReleaseSkill(Actor sender)
         {
         }

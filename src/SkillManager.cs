@@ -3,15 +3,21 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // The battle's live skills: beams with their scene objects and hits, areas and auras (AreaEffect), the
-    // melee fans the scene answers, the buffs (BuffManager) and the interval timers (GameObjCount) of the
-    // objects whose node has interval-trigger children. Runs on the game's update loop from the first effect
-    // node's StartEffect until the map is gone.
+    /// <summary>
+    /// The battle's live skills: beams with their scene objects and hits, areas and auras (AreaEffect), the
+    /// melee fans the scene answers, the buffs (BuffManager) and the interval timers (GameObjCount) of the
+    /// objects whose node has interval-trigger children. Runs on the game's update loop from the first effect
+    /// node's StartEffect until the map is gone.
+    /// </summary>
     public class SkillManager : SingletonObj<SkillManager>, IUpdate
     {
-        // An actor this close to a beam's line is crossed by it.
+        /// <summary>
+        /// An actor this close to a beam's line is crossed by it.
+        /// </summary>
         public const float BeamWidth = 0.6f;
-        // The no-logic effect a melee attack shows where it strikes (CsvActorEffect name).
+        /// <summary>
+        /// The no-logic effect a melee attack shows where it strikes (CsvActorEffect name).
+        /// </summary>
         public const string MeleeEffect = "slash";
 
         public List<BeamSkill> Beams { get; } = new List<BeamSkill>();
@@ -53,14 +59,22 @@ namespace Dradavio
             driver = null;
         }
 
-        // Battle effects end: beams go, the area list empties (the areas release themselves), buffs come off
-        // without events, timers go back to their pools.
+        /// <summary>
+        /// Battle effects end: beams go, the area list empties (the areas release themselves), buffs come off
+        /// without events, timers go back to their pools.
+        /// </summary>
         private void Clear()
         {
-            foreach (var beam in Beams.ToArray()) RemoveBeamSkill(beam);
+            foreach (var beam in Beams.ToArray())
+            {
+                RemoveBeamSkill(beam);
+            }
             AreaSkills.Clear();
             SingletonObj<BuffManager>.I.Clear();
-            foreach (var t in Timers) GameObjCount.Release(t);
+            foreach (var t in Timers)
+            {
+                GameObjCount.Release(t);
+            }
             Timers.Clear();
         }
 
@@ -112,7 +126,9 @@ namespace Dradavio
             SingletonObj<EventHub>.I.NotifyRemoveBeam(beam);
         }
 
-        // Living actors (the releaser aside) within BeamWidth of the line between the beam's ends.
+        /// <summary>
+        /// Living actors (the releaser aside) within BeamWidth of the line between the beam's ends.
+        /// </summary>
         private static List<Actor> ActorsOnBeam(BeamSkill beam)
         {
             var list = new List<Actor>();
@@ -129,7 +145,9 @@ namespace Dradavio
 
         // ---- areas ----
 
-        // effectName: the AreaEffect prefab group (Effect/Area/<name>).
+        /// <summary>
+        /// effectName: the AreaEffect prefab group (Effect/Area/<name>).
+        /// </summary>
         public void AddAreaSkill(AreaSkill skill, string effectName)
         {
             AreaSkills.Add(skill);
@@ -145,7 +163,9 @@ namespace Dradavio
             AreaSkills.Remove(skill);
         }
 
-        // The actors inside an area get its node's buff (those the node may affect).
+        /// <summary>
+        /// The actors inside an area get its node's buff (those the node may affect).
+        /// </summary>
         private void OnAreaEffectHitActors(AreaSkill skill, List<Actor> actors)
         {
             if (skill.PreUnEffect || !(skill.ReleaseNode is BuffEffectNode node) || node.BattleEnd) return;
@@ -157,8 +177,10 @@ namespace Dradavio
 
         // ---- melee ----
 
-        // The scene's answer to a melee attack: the living actors in the node's fan (Angle wide, Range deep,
-        // plus the actor's size) round pos along dir; the strike shows a short effect there.
+        /// <summary>
+        /// The scene's answer to a melee attack: the living actors in the node's fan (Angle wide, Range deep,
+        /// plus the actor's size) round pos along dir; the strike shows a short effect there.
+        /// </summary>
         private void OnMeleeAttack(MeleeEffectNode node, Actor sender, Vector3 dir, Vector3 pos)
         {
             var scene = MapSceneManager.CurMapScene;
@@ -186,8 +208,10 @@ namespace Dradavio
 
         // ---- interval timers ----
 
-        // A timer of type T on obj when node has interval-trigger children; it reports each child's interval
-        // to node (GameObjCount) until obj goes.
+        /// <summary>
+        /// A timer of type T on obj when node has interval-trigger children; it reports each child's interval
+        /// to node (GameObjCount) until obj goes.
+        /// </summary>
         public void AddTimer<T>(SkillNode node, Actor sender, MonoBehaviour obj) where T : GameObjCount
         {
             if (node == null || obj == null || IntervalChildren(node, sender).Count == 0) return;
@@ -204,7 +228,10 @@ namespace Dradavio
 
         private static void AddInterNodes(GameObjCount t)
         {
-            foreach (var c in IntervalChildren(t.reportNode, t.sender)) t.AddInterNode(c);
+            foreach (var c in IntervalChildren(t.reportNode, t.sender))
+            {
+                t.AddInterNode(c);
+            }
         }
 
         private void ReleaseTimerOf(MonoBehaviour obj)

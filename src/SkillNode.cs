@@ -6,8 +6,10 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Base of every skill node: one row of the skill-node table plus its place in a node tree.
-    // Each child slot always holds a node; an unused slot holds that slot's EmptyNode.
+    /// <summary>
+    /// Base of every skill node: one row of the skill-node table plus its place in a node tree.
+    /// Each child slot always holds a node; an unused slot holds that slot's EmptyNode.
+    /// </summary>
     public class SkillNode
     {
         public int ID { get; set; }
@@ -17,14 +19,20 @@ namespace Dradavio
         public CsvSkillNode CsvSkillNode { get; private set; }
         public EnumNodeType NodeType { get; protected set; }
         public SkillNode ParentNode { get; protected set; }
-        // Slot index in the parent (kept after a detach, so the node can go back to the same slot).
+        /// <summary>
+        /// Slot index in the parent (kept after a detach, so the node can go back to the same slot).
+        /// </summary>
         public int ChildIndex { get; set; }
         public Player Player { get; set; }
         public bool IsConnectWithBrain { get; set; }
-        // True outside a battle (StartEffect clears it, EndEffect sets it).
+        /// <summary>
+        /// True outside a battle (StartEffect clears it, EndEffect sets it).
+        /// </summary>
         public bool BattleEnd { get; set; } = true;
 
-        // Rolled stats (SetCsvData_Internal).
+        /// <summary>
+        /// Rolled stats (SetCsvData_Internal).
+        /// </summary>
         public float Interval;
         public float RangeValue;
         public float Duration { get; protected set; }
@@ -40,7 +48,10 @@ namespace Dradavio
             get
             {
                 int n = 0;
-                foreach (var c in childNodes) if (!c.IsEmpty()) n++;
+                foreach (var c in childNodes)
+                {
+                    if (!c.IsEmpty()) n++;
+                }
                 return n;
             }
         }
@@ -52,7 +63,9 @@ namespace Dradavio
             _ => SkillBigNodeType.Effect,
         };
 
-        // Relative damage of what this node fires (effect alpha uses the trigger's value).
+        /// <summary>
+        /// Relative damage of what this node fires (effect alpha uses the trigger's value).
+        /// </summary>
         public float DamageEffectcale
         {
             get
@@ -100,7 +113,9 @@ namespace Dradavio
 
         public virtual float Range(Actor actor) => RangeValue;
 
-        // Puts child into slot child.ChildIndex (or the first free slot when that one is taken).
+        /// <summary>
+        /// Puts child into slot child.ChildIndex (or the first free slot when that one is taken).
+        /// </summary>
         public virtual void AttachChildNode(SkillNode child)
         {
             int idx = child.ChildIndex;
@@ -124,7 +139,9 @@ namespace Dradavio
             }, true);
         }
 
-        // Empties child's slot; a subtree that was on a brain raises a disconnect for each node.
+        /// <summary>
+        /// Empties child's slot; a subtree that was on a brain raises a disconnect for each node.
+        /// </summary>
         public virtual void DetachFromChildNode(SkillNode child)
         {
             int idx = Array.IndexOf(childNodes, child);
@@ -148,7 +165,9 @@ namespace Dradavio
             return n as BrainNode;
         }
 
-        // Parents before children; EmptyNodes are skipped.
+        /// <summary>
+        /// Parents before children; EmptyNodes are skipped.
+        /// </summary>
         public void ForeachNodeFromParent(Action<SkillNode> cb, bool includeSelf)
         {
             if (includeSelf) cb(this);
@@ -158,7 +177,9 @@ namespace Dradavio
             }
         }
 
-        // Direct children implementing T (trigger or effect interfaces).
+        /// <summary>
+        /// Direct children implementing T (trigger or effect interfaces).
+        /// </summary>
         protected IEnumerable<T> GetTrigggerChildNodes<T>()
         {
             foreach (var c in childNodes)
@@ -167,8 +188,10 @@ namespace Dradavio
             }
         }
 
-        // Layout of the subtree: index = depth (x), y = row; each leaf or slot takes one row and a
-        // parent sits in the middle of its children. The head is at y 0.
+        /// <summary>
+        /// Layout of the subtree: index = depth (x), y = row; each leaf or slot takes one row and a
+        /// parent sits in the middle of its children. The head is at y 0.
+        /// </summary>
         public List<(SkillNode node, float x, float y)>[] CalculateSkillMap()
         {
             var rows = new List<List<(SkillNode node, float x, float y)>>();
@@ -208,7 +231,9 @@ namespace Dradavio
             return y;
         }
 
-        // Battle start / end hooks (effect nodes subscribe to the hub here).
+        /// <summary>
+        /// Battle start / end hooks (effect nodes subscribe to the hub here).
+        /// </summary>
         public virtual void StartEffect()
         {
             BattleEnd = false;

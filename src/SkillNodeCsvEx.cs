@@ -3,7 +3,9 @@ using Swift;
 
 namespace Dradavio
 {
-    // Stats rolled from a skill-node row: the table value, raised 5% per node level.
+    /// <summary>
+    /// Stats rolled from a skill-node row: the table value, raised 5% per node level.
+    /// </summary>
     public static class SkillNodeCsvEx
     {
         static float LevelScale(SkillNode node) => 1f + 0.05f * Math.Max(0, node.LevelCount);

@@ -3,11 +3,15 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Node-tree rules (what may connect where, replace checks, recycle value) and the helpers
-    // effect nodes use to make buffs, areas and auras.
+    /// <summary>
+    /// Node-tree rules (what may connect where, replace checks, recycle value) and the helpers
+    /// effect nodes use to make buffs, areas and auras.
+    /// </summary>
     public static class SkillNodeEx
     {
-        // Nodes a brain may hold (the brain itself not counted).
+        /// <summary>
+        /// Nodes a brain may hold (the brain itself not counted).
+        /// </summary>
         public const int BrainNodeCapacity = 24;
 
         public static void CreateAndAddBuff(SkillNode node, int buffId, Actor target, Actor sender, float duration, int maxLayer, int layer)
@@ -25,7 +29,9 @@ namespace Dradavio
             SingletonObj<BuffManager>.I.AddBuff(buff);
         }
 
-        // An area at pos (AreaEffect group "area_<id>", shaped by the node's area_shape) hitting the actors inside with the node's buff.
+        /// <summary>
+        /// An area at pos (AreaEffect group "area_<id>", shaped by the node's area_shape) hitting the actors inside with the node's buff.
+        /// </summary>
         public static AreaSkill CreateAreaskill(SkillNode node, Actor sender, Vector3 pos, int buffId, float duration, int areaEffectId, float range)
         {
             var skill = NewAreaSkill(node, sender, pos, buffId, duration, range);
@@ -34,7 +40,9 @@ namespace Dradavio
             return skill;
         }
 
-        // An aura is an area that follows trans (AreaEffect group "aura_<id>").
+        /// <summary>
+        /// An aura is an area that follows trans (AreaEffect group "aura_<id>").
+        /// </summary>
         public static AreaSkill CreateAureole(SkillNode node, Actor sender, Transform trans, int buffId, float duration, int auraId, float range)
         {
             var skill = NewAreaSkill(node, sender, trans.position, buffId, duration, range);
@@ -50,7 +58,9 @@ namespace Dradavio
             return skill;
         }
 
-        // Cells a recycle gives: the table's recycle_cell per node (the brain gives none).
+        /// <summary>
+        /// Cells a recycle gives: the table's recycle_cell per node (the brain gives none).
+        /// </summary>
         public static int RecycleCellNum(SkillNode node, Player player, bool includeChild)
         {
             if (node == null) return 0;
@@ -69,8 +79,10 @@ namespace Dradavio
             return n;
         }
 
-        // The brain takes triggers it can time (an interval), triggers take effects, effects take the
-        // triggers they can fire (at a position, on a transform or on actor events).
+        /// <summary>
+        /// The brain takes triggers it can time (an interval), triggers take effects, effects take the
+        /// triggers they can fire (at a position, on a transform or on actor events).
+        /// </summary>
         public static bool InterfaceFits(SkillNode parent, SkillNode child)
         {
             if (child.SkillBigNodeType == SkillBigNodeType.Brain) return false;
@@ -82,9 +94,11 @@ namespace Dradavio
             };
         }
 
-        // Can child (a node, or a component head with its subtree) go into parent's slot?
-        // fromMap: child is already on the map and moves (it must not move into its own subtree,
-        // and on the same brain it is not counted again).
+        /// <summary>
+        /// Can child (a node, or a component head with its subtree) go into parent's slot?
+        /// fromMap: child is already on the map and moves (it must not move into its own subtree,
+        /// and on the same brain it is not counted again).
+        /// </summary>
         public static ConnectCheck CanConnect(SkillNode parent, SkillNode child, int childIndex, bool fromMap = false)
         {
             if (parent == null || child == null || parent.IsEmpty() || child.IsEmpty()) return ConnectCheck.ErrorInterface;
@@ -103,15 +117,19 @@ namespace Dradavio
             return ConnectCheck.Success;
         }
 
-        // Can src (alone) take target's place? Children of target that src can't hold go to the
-        // inventory.
+        /// <summary>
+        /// Can src (alone) take target's place? Children of target that src can't hold go to the
+        /// inventory.
+        /// </summary>
         public static ReplaceableCheck SkillNodeCanReplace(SkillNode src, SkillNode target)
         {
             if (!ReplaceFits(src, target)) return ReplaceableCheck.None;
             return ChildrenStay(src, target, false) ? ReplaceableCheck.TotallyReplaced : ReplaceableCheck.ReplacedToInventory;
         }
 
-        // The same for src with its whole subtree.
+        /// <summary>
+        /// The same for src with its whole subtree.
+        /// </summary>
         public static ReplaceableCheck SkillNodeComponentCanReplace(SkillNode src, SkillNode target)
         {
             if (!ReplaceFits(src, target)) return ReplaceableCheck.None;
@@ -128,7 +146,9 @@ namespace Dradavio
             return InterfaceFits(target.ParentNode, src);
         }
 
-        // Would every child of target find its slot free and fitting under src?
+        /// <summary>
+        /// Would every child of target find its slot free and fitting under src?
+        /// </summary>
         static bool ChildrenStay(SkillNode src, SkillNode target, bool srcKeepsChildren)
         {
             foreach (var kid in target.GetChildNode)
@@ -141,7 +161,9 @@ namespace Dradavio
             return true;
         }
 
-        // Is parent an ancestor of child (or child itself when includeSelf)?
+        /// <summary>
+        /// Is parent an ancestor of child (or child itself when includeSelf)?
+        /// </summary>
         public static bool IsParent(SkillNode parent, SkillNode child, bool includeSelf)
         {
             if (parent == null || child == null) return false;

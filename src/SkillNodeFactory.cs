@@ -3,7 +3,9 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Builds skill nodes from the skill-node table; the node class follows node_type.
+    /// <summary>
+    /// Builds skill nodes from the skill-node table; the node class follows node_type.
+    /// </summary>
     public class SkillNodeFactory : SingletonObj<SkillNodeFactory>
     {
         public SkillNode CreateNode(int id, int seed, int levelCount)

@@ -5,7 +5,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // One skill node drawn as an icon: on the workshop map, in the node inventory, in component views.
+    /// <summary>
+    /// One skill node drawn as an icon: on the workshop map, in the node inventory, in component views.
+    /// </summary>
     public class SkillNodeIcon : MonoBehaviour, IConnectedByLine, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerEnterHandler, IPointerClickHandler
     {
         public enum Mode
@@ -34,7 +36,9 @@ namespace Dradavio
         public Action<SkillNodeIcon> Action_OnPointerEnter;
         public Action<SkillNodeIcon> Action_OnClickIconBtn;
 
-        // Reset after being taken from a pool.
+        /// <summary>
+        /// Reset after being taken from a pool.
+        /// </summary>
         public void Initialize()
         {
             Action_OnBeginDrag = null;
@@ -54,7 +58,9 @@ namespace Dradavio
             NameText.text = NodeName(node);
             // Component views (mini trees, the dragged copy, detail) only show; clicks and drops go to what is below.
             foreach (var g in GetComponentsInChildren<Graphic>(true))
+            {
                 g.raycastTarget = mode != Mode.Component;
+            }
         }
 
         public void SetPosition(float x, float y)
@@ -92,26 +98,34 @@ namespace Dradavio
             not.SetActive(s == CompatibleState.NotCompatible);
         }
 
-        // Display name of a node (also used by the other workshop views).
+        /// <summary>
+        /// Display name of a node (also used by the other workshop views).
+        /// </summary>
         public static string NodeName(SkillNode node)
         {
             return node?.CsvSkillNode?.name ?? "";
         }
 
-        // A view item's name; one more active item of that name under the same parent makes it "name#2", and so on.
+        /// <summary>
+        /// A view item's name; one more active item of that name under the same parent makes it "name#2", and so on.
+        /// </summary>
         public static string UniqueName(Transform t, string baseName)
         {
             string n = baseName;
             for (int k = 2; t.parent != null && Taken(t, n); k++)
+            {
                 n = baseName + "#" + k;
+            }
             return n;
         }
 
         private static bool Taken(Transform t, string n)
         {
             foreach (Transform s in t.parent)
+            {
                 if (s != t && s.gameObject.activeSelf && s.name == n)
                     return true;
+            }
             return false;
         }
 

@@ -3,7 +3,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // The workshop's node detail panel; its gameObject.activeSelf is the "details open" flag.
+    /// <summary>
+    /// The workshop's node detail panel; its gameObject.activeSelf is the "details open" flag.
+    /// </summary>
     public class SkillNodeInfoUnit : MonoBehaviour
     {
         [SerializeField] private Text NameText;
@@ -15,7 +17,9 @@ namespace Dradavio
 
         private SkillNode node;
 
-        // null shows an empty panel.
+        /// <summary>
+        /// null shows an empty panel.
+        /// </summary>
         public void SetSkillNode(SkillNode node)
         {
             this.node = node;
@@ -29,13 +33,17 @@ namespace Dradavio
             DescText.text = node?.CsvSkillNode?.desc ?? "";
         }
 
-        // dir 1 scrolls down, -1 up (right stick, every frame while held).
+        /// <summary>
+        /// dir 1 scrolls down, -1 up (right stick, every frame while held).
+        /// </summary>
         public void ManualScroll(int dir)
         {
             DescScroll.verticalNormalizedPosition = Mathf.Clamp01(DescScroll.verticalNormalizedPosition - dir * ScrollSpeed * Time.deltaTime);
         }
 
-        // Shows the right-stick scroll hint.
+        /// <summary>
+        /// Shows the right-stick scroll hint.
+        /// </summary>
         public void SetWithR(bool b)
         {
             RStickHintObj.SetActive(b);

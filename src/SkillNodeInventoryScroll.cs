@@ -4,7 +4,9 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // The node inventory grid: one SkillNodeIcon per node, 3 per row, content child i = node i.
+    /// <summary>
+    /// The node inventory grid: one SkillNodeIcon per node, 3 per row, content child i = node i.
+    /// </summary>
     public class SkillNodeInventoryScroll : MonoBehaviour
     {
         private const float GapX = 112f, GapY = 112f;
@@ -23,11 +25,15 @@ namespace Dradavio
         public void ReleaseAllInventorySkillNodeIcons()
         {
             foreach (var icon in icons)
+            {
                 pool.Release(icon);
+            }
             icons.Clear();
         }
 
-        // Fills from scratch, scrolled to the top.
+        /// <summary>
+        /// Fills from scratch, scrolled to the top.
+        /// </summary>
         public void Setup(List<SkillNode> nodes)
         {
             Refresh(nodes);
@@ -35,7 +41,9 @@ namespace Dradavio
                 content.anchoredPosition = Vector2.zero;
         }
 
-        // Refills keeping the scroll position.
+        /// <summary>
+        /// Refills keeping the scroll position.
+        /// </summary>
         public void Refresh(List<SkillNode> nodes)
         {
             ReleaseAllInventorySkillNodeIcons();
@@ -57,7 +65,9 @@ namespace Dradavio
         public void SetSkillNodeIconDefault()
         {
             foreach (var icon in icons)
+            {
                 icon.SetToDefault();
+            }
         }
 
         public void ShowInventorySkillNodeCanConnectToSlot(EmptyNode node)
@@ -89,7 +99,9 @@ namespace Dradavio
         public void ShowInventoryIconSelect(SkillNode node, NodeSelState state)
         {
             foreach (var icon in icons)
+            {
                 icon.SetSelState(icon.SkillNode == node ? state : NodeSelState.Default);
+            }
         }
 
         public SkillNodeIcon GetIconAtIndex(int index)

@@ -3,7 +3,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // A straight bar joining a node to its parent: x size is the length, y size the thickness.
+    /// <summary>
+    /// A straight bar joining a node to its parent: x size is the length, y size the thickness.
+    /// </summary>
     public class SkillNodeLineUnit : MonoBehaviour
     {
         public class Pool : ViewPool<SkillNodeLineUnit> { public Pool(Transform parent) : base(parent) { } }
@@ -20,7 +22,9 @@ namespace Dradavio
             transform.localScale = Vector3.one;
             // Lines never catch the pointer: drops go to the nodes and slots.
             foreach (var g in GetComponentsInChildren<Graphic>(true))
+            {
                 g.raycastTarget = false;
+            }
         }
 
         public void SetPosition(Vector2 from, Vector2 to)
@@ -30,7 +34,9 @@ namespace Dradavio
             UpdateOnUI();
         }
 
-        // Both ends are local to the map the line sits in, so a map move needs no change; this re-applies them.
+        /// <summary>
+        /// Both ends are local to the map the line sits in, so a map move needs no change; this re-applies them.
+        /// </summary>
         public void UpdateOnUI()
         {
             Vector2 d = to - from;

@@ -2,9 +2,11 @@ using System.Collections.Generic;
 
 namespace Dradavio
 {
-    // Workshop edits of the player's node trees and inventories. Every edit leaves a detached
-    // node's slot empty, keeps brain connections (and their hub events) right, and rechecks the
-    // brains afterwards.
+    /// <summary>
+    /// Workshop edits of the player's node trees and inventories. Every edit leaves a detached
+    /// node's slot empty, keeps brain connections (and their hub events) right, and rechecks the
+    /// brains afterwards.
+    /// </summary>
     public class SkillNodeManager : SingletonObj<SkillNodeManager>
     {
         public ConnectCheck ConnectFromInventory(Player player, SkillNode parent, SkillNode child, int slotIndex) =>
@@ -13,7 +15,9 @@ namespace Dradavio
         public ConnectCheck ConnectFromComponentInventory(Player player, SkillNode parent, SkillNode child, int slotIndex) =>
             Connect(player, player.SkillNodeComponentInventory, parent, child, slotIndex);
 
-        // Takes child out of the inventory list it is in and attaches it to parent's slot.
+        /// <summary>
+        /// Takes child out of the inventory list it is in and attaches it to parent's slot.
+        /// </summary>
         private ConnectCheck Connect(Player player, List<SkillNode> from, SkillNode parent, SkillNode child, int slotIndex)
         {
             var r = SkillNodeEx.CanConnect(parent, child, slotIndex);
@@ -24,13 +28,17 @@ namespace Dradavio
             return r;
         }
 
-        // Moves one map node (its children go to the inventory).
+        /// <summary>
+        /// Moves one map node (its children go to the inventory).
+        /// </summary>
         public ConnectCheck ChangeConnectFromMapSkillNodeToSlot(Player player, SkillNode node, EmptyNode slot)
         {
             return MoveToSlot(player, node, slot, false);
         }
 
-        // Moves a map node with its subtree.
+        /// <summary>
+        /// Moves a map node with its subtree.
+        /// </summary>
         public ConnectCheck ChangeConnectFromMapNodeComponentToSlot(Player player, SkillNode node, EmptyNode slot)
         {
             return MoveToSlot(player, node, slot, true);
@@ -68,8 +76,10 @@ namespace Dradavio
             return Replace(player, src, target, true, out failReason);
         }
 
-        // src (alone, or with its subtree when group) takes target's slot; target goes to the node
-        // inventory and its children move under src where they fit, else to the inventory.
+        /// <summary>
+        /// src (alone, or with its subtree when group) takes target's slot; target goes to the node
+        /// inventory and its children move under src where they fit, else to the inventory.
+        /// </summary>
         private bool Replace(Player player, SkillNode src, SkillNode target, bool group, out string failReason)
         {
             failReason = null;
@@ -91,7 +101,10 @@ namespace Dradavio
             var parent = target.ParentNode;
             int slot = target.ChildIndex;
             var kids = Children(target);
-            foreach (var kid in kids) target.DetachFromChildNode(kid);
+            foreach (var kid in kids)
+            {
+                target.DetachFromChildNode(kid);
+            }
             parent.DetachFromChildNode(target);
             Attach(parent, src, slot);
             foreach (var kid in kids)
@@ -104,8 +117,10 @@ namespace Dradavio
             return true;
         }
 
-        // includeInside: the node and every node under it go to the node inventory one by one;
-        // otherwise the node with its subtree goes to the component inventory as one entry.
+        /// <summary>
+        /// includeInside: the node and every node under it go to the node inventory one by one;
+        /// otherwise the node with its subtree goes to the component inventory as one entry.
+        /// </summary>
         public void DisconnectSkillNode(Player player, SkillNode node, bool includeInside)
         {
             node.ParentNode?.DetachFromChildNode(node);
@@ -147,7 +162,9 @@ namespace Dradavio
             AddCells(player, cells);
         }
 
-        // Breaks a component into single nodes in the node inventory.
+        /// <summary>
+        /// Breaks a component into single nodes in the node inventory.
+        /// </summary>
         public void SplitNodeComponent(Player player, SkillNode node)
         {
             if (!player.SkillNodeComponentInventory.Remove(node)) return;
@@ -170,7 +187,9 @@ namespace Dradavio
             return list;
         }
 
-        // Takes node out of the inventories or off the map; alone, its children go to the inventory.
+        /// <summary>
+        /// Takes node out of the inventories or off the map; alone, its children go to the inventory.
+        /// </summary>
         private static void TakeOut(Player player, SkillNode node, bool group)
         {
             if (player.SkillNodeInventory.Remove(node) || player.SkillNodeComponentInventory.Remove(node)) return;
@@ -185,7 +204,9 @@ namespace Dradavio
             node.ParentNode?.DetachFromChildNode(node);
         }
 
-        // A detached node goes to the node inventory, a detached subtree to the component inventory.
+        /// <summary>
+        /// A detached node goes to the node inventory, a detached subtree to the component inventory.
+        /// </summary>
         private static void ToInventory(Player player, SkillNode node)
         {
             if (node.CurChildCount > 0)
@@ -205,12 +226,20 @@ namespace Dradavio
         {
             var nodes = new List<SkillNode>();
             head.ForeachNodeFromParent(nodes.Add, true);
-            for (int i = nodes.Count - 1; i > 0; i--) nodes[i].ParentNode.DetachFromChildNode(nodes[i]);
-            foreach (var n in nodes) player.SkillNodeInventory.Add(n);
+            for (int i = nodes.Count - 1; i > 0; i--)
+            {
+                nodes[i].ParentNode.DetachFromChildNode(nodes[i]);
+            }
+            foreach (var n in nodes)
+            {
+                player.SkillNodeInventory.Add(n);
+            }
             SingletonObj<EventHub>.I.NotifyGetSkillNodeInventory(head);
         }
 
-        // The node (and anything still under it) leaves the player.
+        /// <summary>
+        /// The node (and anything still under it) leaves the player.
+        /// </summary>
         private static void Forget(Player player, SkillNode node)
         {
             node.ForeachNodeFromParent(n => player.AllSkillNodes.Remove(n), true);
@@ -222,7 +251,9 @@ namespace Dradavio
             SingletonObj<EventHub>.I.NotifyPlayerCellNumUpdated();
         }
 
-        // Rechecks every brain: over capacity paralyses it.
+        /// <summary>
+        /// Rechecks every brain: over capacity paralyses it.
+        /// </summary>
         public void AfterEdit(Player player)
         {
             foreach (var brain in player.Brains)

@@ -5,7 +5,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // An empty child position (EmptyNode) on a node map.
+    /// <summary>
+    /// An empty child position (EmptyNode) on a node map.
+    /// </summary>
     public class SkillNodeSlotUnit : MonoBehaviour, IConnectedByLine, IPointerClickHandler
     {
         public enum State

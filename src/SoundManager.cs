@@ -2,8 +2,10 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Music and sound effects on two AudioSources of a persistent "SoundManager" object, at GameData's volumes.
-    // Clips are Resources/Sound/<name> (blank placeholders here).
+    /// <summary>
+    /// Music and sound effects on two AudioSources of a persistent "SoundManager" object, at GameData's volumes.
+    /// Clips are Resources/Sound/<name> (blank placeholders here).
+    /// </summary>
     public class SoundManager
     {
         private const string StartBgm = "bgm_start";
@@ -26,7 +28,9 @@ namespace Dradavio
         private bool low;
         private string bgmName;
 
-        // Once per engine world (a fresh world also has a fresh event hub).
+        /// <summary>
+        /// Once per engine world (a fresh world also has a fresh event hub).
+        /// </summary>
         private void CreateSources()
         {
             EventHub.I.OnMusicVolumeUpdated += ApplyVolume;

@@ -44,7 +44,9 @@ namespace Dradavio
             summon = null;
         }
 
-        // The summon's timer: the child whose interval ran out fires from where the summon stands.
+        /// <summary>
+        /// The summon's timer: the child whose interval ran out fires from where the summon stands.
+        /// </summary>
         private void OnGameobjectReportActor(SkillNode reportNode, SkillNode intervalNode, Actor sender, ActorObj obj)
         {
             if (BattleEnd || reportNode != this || obj == null) return;

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Side of an actor; actors of different teams are enemies.
+    /// <summary>
+    /// Side of an actor; actors of different teams are enemies.
+    /// </summary>
     public class Team
     {
         public static readonly Team Player = new Team(0);

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // How often the training map respawns its dummies; the first member is the default.
+    /// <summary>
+    /// How often the training map respawns its dummies; the first member is the default.
+    /// </summary>
     public enum TrainFrequencyOption
     {
         Normal,

@@ -1,6 +1,8 @@
 namespace Dradavio
 {
-    // Training dummy HP; VHight (spelled so) is the default GameData sets.
+    /// <summary>
+    /// Training dummy HP; VHight (spelled so) is the default GameData sets.
+    /// </summary>
     public enum TrainHPOption
     {
         Low,

@@ -3,7 +3,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // Today's challenge: Confirm starts the daily run (the day's character and seed), Return/Escape closes.
+    /// <summary>
+    /// Today's challenge: Confirm starts the daily run (the day's character and seed), Return/Escape closes.
+    /// </summary>
     public class UIDailyChallenge : UIMain
     {
         [SerializeField] private Text InfoText;

@@ -13,13 +13,17 @@ namespace Dradavio
             GameDriver.I?.RegUpdate(u, reg); // none while the engine world is torn down
         }
 
-        // A short tip that hides itself.
+        /// <summary>
+        /// A short tip that hides itself.
+        /// </summary>
         public static void ShowGeneralTip(this MonoBehaviour ui, string tip)
         {
             UIManager.Instance.ShowTip(tip);
         }
 
-        // The confirm window with only a Confirm button (it just closes the window).
+        /// <summary>
+        /// The confirm window with only a Confirm button (it just closes the window).
+        /// </summary>
         public static void ShowGeneralConfirm(this MonoBehaviour ui, string tip)
         {
             ShowWindow().ShowUI(tip, null, null, true, false);
@@ -30,7 +34,9 @@ namespace Dradavio
             ShowWindow().ShowUI(tip, onConfirm, null, true, true);
         }
 
-        // Only a Return button; onReturn runs when the player closes the window.
+        /// <summary>
+        /// Only a Return button; onReturn runs when the player closes the window.
+        /// </summary>
         public static void ShowGeneralReturn(this MonoBehaviour ui, string tip, Action onReturn)
         {
             ShowWindow().ShowUI(tip, null, onReturn, false, true);
@@ -39,7 +45,9 @@ namespace Dradavio
         private static UIGeneralConfirmWindow ShowWindow() =>
             UIManager.Instance.ShowUIContent<UIGeneralConfirmWindow>(nameof(UIGeneralConfirmWindow), UILayerType.General);
 
-        // The top-most UI object under the mouse; the event system's own object when there is none.
+        /// <summary>
+        /// The top-most UI object under the mouse; the event system's own object when there is none.
+        /// </summary>
         public static GameObject GetCurrentPointerObj()
         {
             var es = EventSystem.current;

@@ -4,8 +4,10 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // Edits the fun-mode bans: one item per organ of the skill-node table (brains excepted); a click, or
-    // Up/Down and Confirm, bans or allows it and stores the trigger and effector bans in GameData at once.
+    /// <summary>
+    /// Edits the fun-mode bans: one item per organ of the skill-node table (brains excepted); a click, or
+    /// Up/Down and Confirm, bans or allows it and stores the trigger and effector bans in GameData at once.
+    /// </summary>
     public class UIFunMode : UIMain
     {
         [SerializeField] private RectTransform ListTrans;

@@ -4,7 +4,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // The collection: each character with its unlock and best clear; Return/Escape closes.
+    /// <summary>
+    /// The collection: each character with its unlock and best clear; Return/Escape closes.
+    /// </summary>
     public class UIGallery : UIMain
     {
         [SerializeField] private Text InfoText;

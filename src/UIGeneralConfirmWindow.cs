@@ -4,8 +4,10 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // The one message window (UIExt.ShowGeneral*): a tip with a Confirm and/or a Return button. The pressed
-    // button closes the window, then runs its callback; a later call replaces the content.
+    /// <summary>
+    /// The one message window (UIExt.ShowGeneral*): a tip with a Confirm and/or a Return button. The pressed
+    /// button closes the window, then runs its callback; a later call replaces the content.
+    /// </summary>
     public class UIGeneralConfirmWindow : UIMain
     {
         [SerializeField] private Text TipText;
@@ -41,7 +43,9 @@ namespace Dradavio
             }
         }
 
-        // Escape on a confirm-only window just closes it.
+        /// <summary>
+        /// Escape on a confirm-only window just closes it.
+        /// </summary>
         private void OnClickReturn()
         {
             if (ReturnBtn.gameObject.activeSelf)

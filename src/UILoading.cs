@@ -4,8 +4,10 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // Shown after the logo; the tables and the save are loaded at start, so it only waits a moment
-    // before the title menu comes up.
+    /// <summary>
+    /// Shown after the logo; the tables and the save are loaded at start, so it only waits a moment
+    /// before the title menu comes up.
+    /// </summary>
     public class UILoading : UIMain
     {
         [SerializeField] private Text LoadingText;

@@ -3,9 +3,11 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // The hub between levels of a run: shows where the run stands. Continue (Confirm) enters the next level,
-    // Train the training map, Return (Escape) saves the run and goes back to the title. The nodes looted in
-    // the level just finished are listed; choosing one opens the workshop based on it.
+    /// <summary>
+    /// The hub between levels of a run: shows where the run stands. Continue (Confirm) enters the next level,
+    /// Train the training map, Return (Escape) saves the run and goes back to the title. The nodes looted in
+    /// the level just finished are listed; choosing one opens the workshop based on it.
+    /// </summary>
     public class UILobby : UIMain
     {
         [SerializeField] private Text InfoText;
@@ -34,7 +36,9 @@ namespace Dradavio
             SingletonObj<EventHub>.I.OnWorkShopClose -= OnWorkShopClose;
         }
 
-        // The list and the cells follow the edits made in the workshop opened from here.
+        /// <summary>
+        /// The list and the cells follow the edits made in the workshop opened from here.
+        /// </summary>
         private void OnWorkShopClose()
         {
             if (gameObject.activeSelf) ShowUI();

@@ -4,8 +4,10 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Base of every panel. Panels bind their hotkeys in Awake; CustomInputManager delivers them only
-    // while the panel is the top-most shown one (UIManager.TopPanel).
+    /// <summary>
+    /// Base of every panel. Panels bind their hotkeys in Awake; CustomInputManager delivers them only
+    /// while the panel is the top-most shown one (UIManager.TopPanel).
+    /// </summary>
     public class UIMain : UIContent
     {
         private enum OpKind
@@ -58,31 +60,41 @@ namespace Dradavio
             gameObject.SetActive(false);
         }
 
-        // flag: kept for the callers' signature; every press is delivered.
+        /// <summary>
+        /// flag: kept for the callers' signature; every press is delivered.
+        /// </summary>
         protected void AddHotkeyButtonOp(HotkeyDefine key, Action op, bool flag = false)
         {
             hotkeyOps.Add(new HotkeyOp { Key = key, Kind = OpKind.Button, Op = op });
         }
 
-        // One call per push of the stick into a direction.
+        /// <summary>
+        /// One call per push of the stick into a direction.
+        /// </summary>
         protected void AddHotkeyDirctionInput(HotkeyDefine key, Action<InputDirection> op)
         {
             hotkeyOps.Add(new HotkeyOp { Key = key, Kind = OpKind.Direction, DirOp = op });
         }
 
-        // true on press, false on release.
+        /// <summary>
+        /// true on press, false on release.
+        /// </summary>
         protected void AddHotkeyOp(HotkeyDefine key, Action<bool> op)
         {
             hotkeyOps.Add(new HotkeyOp { Key = key, Kind = OpKind.Bool, BoolOp = op });
         }
 
-        // The stick value whenever it changes, the return to zero included.
+        /// <summary>
+        /// The stick value whenever it changes, the return to zero included.
+        /// </summary>
         protected void AddHotkeyOp(HotkeyDefine key, Action<Vector2> op)
         {
             hotkeyOps.Add(new HotkeyOp { Key = key, Kind = OpKind.Vector, VectorOp = op });
         }
 
-        // While the stick stays pushed: after a short hold, every interval seconds.
+        /// <summary>
+        /// While the stick stays pushed: after a short hold, every interval seconds.
+        /// </summary>
         protected void AddLongPressV2InputRepeatOp(HotkeyDefine key, float interval, Action<Vector2> op)
         {
             hotkeyOps.Add(new HotkeyOp { Key = key, Kind = OpKind.VectorRepeat, VectorOp = op, Time = interval });
@@ -93,8 +105,10 @@ namespace Dradavio
             hotkeyOps.Add(new HotkeyOp { Key = key, Kind = OpKind.ButtonRepeat, Op = op, Time = interval });
         }
 
-        // Held past LongPressStart: onChangeToLongPress; held time seconds more: onLongPress. A key with a
-        // long press fires its button ops on release of a short press only.
+        /// <summary>
+        /// Held past LongPressStart: onChangeToLongPress; held time seconds more: onLongPress. A key with a
+        /// long press fires its button ops on release of a short press only.
+        /// </summary>
         protected void AddLongPressButtonOp(HotkeyDefine key, float time, Action onChangeToLongPress, Action onLongPress)
         {
             hotkeyOps.Add(new HotkeyOp { Key = key, Kind = OpKind.LongPress, Op = onChangeToLongPress, LongOp = onLongPress, Time = time });

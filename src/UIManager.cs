@@ -5,9 +5,11 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // Loads each panel's view once, keeps it under the canvas root of its layer and tracks the order
-    // panels were shown in: the last shown panel that is still active is the top one, the only one that
-    // gets hotkeys.
+    /// <summary>
+    /// Loads each panel's view once, keeps it under the canvas root of its layer and tracks the order
+    /// panels were shown in: the last shown panel that is still active is the top one, the only one that
+    /// gets hotkeys.
+    /// </summary>
     public class UIManager : MonoBehaviour
     {
         private static UIManager instance;
@@ -23,7 +25,9 @@ namespace Dradavio
             }
         }
 
-        // The live instance without creating one (panels call this while being torn down).
+        /// <summary>
+        /// The live instance without creating one (panels call this while being torn down).
+        /// </summary>
         internal static UIManager Current => instance == null ? null : instance;
 
         private readonly Dictionary<string, UIMain> panels = new Dictionary<string, UIMain>();
@@ -78,7 +82,9 @@ namespace Dradavio
             return (T)ui;
         }
 
-        // Closes the shown panel of type T through its own CloseUI.
+        /// <summary>
+        /// Closes the shown panel of type T through its own CloseUI.
+        /// </summary>
         public void HideUIContent<T>() where T : UIMain
         {
             foreach (var ui in new List<UIMain>(panels.Values))
@@ -120,7 +126,9 @@ namespace Dradavio
             shown.Remove(ui);
         }
 
-        // A short text on the top layer that goes away by itself; a new tip replaces the old one.
+        /// <summary>
+        /// A short text on the top layer that goes away by itself; a new tip replaces the old one.
+        /// </summary>
         public void ShowTip(string tip)
         {
             if (tipObj != null)

@@ -3,7 +3,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // Screen showing one inventory component's whole tree (opened from the workshop with the pad Menu button).
+    /// <summary>
+    /// Screen showing one inventory component's whole tree (opened from the workshop with the pad Menu button).
+    /// </summary>
     public class UINodeComponentDetail : UIMain
     {
         [SerializeField] private RectTransform MapTrans;

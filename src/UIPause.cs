@@ -3,9 +3,11 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // Pause menu over the battle: time stands still while it is open; Continue (or Return/Escape) closes
-    // it and brings the music back up, Setting opens the settings on top, Return to main menu saves the run
-    // and shows the title.
+    /// <summary>
+    /// Pause menu over the battle: time stands still while it is open; Continue (or Return/Escape) closes
+    /// it and brings the music back up, Setting opens the settings on top, Return to main menu saves the run
+    /// and shows the title.
+    /// </summary>
     public class UIPause : UIMain
     {
         [SerializeField] private Text TitleText;

@@ -4,8 +4,10 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // Pick the character of a new run: one item per row of the character table (locked ones show "? ? ?"),
-    // Left/Right or a click selects, Confirm goes on to the difficulty (unlocked characters only), Return closes.
+    /// <summary>
+    /// Pick the character of a new run: one item per row of the character table (locked ones show "? ? ?"),
+    /// Left/Right or a click selects, Confirm goes on to the difficulty (unlocked characters only), Return closes.
+    /// </summary>
     public class UISelectCharacter : UIMain
     {
         [SerializeField] private RectTransform ListTrans;
@@ -32,7 +34,9 @@ namespace Dradavio
             AddHotkeyButtonOp(HotkeyDefine.Escape, CloseUI);
         }
 
-        // Rebuilds the list (unlocks may have changed); keeps the last pick.
+        /// <summary>
+        /// Rebuilds the list (unlocks may have changed); keeps the last pick.
+        /// </summary>
         public void ShowUI()
         {
             foreach (var item in items)

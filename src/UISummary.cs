@@ -4,8 +4,10 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // End-of-run summary; Confirm or Return/Escape ends the run save and goes back to the title. After an endless run
-    // with reserve points it lists the run's nodes to reserve for the next endless start (Confirm then toggles the pick).
+    /// <summary>
+    /// End-of-run summary; Confirm or Return/Escape ends the run save and goes back to the title. After an endless run
+    /// with reserve points it lists the run's nodes to reserve for the next endless start (Confirm then toggles the pick).
+    /// </summary>
     public class UISummary : UIMain
     {
         [SerializeField] private Text InfoText;

@@ -4,8 +4,10 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // Training map options, kept in GameData: up/down pick the row (enemy HP, spawn frequency), left/right
-    // change it; Return/Escape closes.
+    /// <summary>
+    /// Training map options, kept in GameData: up/down pick the row (enemy HP, spawn frequency), left/right
+    /// change it; Return/Escape closes.
+    /// </summary>
     public class UITrainingSetting : UIMain
     {
         [SerializeField] private Text HPText;

@@ -5,8 +5,10 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // Tutorial pages, one per moment of the game that has a guide. The title opens them all (left/right
-    // to page); AutoShowUI opens one moment's page the first time that moment comes in a session.
+    /// <summary>
+    /// Tutorial pages, one per moment of the game that has a guide. The title opens them all (left/right
+    /// to page); AutoShowUI opens one moment's page the first time that moment comes in a session.
+    /// </summary>
     public class UITutorial : UIMain
     {
         public enum ShowTime
@@ -21,7 +23,9 @@ namespace Dradavio
         [SerializeField] private Button RightBtn;
         [SerializeField] private Button CloseBtn;
 
-        // Moments already shown, for the life of the current UIManager (one game session).
+        /// <summary>
+        /// Moments already shown, for the life of the current UIManager (one game session).
+        /// </summary>
         private static readonly HashSet<ShowTime> autoShown = new HashSet<ShowTime>();
         private static UIManager shownIn;
         private static readonly ShowTime[] Pages = (ShowTime[])Enum.GetValues(typeof(ShowTime));
@@ -41,7 +45,9 @@ namespace Dradavio
             }
         }
 
-        // The workshop passes the moment's number.
+        /// <summary>
+        /// The workshop passes the moment's number.
+        /// </summary>
         public static void AutoShowUI(int step) => AutoShowUI((ShowTime)step);
 
         protected override void Awake()

@@ -5,15 +5,19 @@ namespace Dradavio
 {
     public static class UIUtils
     {
-        // Effect tint: the per-node alpha in auto mode, else the global effect colour.
+        /// <summary>
+        /// Effect tint: the per-node alpha in auto mode, else the global effect colour.
+        /// </summary>
         public static Color GetAlpha(IAlphaAjust obj, SkillNode node)
         {
             var data = GameData.GetData();
             return data == null ? Color.white : data.GetAlpha(node);
         }
 
-        // Links the buttons in a row: left/right go to the neighbours, wrapping when loop. Explicit links are
-        // the only way to chain a row in Unity, so mode only says how the caller wanted it (Automatic here).
+        /// <summary>
+        /// Links the buttons in a row: left/right go to the neighbours, wrapping when loop. Explicit links are
+        /// the only way to chain a row in Unity, so mode only says how the caller wanted it (Automatic here).
+        /// </summary>
         public static void SetButtonLinearNavigation(Navigation.Mode mode, bool loop, params Selectable[] buttons)
         {
             int n = buttons.Length;

@@ -3,7 +3,9 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // Highlight signs and scroll helpers for widgets.
+    /// <summary>
+    /// Highlight signs and scroll helpers for widgets.
+    /// </summary>
     public static class UIWidgetExt
     {
         public static Highlightable SetHighlightSignObj(this Component c, GameObject signObj)
@@ -17,7 +19,9 @@ namespace Dradavio
             return h;
         }
 
-        // Shows the sign set with SetHighlightSignObj; nothing when none was set.
+        /// <summary>
+        /// Shows the sign set with SetHighlightSignObj; nothing when none was set.
+        /// </summary>
         public static void UpdateHighlight(this Button btn, bool highlight)
         {
             var h = btn.GetComponent<Highlightable>();
@@ -27,7 +31,9 @@ namespace Dradavio
             }
         }
 
-        // Scrolls vertically the least needed to bring the item fully into the viewport.
+        /// <summary>
+        /// Scrolls vertically the least needed to bring the item fully into the viewport.
+        /// </summary>
         public static void MakeSureScrollShowContentVertical(this ScrollRect scroll, Transform item)
         {
             RectTransform content = scroll.content;
@@ -53,7 +59,9 @@ namespace Dradavio
             scroll.verticalNormalizedPosition = Mathf.Clamp01(1 - offset / range);
         }
 
-        // The grid form; the cells are placed like list items, so the same rule applies.
+        /// <summary>
+        /// The grid form; the cells are placed like list items, so the same rule applies.
+        /// </summary>
         public static void MakeSureScrollShowContentVertical2(this ScrollRect scroll, Transform item)
         {
             MakeSureScrollShowContentVertical(scroll, item);

@@ -4,7 +4,9 @@ namespace EnumExt
 {
     public static class Utils
     {
-        // All members of T in declaration order.
+        /// <summary>
+        /// All members of T in declaration order.
+        /// </summary>
         public static T[] EnumArray<T>() where T : struct, Enum
         {
             return (T[])Enum.GetValues(typeof(T));

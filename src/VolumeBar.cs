@@ -4,8 +4,10 @@ using UnityEngine.UI;
 
 namespace Dradavio
 {
-    // A 0..Total bar of the settings panel. The arrows report to the panel with the bar's own row; a
-    // click on step i sets i + 1 and reports it. SetValue only redraws.
+    /// <summary>
+    /// A 0..Total bar of the settings panel. The arrows report to the panel with the bar's own row; a
+    /// click on step i sets i + 1 and reports it. SetValue only redraws.
+    /// </summary>
     public class VolumeBar : MonoBehaviour
     {
         [SerializeField] private UISetting.SelState State;

@@ -2,13 +2,17 @@ using UnityEngine;
 
 namespace Dradavio
 {
-    // Pooled coroutine wait that does not count time while GameDriver.I.TimeFreeze is on.
+    /// <summary>
+    /// Pooled coroutine wait that does not count time while GameDriver.I.TimeFreeze is on.
+    /// </summary>
     public class WaitForSecondsWithFreeze : CustomYieldInstruction, IPoolItem
     {
         private float remain;
         private int lastFrame;
 
-        // The frame Start is called on does not count.
+        /// <summary>
+        /// The frame Start is called on does not count.
+        /// </summary>
         public void Start(float seconds)
         {
             remain = seconds;
@@ -31,7 +35,9 @@ namespace Dradavio
             }
         }
 
-        // The pool ignores a second release, so this is safe to call from several paths.
+        /// <summary>
+        /// The pool ignores a second release, so this is safe to call from several paths.
+        /// </summary>
         public void ReleaseSafe()
         {
             ObjectPool<WaitForSecondsWithFreeze>.I.Release(this);

@@ -21,7 +21,9 @@ namespace DG.Tweening
         internal float duration, elapsed;
         internal bool active = true, begun;
 
-        // Sets the value for the eased progress 0..1; Begin reads the start value.
+        /// <summary>
+        /// Sets the value for the eased progress 0..1; Begin reads the start value.
+        /// </summary>
         internal abstract void Apply(float eased);
 
         internal abstract void Begin();
@@ -53,7 +55,9 @@ namespace DG.Tweening
     {
     }
 
-    // A float tween between the value read at its first update and an end value.
+    /// <summary>
+    /// A float tween between the value read at its first update and an end value.
+    /// </summary>
     internal sealed class FloatTweener : Tweener
     {
         private readonly Func<float> getter;
@@ -75,7 +79,9 @@ namespace DG.Tweening
         internal override void Apply(float eased) => setter(start + (end - start) * eased);
     }
 
-    // Runs the live tweens after LateUpdate of every frame (DOTween's own update).
+    /// <summary>
+    /// Runs the live tweens after LateUpdate of every frame (DOTween's own update).
+    /// </summary>
     internal static class TweenRunner
     {
         internal static readonly List<Tween> Tweens = new List<Tween>();
@@ -113,7 +119,9 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
-        // The game kills without completing: no end value, no onComplete.
+        /// <summary>
+        /// The game kills without completing: no end value, no onComplete.
+        /// </summary>
         public static void Kill(this Tween t, bool complete = false) => t?.Finish(false);
     }
 

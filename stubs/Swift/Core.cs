@@ -13,7 +13,9 @@ namespace Swift
             coms.Add(c);
         }
 
-        // The first component that is a T, or null.
+        /// <summary>
+        /// The first component that is a T, or null.
+        /// </summary>
         public T Get<T>() where T : class
         {
             foreach (var c in coms)
@@ -23,7 +25,9 @@ namespace Swift
             return null;
         }
 
-        // Inits the components in the order they were added (so dependencies go first).
+        /// <summary>
+        /// Inits the components in the order they were added (so dependencies go first).
+        /// </summary>
         public virtual void Init()
         {
             for (int i = 0; i < coms.Count; i++)

@@ -6,7 +6,9 @@ namespace Swift
 {
     public static class FC
     {
-        // -1 when not found.
+        /// <summary>
+        /// -1 when not found.
+        /// </summary>
         public static int IndexOf<T>(T[] arr, T item, int startIndex = 0) => Array.IndexOf(arr, item, startIndex);
 
         public static List<T> Select<T>(IEnumerable<T> src, Func<T, bool> filter)

@@ -6,8 +6,10 @@ namespace Swift
 {
     public static class ListExt
     {
-        // Stable in-place insertion sort; an item moves only past items that compare greater (> 0),
-        // so a comparer that returns just 1 or 0 still sorts. Returns the list.
+        /// <summary>
+        /// Stable in-place insertion sort; an item moves only past items that compare greater (> 0),
+        /// so a comparer that returns just 1 or 0 still sorts. Returns the list.
+        /// </summary>
         public static List<T> SwiftSort<T>(this List<T> list, Func<T, T, int> compare)
         {
             for (int i = 1; i < list.Count; i++)
@@ -24,7 +26,9 @@ namespace Swift
             return list;
         }
 
-        // Ascending by key (each key computed once), stable. Returns the list.
+        /// <summary>
+        /// Ascending by key (each key computed once), stable. Returns the list.
+        /// </summary>
         public static List<T> SwiftSort<T>(this List<T> list, Func<T, int> key)
         {
             var pairs = list.ConvertAll(x => (k: key(x), v: x));

@@ -3,7 +3,9 @@ namespace Swift
 {
     public static class MU
     {
-        // v capped at max.
+        /// <summary>
+        /// v capped at max.
+        /// </summary>
         public static int SetMax(int v, int max) => v > max ? max : v;
     }
 }

@@ -19,7 +19,9 @@ namespace Swift
             state = (ulong)(uint)seed;
         }
 
-        // 0 .. int.MaxValue (SplitMix64).
+        /// <summary>
+        /// 0 .. int.MaxValue (SplitMix64).
+        /// </summary>
         public int Next()
         {
             ulong z = state += 0x9E3779B97F4A7C15UL;
@@ -28,10 +30,14 @@ namespace Swift
             return (int)((z ^ (z >> 31)) >> 33);
         }
 
-        // 0 .. max-1 (0 when max <= 0).
+        /// <summary>
+        /// 0 .. max-1 (0 when max <= 0).
+        /// </summary>
         public int Next(int max) => max <= 0 ? 0 : (int)((long)Next() * max >> 31);
 
-        // 0 .. 1 (1 excluded).
+        /// <summary>
+        /// 0 .. 1 (1 excluded).
+        /// </summary>
         public float NextFloat() => (Next() >> 7) / 16777216f;
 
         public float NextFloat(float min, float max) => min + (max - min) * NextFloat();

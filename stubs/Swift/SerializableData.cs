@@ -4,7 +4,9 @@ using System.Collections.Generic;
 
 namespace Swift
 {
-    // Layout of one object: int 0 (-1 for a null object, see WriteBuffer.Write), then the fields in Sync order.
+    /// <summary>
+    /// Layout of one object: int 0 (-1 for a null object, see WriteBuffer.Write), then the fields in Sync order.
+    /// </summary>
     public abstract class SerializableData
     {
         private WriteBuffer w;
@@ -52,8 +54,10 @@ namespace Swift
         protected void SyncEnum<E>(ref E v) where E : struct, Enum => Val(ref v);
         protected void SyncListInt(ref List<int> v) => Val(ref v);
         protected void SyncArrayObj<T>(ref T[] v) where T : SerializableData, new() => Val(ref v);
-        // Keys and values may be ints, bools, floats, strings, enums, SerializableData, arrays, lists or
-        // dictionaries of those (e.g. Dictionary<int, List<SkillNodeSaveData>>); null values survive.
+        /// <summary>
+        /// Keys and values may be ints, bools, floats, strings, enums, SerializableData, arrays, lists or
+        /// dictionaries of those (e.g. Dictionary<int, List<SkillNodeSaveData>>); null values survive.
+        /// </summary>
         protected void SyncDictIObj<K, V>(ref Dictionary<K, V> v) => Val(ref v);
     }
 }

@@ -16,14 +16,18 @@ namespace Swift
             bw = new BinaryWriter(ms);
         }
 
-        // Exactly the bytes written so far.
+        /// <summary>
+        /// Exactly the bytes written so far.
+        /// </summary>
         public byte[] Data => ms.ToArray();
 
         public void Write(int v) => bw.Write(v);
         public void Write(bool v) => bw.Write(v);
         public void Write(float v) => bw.Write(v);
 
-        // int byte count (-1 for null), then UTF-8 bytes.
+        /// <summary>
+        /// int byte count (-1 for null), then UTF-8 bytes.
+        /// </summary>
         public void Write(string v)
         {
             if (v == null)
@@ -42,7 +46,9 @@ namespace Swift
             v?.SyncWith(this, null);
         }
 
-        // Arrays, lists and dictionaries: int count (-1 for null), then the items (keys before values).
+        /// <summary>
+        /// Arrays, lists and dictionaries: int count (-1 for null), then the items (keys before values).
+        /// </summary>
         internal void WriteAny(Type t, object v)
         {
             if (t == typeof(int)) Write((int)v);

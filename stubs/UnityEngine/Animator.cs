@@ -19,7 +19,9 @@ namespace UnityEngine
             var c = new AnimationClip { name = name, len = e.TryGetProperty("length", out var l) ? l.GetSingle() : len };
             if (e.TryGetProperty("events", out var evs))
                 foreach (var ev in evs.EnumerateArray())
+                {
                     c.events.Add((ev.GetProperty("time").GetSingle(), ev.GetProperty("function").GetString()));
+                }
             return c;
         }
     }
@@ -56,13 +58,18 @@ namespace UnityEngine
             return c == null ? null : Clip(c);
         }
 
-        // Reads the view file's "controller" object; an "overrides" list makes an AnimatorOverrideController
+        /// <summary>
+        /// Reads the view file's "controller" object; an "overrides" list makes an AnimatorOverrideController
+        /// </summary>
         internal static RuntimeAnimatorController Parse(JsonElement e, string name)
         {
             var c = e.TryGetProperty("overrides", out var ovs) ? new AnimatorOverrideController() : new RuntimeAnimatorController();
             c.name = name;
             if (e.TryGetProperty("clips", out var cl))
-                foreach (var ce in cl.EnumerateArray()) c.clips.Add(AnimationClip.Parse(ce, ce.GetProperty("name").GetString(), 1));
+                foreach (var ce in cl.EnumerateArray())
+                {
+                    c.clips.Add(AnimationClip.Parse(ce, ce.GetProperty("name").GetString(), 1));
+                }
             if (c is AnimatorOverrideController)
                 foreach (var oe in ovs.EnumerateArray())
                 {
@@ -85,6 +92,7 @@ namespace UnityEngine
             c.def = e.TryGetProperty("default", out var d) ? d.GetString() : c.states.FirstOrDefault()?.name;
             if (e.TryGetProperty("transitions", out var ts))
                 foreach (var te in ts.EnumerateArray())
+                {
                     c.transitions.Add(new Transition
                     {
                         from = te.TryGetProperty("from", out var f) ? f.GetString() : "any",
@@ -93,6 +101,7 @@ namespace UnityEngine
                         boolName = te.TryGetProperty("bool", out var bn) ? bn.GetString() : null,
                         value = !te.TryGetProperty("value", out var v) || v.GetBoolean(),
                     });
+                }
             return c;
         }
     }
@@ -101,11 +110,16 @@ namespace UnityEngine
     {
         public int overridesCount => clips.Count;
 
-        // One (original, override) pair per clip of the controller; the override is null where none is set
+        /// <summary>
+        /// One (original, override) pair per clip of the controller; the override is null where none is set
+        /// </summary>
         public void GetOverrides(List<KeyValuePair<AnimationClip, AnimationClip>> overrides)
         {
             overrides.Clear();
-            foreach (var c in clips) overrides.Add(new KeyValuePair<AnimationClip, AnimationClip>(c, this.overrides.TryGetValue(c, out var o) ? o : null));
+            foreach (var c in clips)
+            {
+                overrides.Add(new KeyValuePair<AnimationClip, AnimationClip>(c, this.overrides.TryGetValue(c, out var o) ? o : null));
+            }
         }
     }
 
@@ -159,7 +173,9 @@ namespace UnityEngine
 
         internal void SetController(JsonElement e) => runtimeAnimatorController = RuntimeAnimatorController.Parse(e, name);
 
-        // Unity resets an animator's state and parameters when it is enabled again
+        /// <summary>
+        /// Unity resets an animator's state and parameters when it is enabled again
+        /// </summary>
         internal override void EngineEnable() => Rebind();
 
         void Rebind()
@@ -173,7 +189,9 @@ namespace UnityEngine
 
         public void Play(string stateName) => Play(stateName, 0, float.NegativeInfinity);
 
-        // The state changes on the next update; the default normalizedTime keeps a state that already plays
+        /// <summary>
+        /// The state changes on the next update; the default normalizedTime keeps a state that already plays
+        /// </summary>
         public void Play(string stateName, int layer, float normalizedTime)
         {
             if (ctrl == null) return;
@@ -237,7 +255,10 @@ namespace UnityEngine
                 t = left;
             }
             if (cur != null)
-                foreach (var b in Behs(cur)) b.OnStateUpdate(this, Info(cur), 0);
+                foreach (var b in Behs(cur))
+                {
+                    b.OnStateUpdate(this, Info(cur), 0);
+                }
         }
 
         void Enter(string stateName, float norm)
@@ -247,15 +268,23 @@ namespace UnityEngine
             if (cur != null)
             {
                 var old = cur;
-                foreach (var b in Behs(old)) b.OnStateExit(this, Info(old), 0);
+                foreach (var b in Behs(old))
+                {
+                    b.OnStateExit(this, Info(old), 0);
+                }
             }
             cur = s;
             t = norm * s.length;
             evFrom = t - 1e-6f;
-            foreach (var b in Behs(s)) b.OnStateEnter(this, Info(s), 0);
+            foreach (var b in Behs(s))
+            {
+                b.OnStateEnter(this, Info(s), 0);
+            }
         }
 
-        // Animation events call the named parameterless method on the MonoBehaviours of this GameObject
+        /// <summary>
+        /// Animation events call the named parameterless method on the MonoBehaviours of this GameObject
+        /// </summary>
         void FireEvents(RuntimeAnimatorController.State s, float from, float to)
         {
             var clip = ctrl.ClipOf(s);
@@ -267,7 +296,9 @@ namespace UnityEngine
                 {
                     MethodInfo m = null;
                     for (var ty = mb.GetType(); ty != null && m == null; ty = ty.BaseType)
+                    {
                         m = ty.GetMethod(fn, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                    }
                     if (m == null) continue;
                     try { m.Invoke(mb, null); }
                     catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
@@ -286,7 +317,9 @@ namespace UnityEngine
         }
     }
 
-    // Legacy animation component: no clip data here, it only records whether it plays (Dump() shows it)
+    /// <summary>
+    /// Legacy animation component: no clip data here, it only records whether it plays (Dump() shows it)
+    /// </summary>
     public sealed class Animation : Behaviour
     {
         bool playing;

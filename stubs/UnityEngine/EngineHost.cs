@@ -24,32 +24,45 @@ namespace UnityEngine
         public static List<string> OpenedUrls = new List<string>();
         public static bool QuitRequested;
 
-        // Runs one frame
+        /// <summary>
+        /// Runs one frame
+        /// </summary>
         public static void Step(float dt)
         {
             Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt;
             Time.time += dt;
             Time.frameCount++;
-            foreach (var r in roots.ToArray()) Sync(r);
+            foreach (var r in roots.ToArray())
+            {
+                Sync(r);
+            }
             var now = behaviours.ToArray();
             foreach (var b in now)
+            {
                 if (b.onEnabled && !b.started && !b.destroyed && b is MonoBehaviour)
                 {
                     b.started = true;
                     Send(b, Msg.Start);
                 }
+            }
             foreach (var b in now)
+            {
                 if (b.onEnabled && b.started && !b.destroyed) Send(b, Msg.Update);
+            }
             foreach (var c in coroutines.ToArray())
             {
                 if (c.owner.destroyed || !c.owner.go.activeInHierarchy) StopCoroutines(c.owner, c);
                 else if (!c.done && c.frame != Time.frameCount) Advance(c);
             }
             foreach (var b in now)
+            {
                 if (b.onEnabled && b.started && !b.destroyed) Send(b, Msg.LateUpdate);
+            }
             foreach (var b in behaviours.ToArray())
+            {
                 if (b is Animator a && a.onEnabled && !a.destroyed) a.Update(Time.deltaTime);
+            }
             AfterLateUpdate?.Invoke(Time.deltaTime);
             while (toDestroy.Count > 0)
             {
@@ -63,20 +76,30 @@ namespace UnityEngine
 
         static bool quitSent;
 
-        // Sends OnApplicationQuit to every live MonoBehaviour (once; Application.Quit leads here at the end of the frame)
+        /// <summary>
+        /// Sends OnApplicationQuit to every live MonoBehaviour (once; Application.Quit leads here at the end of the frame)
+        /// </summary>
         public static void Quit()
         {
             if (quitSent) return;
             quitSent = true;
             foreach (var b in behaviours.ToArray())
+            {
                 if (!b.destroyed) Send(b, Msg.OnApplicationQuit);
+            }
         }
 
         public static string Dump()
         {
             var sb = new StringBuilder();
-            foreach (var r in roots.ToArray()) DumpObj(r, 0, sb);
-            foreach (var u in OpenedUrls) sb.Append("url: ").Append(u).Append('\n');
+            foreach (var r in roots.ToArray())
+            {
+                DumpObj(r, 0, sb);
+            }
+            foreach (var u in OpenedUrls)
+            {
+                sb.Append("url: ").Append(u).Append('\n');
+            }
             sb.Append($"display: {Screen.width}x{Screen.height} {(Screen.fullScreen ? "full screen" : "windowed")}, vSyncCount {QualitySettings.vSyncCount}, targetFrameRate {Application.targetFrameRate}, locale {Localization.Settings.LocalizationSettings.SelectedLocale?.Identifier.Code}\n");
             return sb.ToString();
         }
@@ -91,10 +114,15 @@ namespace UnityEngine
                 if (s != null) sb.Append(" [").Append(s).Append(']');
             }
             sb.Append('\n');
-            foreach (var k in g.tr.kids) DumpObj(k.go, depth + 1, sb);
+            foreach (var k in g.tr.kids)
+            {
+                DumpObj(k.go, depth + 1, sb);
+            }
         }
 
-        // Path as Dump() prints it: names joined by '/', the first one a root object; active objects first
+        /// <summary>
+        /// Path as Dump() prints it: names joined by '/', the first one a root object; active objects first
+        /// </summary>
         public static GameObject Find(string path)
         {
             var parts = path.Split('/');
@@ -110,7 +138,9 @@ namespace UnityEngine
             return hit;
         }
 
-        // Destroys every object, the last made first, and clears the engine state (between tests)
+        /// <summary>
+        /// Destroys every object, the last made first, and clears the engine state (between tests)
+        /// </summary>
         public static void Reset()
         {
             foreach (var r in roots.ToArray().Reverse())
@@ -136,7 +166,10 @@ namespace UnityEngine
             {
                 var g = stack.Pop();
                 yield return g;
-                for (int i = g.tr.kids.Count - 1; i >= 0; i--) stack.Push(g.tr.kids[i].go);
+                for (int i = g.tr.kids.Count - 1; i >= 0; i--)
+                {
+                    stack.Push(g.tr.kids[i].go);
+                }
             }
         }
 
@@ -154,8 +187,12 @@ namespace UnityEngine
             var names = Enum.GetNames(typeof(Msg));
             ms = new MethodInfo[names.Length];
             for (int i = 0; i < names.Length; i++)
+            {
                 for (var t = type; t != null && t != typeof(MonoBehaviour) && ms[i] == null; t = t.BaseType)
+                {
                     ms[i] = t.GetMethod(names[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                }
+            }
             return methodCache[type] = ms;
         }
 
@@ -177,13 +214,20 @@ namespace UnityEngine
             if (!behaviours.Contains(b)) behaviours.Add(b);
         }
 
-        // Brings the lifecycle of g and its children up to date with their active/enabled state
+        /// <summary>
+        /// Brings the lifecycle of g and its children up to date with their active/enabled state
+        /// </summary>
         internal static void Sync(GameObject g)
         {
             if (g.template || g.destroyed) return;
             foreach (var c in g.comps.ToArray())
+            {
                 if (c is Behaviour b) SyncBehaviour(b);
-            foreach (var k in g.tr.kids.ToArray()) Sync(k.go);
+            }
+            foreach (var k in g.tr.kids.ToArray())
+            {
+                Sync(k.go);
+            }
         }
 
         internal static void SyncBehaviour(Behaviour b)
@@ -234,8 +278,14 @@ namespace UnityEngine
 
         static void DestroyTree(GameObject g)
         {
-            foreach (var c in g.comps.ToArray()) DestroyComponent(c);
-            foreach (var k in g.tr.kids.ToArray()) DestroyTree(k.go);
+            foreach (var c in g.comps.ToArray())
+            {
+                DestroyComponent(c);
+            }
+            foreach (var k in g.tr.kids.ToArray())
+            {
+                DestroyTree(k.go);
+            }
             g.destroyed = true;
         }
 
@@ -272,15 +322,19 @@ namespace UnityEngine
             return c;
         }
 
-        // what: null stops all of owner's coroutines, else that Coroutine or the one started as (or now running) that IEnumerator
+        /// <summary>
+        /// what: null stops all of owner's coroutines, else that Coroutine or the one started as (or now running) that IEnumerator
+        /// </summary>
         internal static void StopCoroutines(MonoBehaviour owner, object what)
         {
             foreach (var c in coroutines.ToArray())
+            {
                 if (ReferenceEquals(c.owner, owner) && (what == null || what == c || what is IEnumerator e && c.stack.Contains(e)))
                 {
                     c.done = true;
                     coroutines.Remove(c);
                 }
+            }
         }
 
         static void Advance(Coroutine c)

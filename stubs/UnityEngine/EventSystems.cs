@@ -65,7 +65,9 @@ namespace UnityEngine.EventSystems
         private static EventSystem s_Current;
         private GameObject m_Selected;
 
-        // Made on first use as a root GameObject "EventSystem" when the scene has none.
+        /// <summary>
+        /// Made on first use as a root GameObject "EventSystem" when the scene has none.
+        /// </summary>
         public static EventSystem current
         {
             get
@@ -82,37 +84,51 @@ namespace UnityEngine.EventSystems
 
         public void SetSelectedGameObject(GameObject selected) => m_Selected = selected;
 
-        // Every active raycast-target Graphic whose rect holds the position, topmost (drawn last) first.
+        /// <summary>
+        /// Every active raycast-target Graphic whose rect holds the position, topmost (drawn last) first.
+        /// </summary>
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
             List<Graphic> hits = new List<Graphic>();
             foreach (GameObject root in EngineHost.roots.ToArray())
+            {
                 if (root.activeInHierarchy)
                     Collect(root.transform, eventData.position, hits);
+            }
             for (int i = hits.Count - 1; i >= 0; i--)
+            {
                 raycastResults.Add(new RaycastResult { gameObject = hits[i].gameObject });
+            }
         }
 
         private static void Collect(Transform t, Vector2 pos, List<Graphic> hits)
         {
             foreach (Graphic g in t.GetComponents<Graphic>())
+            {
                 if (g.isActiveAndEnabled && g.raycastTarget && g.Contains(pos))
                     hits.Add(g);
+            }
             for (int i = 0; i < t.childCount; i++)
+            {
                 if (t.GetChild(i).gameObject.activeSelf)
                     Collect(t.GetChild(i), pos, hits);
+            }
         }
 
         protected internal override string DumpState() => m_Selected != null ? "selected=" + m_Selected.name : null;
     }
 
-    // Sends events to handler components the way Unity's ExecuteEvents does.
+    /// <summary>
+    /// Sends events to handler components the way Unity's ExecuteEvents does.
+    /// </summary>
     internal static class Events
     {
         private static bool Live(object h) => !(h is Behaviour b) || b.isActiveAndEnabled;
 
-        // Every enabled handler on the object itself.
+        /// <summary>
+        /// Every enabled handler on the object itself.
+        /// </summary>
         internal static bool Execute<T>(GameObject go, Action<T> f) where T : class
         {
             if (go == null)
@@ -129,12 +145,16 @@ namespace UnityEngine.EventSystems
             return any;
         }
 
-        // The object itself or its nearest parent with an enabled T handler.
+        /// <summary>
+        /// The object itself or its nearest parent with an enabled T handler.
+        /// </summary>
         internal static GameObject Handler<T>(GameObject go) where T : class
         {
             for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
+            {
                 if (Array.Exists(t.gameObject.GetComponents<T>(), Live))
                     return t.gameObject;
+            }
             return null;
         }
 
@@ -146,7 +166,9 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    // Stand-in-only: the host's mouse. Moves Mouse.current (InputHost.Pointer) and dispatches pointer events.
+    /// <summary>
+    /// Stand-in-only: the host's mouse. Moves Mouse.current (InputHost.Pointer) and dispatches pointer events.
+    /// </summary>
     public static class PointerHost
     {
         private static GameObject entered;
@@ -166,7 +188,9 @@ namespace UnityEngine.EventSystems
             Enter(go, new PointerEventData(EventSystem.current) { position = pos });
         }
 
-        // Enter, down and click on the object (or the nearest handler above it); Button.onClick fires on click.
+        /// <summary>
+        /// Enter, down and click on the object (or the nearest handler above it); Button.onClick fires on click.
+        /// </summary>
         public static void Click(GameObject go)
         {
             PointerEventData e = Press(go);
@@ -174,7 +198,9 @@ namespace UnityEngine.EventSystems
             Events.ExecuteHierarchy<IPointerClickHandler>(go, h => h.OnPointerClick(e));
         }
 
-        // Down and begin drag at from, a few frames of drag (EngineHost.Step between) to to, then end drag.
+        /// <summary>
+        /// Down and begin drag at from, a few frames of drag (EngineHost.Step between) to to, then end drag.
+        /// </summary>
         public static void Drag(GameObject from, GameObject to)
         {
             PointerEventData e = Press(from);
@@ -208,7 +234,9 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        // Pointer at the object's centre, entered, pressed: selection cleared unless the press lands on it, then down.
+        /// <summary>
+        /// Pointer at the object's centre, entered, pressed: selection cleared unless the press lands on it, then down.
+        /// </summary>
         private static PointerEventData Press(GameObject go)
         {
             Vector2 pos = Centre(go);
@@ -222,7 +250,9 @@ namespace UnityEngine.EventSystems
             return e;
         }
 
-        // Exit up the old object's parents and enter up the new one's, stopping at their common parent.
+        /// <summary>
+        /// Exit up the old object's parents and enter up the new one's, stopping at their common parent.
+        /// </summary>
         private static void Enter(GameObject target, PointerEventData e)
         {
             GameObject old = entered;
@@ -230,7 +260,9 @@ namespace UnityEngine.EventSystems
                 return;
             HashSet<Transform> newChain = new HashSet<Transform>();
             for (Transform t = target != null ? target.transform : null; t != null; t = t.parent)
+            {
                 newChain.Add(t);
+            }
             Transform common = null;
             for (Transform t = old != null ? old.transform : null; t != null && common == null; t = t.parent)
             {
@@ -241,7 +273,9 @@ namespace UnityEngine.EventSystems
             }
             entered = target;
             for (Transform t = target != null ? target.transform : null; t != null && t != common; t = t.parent)
+            {
                 Events.Execute<IPointerEnterHandler>(t.gameObject, h => h.OnPointerEnter(e));
+            }
         }
     }
 }

@@ -78,7 +78,9 @@ namespace UnityEngine.InputSystem
         {
             keys = new KeyControl[(int)Key.NumpadEnter + 1];
             for (int i = 1; i < keys.Length; i++)
+            {
                 keys[i] = Add(new KeyControl());
+            }
             keys[0] = new KeyControl();
             anyKey = Button(() => Array.Exists(keys, k => k.down));
         }
@@ -127,7 +129,9 @@ namespace UnityEngine.InputSystem
             rightStick = Stick();
         }
 
-        // Stick directions press past 0.5, as the Input System's default press point.
+        /// <summary>
+        /// Stick directions press past 0.5, as the Input System's default press point.
+        /// </summary>
         private StickControl Stick()
         {
             StickControl s = new StickControl();
@@ -138,7 +142,9 @@ namespace UnityEngine.InputSystem
             return s;
         }
 
-        // One pad is always plugged in.
+        /// <summary>
+        /// One pad is always plugged in.
+        /// </summary>
         public static Gamepad current => InputHost.Pad;
 
         public ButtonControl buttonSouth { get; }
@@ -158,9 +164,11 @@ namespace UnityEngine.InputSystem
         public StickControl rightStick { get; }
     }
 
-    // Stand-in-only: the host (example program, tests) sets device states here. Control names: Key names
-    // ("Escape", "W"), "pad." + Gamepad property ("pad.buttonSouth", "pad.dpad.up"), "mouse." + Mouse property.
-    // Changes made between two EngineHost.Step calls are seen by the next frame.
+    /// <summary>
+    /// Stand-in-only: the host (example program, tests) sets device states here. Control names: Key names
+    /// ("Escape", "W"), "pad." + Gamepad property ("pad.buttonSouth", "pad.dpad.up"), "mouse." + Mouse property.
+    /// Changes made between two EngineHost.Step calls are seen by the next frame.
+    /// </summary>
     public static class InputHost
     {
         internal static readonly Keyboard Kb = new Keyboard();
@@ -172,13 +180,19 @@ namespace UnityEngine.InputSystem
         static InputHost()
         {
             for (Key k = Key.Space; k <= Key.NumpadEnter; k++)
+            {
                 controls[k.ToString()] = Kb[k];
+            }
             foreach (var p in typeof(Gamepad).GetProperties())
+            {
                 if (p.GetValue(Pad) is ButtonControl b)
                     controls["pad." + p.Name] = b;
+            }
             foreach (var p in typeof(Mouse).GetProperties())
+            {
                 if (p.GetValue(Ms) is ButtonControl b)
                     controls["mouse." + p.Name] = b;
+            }
             DpadControl d = Pad.dpad;
             controls["pad.dpad.up"] = d.up;
             controls["pad.dpad.down"] = d.down;
@@ -190,7 +204,9 @@ namespace UnityEngine.InputSystem
         private static ButtonControl Get(string control) =>
             controls.TryGetValue(control, out ButtonControl b) ? b : throw new ArgumentException("unknown control: " + control);
 
-        // Down in the next frame, released in the frame after.
+        /// <summary>
+        /// Down in the next frame, released in the frame after.
+        /// </summary>
         public static void Press(string control) => Set(Get(control), true, true);
 
         public static void Hold(string control) => Set(Get(control), true, false);
@@ -203,22 +219,32 @@ namespace UnityEngine.InputSystem
             b.pulse = pulse;
         }
 
-        // Gamepad left stick; stays until set again.
+        /// <summary>
+        /// Gamepad left stick; stays until set again.
+        /// </summary>
         public static void Stick(float x, float y) => Pad.leftStick.value = new Vector2(x, y);
 
-        // Moves the mouse; the move is the mouse delta of the next frame.
+        /// <summary>
+        /// Moves the mouse; the move is the mouse delta of the next frame.
+        /// </summary>
         public static void Pointer(Vector2 position)
         {
             Ms.delta.value += position - Ms.position.value;
             Ms.position.value = position;
         }
 
-        // Releases every control and centres the sticks (for a fresh start in tests).
+        /// <summary>
+        /// Releases every control and centres the sticks (for a fresh start in tests).
+        /// </summary>
         public static void ReleaseAll()
         {
             foreach (InputDevice dev in new InputDevice[] { Kb, Ms, Pad })
+            {
                 foreach (ButtonControl b in dev.buttons)
+                {
                     b.down = b.prev = b.pulse = false;
+                }
+            }
             Pad.leftStick.value = Pad.rightStick.value = Ms.delta.value = Vector2.zero;
         }
 
@@ -227,7 +253,9 @@ namespace UnityEngine.InputSystem
             foreach (InputDevice dev in new InputDevice[] { Kb, Ms, Pad })
             {
                 foreach (ButtonControl b in dev.buttons)
+                {
                     b.prev = b.isPressed;
+                }
                 foreach (ButtonControl b in dev.buttons)
                 {
                     if (b.pulse)

@@ -62,7 +62,9 @@ namespace UnityEngine.Localization.Settings
         static LocalizationSettings()
         {
             foreach (string code in new[] { "zh-Hans", "zh-Hant", "en", "de", "ja", "ru", "es", "pt" })
+            {
                 locales.Locales.Add(Locale.CreateLocale(code));
+            }
             selected = locales.GetLocale(new LocaleIdentifier("en"));
         }
 
@@ -85,9 +87,11 @@ namespace UnityEngine.Localization.Settings
 
 namespace UnityEngine.Localization.Components
 {
-    // The localized string component: while enabled, keeps its object's Text at the key's entry in
-    // Resources/Localization.csv (key, then one column per locale code) for the selected locale; a key
-    // missing from the table, or an empty cell, shows the key itself
+    /// <summary>
+    /// The localized string component: while enabled, keeps its object's Text at the key's entry in
+    /// Resources/Localization.csv (key, then one column per locale code) for the selected locale; a key
+    /// missing from the table, or an empty cell, shows the key itself
+    /// </summary>
     public class LocalizeStringEvent : Behaviour
     {
         static Dictionary<string, string[]> table;

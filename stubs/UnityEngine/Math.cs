@@ -97,7 +97,9 @@ namespace UnityEngine
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, MathF.Cos(h));
         }
 
-        // Unity order: z, then x, then y
+        /// <summary>
+        /// Unity order: z, then x, then y
+        /// </summary>
         public static Quaternion Euler(float x, float y, float z) => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
 
         public static Quaternion FromToRotation(Vector3 from, Vector3 to)

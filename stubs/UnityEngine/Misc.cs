@@ -105,7 +105,9 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        // blank placeholder art: a small square
+        /// <summary>
+        /// blank placeholder art: a small square
+        /// </summary>
         public virtual int width => 256;
         public virtual int height => 256;
     }
@@ -118,7 +120,9 @@ namespace UnityEngine
         public float length => len;
     }
 
-    // No audio output: the source records what it plays, Dump() shows it
+    /// <summary>
+    /// No audio output: the source records what it plays, Dump() shows it
+    /// </summary>
     public sealed class AudioSource : Behaviour
     {
         float startedAt;
@@ -174,7 +178,9 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
     }
 
-    // Plays when its object is activated (play on awake), stops when it is deactivated
+    /// <summary>
+    /// Plays when its object is activated (play on awake), stops when it is deactivated
+    /// </summary>
     public sealed class ParticleSystem : Behaviour
     {
         bool playing, paused;
@@ -203,7 +209,9 @@ namespace UnityEngine
     {
     }
 
-    // UI world coordinates are screen pixels (an overlay canvas), so the main camera maps a point to itself
+    /// <summary>
+    /// UI world coordinates are screen pixels (an overlay canvas), so the main camera maps a point to itself
+    /// </summary>
     public sealed class Camera : Behaviour
     {
         static Camera mainCam;

@@ -55,7 +55,9 @@ namespace UnityEngine.Networking
         public string text => request.Text;
     }
 
-    // What SendWebRequest returns; the game polls the request's isDone instead.
+    /// <summary>
+    /// What SendWebRequest returns; the game polls the request's isDone instead.
+    /// </summary>
     public class UnityWebRequestAsyncOperation
     {
     }

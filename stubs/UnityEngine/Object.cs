@@ -15,7 +15,9 @@ namespace UnityEngine
 
         static bool IsNull(Object o) => o is null || o.destroyed;
 
-        // Destroyed objects compare equal to null, as in Unity
+        /// <summary>
+        /// Destroyed objects compare equal to null, as in Unity
+        /// </summary>
         public static bool operator ==(Object a, Object b) => IsNull(a) ? IsNull(b) : !IsNull(b) && ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object other) => other is Object o ? this == o : other is null && destroyed;
@@ -33,7 +35,9 @@ namespace UnityEngine
             {
                 if (!go.activeInHierarchy) continue;
                 foreach (var c in go.comps)
+                {
                     if (c is T t && (!(c is Behaviour b) || b.enabled)) return t;
+                }
             }
             return null;
         }
@@ -77,8 +81,12 @@ namespace UnityEngine
             if (type == typeof(Transform)) return tr;
             if (type == typeof(RectTransform)) return tr as RectTransform ?? tr.ToRect();
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
                 foreach (var t in rc.types)
+                {
                     if (t != null && GetComponent(t) == null) AddComponent(t);
+                }
+            }
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             comps.Add(c);
@@ -95,7 +103,9 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             foreach (var c in comps)
+            {
                 if (c is T t) return t;
+            }
             return default;
         }
 
@@ -114,7 +124,10 @@ namespace UnityEngine
         {
             if (!inactive && !g.ActiveChain) return;
             list.AddRange(g.comps.OfType<T>());
-            foreach (var ch in g.tr.kids) Collect(ch.go, inactive, list);
+            foreach (var ch in g.tr.kids)
+            {
+                Collect(ch.go, inactive, list);
+            }
         }
 
         public T GetComponentInParent<T>()
@@ -142,10 +155,14 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 
-        // What Dump() prints beside the object's name; null prints nothing
+        /// <summary>
+        /// What Dump() prints beside the object's name; null prints nothing
+        /// </summary>
         protected internal virtual string DumpState() => null;
 
-        // Instantiate copies the source's state into a fresh component; remap maps objects inside the copied hierarchy
+        /// <summary>
+        /// Instantiate copies the source's state into a fresh component; remap maps objects inside the copied hierarchy
+        /// </summary>
         protected internal virtual void CopyFrom(Component src, Func<Object, Object> remap) => Cloner.CopyFields(src, this, remap);
     }
 
@@ -167,7 +184,9 @@ namespace UnityEngine
 
         public bool isActiveAndEnabled => onEnabled;
 
-        // Engine-side lifecycle of stand-in components (game MonoBehaviours get their messages by reflection)
+        /// <summary>
+        /// Engine-side lifecycle of stand-in components (game MonoBehaviours get their messages by reflection)
+        /// </summary>
         internal virtual void EngineEnable() { }
         internal virtual void EngineDisable() { }
     }

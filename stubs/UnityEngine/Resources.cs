@@ -57,13 +57,18 @@ namespace UnityEngine
             return o;
         }
 
-        // A blank prefab: a GameObject named after the path's last part holding the requested component
+        /// <summary>
+        /// A blank prefab: a GameObject named after the path's last part holding the requested component
+        /// </summary>
         static Object Placeholder(string name, Type type)
         {
             var g = new GameObject(name, true, true);
             if (type == typeof(GameObject)) return g;
             var c = g.AddComponent(type);
-            foreach (var k in g.comps.ToArray()) Fill(k, 0);
+            foreach (var k in g.comps.ToArray())
+            {
+                Fill(k, 0);
+            }
             return c;
         }
 
@@ -77,7 +82,10 @@ namespace UnityEngine
             foreach (var (c, e, r) in pending)
             {
                 if (e.TryGetProperty("fields", out var fields))
-                    foreach (var p in fields.EnumerateObject()) SetMember(c, p.Name, p.Value, r);
+                    foreach (var p in fields.EnumerateObject())
+                    {
+                        SetMember(c, p.Name, p.Value, r);
+                    }
                 if (c is Animator a && e.TryGetProperty("controller", out var ctrl)) a.SetController(ctrl);
                 // "key": the Text shows that localisation key's entry, now and whenever the locale changes
                 if (c is UI.Text && e.TryGetProperty("key", out var key))
@@ -87,15 +95,20 @@ namespace UnityEngine
                     l.Refresh(Localization.Settings.LocalizationSettings.SelectedLocale);
                 }
             }
-            foreach (var (c, _, _) in pending.ToArray()) Fill(c, 0);
+            foreach (var (c, _, _) in pending.ToArray())
+            {
+                Fill(c, 0);
+            }
             return views[path] = root;
         }
 
         static JsonElement ParseView(string file) =>
             JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }).RootElement;
 
-        // "view": "UI/X" builds that view file here (its paths relative to its own root); this element's name,
-        // components (matched to the view's by type) and children then apply on top
+        /// <summary>
+        /// "view": "UI/X" builds that view file here (its paths relative to its own root); this element's name,
+        /// components (matched to the view's by type) and children then apply on top
+        /// </summary>
         static GameObject Build(JsonElement e, GameObject parent, GameObject root, List<(Component, JsonElement, GameObject)> pending)
         {
             GameObject g;
@@ -123,7 +136,10 @@ namespace UnityEngine
                     pending.Add((typeof(Transform).IsAssignableFrom(t) ? (Component)g.AddComponent(t) : g.GetComponents<Component>().FirstOrDefault(c => c.GetType() == t && !pending.Any(p => p.Item1 == (object)c && p.Item3 == root)) ?? g.AddComponent(t), ce, root));
                 }
             if (e.TryGetProperty("children", out var kids))
-                foreach (var ke in kids.EnumerateArray()) Build(ke, g, root, pending);
+                foreach (var ke in kids.EnumerateArray())
+                {
+                    Build(ke, g, root, pending);
+                }
             return g;
         }
 
@@ -166,13 +182,19 @@ namespace UnityEngine
             {
                 var items = v.EnumerateArray().ToList();
                 var arr = Array.CreateInstance(t.GetElementType(), items.Count);
-                for (int i = 0; i < items.Count; i++) arr.SetValue(Convert(items[i], t.GetElementType(), root), i);
+                for (int i = 0; i < items.Count; i++)
+                {
+                    arr.SetValue(Convert(items[i], t.GetElementType(), root), i);
+                }
                 return arr;
             }
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(t);
-                foreach (var item in v.EnumerateArray()) list.Add(Convert(item, t.GetGenericArguments()[0], root));
+                foreach (var item in v.EnumerateArray())
+                {
+                    list.Add(Convert(item, t.GetGenericArguments()[0], root));
+                }
                 return list;
             }
             var o = Activator.CreateInstance(t, true);
@@ -182,10 +204,16 @@ namespace UnityEngine
                 if (o is Color) o = Color.white;
                 var fs = t.GetFields(All).Where(f => f.FieldType == typeof(float) || f.FieldType == typeof(int)).ToList();
                 int i = 0;
-                foreach (var item in v.EnumerateArray()) fs[i].SetValue(o, System.Convert.ChangeType(item.GetDouble(), fs[i++].FieldType, CultureInfo.InvariantCulture));
+                foreach (var item in v.EnumerateArray())
+                {
+                    fs[i].SetValue(o, System.Convert.ChangeType(item.GetDouble(), fs[i++].FieldType, CultureInfo.InvariantCulture));
+                }
                 return o;
             }
-            foreach (var p in v.EnumerateObject()) SetMember(o, p.Name, p.Value, root);
+            foreach (var p in v.EnumerateObject())
+            {
+                SetMember(o, p.Name, p.Value, root);
+            }
             return o;
         }
 
@@ -194,12 +222,18 @@ namespace UnityEngine
         internal static IEnumerable<FieldInfo> SerializedFields(Type type)
         {
             for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+            {
                 foreach (var f in t.GetFields(All))
+                {
                     if (!NonSer(f) && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
                         yield return f;
+                }
+            }
         }
 
-        // Gives every serialized field still null a blank value, as the engine's loader would; object fields get placeholder children
+        /// <summary>
+        /// Gives every serialized field still null a blank value, as the engine's loader would; object fields get placeholder children
+        /// </summary>
         static void Fill(Component c, int depth)
         {
             foreach (var f in SerializedFields(c.GetType()))
@@ -219,7 +253,10 @@ namespace UnityEngine
                     {
                         var nc = g.AddComponent(ft);
                         f.SetValue(c, nc);
-                        foreach (var k in g.comps.ToArray()) Fill(k, depth + 1);
+                        foreach (var k in g.comps.ToArray())
+                        {
+                            Fill(k, depth + 1);
+                        }
                     }
                 }
                 else if (typeof(Texture).IsAssignableFrom(ft) || ft == typeof(Sprite)) f.SetValue(c, Blank(ft == typeof(Texture) ? typeof(Texture2D) : ft, f.Name));
@@ -229,7 +266,9 @@ namespace UnityEngine
         }
     }
 
-    // Instantiate: a deep copy of a hierarchy; references to objects inside it point at the copies
+    /// <summary>
+    /// Instantiate: a deep copy of a hierarchy; references to objects inside it point at the copies
+    /// </summary>
     static class Cloner
     {
         const BindingFlags All = Resources.All;
@@ -249,7 +288,10 @@ namespace UnityEngine
             var root = CloneTree(srcGo, map, pairs);
             root.name = srcGo.name + "(Clone)";
             Object Remap(Object o) => o is not null && map.TryGetValue(o, out var m) ? m : o;
-            foreach (var (s, d) in pairs) d.CopyFrom(s, Remap);
+            foreach (var (s, d) in pairs)
+            {
+                d.CopyFrom(s, Remap);
+            }
             if (parent != null)
             {
                 root.tr.par = parent;
@@ -258,10 +300,15 @@ namespace UnityEngine
             var live = !(parent?.go.template ?? false);
             if (live)
             {
-                foreach (var (_, d) in pairs) d.go.template = false;
+                foreach (var (_, d) in pairs)
+                {
+                    d.go.template = false;
+                }
                 if (parent == null) EngineHost.roots.Add(root);
                 foreach (var (_, d) in pairs)
+                {
                     if (d is Behaviour b) EngineHost.Register(b);
+                }
                 EngineHost.Sync(root);
             }
             return (T)map[original];
@@ -286,7 +333,9 @@ namespace UnityEngine
             return g;
         }
 
-        // Default Component.CopyFrom: serialized fields of game types, every field of the engine's own types
+        /// <summary>
+        /// Default Component.CopyFrom: serialized fields of game types, every field of the engine's own types
+        /// </summary>
         internal static void CopyFields(Component src, Component dst, Func<Object, Object> remap)
         {
             for (var t = src.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
@@ -321,7 +370,10 @@ namespace UnityEngine
                 case Delegate _: return v;
                 case Array a:
                     var arr = (Array)a.Clone();
-                    for (int i = 0; i < arr.Length; i++) arr.SetValue(Clone(a.GetValue(i), remap, depth + 1), i);
+                    for (int i = 0; i < arr.Length; i++)
+                    {
+                        arr.SetValue(Clone(a.GetValue(i), remap, depth + 1), i);
+                    }
                     return arr;
             }
             var t = v.GetType();
@@ -329,14 +381,21 @@ namespace UnityEngine
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(t);
-                foreach (var item in (IList)v) list.Add(Clone(item, remap, depth + 1));
+                foreach (var item in (IList)v)
+                {
+                    list.Add(Clone(item, remap, depth + 1));
+                }
                 return list;
             }
             if (!(t.IsDefined(typeof(SerializableAttribute), false) || IsEngine(t)) || t.GetConstructor(All, Type.EmptyTypes) == null) return v;
             var copy = Activator.CreateInstance(t, true);
             for (var bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
+            {
                 foreach (var f in bt.GetFields(All))
+                {
                     if (!Resources.NonSer(f)) f.SetValue(copy, Clone(f.GetValue(v), remap, depth + 1));
+                }
+            }
             return copy;
         }
     }

@@ -117,12 +117,17 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
-        // Turns this Transform into a RectTransform in place (AddComponent<RectTransform>, as Unity does)
+        /// <summary>
+        /// Turns this Transform into a RectTransform in place (AddComponent<RectTransform>, as Unity does)
+        /// </summary>
         internal RectTransform ToRect()
         {
             var r = new RectTransform { go = go, par = par, kids = kids, localPos = localPos, localRot = localRot, scale = scale };
             if (par != null) par.kids[par.kids.IndexOf(this)] = r;
-            foreach (var k in kids) k.par = r;
+            foreach (var k in kids)
+            {
+                k.par = r;
+            }
             go.comps[0] = r;
             go.tr = r;
             return r;

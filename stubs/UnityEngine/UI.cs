@@ -19,7 +19,9 @@ namespace UnityEngine.Events
         public void Invoke()
         {
             foreach (UnityAction c in calls.ToArray())
+            {
                 c();
+            }
         }
     }
 }
@@ -38,7 +40,9 @@ namespace UnityEngine.UI
 
         public RectTransform rectTransform => transform as RectTransform;
 
-        // Whether a screen point (== world point: the stand-in's canvas is screen-space overlay) lies on the rect.
+        /// <summary>
+        /// Whether a screen point (== world point: the stand-in's canvas is screen-space overlay) lies on the rect.
+        /// </summary>
         internal bool Contains(Vector2 screenPoint)
         {
             RectTransform rt = rectTransform;
@@ -123,7 +127,9 @@ namespace UnityEngine.UI
         {
         }
 
-        // A left press on an interactable, navigable selectable selects it.
+        /// <summary>
+        /// A left press on an interactable, navigable selectable selects it.
+        /// </summary>
         public virtual void OnPointerDown(PointerEventData eventData)
         {
             if (eventData.button == PointerEventData.InputButton.Left && IsInteractable() && navigation.mode != Navigation.Mode.None)
@@ -150,7 +156,9 @@ namespace UnityEngine.UI
                 m_OnClick.Invoke();
         }
 
-        // A copy made by Instantiate starts without the original's runtime listeners, as in Unity.
+        /// <summary>
+        /// A copy made by Instantiate starts without the original's runtime listeners, as in Unity.
+        /// </summary>
         protected internal override void CopyFrom(Component src, Func<Object, Object> remap)
         {
             base.CopyFrom(src, remap);
@@ -164,13 +172,17 @@ namespace UnityEngine.UI
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
 
-        // Without a viewport the scroll rect's own rect is the view, as in Unity.
+        /// <summary>
+        /// Without a viewport the scroll rect's own rect is the view, as in Unity.
+        /// </summary>
         public RectTransform viewport { get; set; }
 
         private RectTransform View => viewport != null ? viewport : transform as RectTransform;
 
-        // Content is laid out from the view's top-left: anchoredPosition.y is how far it is scrolled down.
-        // 1 = top, 0 = bottom.
+        /// <summary>
+        /// Content is laid out from the view's top-left: anchoredPosition.y is how far it is scrolled down.
+        /// 1 = top, 0 = bottom.
+        /// </summary>
         public float verticalNormalizedPosition
         {
             get
