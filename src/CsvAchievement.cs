@@ -11,9 +11,7 @@ namespace Dradavio
         public int unlock_id;
         public string cond; // Clear (cond_value: the difficulty cleared), Boss / Kill (bosses / enemies killed in the run)
         public int cond_value;
-        private string nameKey;
         private string descKey;
-        public string name { get => nameKey.Localize(); set => nameKey = value; }
         public string desc { get => descKey.Localize(); set => descKey = value; }
     }
 }

@@ -17,7 +17,6 @@ namespace Dradavio
         }
 
         public int id;
-        public string name;
         public Rank rank;
         public int hp;
         public float move_speed;
