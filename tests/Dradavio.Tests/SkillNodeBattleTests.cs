@@ -225,7 +225,8 @@ namespace Dradavio.Tests
             Game.Frames(30);
             Assert.False(timed.active);
         }
-            [Fact]
+
+        [Fact]
         public void HiddenFrostBuff_GetsAController_ItsPulseStrikes()
         {
             var p = Quiet();
