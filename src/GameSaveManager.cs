@@ -60,6 +60,11 @@ namespace Dradavio
         {
             var p = Player.GetPlayer();
             if (p == null) return;
+            // Each stream goes on from a fresh draw of itself, the seed saved here, so a continued run draws
+            // what the running one draws next.
+            p.SRandom = new SRandom(p.SRandom.Next());
+            p.BattleSRandom = new SRandom(p.BattleSRandom.Next());
+            if (p.EndlessMode && p.EndlessLevelSrand != null) p.EndlessLevelSrand = new SRandom(p.EndlessLevelSrand.Next());
             var d = new GameSaveData
             {
                 CharacterID = p.CharacterID,

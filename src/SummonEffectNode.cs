@@ -41,6 +41,8 @@ namespace Dradavio
         {
             base.EndEffect();
             SingletonObj<EventHub>.I.OnGameobjectReportActor -= OnGameobjectReportActor;
+            // The summon ends with its node: it leaves the map as a removed actor does.
+            SingletonObj<ActorManager>.I.RemoveActor(summon, "skill");
             summon = null;
         }
 

@@ -151,13 +151,13 @@ namespace Dradavio.Tests
             GameData.GetData().UnlockEndlessDifficulty(2);
             UISelectDifficulty.CreateNewGame(1, Difficulty.Normal, true, false, false, null);
             var p = Player.GetPlayer();
-            var endless = new SRandom(p.EndlessLevelSrand.Seed);
             var levels = CsvManager.Instance.GetRunLevels(Difficulty.Normal);
-            for (int i = 0; i < 2; i++)
-            {
-                PassLevel();
-                Game.Key("Enter");
-            }
+            PassLevel();
+            Game.Key("Enter");
+            PassLevel();
+            // the saved endless stream, as it stands before the pick
+            var endless = new SRandom(p.EndlessLevelSrand.Seed);
+            Game.Key("Enter");
             Assert.Equal((3, 2), (p.CurLevelCount, p.CurFinishedLevelCount));
             Assert.Same(levels[endless.Next(levels.Count)], p.CurCsvLevel);
             Assert.Contains("LevelCountText [\"3\"]", Game.Screen);

@@ -87,6 +87,22 @@ namespace Dradavio.Tests
         }
 
         [Fact]
+        public void Summon_TakenOffMidBattleLeavesWithItsNode_PutBackMakesOne()
+        {
+            var nodes = Run(new[] { 5200 });
+            int Imps() => Scene.MapRoomData.Actors.Count(a => a.SummonEffectNode == nodes[1]);
+            Game.Frames(63);
+            Assert.Equal(1, Imps());
+            nodes[0].DetachFromChildNode(nodes[1]);
+            SingletonObj<EventHub>.I.NotifyOnWorkShopClose();
+            Assert.Equal(0, Imps());
+            nodes[0].AttachChildNode(nodes[1]);
+            SingletonObj<EventHub>.I.NotifyOnWorkShopClose();
+            Game.Frames(120);
+            Assert.Equal(1, Imps());
+        }
+
+        [Fact]
         public void DamageNumbers_OneSumPerActorAfterTheDelay_NoneWithShowDamageOff()
         {
             var ray = Run(new[] { 5000 }, 3)[1];

@@ -183,7 +183,6 @@ namespace Dradavio.Tests
             var run = Game.NewRun();
             var p = Continue();
             Assert.NotSame(run, p);
-            Assert.Equal(run.SRandom.Seed, p.SRandom.Seed);
             Assert.Equal(run.Brains[0].GetChildNode.Count(n => !n.IsEmpty()), p.Brains[0].GetChildNode.Count(n => !n.IsEmpty()));
             Assert.True(Shown<UICombatStage>());
 
@@ -202,6 +201,21 @@ namespace Dradavio.Tests
             Continue();
             Assert.True(Shown<UISummary>());
             Assert.False(Shown<UIStartGame>());
+        }
+
+        [Fact]
+        public void ContinuedRunDrawsWhatTheRunningOneDrawsNext()
+        {
+            Game.Title();
+            GameData.GetData().UnlockEndlessDifficulty(2);
+            UISelectDifficulty.CreateNewGame(1, Difficulty.Normal, true, false, false, null);
+            var run = Player.GetPlayer();
+            run.CurLevelFinished = true;
+            GameSaveManager.Instance.RecordPlayer();
+            var next = (run.SRandom.Next(), run.BattleSRandom.Next(), run.EndlessLevelSrand.Next());
+            var p = Continue();
+            Assert.True(Shown<UILobby>());
+            Assert.Equal(next, (p.SRandom.Next(), p.BattleSRandom.Next(), p.EndlessLevelSrand.Next()));
         }
 
         [Fact]

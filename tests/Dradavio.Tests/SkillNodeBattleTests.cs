@@ -342,6 +342,22 @@ namespace Dradavio.Tests
         }
 
         [Fact]
+        public void HasteUnderDiffuseAndAura_SpawnsItsAreaAndAura_HastesThePlayer()
+        {
+            var p = Quiet();
+            foreach (var parent in new[] { 2100, 2200 })
+            {
+                var trigger = Node<DiffuseTriggerNode>(parent, p);
+                trigger.AttachChildNode(Node<BuffEffectNode>(4190, p));
+                trigger.Trigger(p);
+            }
+            Assert.Equal(2, p.BuffList.Count(b => b is GainBuff));
+            var names = MapScene.NotDestoryTran.GetComponentsInChildren<AreaEffect>().Select(a => a.name).ToArray();
+            Assert.Contains(names, n => n.StartsWith("area_1"));
+            Assert.Contains(names, n => n.StartsWith("aura_1"));
+        }
+
+        [Fact]
         public void WarlockAura_FiresItsChild_MovesWithTheWarlock()
         {
             var p = Game.NewRun(Difficulty.Easy, 2);
