@@ -25,8 +25,8 @@ namespace Dradavio
         private float hitCd;
         private Animator animator;
         private string aniName;
-        private ActorMagnetEffect magnet => GetComponent<ActorMagnetEffect>();
-        private OrganObj summon => GetComponent<OrganObj>();
+        private ActorMagnetEffect MagnetEffect => GetComponent<ActorMagnetEffect>();
+        private OrganObj SummonOrgan => GetComponent<OrganObj>();
 
         public void Init(Actor actor)
         {
@@ -69,13 +69,13 @@ namespace Dradavio
         /// What `screen` shows beside the object.
         /// </summary>
         protected override string DumpState() => Actor == null ? null : $"hp {Actor.HP}/{Actor.MaxHP}" + (Actor.Shell > 0 ? $" shell {Actor.Shell}" : "") + (Actor.IsDead() ? " dead" : "")
-            + (magnet != null || summon != null ? " at " + Actor.Pos : "");
+            + (MagnetEffect != null || SummonOrgan != null ? " at " + Actor.Pos : "");
 
         void LateUpdate()
         {
             if (Actor == null) return;
-            // A flying supply (its magnet) or a summon (its organ) moves the object; the actor goes with it.
-            if (magnet != null || summon != null) Actor.Pos = transform.position;
+            // A flying supply (its magnet effect) or a summon (its organ) moves the object; the actor goes with it.
+            if (MagnetEffect != null || SummonOrgan != null) Actor.Pos = transform.position;
             else transform.position = Actor.Pos.ToV3();
             var cur = animator == null ? null : animator.GetCurAniName();
             if (cur != aniName) SyncOrgans(cur);
@@ -85,7 +85,7 @@ namespace Dradavio
         /// The organs shown on this object (OrganObj under its "Organs" child) play the animator's state name (or
         /// the state it plays now, for a null name).
         /// </summary>
-        public void SyncOrgans(string state)
+        private void SyncOrgans(string state)
         {
             aniName = state;
             foreach (var o in GetComponentsInChildren<OrganObj>())
@@ -97,7 +97,7 @@ namespace Dradavio
         void OnDestroy()
         {
             if (GameDriver.I != null) this.RegUpdate(false);
-            if (magnet != null) magnet.OnRelease();
+            if (MagnetEffect != null) MagnetEffect.OnRelease();
         }
     }
 }

@@ -5,9 +5,9 @@ using Object = UnityEngine.Object;
 namespace Dradavio
 {
     /// <summary>
-    /// Loads prefabs and icons through Resources. Folders: UI/<name> (panels, items), Effect/ActorEffectCtrl,
-    /// Effect/Actor/<name>, Effect/Ray/<name>, Effect/Area/<name>, Effect/AreaUnit/<name>, Icon/Potion/<icon>,
-    /// Icon/Skill/<icon>. Resources.Load keeps the loaded templates.
+    /// Loads prefabs and icons through Resources. Folders: UI/&lt;name&gt; (panels, items), Effect/ActorEffectCtrl,
+    /// Effect/Actor/&lt;name&gt;, Effect/Ray/&lt;name&gt;, Effect/Area/&lt;name&gt;, Effect/AreaUnit/&lt;name&gt;, Icon/Potion/&lt;icon&gt;,
+    /// Icon/Skill/&lt;icon&gt;. Resources.Load keeps the loaded templates.
     /// </summary>
     public static class AssetManager
     {

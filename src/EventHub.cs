@@ -6,7 +6,7 @@ namespace Dradavio
 {
     /// <summary>
     /// Game-wide event hub: each NotifyX raises the matching OnX event. EventHub.I and
-    /// SingletonObj<EventHub>.I are the same object. A few Notify names keep the spelling their callers
+    /// SingletonObj&lt;EventHub&gt;.I are the same object. A few Notify names keep the spelling their callers
     /// use (NofityOnRayEffectRelease, NotifyOnRenoveOrganObj, OnNotifyRemoveAreaObj).
     /// </summary>
     public class EventHub : SingletonObj<EventHub>

@@ -1,7 +1,7 @@
 namespace Dradavio
 {
     /// <summary>
-    /// The game's Swift core: holds the Swift components (managers); GameCore.I.Get<T>() finds one.
+    /// The game's Swift core: holds the Swift components (managers); GameCore.I.Get&lt;T&gt;() finds one.
     /// </summary>
     public class GameCore : Swift.Core
     {

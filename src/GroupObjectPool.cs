@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Dradavio
 {
     /// <summary>
-    /// Pool keyed by group (prefab) name. Callers write GroupObjectPool<T>.I, which is the concrete
+    /// Pool keyed by group (prefab) name. Callers write GroupObjectPool&lt;T&gt;.I, which is the concrete
     /// pool class declared for T. Each item goes back to the group it was taken from.
     /// </summary>
     public abstract class GroupObjectPool<T> where T : class

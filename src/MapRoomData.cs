@@ -56,9 +56,10 @@ namespace Dradavio
 
         /// <summary>
         /// Aim from pos for the sender at its nearest enemy passing filter (every attack logic of the
-        /// tables is 0). Zero when there is no target.
+        /// tables is 0). Zero when there is no target. prefer is taken as the callers pass it, and no caller
+        /// passes an actor, so it changes nothing.
         /// </summary>
-        public Vector3 GetAttackDir(Actor sender, Vector3 pos, int attackLogic, Func<Actor, bool> filter = null)
+        public Vector3 GetAttackDir(Actor sender, Vector3 pos, int attackLogic, Actor prefer = null, Func<Actor, bool> filter = null)
         {
             Actor target = GetNearestEnemy(sender, new Vector2(pos.x, pos.y), filter);
             return target == null ? Vector3.zero : (target.Pos.ToV3() - pos).normalized;

@@ -37,9 +37,12 @@ namespace Dradavio
         public MapRoomData MapRoomData { get; private set; }
 
         /// <summary>
-        /// Damage numbers: hits are summed per actor for DamageDelay seconds, then each sum shows for DamageShowTime.
+        /// Damage numbers: hits on an actor are summed for this many seconds before the sum shows.
         /// </summary>
         public const float DamageDelay = 0.2f;
+        /// <summary>
+        /// How many seconds each damage sum shows.
+        /// </summary>
         public const float DamageShowTime = 0.8f;
 
         private int nextKey;

@@ -43,6 +43,7 @@ namespace Dradavio
                     Effect(sender, target, target.Pos.ToV3(), roomData.GetAttackDir(sender,
                         target.Pos.ToV3(),
                         CsvSkillNode.attacklogic,
+                        null,
                         a => a != target));
                 else
                     Effect(sender, target, target.Pos.ToV3(), Vector2.up);

@@ -5,7 +5,7 @@ using System.Linq;
 namespace Dradavio
 {
     /// <summary>
-    /// Pool of reusable items. Callers always write ObjectPool<T>.I: it is the concrete pool class
+    /// Pool of reusable items. Callers always write ObjectPool&lt;T&gt;.I: it is the concrete pool class
     /// declared for T (found by reflection, nested or top level), or a pool that makes new T().
     /// </summary>
     public abstract class ObjectPool<T> where T : class

@@ -9,9 +9,12 @@ namespace Dradavio
     public class RayEffectNode : SkillEffectNode, INoActorEffect
     {
         /// <summary>
-        /// The ray's effect view (Effect/Ray/ray) and its sorting order, above the actors.
+        /// The ray's effect view (Effect/Ray/ray).
         /// </summary>
         public const string RayEffect = "ray";
+        /// <summary>
+        /// The ray's sorting order, above the actors.
+        /// </summary>
         public const int RayLayer = 5000;
 
         public void Effect(Actor sender)

@@ -146,7 +146,7 @@ namespace Dradavio
         // ---- areas ----
 
         /// <summary>
-        /// effectName: the AreaEffect prefab group (Effect/Area/<name>).
+        /// effectName: the AreaEffect prefab group (Effect/Area/&lt;name&gt;).
         /// </summary>
         public void AddAreaSkill(AreaSkill skill, string effectName)
         {

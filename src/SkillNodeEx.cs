@@ -30,7 +30,7 @@ namespace Dradavio
         }
 
         /// <summary>
-        /// An area at pos (AreaEffect group "area_<id>", shaped by the node's area_shape) hitting the actors inside with the node's buff.
+        /// An area at pos (AreaEffect group "area_&lt;id&gt;", shaped by the node's area_shape) hitting the actors inside with the node's buff.
         /// </summary>
         public static AreaSkill CreateAreaskill(SkillNode node, Actor sender, Vector3 pos, int buffId, float duration, int areaEffectId, float range)
         {
@@ -41,7 +41,7 @@ namespace Dradavio
         }
 
         /// <summary>
-        /// An aura is an area that follows trans (AreaEffect group "aura_<id>").
+        /// An aura is an area that follows trans (AreaEffect group "aura_&lt;id&gt;").
         /// </summary>
         public static AreaSkill CreateAureole(SkillNode node, Actor sender, Transform trans, int buffId, float duration, int auraId, float range)
         {

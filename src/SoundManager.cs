@@ -4,7 +4,7 @@ namespace Dradavio
 {
     /// <summary>
     /// Music and sound effects on two AudioSources of a persistent "SoundManager" object, at GameData's volumes.
-    /// Clips are Resources/Sound/<name> (blank placeholders here).
+    /// Clips are Resources/Sound/&lt;name&gt; (blank placeholders here).
     /// </summary>
     public class SoundManager
     {

@@ -61,14 +61,14 @@ namespace Dradavio
                 var item = new GameObject($"Looted_{node.ID}").AddComponent<Button>();
                 item.transform.SetParent(LootedTrans, false);
                 item.gameObject.AddComponent<Text>().text = SkillNodeIcon.NodeName(node);
-                item.AddClickOp(() => Action_OnClickLooted(node));
+                item.AddClickOp(() => OnClickLooted(node));
             }
         }
 
         /// <summary>
         /// Opens the workshop with the looted node as its based-on node.
         /// </summary>
-        private void Action_OnClickLooted(SkillNode node)
+        private void OnClickLooted(SkillNode node)
         {
             UIManager.Instance.ShowUIContent<UISkillWorkshop>(nameof(UISkillWorkshop), UILayerType.General).ShowUI(node);
         }

@@ -31,7 +31,7 @@ namespace Swift
         }
 
         /// <summary>
-        /// 0 .. max-1 (0 when max <= 0).
+        /// 0 .. max-1 (0 when max &lt;= 0).
         /// </summary>
         public int Next(int max) => max <= 0 ? 0 : (int)((long)Next() * max >> 31);
 

@@ -56,7 +56,7 @@ namespace Swift
         protected void SyncArrayObj<T>(ref T[] v) where T : SerializableData, new() => Val(ref v);
         /// <summary>
         /// Keys and values may be ints, bools, floats, strings, enums, SerializableData, arrays, lists or
-        /// dictionaries of those (e.g. Dictionary<int, List<SkillNodeSaveData>>); null values survive.
+        /// dictionaries of those (e.g. Dictionary&lt;int, List&lt;SkillNodeSaveData&gt;&gt;); null values survive.
         /// </summary>
         protected void SyncDictIObj<K, V>(ref Dictionary<K, V> v) => Val(ref v);
     }

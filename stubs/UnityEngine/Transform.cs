@@ -118,7 +118,7 @@ namespace UnityEngine
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         /// <summary>
-        /// Turns this Transform into a RectTransform in place (AddComponent<RectTransform>, as Unity does)
+        /// Turns this Transform into a RectTransform in place (AddComponent&lt;RectTransform&gt;, as Unity does)
         /// </summary>
         internal RectTransform ToRect()
         {
