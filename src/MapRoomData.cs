@@ -56,8 +56,7 @@ namespace Dradavio
 
         /// <summary>
         /// Aim from pos for the sender at its nearest enemy passing filter (every attack logic of the
-        /// tables is 0). Zero when there is no target. prefer is taken as the callers pass it, and no caller
-        /// passes an actor, so it changes nothing.
+        /// tables is 0). Zero when there is no target. prefer is not used: no caller passes an actor.
         /// </summary>
         public Vector3 GetAttackDir(Actor sender, Vector3 pos, int attackLogic, Actor prefer = null, Func<Actor, bool> filter = null)
         {
