@@ -378,6 +378,7 @@ namespace Dradavio
 			// its last unit.
 			SkillEffectCtrl.EffectUnitEnd(this);
 			Finish = false;
+			OnReleaseAni = false;
 			StartEffect = false;
 			Count = 0;
 			Lenth = 0;
@@ -396,7 +397,7 @@ namespace Dradavio
             }
             // Only units in Effect mode time out. The timer starts once idle begins and ends the
             // unit after idleLenth.
-            if (Mode != ActorEffectUnitMode.Effect || !StartEffect) return;
+            if (Mode != ActorEffectUnitMode.Effect || !StartEffect || Finish) return;
 			Count += deltaTime;
 			if (Count >= Lenth)
 			{

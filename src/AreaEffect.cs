@@ -731,7 +731,7 @@ public class AreaEffect : MonoBehaviour, IUpdate ,IPoolItem,IAlphaAjust
         {
             return;
         }
-        var alpha = UIUtils.GetAlpha(this, areaSkill.ReleaseNode);
+        var alpha = UIUtils.GetAlpha(this, areaSkill?.ReleaseNode);
         foreach (var sr in this.SRs)
         {
             sr.color = alpha;
@@ -771,7 +771,7 @@ public class AreaeffectGroupPool : GroupObjectPool<AreaEffect>
                 areaEffect = AssetManager.LoadAreaEffect(names[0] + "_" + "default", true, MapScene.NotDestoryTran);
             }
         }
-        return areaEffect.GetComponent<AreaEffect>();
+        return areaEffect == null ? null : areaEffect.GetComponent<AreaEffect>();
     }
 }
 }

@@ -122,7 +122,7 @@ public class AreaUnitEffect : MonoBehaviour, IPoolItem,IAlphaAjust
         {
             return;
         }
-        var alpha = UIUtils.GetAlpha(this, areaSkill.ReleaseNode);
+        var alpha = UIUtils.GetAlpha(this, areaSkill?.ReleaseNode);
         foreach (var sr in this.SRs)
         {
             sr.color = alpha;

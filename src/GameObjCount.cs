@@ -49,9 +49,9 @@ namespace Dradavio
                 if (pair.interval != interval)
                 {
                     // Rescales the remaining time to keep the same fraction of the cycle, e.g. 1s
-                    // left of 4s becomes 0.5s left of 2s. A zero old interval divides by zero
-                    // here.
-                    pair.Count = pair.Count / pair.interval * interval;
+                    // left of 4s becomes 0.5s left of 2s. A zero old interval has no fraction: a
+                    // full new interval starts.
+                    pair.Count = pair.interval == 0 ? interval : pair.Count / pair.interval * interval;
                     pair.interval = interval;
                 }
                 // At most one trigger per call, even if dt exceeds the interval.

@@ -2169,7 +2169,8 @@ namespace Dradavio
         }
         private void OnBrainReEffect(BrainNode brain)
         {
-            BrainWarningObj.SetActive(false);
+            if (brain == BrainNode)
+                BrainWarningObj.SetActive(false);
         }
 
         private void OnNodeInventoryAdd(SkillNode node)

@@ -17,6 +17,8 @@ namespace Dradavio
         /// </summary>
         public void StartFillAni(float duration)
         {
+            // An earlier fill still running is stopped, so its completion cannot drop this one.
+            Tweener?.Kill(false);
             FillImg.fillAmount = 0.5f / (0.5f + duration);
             Tweener = FillImg.DOFillAmount(1, duration).SetEase(Ease.Linear);
             // Drops the reference once the tween finishes so ClearFillAni does not kill a tween

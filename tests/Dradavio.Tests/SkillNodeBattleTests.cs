@@ -192,6 +192,11 @@ namespace Dradavio.Tests
             Assert.Empty(e.BuffList);
             onKill.TriggerEvent(p, NodeEvent.ActorDead, new List<Actor> { e });
             Assert.IsType<MoveSpeedDown>(Assert.Single(e.BuffList));
+            // a gain buff on hit goes on the targets alone: the enemy refuses it, the caster is no target
+            var onHit = Node<EventTriggerNode>(2300, p);
+            onHit.AttachChildNode(Node<BuffEffectNode>(4190, p));
+            onHit.TriggerEvent(p, NodeEvent.Hit, new List<Actor> { e });
+            Assert.Empty(p.BuffList);
         }
 
         [Fact]
@@ -204,6 +209,7 @@ namespace Dradavio.Tests
             var units = e.BuffList[0].EffectCtrl.ActorEffects;
             bool All(params string[] s) => units.TrueForAll(u => s.Any(u.Animator_Effect.GetCurrentAnimatorStateInfo(0).IsName));
             Assert.True(All("idle_1", "idle_2"));
+            var released = units.ToList();
             e.BuffList[0].EffectCtrl.OutBurst();
             Game.Frames(1);
             Assert.True(All("release"));
@@ -216,6 +222,22 @@ namespace Dradavio.Tests
             Hub.NotifyClearBattleEffect();
             Assert.Empty(e.BuffList);
             Assert.DoesNotContain("fire(Clone)", Game.Screen);
+            // units released mid-release come back from the pool and change their idle clip again
+            SkillNodeEx.CreateAndAddBuff(null, 1, e, p, 60, 1, 1);
+            p.HP = p.MaxHP = 100000;
+            var idles = new Dictionary<ActorEffectUnit, HashSet<string>>();
+            for (int i = 0; i < 900; i++)
+            {
+                Game.Frames(1);
+                foreach (var u in e.BuffList[0].EffectCtrl.ActorEffects)
+                {
+                    var state = u.Animator_Effect.GetCurrentAnimatorStateInfo(0);
+                    (idles.TryGetValue(u, out var seen) ? seen : idles[u] = new HashSet<string>()).UnionWith(new[] { "idle_1", "idle_2" }.Where(state.IsName));
+                }
+            }
+            Assert.Subset(released.ToHashSet(), idles.Keys.ToHashSet());
+            Assert.All(idles.Values, seen => Assert.Equal(2, seen.Count));
+            Hub.NotifyClearBattleEffect();
             var timed = ObjectPool<ActorEffectCtrl>.I.Get();
             timed.transform.position = new Vector3(-3, 0, 0);
             timed.InitActorEffectWithOutBuffSkill("slash", new Rect(0, 0, 1, 1), null);
@@ -355,6 +377,11 @@ namespace Dradavio.Tests
             var names = MapScene.NotDestoryTran.GetComponentsInChildren<AreaEffect>().Select(a => a.name).ToArray();
             Assert.Contains(names, n => n.StartsWith("area_1"));
             Assert.Contains(names, n => n.StartsWith("aura_1"));
+            var bare = GroupObjectPool<AreaEffect>.I.Get("aura_1");
+            bare.Init(5, 1); // an aura area without a skill follows the alpha setting too
+            GameDataManager.Instance.SetAutoEffectAlpha(false);
+            GameDataManager.Instance.SetEffectAlpha(4);
+            Assert.Equal(0.4f, bare.GetComponentInChildren<SpriteRenderer>().color.a, 3);
         }
 
         [Fact]
