@@ -106,9 +106,9 @@ namespace Dradavio
             {
                 try
                 {
-                    using (var loadBinaryWriter = new BinaryReader(new FileStream(path, FileMode.Open)))
+                    using (var loadBinaryReader = new BinaryReader(new FileStream(path, FileMode.Open)))
                     {
-                        GameData.SetData(new RingBuffer(loadBinaryWriter.ReadBytes((int)loadBinaryWriter.BaseStream.Length)).Read<GameData>());
+                        GameData.SetData(new RingBuffer(loadBinaryReader.ReadBytes((int)loadBinaryReader.BaseStream.Length)).Read<GameData>());
                     }
                 }
                 catch (Exception e)

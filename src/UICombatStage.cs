@@ -76,7 +76,7 @@ namespace Dradavio
             }
 
             var elapsed = LevelManager.I.Elapsed;
-            CsvLevel curCsvLevel =   Player.GetPlayer().CurCsvLevel;
+            CsvLevel curCsvLevel = Player.GetPlayer().CurCsvLevel;
             // Level duration is in milliseconds but elapsed is in seconds. For example, duration
             // 300000 with elapsed 75.5 gives 03:44. The "mm\:ss" format drops hours and shows no
             // sign, so an elapsed time past the duration does not show as a negative number.
@@ -312,7 +312,7 @@ namespace Dradavio
         /// The first call enables the particle object so it plays on activation, which assumes
         /// play-on-awake is set. Later calls restart it with Play.
         /// </summary>
-        private void OnFreezeAllEnemy(Actor arg1, SkillNode arg2)
+        private void OnFreezeAllEnemy(Actor sender, SkillNode node)
         {
             if (ParticleSystem.gameObject.activeSelf)
             {

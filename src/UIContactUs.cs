@@ -145,8 +145,7 @@ namespace Dradavio
         }
         private void OnClickJoinBtn()
         {
-            GameLanguage lan =   GameData.GetData().GameLanguage;
-            switch (lan)
+            switch (GameData.GetData().GameLanguage)
             {
                 case GameLanguage.Chinese_Simplified:
                     Application.OpenURL("https://qq-group.example/join");

@@ -248,7 +248,7 @@ namespace Dradavio
                     {
                         // Graphics belonging to the current row take the highlighted color and all
                         // others the normal color from the serialized ColorBlock.
-                        b.color = ((curState == sel) ? ColorBlock.highlightedColor : ColorBlock.normalColor);
+                        b.color = curState == sel ? ColorBlock.highlightedColor : ColorBlock.normalColor;
                     }
                 }
                 setHighlight(MusicSels, SelState.Music);
@@ -319,8 +319,7 @@ namespace Dradavio
         /// </summary>
         private void RefreshByInputMode()
         {
-            bool flag = CustomInputManager.Instance.CurInputMode == InputMode.Keyboard;
-            MouseMoveObj.SetActive(flag);
+            MouseMoveObj.SetActive(CustomInputManager.Instance.CurInputMode == InputMode.Keyboard);
         }
 
         /// <summary>
@@ -518,7 +517,7 @@ namespace Dradavio
         /// </summary>
         private void OnDirectionMove(Vector2 v2)
         {
-            if (!(v2 == Vector2.zero))
+            if (v2 != Vector2.zero)
             {
                 // The stick direction is taken from the dominant axis. When |x| equals |y| the
                 // vertical axis wins, so (0.5, 0.5) moves up and (0.5, -0.5) moves down. A zero
@@ -555,11 +554,11 @@ namespace Dradavio
 
         private void OnMoveUp()
         {
-            int num = Swift.FC.IndexOf(CurSels, CurState);
+            int index = Swift.FC.IndexOf(CurSels, CurState);
             // Adding Length before the modulo keeps the index non-negative when stepping up from
-            // the first row. Example: num 0 with 10 keyboard rows gives (0 - 1 + 10) % 10 = 9,
+            // the first row. Example: index 0 with 10 keyboard rows gives (0 - 1 + 10) % 10 = 9,
             // which wraps to LabelFirst.
-            CurState = CurSels[(num - 1 + CurSels.Length) % CurSels.Length];
+            CurState = CurSels[(index - 1 + CurSels.Length) % CurSels.Length];
         }
 
         private void OnMoveLeft()

@@ -76,7 +76,7 @@ namespace Dradavio
             ExitBtn.AddClickOp(OnClickExitBtn);
             CollectionBtn.AddClickOp(OnClickCollectionBtn);
             StartNewBtn.AddClickOp(OnClickStartNewBtn);
-            ContactUsBtn.AddClickOp(OnClickShowWishListBtn);
+            ContactUsBtn.AddClickOp(OnClickContactUsBtn);
             TutorialBtn.AddClickOp(OnClickTutorialBtn);
             DailyChallengeBtn.AddClickOp(ShowDailyChallenge);
 
@@ -278,7 +278,6 @@ namespace Dradavio
             else
             {
                 Difficulty diff = player.PlayerGameData.Difficulty;
-                int levelID = player.CurLevelID;
                 var curLevelCount = player.CurLevelCount;
 
                 // A first level left unfinished goes straight back into its battle; other states
@@ -338,7 +337,7 @@ namespace Dradavio
             UIManager.Instance.ShowUIContent<UISelectCharacter>(nameof(UISelectCharacter), UILayerType.General).ShowUI();
         }
 
-        private void OnClickShowWishListBtn()
+        private void OnClickContactUsBtn()
         {
             UIManager.Instance.ShowUIContent<UIContactUs>(nameof(UIContactUs), UILayerType.General).ShowUI();
         }
@@ -379,7 +378,7 @@ namespace Dradavio
                 {
                     return;
                 }
-                this.StartCoroutine(WaitSomeTimeForNickName(content, () => stopped)); //为了显示获取数据提示
+                this.StartCoroutine(WaitThenShowDailyChallenge(content, () => stopped)); //为了显示获取数据提示
 
             }, () =>
             {
@@ -392,7 +391,7 @@ namespace Dradavio
             );
         }
 
-        System.Collections.IEnumerator WaitSomeTimeForNickName(DailyChallengeContent content, Func<bool> checkStop)
+        System.Collections.IEnumerator WaitThenShowDailyChallenge(DailyChallengeContent content, Func<bool> checkStop)
         {
             // The prompt stays up for two seconds, and stopping is checked again afterwards
             // because the player may cancel during the wait.
