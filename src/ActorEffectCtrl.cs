@@ -25,7 +25,7 @@ namespace Dradavio
 		List<WaitForSecondsWithFreeze> FreezeCor = new List<WaitForSecondsWithFreeze>();
 		Rect ActorEffectRect;
         public int ActorBuffCount;
-		Transform FllowActorObj=null;
+		Transform FollowTrans=null;
 		Vector3 delatV;
 		/// <summary>
 		/// 关联ActorBuff
@@ -42,8 +42,8 @@ namespace Dradavio
 			ActorBuff = buff;
 			if(fllowTrans != null)
 			{				
-				FllowActorObj = fllowTrans;
-				transform.position = FllowActorObj.position;
+				FollowTrans = fllowTrans;
+				transform.position = FollowTrans.position;
 			}	
 			csv= CsvManager.Instance.GetActorEffect(buff.CsvActorBuff.buff_effect);
 			if (csv == null) { return; }
@@ -52,7 +52,6 @@ namespace Dradavio
 			// example, 2 x 1.5 x 1 gives 3.
 			int effetc_count = (int)(actorObj.RectEffect.width * actorObj.RectEffect.height*csv.extra_count_perunit);
 			effetc_count = MU.SetMax(effetc_count, 5);
-			_ = actorObj.Actor.Csv;
 			if (effetc_count == 0)
 			{
 				// A count of zero creates a single unit right away at the given position.
@@ -76,8 +75,8 @@ namespace Dradavio
 		}
 		private void Update()
 		{
-			if (FllowActorObj == null) { return; }
-			transform.position = FllowActorObj.position;
+			if (FollowTrans == null) { return; }
+			transform.position = FollowTrans.position;
         }
         public void InitActorbuffWithOutPostion(ActorBuff buff, ActorObj actorObj, string unitTid,Transform fllowTrans)
 		{
@@ -100,8 +99,8 @@ namespace Dradavio
 		{
 			if(fllowTrans != null)
 			{
-				FllowActorObj = fllowTrans;
-				transform.position = FllowActorObj.position;
+				FollowTrans = fllowTrans;
+				transform.position = FollowTrans.position;
 			}
 			csv = CsvManager.Instance.GetActorEffect(name);
 			ActorEffectRect = RectEffect;
@@ -195,17 +194,17 @@ namespace Dradavio
         /// </summary>
         public void RemoveUnit(string tid)
         {
-			ActorEffectUnit test = null;
+			ActorEffectUnit unit = null;
 			foreach (var item in ActorEffects)
 			{
                 if (item.tid == tid)
 				{
-					test = item;
+					unit = item;
 					break;
 				}
             }
-			if (test == null) { return; }
-			test.EffectFinish(false);
+			if (unit == null) { return; }
+			unit.EffectFinish(false);
         }
         public void Finsh(bool immediately)
 		{
@@ -268,7 +267,7 @@ namespace Dradavio
 			gameObject.SetActive(false);
 			active = false;
 			ActorBuff = null;
-			FllowActorObj = null;
+			FollowTrans = null;
 			ActorBuffCount = 0;
 		}
 		/// <summary>

@@ -17,7 +17,7 @@ namespace Dradavio
         private Transform FollowTrans;
         private SpriteRenderer[] SRS;
 
-        private AnimationDradavio.ActorAnimationStateEventBroadcast EventBroadcast;
+        private ActorAnimationStateEventBroadcast EventBroadcast;
 
         private void Awake()
         {

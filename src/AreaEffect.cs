@@ -256,30 +256,30 @@ public class AreaEffect : MonoBehaviour, IUpdate ,IPoolItem,IAlphaAjust
         interval = skill.Interval;
     }
 
-    void SetSize(float v)
+    void SetSize(float radius)
     {
         // Positions are regenerated only when the radius really changes, so repeated updates keep
         // the layout.
-        if (m_radius != v)
+        if (m_radius != radius)
         {
-            m_radius = v;
+            m_radius = radius;
             UnitPositions = GenerateUnitPositions();
         }
-        m_radius = v;
-        m_radius_square = v * v;
-        float fs;
+        m_radius = radius;
+        m_radius_square = radius * radius;
+        float scale;
         if (areaSkill == null || areaSkill.AreaShape == AreaShape.Circle)
         {
             //圆形
-            fs = (m_radius) / MaxSize;
+            scale = m_radius / MaxSize;
             // For example, radius 6 gives a scale of 1.5.
-            GroundEffectTrans.localScale = new Vector3(fs, fs, 1f);
+            GroundEffectTrans.localScale = new Vector3(scale, scale, 1f);
         }
         else
         {
             //矩形
-            fs = (m_radius) / MaxSize;
-            transform.localScale = new Vector3(fs, fs, 1f);
+            scale = m_radius / MaxSize;
+            transform.localScale = new Vector3(scale, scale, 1f);
 
             // Rectangles scale the whole object and turn it to face the skill direction.
             transform.right = areaSkill.Dir;
@@ -298,21 +298,21 @@ public class AreaEffect : MonoBehaviour, IUpdate ,IPoolItem,IAlphaAjust
                     PreSamplePoints = new List<List<Vector2>>();
                     while (PreSamplePoints.Count < SampleTypeCount)
                     {
-                        var Collider0Points = new List<Vector2>();
+                        var sampledPoints = new List<Vector2>();
                         try
                         {
-                            Collider0Points = PoissonDiskSampleUtils.Generate(2, 20);
+                            sampledPoints = PoissonDiskSampleUtils.Generate(2, 20);
                         }
                         catch (Exception)
                         {
-                            Collider0Points = new List<Vector2>();
+                            sampledPoints = new List<Vector2>();
                             BugReporter.Instance.FrameEndToReport($"error on release {areaSkill.ReleaseNode} {Thickness_D} {SampleRadius}");
                         }
 
 
 #region 因为泊松盘采样在一些环境会生成大于区域范围的值，需要剔除
                         List<Vector2> vector2s = new List<Vector2>();
-                        foreach (var point in Collider0Points)
+                        foreach (var point in sampledPoints)
                         {
                             // Points are shifted so that (SampleRadius, SampleRadius) becomes the
                             // centre. Points farther than SampleRadius from it are dropped.
@@ -344,8 +344,8 @@ public class AreaEffect : MonoBehaviour, IUpdate ,IPoolItem,IAlphaAjust
                     int index = UnityEngine.Random.Range(0, PreSamplePoints.Count);
                     List<Vector2> vector2s = PreSamplePoints[index];
                     //预采样倍率
-                    float magnitude = m_radius > SampleRadius ? m_radius / SampleRadius : 1;
-                    List<Vector2> result_point = new List<Vector2>();
+                    float scale = m_radius > SampleRadius ? m_radius / SampleRadius : 1;
+                    List<Vector2> resultPoints = new List<Vector2>();
                     for (int i = 0; i < vector2s.Count; i++)
                     {
                         if (vector2s[i].magnitude > m_radius)
@@ -354,13 +354,12 @@ public class AreaEffect : MonoBehaviour, IUpdate ,IPoolItem,IAlphaAjust
                         }
                         else
                         {
-                            result_point.Add(vector2s[i] * magnitude);
+                            resultPoints.Add(vector2s[i] * scale);
                         }
                     }
-                    return result_point;
+                    return resultPoints;
 
                 }
-                break;
             case AreaEffectSampleMode.CircleSample:
                 // 圆形采样
                 points = GenPositions_CircleSample();
@@ -393,7 +392,7 @@ public class AreaEffect : MonoBehaviour, IUpdate ,IPoolItem,IAlphaAjust
         // For example, radius 4 with density 0.5 gives n = 2, so the rings have radii 0, 2 and 4.
         for (int i = 0; i <= n; i++)
         {
-            ringsRadius.Add((float)(i / Thickness_D));
+            ringsRadius.Add(i / Thickness_D);
         }
         //多少根半径
         foreach (var item in ringsRadius)
@@ -626,11 +625,11 @@ public class AreaEffect : MonoBehaviour, IUpdate ,IPoolItem,IAlphaAjust
             return;
         if (areaSkill.AreaShape == AreaShape.Circle)
         {
-            List<Actor> m_contacts = new List<Actor>();
+            List<Actor> contacts = new List<Actor>();
             // 使用查找方式
             MapSceneManager.CurMapScene.ActorDic.Travel((kv) =>
             {
-                var actorObj = (ActorObj)kv.Value;
+                var actorObj = kv.Value;
                 bool isIn = false;
                 var otherActor = actorObj.Actor;
                 float world_x = otherActor.Pos.x - transform.position.x;
@@ -651,10 +650,10 @@ public class AreaEffect : MonoBehaviour, IUpdate ,IPoolItem,IAlphaAjust
                 }
                 if (isIn)
                 {
-                    m_contacts.Add(otherActor);
+                    contacts.Add(otherActor);
                 }
             });
-            SingletonObj<EventHub>.I.NotifyAreaEffectHitActors(areaSkill, m_contacts);
+            SingletonObj<EventHub>.I.NotifyAreaEffectHitActors(areaSkill, contacts);
         }
         else if (areaSkill.AreaShape == AreaShape.Rectangle)
         {

@@ -12,7 +12,7 @@ public class AreaUnitEffect : MonoBehaviour, IPoolItem,IAlphaAjust
     public bool loopIdle;
     protected SpriteRenderer[] SRs;
     public AreaEffect AreaEffect;
-    //新增坐标列表索引
+    //在 AreaEffect 坐标列表中的索引
     public int PosIndex;
     private AreaSkill areaSkill;
 

@@ -5,12 +5,12 @@ using UnityEngine;
 namespace Dradavio
 {
     //光束效果
+    /// <summary>
+    /// Links beams from a start transform to every living actor in range that matches LinkType,
+    /// tracking them in BeamSkills for hit and removal events.
+    /// </summary>
     public class BeamEffectNode : SkillEffectNode, INoActorEffect, IActorEffect, IEffectWithTrans
     {
-        /// <summary>
-        /// Links beams from a start transform to every living actor in range that matches LinkType,
-        /// tracking them in BeamSkills for hit and removal events.
-        /// </summary>
         public int BeamID;
         public float CheckRange;//检查范围
         public EnumBeamLinkType LinkType;
@@ -52,10 +52,10 @@ namespace Dradavio
                 return;
             foreach (var target in targtes)
             {
-                ActorObj LightningNodeTarget = MapSceneManager.CurMapScene.GetActorObj(target);
+                ActorObj targetObj = MapSceneManager.CurMapScene.GetActorObj(target);
                 // A target without a scene object is skipped; the rest of the list still gets beams.
-                if (LightningNodeTarget == null) continue;
-                CreateBeam(sender, LightningNodeTarget.transform);
+                if (targetObj == null) continue;
+                CreateBeam(sender, targetObj.transform);
             }
         }
 
@@ -70,15 +70,13 @@ namespace Dradavio
                 // Strict less-than: an actor exactly at CheckRange is not linked.
                 if (Vector3.Distance(start.position, target.Actor.Pos.ToV3()) >= CheckRange) continue;
                 if (!CheckActorCanLink(target.Actor, sender)) continue;
-                ActorObj actorlightningtarget = target;
-                if (actorlightningtarget == null) continue;
                 //过滤重复
                 bool find = false;
                 // Skips a pair already joined by a beam this node owns, so repeated triggers do
                 // not stack beams between the same two points.
                 foreach (var skill in BeamSkills)
                 {
-                    if (skill.CheckIsLinkedPoint(start) && skill.CheckIsLinkedPoint(actorlightningtarget.transform))
+                    if (skill.CheckIsLinkedPoint(start) && skill.CheckIsLinkedPoint(target.transform))
                     {
                         find = true;
                         break;
@@ -91,7 +89,7 @@ namespace Dradavio
                 };
                 // Each beam lasts this node's Duration and is also registered with SkillManager,
                 // which later raises OnRemoveBeam.
-                beamSkill.SetSkillNode(this, start, actorlightningtarget.transform, sender, Duration);
+                beamSkill.SetSkillNode(this, start, target.transform, sender, Duration);
                 BeamSkills.Add(beamSkill);
                 SingletonObj<SkillManager>.I.AddBeam(beamSkill);
             }

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 namespace Dradavio
 {
     //脑部神经元
+    /// <summary>
+    /// Root node: keeps a countdown for each child with a positive interval and fires its
+    /// no-actor trigger when it expires.
+    /// </summary>
     public class BrainNode : SkillNode, IUpdateNode
     {
-        /// <summary>
-        /// Root node: keeps a countdown for each child with a positive interval and fires its
-        /// no-actor trigger when it expires.
-        /// </summary>
         public BrainUnEffectReason UnEffectReason;//当前未生效原因
         Dictionary<SkillNode, NodeCount> CountDic = new Dictionary<SkillNode, NodeCount>();
         public List<BrainUnEffectReason> UnEffectReasons = new List<BrainUnEffectReason>();

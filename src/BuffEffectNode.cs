@@ -5,12 +5,12 @@ using UnityEngine;
 namespace Dradavio
 {
     //添加buff的效果
+    /// <summary>
+    /// Applies a buff to targets, or spawns an area or aura carrying it, depending on the
+    /// parent diffuse node's IsAura.
+    /// </summary>
     public class BuffEffectNode : SkillEffectNode, IActorEffect, IEffectWithPos, INoActorEffect, IDynamicChangeRangeScale, IEffectWithTrans
     {
-        /// <summary>
-        /// Applies a buff to targets, or spawns an area or aura carrying it, depending on the
-        /// parent diffuse node's IsAura.
-        /// </summary>
         public int Maxlayer;
         public float AtkUpScale;
         public bool IsAreaEffect => ParentNode is DiffuseTriggerNode diffuse && !diffuse.IsAura;

@@ -43,26 +43,26 @@ namespace Dradavio
         /// </summary>
         public void UpDate(float dt)
         {
-            foreach (var pair in Counts)
+            foreach (var entry in Counts)
             {
-                var interval = pair.intervalNode.GetInterval(sender);
-                if (pair.interval != interval)
+                var interval = entry.intervalNode.GetInterval(sender);
+                if (entry.interval != interval)
                 {
                     // Rescales the remaining time to keep the same fraction of the cycle, e.g. 1s
                     // left of 4s becomes 0.5s left of 2s. A zero old interval has no fraction: a
                     // full new interval starts.
-                    pair.Count = pair.interval == 0 ? interval : pair.Count / pair.interval * interval;
-                    pair.interval = interval;
+                    entry.Count = entry.interval == 0 ? interval : entry.Count / entry.interval * interval;
+                    entry.interval = interval;
                 }
                 // At most one trigger per call, even if dt exceeds the interval.
-                pair.Count -= dt;
-                if (pair.Count <= 0)
+                entry.Count -= dt;
+                if (entry.Count <= 0)
                 {
                     // Resets to a full interval rather than carrying over the overshoot, so timing
                     // drifts by up to one frame per cycle.
-                    pair.Count = interval;
-                    pair.interval = interval;
-                    Trigger(pair.intervalNode);
+                    entry.Count = interval;
+                    entry.interval = interval;
+                    Trigger(entry.intervalNode);
                 }
             }
         }

@@ -8,12 +8,12 @@ namespace Dradavio
     //近战效果节点
     //1.近战伤害
     //2.扇形伤害
+    /// <summary>
+    /// Notifies melee attacks in a direction; damage is applied later when the hub reports hits
+    /// back to this node.
+    /// </summary>
     public class MeleeEffectNode : SkillEffectNode, INoActorEffect, IActorEffect, IEffectWithPos
     {
-        /// <summary>
-        /// Notifies melee attacks in a direction; damage is applied later when the hub reports hits
-        /// back to this node.
-        /// </summary>
         public float Angle;//角度(计算旋转时用)
         protected override void SetCsvData_Internal(CsvSkillNode csv, SRandom srand)
         {
@@ -67,7 +67,6 @@ namespace Dradavio
 
             // A zero direction falls back to up so the attack always has an orientation.
             if (dir == Vector3.zero) dir = Vector3.up;
-            MapRoomData roomData = MapSceneManager.CurMapScene.MapRoomData;
             SingletonObj<EventHub>.I.NotifyMeleeAttack(this, sender, dir, pos);
             // This entry type attacks in both directions, so hit events can come twice per effect.
             if (CsvSkillNode.entry == (int)EnumSkillType.FXTabel_BetweenTwoPointsFan)

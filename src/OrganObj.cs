@@ -194,9 +194,9 @@ namespace Dradavio
         float CurSpeed;
         const float MinRange = 1f;
         const float MaxRange = 1.5f;
-        public void SetFollower(ActorObj trans)
+        public void SetFollower(ActorObj follower)
         {
-            Follower = trans;
+            Follower = follower;
         }
         /// <summary>
         /// Follow logic runs only once SetFollower has been called.
@@ -226,16 +226,16 @@ namespace Dradavio
             {
                 var player = Player.GetPlayer();
                 var isfront = player == null || transform.position.y > player.Pos.y;//在玩家的脚前面
-                var dis2 = player == null ? 0 : transform.position.y - player.Pos.y;//和玩家的距离
+                var offsetY = player == null ? 0 : transform.position.y - player.Pos.y;//和玩家的距离
                 if (isfront)
                 {
                     // Draw order is based on y. For example, 0.5 above the player gives 5000 - 50
                     // = 4950. Below the player the base is 5100.
-                    render.sortingOrder = (int)(5000 - dis2 * 100);
+                    render.sortingOrder = (int)(5000 - offsetY * 100);
                 }
                 else
                 {
-                    render.sortingOrder = (int)(5100 - dis2 * 100);
+                    render.sortingOrder = (int)(5100 - offsetY * 100);
                 }
             }
         }
