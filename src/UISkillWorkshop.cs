@@ -8,7 +8,6 @@ using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using Swift;
-using Dradavio;
 
 namespace Dradavio
 {
@@ -240,7 +239,7 @@ namespace Dradavio
             OnInputModeChangeTo(CustomInputManager.Instance.CurInputMode);
 
             //流程引导回调
-            UITutorial.AutoShowUI(4);
+            UITutorial.AutoShowUI(UITutorial.ShowTime.OpenWorkshop);
         }
 
         public void ShowUI(SkillNode basedOn)
@@ -264,7 +263,7 @@ namespace Dradavio
                 OnClickBasedOnSkillNode();
 
             //流程引导回调
-            UITutorial.AutoShowUI(4);
+            UITutorial.AutoShowUI(UITutorial.ShowTime.OpenWorkshop);
         }
 
         private void ShowUIInternal()
@@ -317,24 +316,24 @@ namespace Dradavio
 
         private void ShowSkillWorkshop()
         {
-            UISkillWorkshopUtils.DrawSkillNodeMap(this, BrainNode, true, out float itemMaxIndexX, out float indexOffsetMinY, out float indexOffsetMaxY, SetSkillNodeUnitEvent, SetSkillNodeSlotUnitEvent);
+            UISkillWorkshopUtils.DrawSkillNodeMap(this, BrainNode, true, out float maxX, out float maxY, out float minY, SetSkillNodeUnitEvent, SetSkillNodeSlotUnitEvent);
 
             // The area is one gap wider than the largest column index, so index 0 still takes a
             // full column.
-            float workshopAreaWidth = (itemMaxIndexX + 1) * UISkillWorkshopUtils.MapNodeGapX;
-            float hf = WorkshopAreaViewTrans.rect.height / 2;
+            float workshopAreaWidth = (maxX + 1) * UISkillWorkshopUtils.MapNodeGapX;
+            float halfViewHeight = WorkshopAreaViewTrans.rect.height / 2;
             WorkshopAreaTrans.sizeDelta = new Vector2(workshopAreaWidth, WorkshopAreaTrans.sizeDelta.y);
             // The tuple is (min x, max x, max y, min y), matching how SetMapAnchoredPosition reads
             // Item1 to Item4. The vertical limits grow with the tree's depth above and below row
             // 0, with 1.5 gaps of margin plus half the view height.
             RectLimit = (UISkillWorkshopUtils.MapNodeGapX - workshopAreaWidth, WorkshopAreaViewTrans.rect.width / 2 - UISkillWorkshopUtils.MapNodeGapX - 80f,
-                 Math.Abs(indexOffsetMinY) * UISkillWorkshopUtils.MapNodeGapY - UISkillWorkshopUtils.MapNodeGapY * 1.5f + hf,
-                 -(Math.Abs(indexOffsetMaxY) * UISkillWorkshopUtils.MapNodeGapY - UISkillWorkshopUtils.MapNodeGapY * 1.5f + hf));
+                 Math.Abs(maxY) * UISkillWorkshopUtils.MapNodeGapY - UISkillWorkshopUtils.MapNodeGapY * 1.5f + halfViewHeight,
+                 -(Math.Abs(minY) * UISkillWorkshopUtils.MapNodeGapY - UISkillWorkshopUtils.MapNodeGapY * 1.5f + halfViewHeight));
 
             // The top and bottom frames sit 96 units beyond the outermost row. They are stored as
             // offsets that UpdateBgAndFrameUVAccordingToMap adds to the map's y.
-            TopFrameOffset = -(indexOffsetMaxY * UISkillWorkshopUtils.MapNodeGapY - 96f);
-            BottomFrameOffset = -(indexOffsetMinY * UISkillWorkshopUtils.MapNodeGapY + 96f);
+            TopFrameOffset = -(minY * UISkillWorkshopUtils.MapNodeGapY - 96f);
+            BottomFrameOffset = -(maxY * UISkillWorkshopUtils.MapNodeGapY + 96f);
             UpdateBgAndFrameUVAccordingToMap();
 
             for (int i = 0; i < BrainPageIcons.Length; i++)
@@ -917,13 +916,13 @@ namespace Dradavio
 
         private long NodeSortValueToTargetNode(SkillNode node, SkillNode target)
         {
-            long b = (SkillNodeEx.SkillNodeCanReplace(node, target) switch
+            long b = SkillNodeEx.SkillNodeCanReplace(node, target) switch
             {
                 ReplaceableCheck.TotallyReplaced => 0,
                 ReplaceableCheck.ReplacedToInventory => 1,
                 ReplaceableCheck.None => 2,
                 _ => 3,
-            });
+            };
             // Multiplying the replace class by 10^9 ranks every node of a better class first;
             // SkillNodeSortValue only breaks ties inside a class. That holds only while
             // SkillNodeSortValue stays below 10^9. Example: class 1 and sort value 20,301,031 give
@@ -940,8 +939,8 @@ namespace Dradavio
             // 20,301,031.
             return c.node_type * 10000000
                  + c.basic_id * 100000
-                 + (c.id - (int)c.quality) * 10
-                 + (3 - (int)c.quality);
+                 + (c.id - c.quality) * 10
+                 + (3 - c.quality);
         }
 
         private void SortContentByCurrentNode(SkillNode node)
@@ -971,9 +970,7 @@ namespace Dradavio
 
         private int NodeComparisonToTargetEmptyNode(SkillNode node1, SkillNode node2, EmptyNode target)
         {
-            long b = NodeSortValueToTargetEmptyNode(node1, target);
-            long a = NodeSortValueToTargetEmptyNode(node2, target);
-            long r = b - a;
+            long r = NodeSortValueToTargetEmptyNode(node1, target) - NodeSortValueToTargetEmptyNode(node2, target);
             if (r != 0)
                 return r > 0 ? 1 : -1;
             return 0;
@@ -981,12 +978,12 @@ namespace Dradavio
 
         private long NodeSortValueToTargetEmptyNode(SkillNode node, EmptyNode emptyNode)
         {
-            long b = (SkillNodeEx.CanConnect(emptyNode.ParentNode, node, emptyNode.ChildIndex) switch
+            long b = SkillNodeEx.CanConnect(emptyNode.ParentNode, node, emptyNode.ChildIndex) switch
             {
                 ConnectCheck.Success => 0,
                 ConnectCheck.ChildCountLimit => 0,
                 _ => 1,
-            });
+            };
             // Slots rank in only two classes, connectable (0) or not (1). ChildCountLimit counts
             // as connectable here, the same as in the slot highlight.
             return b * 1000000000 + SkillNodeSortValue(node);
@@ -1180,10 +1177,10 @@ namespace Dradavio
                     break;
                 }
 
-                SkillNodeSlotUnit auxNode = objBelowMouse.GetComponentInParent<SkillNodeSlotUnit>();
-                if (auxNode != null)
+                SkillNodeSlotUnit slotUnit = objBelowMouse.GetComponentInParent<SkillNodeSlotUnit>();
+                if (slotUnit != null)
                 {
-                    ChangeConnectFromMapToSlot(nodeUnit, auxNode);
+                    ChangeConnectFromMapToSlot(nodeUnit, slotUnit);
                     break;
                 }
 
@@ -1295,10 +1292,10 @@ namespace Dradavio
                 RaycastResult result = results[i];
                 GameObject objBelowMouse = result.gameObject;
 
-                SkillNodeSlotUnit auxNode = objBelowMouse.GetComponentInParent<SkillNodeSlotUnit>();
-                if (auxNode != null)
+                SkillNodeSlotUnit slotUnit = objBelowMouse.GetComponentInParent<SkillNodeSlotUnit>();
+                if (slotUnit != null)
                 {
-                    ConnectFromInventory(CurrentDragInventorySkillNode, auxNode);
+                    ConnectFromInventory(CurrentDragInventorySkillNode, slotUnit);
                     break;
                 }
 
@@ -1387,10 +1384,10 @@ namespace Dradavio
                 RaycastResult result = results[i];
                 GameObject objBelowMouse = result.gameObject;
 
-                SkillNodeSlotUnit auxNode = objBelowMouse.GetComponentInParent<SkillNodeSlotUnit>();
-                if (auxNode != null)
+                SkillNodeSlotUnit slotUnit = objBelowMouse.GetComponentInParent<SkillNodeSlotUnit>();
+                if (slotUnit != null)
                 {
-                    ConnectFromComponentInventory(unit, auxNode);
+                    ConnectFromComponentInventory(unit, slotUnit);
                     break;
                 }
 
@@ -1610,7 +1607,7 @@ namespace Dradavio
                 SetMouseOpStateDefault();
                 // The Find only looks for the child among the freshly drawn icons. It assumes the
                 // connected child is drawn on the current brain's map.
-                RectTransform c = SkillNodeIcons.Find(u => u.SkillNode == child)?.Rect ?? null;
+                RectTransform c = SkillNodeIcons.Find(u => u.SkillNode == child)?.Rect;
                 Vector2 secondPos = c.anchoredPosition;
                 MoveMapAnchoredPosition(firstPos - secondPos);
                 RefreshNodeInfoIfActive();
@@ -1619,7 +1616,7 @@ namespace Dradavio
                 //二生体升级引导
                 if (ParameterCal.GetSkillNodeAttenuation(parent, Player) < 0)
                 {
-                    UITutorial.AutoShowUI(7);
+                    UITutorial.AutoShowUI(UITutorial.ShowTime.NodeAttenuation);
                 }
             }
             else
@@ -1656,7 +1653,7 @@ namespace Dradavio
             {
                 Vector2 firstPos = slotUnit.Rect.anchoredPosition;
                 ShowUIInternal();
-                RectTransform c = SkillNodeIcons.Find(u => u.SkillNode == child)?.Rect ?? null;
+                RectTransform c = SkillNodeIcons.Find(u => u.SkillNode == child)?.Rect;
                 Vector2 secondPos = c.anchoredPosition;
                 MoveMapAnchoredPosition(firstPos - secondPos);
                 RefreshNodeInfoIfActive();
@@ -1698,7 +1695,7 @@ namespace Dradavio
                 RefreshSkillNodeInventory();
                 ShowInventoryComponentList();
                 SetMouseOpStateDefault();
-                RectTransform c = SkillNodeIcons.Find(u => u.SkillNode == srcNode)?.Rect ?? null;
+                RectTransform c = SkillNodeIcons.Find(u => u.SkillNode == srcNode)?.Rect;
                 Vector2 secondPos = c.anchoredPosition;
                 MoveMapAnchoredPosition(firstPos - secondPos);
                 RefreshNodeInfoIfActive();
@@ -1726,7 +1723,7 @@ namespace Dradavio
             {
                 Vector2 firstPos = nodeUnit.Rect.anchoredPosition;
                 ShowUIInternal();
-                RectTransform c = SkillNodeIcons.Find(u => u.SkillNode == srcNode)?.Rect ?? null;
+                RectTransform c = SkillNodeIcons.Find(u => u.SkillNode == srcNode)?.Rect;
                 Vector2 secondPos = c.anchoredPosition;
                 MoveMapAnchoredPosition(firstPos - secondPos);
                 RefreshNodeInfoIfActive();
@@ -1761,7 +1758,7 @@ namespace Dradavio
                 {
                     Vector2 firstPos = slotUnit.Rect.anchoredPosition;
                     ShowUIInternal();
-                    RectTransform p = SkillNodeIcons.Find(u => u.SkillNode == node)?.Rect ?? null;
+                    RectTransform p = SkillNodeIcons.Find(u => u.SkillNode == node)?.Rect;
                     Vector2 secondPos = p.anchoredPosition;
                     MoveMapAnchoredPosition(firstPos - secondPos);
                     RefreshNodeInfoIfActive();
@@ -1785,7 +1782,7 @@ namespace Dradavio
                 {
                     Vector2 firstPos = slotUnit.Rect.anchoredPosition;
                     ShowUIInternal();
-                    RectTransform p = SkillNodeIcons.Find(u => u.SkillNode == node)?.Rect ?? null;
+                    RectTransform p = SkillNodeIcons.Find(u => u.SkillNode == node)?.Rect;
                     Vector2 secondPos = p.anchoredPosition;
                     MoveMapAnchoredPosition(firstPos - secondPos);
                     RefreshNodeInfoIfActive();
@@ -1813,7 +1810,7 @@ namespace Dradavio
                 {
                     Vector2 firstPos = targetUnit.Rect.anchoredPosition;
                     ShowUIInternal();
-                    RectTransform p = SkillNodeIcons.Find(u => u.SkillNode == nodeUnit.SkillNode)?.Rect ?? null;
+                    RectTransform p = SkillNodeIcons.Find(u => u.SkillNode == nodeUnit.SkillNode)?.Rect;
                     Vector2 secondPos = p.anchoredPosition;
                     MoveMapAnchoredPosition(firstPos - secondPos);
                     RefreshNodeInfoIfActive();
@@ -1843,7 +1840,7 @@ namespace Dradavio
                 {
                     Vector2 firstPos = targetUnit.Rect.anchoredPosition;
                     ShowUIInternal();
-                    RectTransform p = SkillNodeIcons.Find(u => u.SkillNode == nodeUnit.SkillNode)?.Rect ?? null;
+                    RectTransform p = SkillNodeIcons.Find(u => u.SkillNode == nodeUnit.SkillNode)?.Rect;
                     Vector2 secondPos = p.anchoredPosition;
                     MoveMapAnchoredPosition(firstPos - secondPos);
                     RefreshNodeInfoIfActive();
@@ -1960,11 +1957,11 @@ namespace Dradavio
                 case InputMode.Keyboard:
                     // Subtracting the masked bits clears just that flag and leaves the other
                     // operations untouched, which is the same as ops & ~flag.
-                    ops -= ops & (WorkshopOpTip.OpDefine.KB_HideDetail);
+                    ops -= ops & WorkshopOpTip.OpDefine.KB_HideDetail;
                     ops |= WorkshopOpTip.OpDefine.KB_ShowDetail;
                     break;
                 case InputMode.Gamepad:
-                    ops -= ops & (WorkshopOpTip.OpDefine.GP_HideDetail);
+                    ops -= ops & WorkshopOpTip.OpDefine.GP_HideDetail;
                     if (CurrentGamepadOpTarget != GamepadOpTarget.None)
                         ops |= WorkshopOpTip.OpDefine.GP_ShowDetail;
                     break;
@@ -1989,11 +1986,11 @@ namespace Dradavio
             switch (CurInputMode)
             {
                 case InputMode.Keyboard:
-                    ops -= ops & (WorkshopOpTip.OpDefine.KB_ShowDetail);
+                    ops -= ops & WorkshopOpTip.OpDefine.KB_ShowDetail;
                     ops |= WorkshopOpTip.OpDefine.KB_HideDetail;
                     break;
                 case InputMode.Gamepad:
-                    ops -= ops & (WorkshopOpTip.OpDefine.GP_ShowDetail);
+                    ops -= ops & WorkshopOpTip.OpDefine.GP_ShowDetail;
                     if (CurrentGamepadOpTarget != GamepadOpTarget.None)
                         ops |= WorkshopOpTip.OpDefine.GP_HideDetail;
                     break;
@@ -2454,7 +2451,7 @@ namespace Dradavio
             int curIdx = InventoryComponentUnits.IndexOf(component);
             // The component list is a single column, so horizontal input leaves the index
             // unchanged and returns the same unit.
-            if (!(Mathf.Abs(v2.x) > Mathf.Abs(v2.y)))
+            if (Mathf.Abs(v2.x) <= Mathf.Abs(v2.y))
             {
                 if (v2.y > 0) curIdx--;
                 else curIdx++;
@@ -2840,7 +2837,7 @@ namespace Dradavio
         {
             if (CurrentGamepadOpState == GamepadOpState.SelectOnMap || CurrentGamepadOpState == GamepadOpState.SelectOnInventory || currentGamepadOpState == GamepadOpState.SelectBasedOnSkillNode)
             {
-                int total = Dradavio.Player.GetPlayer().Brains.Count;
+                int total = Player.Brains.Count;
                 // Adding total before subtracting keeps the operand non-negative, so index 0 wraps
                 // to the last brain. Example with 3 brains: (0 + 3 - 1) % 3 = 2. A brain count of
                 // 0 would divide by zero.
@@ -2856,7 +2853,7 @@ namespace Dradavio
         {
             if (CurrentGamepadOpState == GamepadOpState.SelectOnMap || CurrentGamepadOpState == GamepadOpState.SelectOnInventory || currentGamepadOpState == GamepadOpState.SelectBasedOnSkillNode)
             {
-                int total = Dradavio.Player.GetPlayer().Brains.Count;
+                int total = Player.Brains.Count;
                 SkillIndex = (SkillIndex + total + 1) % total;
 
                 ShowBrain(true);
@@ -3215,13 +3212,9 @@ namespace Dradavio
 
         private SkillNodeIcon FindCenterNode()
         {
-            SkillNodeIcon centerNode = null;
-            var nodes = SkillNodeIcons.OrderBy(nu => DistanceFromViewCenter(nu.transform));
             // Returns null when the map has no icons; the caller then falls back to selecting the
             // brain.
-            if (nodes.Count() > 0)
-                centerNode = nodes.FirstOrDefault();
-            return centerNode;
+            return SkillNodeIcons.OrderBy(nu => DistanceFromViewCenter(nu.transform)).FirstOrDefault();
         }
 
         private double DistanceFromViewCenter(Transform transform)

@@ -45,7 +45,7 @@ namespace Dradavio
 
             BrainNodeUnit? currentHeadIcon = null;
 
-            // Only the main map draws nodes in the generic style; every other mode uses the
+            // Only the main map draws nodes in the default style; every other mode uses the
             // component style.
             SkillNodeIcon.Mode mode = map.DrawMapMode == DrawMapMode.MainMap ? SkillNodeIcon.Mode.Default : SkillNodeIcon.Mode.Component;
 

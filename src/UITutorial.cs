@@ -45,11 +45,6 @@ namespace Dradavio
             }
         }
 
-        /// <summary>
-        /// The workshop passes the moment's number.
-        /// </summary>
-        public static void AutoShowUI(int step) => AutoShowUI((ShowTime)step);
-
         protected override void Awake()
         {
             base.Awake();
