@@ -36,7 +36,7 @@ namespace Dradavio
         public static GameObject LoadAreaEffectUnit(string name, bool instantiate, Transform parent) => LoadObj<AreaUnitEffect>("Effect/AreaUnit/" + name, instantiate, parent);
 
         /// <summary>
-        /// owner is the object the sprite is shown on (Unity releases the handle with it); art is a blank placeholder here.
+        /// owner is the object the sprite is shown on (Unity releases the handle with it).
         /// </summary>
         public static Sprite LoadPotionIcon(string icon, GameObject owner) => LoadPrefab<Sprite>("Icon/Potion/" + icon, false, null);
         public static void LoadPotionIconAsync(string icon, GameObject owner, Action<Sprite> cb) => cb?.Invoke(LoadPotionIcon(icon, owner));

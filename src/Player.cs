@@ -82,7 +82,7 @@ namespace Dradavio
         }
 
         /// <summary>
-        /// Talents are character upgrades bought outside a run; this build has none to apply yet.
+        /// Talents are character upgrades bought outside a run; there are none to apply yet.
         /// </summary>
         public void SetTalent()
         {

@@ -3,7 +3,7 @@ using System;
 namespace Dradavio
 {
     /// <summary>
-    /// Base of the nodes that act on actors (beam, buff, melee).
+    /// Base of the nodes that act on actors (beam, buff, melee, ray, summon, supplies).
     /// </summary>
     public class SkillEffectNode : SkillNode
     {
@@ -20,7 +20,7 @@ namespace Dradavio
         public virtual bool CanEffectActor(Actor sender, Actor actor) => sender != null && actor != null && !actor.IsDead();
 
         /// <summary>
-        /// A release of this node; nothing in this part counts or shows releases.
+        /// A release of this node; releases are not counted or shown.
         /// </summary>
         protected void ReleaseSkill(Actor sender)
         {

@@ -4,7 +4,7 @@ using Swift;
 namespace Dradavio
 {
     /// <summary>
-    /// Stats rolled from a skill-node row: the table value, raised 5% per node level.
+    /// Stats from a skill-node row: the table value; the link range is raised 5% per node level.
     /// </summary>
     public static class SkillNodeCsvEx
     {

@@ -4,7 +4,7 @@ namespace Dradavio
 {
     /// <summary>
     /// Music and sound effects on two AudioSources of a persistent "SoundManager" object, at GameData's volumes.
-    /// Clips are Resources/Sound/&lt;name&gt; (blank placeholders here).
+    /// Clips are Resources/Sound/&lt;name&gt;.
     /// </summary>
     public class SoundManager
     {
@@ -29,7 +29,7 @@ namespace Dradavio
         private string bgmName;
 
         /// <summary>
-        /// Once per engine world (a fresh world also has a fresh event hub).
+        /// Makes the two sources and follows the volume events; again whenever the sources are gone.
         /// </summary>
         private void CreateSources()
         {

@@ -10,7 +10,7 @@ namespace Dradavio
     {
         public static void RegUpdate(this IUpdate u, bool reg = true)
         {
-            GameDriver.I?.RegUpdate(u, reg); // none while the engine world is torn down
+            GameDriver.I?.RegUpdate(u, reg); // none while the game shuts down
         }
 
         /// <summary>
