@@ -34,6 +34,10 @@ namespace Dradavio
                 if (CanEffectActor(sender, target))
                     SkillNodeEx.CreateAndAddBuff(this, CsvSkillNode.buff_id, target, sender, Duration, Maxlayer, 1);
             }
+            // The sender also gets the buff whenever CanEffectActor allows it, on top of the
+            // listed targets.
+            if (CanEffectActor(sender, sender))
+                SkillNodeEx.CreateAndAddBuff(this, CsvSkillNode.buff_id, sender, sender, Duration, Maxlayer, 1);
         }
 
         /// <summary>

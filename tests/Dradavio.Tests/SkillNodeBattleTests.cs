@@ -192,11 +192,12 @@ namespace Dradavio.Tests
             Assert.Empty(e.BuffList);
             onKill.TriggerEvent(p, NodeEvent.ActorDead, new List<Actor> { e });
             Assert.IsType<MoveSpeedDown>(Assert.Single(e.BuffList));
-            // a gain buff on hit goes on the targets alone: the enemy refuses it, the caster is no target
+            // a gain buff on hit: the enemy refuses it, the caster gets it
             var onHit = Node<EventTriggerNode>(2300, p);
             onHit.AttachChildNode(Node<BuffEffectNode>(4190, p));
             onHit.TriggerEvent(p, NodeEvent.Hit, new List<Actor> { e });
-            Assert.Empty(p.BuffList);
+            Assert.IsType<GainBuff>(Assert.Single(p.BuffList));
+            Assert.DoesNotContain(e.BuffList, b => b is GainBuff);
         }
 
         [Fact]
